@@ -1,0 +1,115 @@
+using System;
+using UnityEngine;
+using UnityEngine.UI;
+using UnityEngine.Events;
+using P31RestKit;
+using Jurassic;
+
+namespace SeldeVik
+{
+  public class VisualLabelledTextInput : VisualInput
+  {
+
+    private Image holder;
+    private Text txt;
+    private InputField inputField;
+
+    public VisualLabelledTextInput(string name, string id, string placeholder, string description, string value, string contentType)  {
+      int textFieldFontSize = 20;
+      int textFieldLabelFontSize = 18;
+      int textFieldPaddingHeight = 48;
+      int textFieldWidth = 500;
+      int maxWidth = 700;
+      targetWidth = new Dimension(textFieldWidth,Unit.PX);
+      targetHeight = new Dimension(textFieldPaddingHeight,Unit.PX);
+      holder = new GameObject(name,typeof(CanvasRenderer)).AddComponent<Image>();
+      HorizontalLayoutGroup hlg = holder.gameObject.AddComponent<HorizontalLayoutGroup>();
+
+      holder.color = Color.clear;
+      holder.rectTransform.sizeDelta = new Vector2(textFieldWidth,textFieldPaddingHeight);
+      txt = new GameObject(name).AddComponent<Text>();
+      txt.text = "Label";
+      txt.rectTransform.SetParent(holder.transform);
+      txt.fontSize = textFieldLabelFontSize;
+      txt.font = popupResources.m_font;
+      txt.color = popupResources.m_windowContentColor;
+      txt.alignment = TextAnchor.MiddleRight;
+
+      LayoutElement les = txt.gameObject.AddComponent<LayoutElement>();
+      les.preferredWidth = textFieldWidth * 0.3f;
+
+      Image imgField = new GameObject(name,typeof(CanvasRenderer)).AddComponent<Image>();
+      imgField.sprite = popupResources.m_textFieldNormal;
+      imgField.rectTransform.SetParent(holder.transform);
+      inputField = imgField.gameObject.AddComponent<InputField>();
+      inputField.transform.SetParent(holder.rectTransform);
+      imgField.type = Image.Type.Sliced;
+      inputField.spriteState = new SpriteState {
+        pressedSprite = popupResources.m_textFieldFocused,
+        highlightedSprite = popupResources.m_textFieldFocused
+      };
+
+      inputField.targetGraphic = imgField;
+      inputField.transition = Selectable.Transition.SpriteSwap;
+
+      HorizontalLayoutGroup content = imgField.gameObject.AddComponent<HorizontalLayoutGroup>();
+      content.padding = new RectOffset(5,5,5,0);
+
+      inputField.textComponent = new GameObject("Label").AddComponent<Text>();
+      inputField.textComponent.text = value;
+      inputField.textComponent.font = popupResources.m_font;
+      inputField.textComponent.fontSize = textFieldFontSize;
+      inputField.textComponent.alignment = TextAnchor.MiddleCenter;
+      inputField.textComponent.rectTransform.SetParent(imgField.transform);
+      inputField.textComponent.alignment = TextAnchor.UpperLeft;
+      inputField.textComponent.supportRichText = false;
+      inputField.textComponent.color = popupResources.m_textFieldTextColor;
+      inputField.textComponent.alignment = TextAnchor.MiddleLeft;
+      inputField.textComponent.gameObject.AddComponent<HorizontalLayoutGroup>();
+
+      Text placeholderText = new GameObject("Placeholder").AddComponent<Text>();
+      inputField.placeholder = placeholderText;
+      placeholderText.text = placeholder;
+      placeholderText.font = popupResources.m_font;
+      placeholderText.fontSize = textFieldFontSize;
+      placeholderText.alignment = TextAnchor.MiddleCenter;
+      placeholderText.rectTransform.SetParent(inputField.textComponent.transform);
+      placeholderText.alignment = TextAnchor.UpperLeft;
+      placeholderText.supportRichText = false;
+      placeholderText.color = popupResources.m_textFieldTextColor;
+      placeholderText.color = popupResources.m_textFieldPlaceholderColor;
+      placeholderText.alignment = TextAnchor.MiddleLeft;
+
+      inputField.characterValidation = InputField.CharacterValidation.None;
+      if (contentType != null) {
+        if (contentType == "password") {
+          inputField.inputType = InputField.InputType.Password;
+        } else if (contentType == "email") {
+          inputField.inputType = InputField.InputType.Standard;
+          inputField.keyboardType = TouchScreenKeyboardType.EmailAddress;
+        }
+      } else {
+          inputField.inputType = InputField.InputType.Standard;
+      }
+
+      LayoutElement le = inputField.gameObject.AddComponent<LayoutElement>();
+      le.preferredWidth = textFieldWidth * 0.7f;
+
+      PopupContext2 pc = (PopupContext2)popupContext;
+      pc.addInput(this);
+
+    }
+
+    public override RectTransform getTransform () {
+      return holder.transform as RectTransform;
+    }
+
+    public override string getValue () {
+      return inputField.text;
+    }
+
+    public override void setValue (string v) {
+      inputField.text = v;
+    }
+  }
+}

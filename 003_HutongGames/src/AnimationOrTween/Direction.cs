@@ -1,0 +1,13 @@
+using System.Runtime.CompilerServices;
+
+namespace AnimationOrTween
+{
+	public enum Direction
+	{
+		Reverse = -1,
+
+		Toggle,
+
+		Forward
+	}
+}

@@ -1,0 +1,13 @@
+using System.Runtime.CompilerServices;
+
+namespace AnimationOrTween
+{
+	public enum DisableCondition
+	{
+		DisableAfterReverse = -1,
+
+		DoNotDisable,
+
+		DisableAfterForward
+	}
+}

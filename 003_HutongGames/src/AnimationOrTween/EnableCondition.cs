@@ -1,0 +1,11 @@
+using System.Runtime.CompilerServices;
+
+namespace AnimationOrTween
+{
+	public enum EnableCondition
+	{
+		DoNothing,
+
+		EnableThenPlay
+	}
+}

@@ -1,0 +1,14 @@
+using SeldeVik;
+using UnityEngine;
+
+public class Bratazo_AddCurrencyScreen : MonoBehaviour {
+
+	void Start () {
+	
+	}
+
+    void OnEnable()
+    {
+        BratazoScreenTracker.SetLastScreen(BratazoScreenTracker.TrackScreen.CurrencyShop);
+    }
+}

@@ -1,0 +1,10 @@
+using UnityEngine;
+
+public class CancelPrepareShareFacebook : MonoBehaviour
+{
+	
+	private void OnClick()
+	{
+		FacebookOrganizer.GetInstance().CancelShowShareAfterFBLogin();
+	}
+}

@@ -1,0 +1,12 @@
+using System.Runtime.CompilerServices;
+
+public enum FOVPlatform
+{
+	FOVP_NONE,
+
+	FOVP_IPHONE,
+
+	FOVP_IPAD,
+
+	FOVP_IPHONE5
+}

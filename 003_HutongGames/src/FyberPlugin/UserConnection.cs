@@ -1,0 +1,11 @@
+using System.Runtime.CompilerServices;
+
+namespace FyberPlugin
+{
+	public enum UserConnection
+	{
+		wifi,
+
+		three_g
+	}
+}

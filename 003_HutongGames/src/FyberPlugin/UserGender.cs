@@ -1,0 +1,13 @@
+using System.Runtime.CompilerServices;
+
+namespace FyberPlugin
+{
+	public enum UserGender
+	{
+		male,
+
+		female,
+
+		other
+	}
+}

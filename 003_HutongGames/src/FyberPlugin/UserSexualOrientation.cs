@@ -1,0 +1,15 @@
+using System.Runtime.CompilerServices;
+
+namespace FyberPlugin
+{
+	public enum UserSexualOrientation
+	{
+		straight,
+
+		bisexual,
+
+		gay,
+
+		unknown
+	}
+}

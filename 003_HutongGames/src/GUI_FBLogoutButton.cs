@@ -1,0 +1,11 @@
+using UnityEngine;
+
+public class GUI_FBLogoutButton : MonoBehaviour
+{
+    public Options myOptions;
+
+    private void OnClick()
+    {
+        FacebookOrganizer.GetInstance().Logout(false);
+    }
+}

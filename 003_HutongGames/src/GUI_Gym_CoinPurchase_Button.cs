@@ -1,0 +1,5 @@
+using UnityEngine;
+
+public class GUI_Gym_CoinPurchase_Button : MonoBehaviour
+{
+}

@@ -1,0 +1,10 @@
+using UnityEngine;
+
+public class GUI_SetupAccountLoginButton : MonoBehaviour
+{
+	public SetupAccountPopup mySetup;
+
+	void OnClick()
+	{
+	}
+}

@@ -1,0 +1,8 @@
+using UnityEngine;
+
+public class GameCenterTestButton : MonoBehaviour {
+
+	void OnClick () {
+	}
+
+}

@@ -1,0 +1,6 @@
+using UnityEngine;
+using PG;
+
+public class GymManager : MonoBehaviour
+{
+}

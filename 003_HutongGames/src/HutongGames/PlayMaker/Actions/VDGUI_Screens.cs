@@ -1,0 +1,13 @@
+using System.Runtime.CompilerServices;
+
+namespace HutongGames.PlayMaker.Actions
+{
+	internal enum VDGUI_Screens
+	{
+		NONE,
+
+		MASTER,
+
+		SUB
+	}
+}

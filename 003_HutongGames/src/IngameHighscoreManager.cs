@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class IngameHighscoreManager : MonoBehaviour
+{
+	public IngameHighscoreManager()
+	{
+
+	}
+}

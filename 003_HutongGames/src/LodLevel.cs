@@ -1,0 +1,14 @@
+using System.Runtime.CompilerServices;
+
+public enum LodLevel
+{
+	Lod_0,
+
+	Lod_1,
+
+	Lod_2,
+
+	Lod_3,
+
+	Lod_4
+}

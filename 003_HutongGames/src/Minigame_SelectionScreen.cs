@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class Minigame_SelectionScreen : MonoBehaviour
+{
+	void OnEnable ()
+	{
+		SeldeVik.BratazoScreenTracker.SetLastScreen (SeldeVik.BratazoScreenTracker.TrackScreen.MiniGame);
+	}
+}

@@ -1,0 +1,11 @@
+using System.Runtime.CompilerServices;
+
+namespace Obi
+{
+	public enum EvaluationOrder
+	{
+		SEQUENTIAL,
+
+		PARALLEL
+	}
+}

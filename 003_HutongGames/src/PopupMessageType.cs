@@ -1,0 +1,8 @@
+using System.Runtime.CompilerServices;
+
+internal enum PopupMessageType
+{
+	GYM_MESSAGE,
+
+	NR_OF_MESSAGES
+}

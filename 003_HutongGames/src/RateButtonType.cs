@@ -1,0 +1,10 @@
+using System.Runtime.CompilerServices;
+
+public enum RateButtonType
+{
+	RBT_RATE,
+
+	RBT_REMIND,
+
+	RPT_DECLINED
+}

@@ -1,0 +1,10 @@
+using UnityEngine;
+
+public class ScrollableBallObject : MonoBehaviour 
+{
+	public int myIndex;
+	
+	void OnPress()
+	{
+	}
+}

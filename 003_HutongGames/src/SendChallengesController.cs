@@ -1,0 +1,139 @@
+using UnityEngine;
+using System.Collections;
+using System.Collections.Generic;
+
+using SeldeVik;
+
+public class SendChallengesController : MonoBehaviour 
+{
+	private List<object> myChallenges;
+	private List<object> myRecivedChallenges;
+	private Task myTask;
+
+	private TimeoutCoroutine myTimeoutCoroutine;
+	private WWW myRequest;
+	private bool myHidePopUp;
+	private bool myIsActive;
+
+	private void Awake()
+	{
+		myTimeoutCoroutine = new TimeoutCoroutine();
+		myTimeoutCoroutine.ChangeToSendTimeout();
+		myTimeoutCoroutine.onTimeoutRetry += delegate() 
+		{
+			bool retry = false;
+			if(myRequest != null)
+			{
+				if(myRequest.isDone)
+				{
+					retry = true;
+					WWWDone();
+					myTimeoutCoroutine.StopTimeOutTimer();
+				}
+
+				myRequest.Dispose();
+			}
+
+			return retry;
+		};
+		myTimeoutCoroutine.onTimeoutFail += delegate() 
+		{
+			bool retry = false;
+			if(myRequest != null)
+			{
+				if(myRequest.isDone)
+				{
+					retry = true;
+					WWWDone();
+				}
+				
+				myRequest.Dispose();
+			}
+
+
+			myIsActive = false;
+			return;
+		};  
+
+
+		myChallenges = PlayerPrefs.GetString("ChallegeFriends", "[]").listFromJson();
+		myRecivedChallenges = PlayerPrefs.GetString("RecivedChalleges", "[]").listFromJson();
+
+		RootSingleton.instance.mySendChallengesController = this;
+
+		Send();
+	}
+
+	public void Send()
+	{
+		if(myRecivedChallenges.Count > 0 || myChallenges.Count > 0)
+		{
+			myIsActive = true;
+			myTimeoutCoroutine.Reinit();
+			myTimeoutCoroutine.StartTimeOutTimer();
+
+			myTask = new Task(SendChallengeData(), true);
+		}
+	}
+
+	private void FixedUpdate()
+	{
+		myTimeoutCoroutine.Update();
+	}
+
+	public  void AddChallengeFriend(Dictionary<string,object> aChallenge)
+	{
+		myChallenges.Add(aChallenge);
+		PlayerPrefs.SetString("ChallegeFriends", myChallenges.toJson());
+		PlayerPrefs.Save();
+
+	}
+
+	public void AddRecivedChallenge(Dictionary<string,object> aChallenge)
+	{
+		myRecivedChallenges.Add(aChallenge);
+		PlayerPrefs.SetString("RecivedChalleges", myRecivedChallenges.toJson());
+		PlayerPrefs.Save();
+	}
+
+	private IEnumerator SendChallengeData()
+	{
+		
+		WWWForm form = new WWWForm();
+		form.AddField( "ChallengeData", myChallenges.toJson() );	
+		form.AddField( "RecivedData", myRecivedChallenges.toJson() );	
+		myRequest = new WWW( InitHandler.backendAdress + "Challenge/SendChallengeData.php", form);
+		yield return myRequest;
+		WWWDone();
+	}
+
+	private void WWWDone()
+	{
+		myIsActive = false;
+		myTimeoutCoroutine.StopTimeOutTimer();
+		if(string.IsNullOrEmpty(myRequest.error))
+		{
+			CustomUtility.Log(myRequest.text);
+			CustomUtility.Log("SendChallengeData IS DONE!!!" );
+			myChallenges.Clear();
+			myRecivedChallenges.Clear();
+			PlayerPrefs.SetString("ChallegeFriends", myChallenges.toJson());
+			PlayerPrefs.SetString("RecivedChalleges", myRecivedChallenges.toJson());
+			PlayerPrefs.Save();
+			
+		}
+		else
+		{
+			CustomUtility.Log( "ERROR, ChallengeFriend " );
+			return;
+		}
+	}
+
+	private void ApplicationPause()
+	{
+		if(!myIsActive)
+		{
+			Send();
+		}
+	}
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class StopParticleOnDisable : MonoBehaviour {
+
+	void OnDisable () {
+		GetComponent<ParticleSystem>().Clear();
+		GetComponent<ParticleSystem>().Stop();
+	}
+}

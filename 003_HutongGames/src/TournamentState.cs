@@ -1,0 +1,12 @@
+using System.Runtime.CompilerServices;
+
+public enum TournamentState
+{
+	TIER_1,
+
+	TIER_2,
+
+	TIER_3,
+
+	NUM_OF_STATES
+}

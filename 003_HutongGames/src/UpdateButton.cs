@@ -1,0 +1,11 @@
+using UnityEngine;
+
+public class UpdateButton : MonoBehaviour
+{
+	public string AppStoreID;
+	public string MarketPackageName;
+
+	void OnClick()
+	{
+	}
+}

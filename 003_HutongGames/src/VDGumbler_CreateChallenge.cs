@@ -1,0 +1,4 @@
+using UnityEngine;
+
+public class VDGumbler_CreateChallenge : MonoBehaviour {
+}

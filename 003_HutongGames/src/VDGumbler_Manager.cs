@@ -1,0 +1,8 @@
+using UnityEngine;
+
+/// <summary>
+/// Gumbler Manager.
+/// </summary>
+public class VDGumbler_Manager : MonoBehaviour {
+
+}

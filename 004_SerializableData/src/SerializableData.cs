@@ -58,6 +58,15 @@ namespace SerializableData
   }
 
   [ProtoContract]
+  public sealed class PopupMessage<T> : PopupMessage
+  {
+    [ProtoMember(2)]
+    public T Value;
+    public override Type ItemType { get { return typeof(T); } }
+    public override object ValueUntyped { get { return Value; } set { Value = (T)value; } }
+  }
+
+  [ProtoContract]
   public class GymPopupMessage
   {
     [ProtoMember(1)]

@@ -129,6 +129,16 @@ namespace UnityEngine
         public void Clear() { }
     }
 
+    // The uGUI mesh parts: a UI object's renderer (nothing is drawn) and one vertex of a UI mesh.
+    public class CanvasRenderer : Component { }
+
+    public struct UIVertex
+    {
+        public Vector3 position;
+        public Color32 color;
+        public static readonly UIVertex simpleVert = new UIVertex { color = new Color32(255, 255, 255, 255) };
+    }
+
     public class Texture : Object
     {
         public int width { get; set; }
@@ -163,6 +173,8 @@ namespace UnityEngine
     }
 
     public class Font : Object { }
+
+    public enum TextAnchor { UpperLeft, UpperCenter, UpperRight, MiddleLeft, MiddleCenter, MiddleRight, LowerLeft, LowerCenter, LowerRight }
 
     public class Rigidbody : Component
     {

@@ -1,0 +1,34 @@
+/*
+ * Every ball of the shop. The names are keys: the ServerPrefs coin price, the UserPrefs
+ * "PlayerBallStates" entry, and (lower-cased) the in-app product id.
+ */
+public enum Balls
+{
+	GAZELLE_HIPPIE,
+	APEX_LASER,
+	OLYMP_NOUVEAU,
+	APEX_PENTA,
+	CLASSICA_THUNDER,
+	AVIAN_VOLLEY,
+	GAZELLE_WAR,
+	OLYMP_ZIGGURAT,
+	CLASSICA_AUSTRALIA,
+	CLASSICA_BRAZIL,
+	CLASSICA_CANADA,
+	CLASSICA_CHINA,
+	CLASSICA_FRANCE,
+	CLASSICA_GERMANY,
+	CLASSICA_UK,
+	CLASSICA_USA,
+	CLASSICA_SAUDIARABIA,
+	NBA_DEMARCUS_1,
+	NBA_DEMARCUS_2,
+	NBA_DEMARCUS_3,
+	NBA_COREY_1,
+	NBA_COREY_2,
+	NBA_COREY_3,
+	NBA_IMAN_1,
+	NBA_IMAN_2,
+	NBA_IMAN_3,
+	AVIAN_LUCKY8
+}

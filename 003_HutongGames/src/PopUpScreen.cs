@@ -1,0 +1,32 @@
+/*
+ * The popups that PopUpManager shows and hides. A member's integer value indexes
+ * PopUpManager.myPopUps, so the popup list is laid out in this order. Payloads carry it boxed and
+ * receivers unbox it as int, so the enum keeps the default int base.
+ */
+public enum PopUpScreen
+{
+	PUS_ACCOUNT_IN_USE,
+	PUS_CHOSE_LEVEL,
+	PUS_DOWNLOADING_VIDEO,
+	PUS_FAIL_TO_CONNECT_TO_SERVER,
+	PUS_FREE_COINS_VIDEO,
+	PUS_INGAME_TUTORIAL_END,
+	PUS_INGAME_TUTORIAL_END_NO_COINS,
+	PUS_INGAME_TUTORIAL_START,
+	PUS_LEAVE_TOURNAMENT,
+	PUS_LOGGING_IN_GAMECENTER,
+	PUS_LOGIN_GAMECENTER,
+	PUS_MINI_GAME_SCRATCHER_PURCHASE,
+	PUS_MINI_GAME_SPINNER_PURCHASE,
+	PUS_MINI_GAME_SPINNER_REMINDER,
+	PUS_MINI_GAME_SPINNER_WIN,
+	PUS_NEED_FACEBOOK,
+	PUS_NO_COINS,
+	PUS_NO_CONNECTION,
+	PUS_NO_VIDEO,
+	PUS_PLAYER_OF_THE_WEEK,
+	PUS_PROFILE,
+	PUS_RATE_OUR_GAME,
+	PUS_SETUP_ACCOUNT,
+	PUS_TIRED_OF_ADDS
+}

@@ -286,7 +286,7 @@ namespace SeldeVik
             return o;
         }
 
-        public String sendEvent(BratazoEvent ke, Func<BratazoMessage, bool> cb)
+        public String sendEvent(BratazoEvent ke, Func<BratazoMessage, bool> cb = null)
         {
             // Allow other threads to set requestId, if they know how
             if (ke.dict.ContainsKey("requestId") && ke.dict["requestId"] != null)
@@ -448,7 +448,7 @@ namespace SeldeVik
         private void handleEvent(BratazoEvent ke)
         {
             Logger.debug("SeldeVik.handleEvent kind " + ke.kind + " " + Json.Serialize(redactSecrets(ke.dict)) + " mode=" + bratazoMode, Logger.Priority.INFO);
-            if (ke.dict.ContainsKey("origin") && ke.dict["origin"] == "client")
+            if (ke.dict.ContainsKey("origin") && "client".Equals(ke.dict["origin"]))
             {
                 Logger.debug("SeldeVik.handleEvent. Ignoring message from client.");
                 return;

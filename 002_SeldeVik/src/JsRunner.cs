@@ -168,7 +168,7 @@ namespace SeldeVik {
                 "\n" +
                 "\t\t\tthis.setUserSetting = function(userId, gameId, name, value) {\n" +
                 "\t\t\t    //log('UserEng.getUserSetting ' + userId + ' ' + name);\n"+
-                "\t\t\t\tvar res = Bratazo.call({'c': 'user_eng', 'f': 'setUserSetting', 'gameId': gameId, 'name': name, 'value': value});\n"+
+                "\t\t\t\tvar res = Bratazo.call({'c': 'user_eng', 'f': 'setUserSetting', 'userId': userId, 'gameId': gameId, 'name': name, 'value': value});\n"+
                 "\t\t\t\tif (res.status == 'success') return res.data; else return null;\n" +
                 "\t\t\t}\n"+
                 "\n" +
@@ -306,7 +306,7 @@ namespace SeldeVik {
                     r = new Dictionary<string, object>() ;
                     var properties = (obj as Jurassic.Library.ObjectInstance).Properties;
                     foreach (var entry in properties)
-                        (r as Dictionary<string, object>) [entry.Name] = jurassicToCs(entry.Value);
+                        (r as Dictionary<string, object>) [entry.Key.ToString()] = jurassicToCs(entry.Value);
                     }
                 else if (obj.GetType() == typeof(Jurassic.Library.ArrayInstance)) {
                     r = new List<object>() ;

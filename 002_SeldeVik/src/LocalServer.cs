@@ -289,6 +289,7 @@ namespace SeldeVik
             Logger.debug("LocalServer.Listen: Creating new listener.", Logger.Priority.INFO);
             this.setupListener(port);
             this._serverThread1 = new Thread(new ThreadStart(this.Listen));
+            this._serverThread1.IsBackground = true;
             this._serverThread1.Start();
             this.isInitialised = true;
         }
@@ -337,6 +338,7 @@ namespace SeldeVik
                 }
 
                 this._serverThread1 = new Thread(new ThreadStart(this.Listen));
+                this._serverThread1.IsBackground = true;
                 this._serverThread1.Start();
                 Logger.debug("LocalServer.restart: Now listening on port " + this.port);
                 string localPortHack = "var localPort = " + this.port + ";";

@@ -8,7 +8,7 @@ namespace SeldeVik
 
   public class Logger
   {
-    public enum Priority { DEBUG=1, INFO=2, WARNING=3, FATAL=4, REMOTE=32 };
+    public enum Priority { DEBUG=1, INFO=2, WARNING=3, FATAL=4, REMOTE=32, PAIRING1=64 };
 
     static public bool isDebugBuild = true;
 

@@ -25,7 +25,7 @@ public class AddProgress : MonoBehaviour {
 		{
 			if(court < 5)
 			{
-				myKey = "COURT_" + court + "_" + ((LevelType)myType).ToString();
+				myKey = "COURT_" + court + "_" + myType;
 				int progress = UserPrefs.GetInt(myKey + "_progress", 0);
 				int max = ServerPrefs.GetInt(myKey + "_max", 0);
 				progress++;
@@ -48,7 +48,7 @@ public class AddProgress : MonoBehaviour {
 							return;
 					}
 					
-					myKey = "COURT_" + court + "_" + ((LevelType)myType).ToString();
+					myKey = "COURT_" + court + "_" + myType;
 					UserPrefs.SetInt(myKey + "_locked", 0);
 					
 					myObj.SetActive(false);

@@ -32,7 +32,7 @@ public class AdsController : MonoBehaviour {
 
         Chartboost.didCacheInterstitialEvent += didCacheInterstitialEvent;
         Chartboost.didFailToCacheInterstitialEvent += didFailToCacheInterstitialEvent;
-        Chartboost.didFailToCacheInterstitialEvent += didFinishInterstitialEventAndroid;
+        Chartboost.didFinishInterstitialEvent += didFinishInterstitialEventAndroid;
 
         CheckCachePoints();
     }

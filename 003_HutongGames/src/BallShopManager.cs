@@ -96,7 +96,7 @@ public class BallShopManager : MonoBehaviour
 		
 		Player currentPlayer = RootSingleton.instance.CurrentPlayer;
 		myCurrentEquippedBallMaterial = currentPlayer.myCurrentBallMaterial;
-		myActiveBallBrand = BallBrands.BB_CLASSICA;
+		myActiveBallBrand = BallBrands.CLASSICA;
 		LoadballLevels();
 
 		Postmaster.GetInstance().AddSubsriber(ReceiveMessage, PMMessageType.PM_GUI_GYM);
@@ -114,8 +114,8 @@ public class BallShopManager : MonoBehaviour
 		myBallStates.Clear();
 		for(int i = 0; i < myLevels.Count; ++i) {
 			for (int j = 0; j < myLevels[i].myLevels.Count; ++j) {
-				if (myLevels[i].myLevels[j].myState == ShopLevelState.SLS_EQUIPPED) {
-					myBallStates.Add(myLevels[i].myLevels[j].myBall.ToString(), (double)ShopLevelState.SLS_EQUIPPED);
+				if (myLevels[i].myLevels[j].myState == ShopLevelState.EQUIPPED) {
+					myBallStates.Add(myLevels[i].myLevels[j].myBall.ToString(), (double)ShopLevelState.EQUIPPED);
 					myCurrentEquippedBallMaterial = myLevels[i].myLevels[j].myBallMaterial;
 					break;
 				}
@@ -141,16 +141,16 @@ public class BallShopManager : MonoBehaviour
 						myLevels[(int)bonusRewards[i].myBallBrand].myLevels[j].myLockKey = Language.Get("BALLSHOP_LOCKED");
 					}
 					
-					if (myLevels[(int)bonusRewards[i].myBallBrand].myLevels[j].myState == ShopLevelState.SLS_LOCKED && currentRank >= bonusRewards[i].myLevel) {
-						myLevels[(int)bonusRewards[i].myBallBrand].myLevels[j].myState = ShopLevelState.SLS_EQUIPABLE;
-						SetBallState(myLevels[(int)bonusRewards[i].myBallBrand].myLevels[j].myBall, ShopLevelState.SLS_EQUIPABLE);
+					if (myLevels[(int)bonusRewards[i].myBallBrand].myLevels[j].myState == ShopLevelState.LOCKEDFIX && currentRank >= bonusRewards[i].myLevel) {
+						myLevels[(int)bonusRewards[i].myBallBrand].myLevels[j].myState = ShopLevelState.EQUIPPABLE;
+						SetBallState(myLevels[(int)bonusRewards[i].myBallBrand].myLevels[j].myBall, ShopLevelState.EQUIPPABLE);
 					}
 				}
 			}
 		}
 		for(int i = 0; i < myLevels[(int)myActiveBallBrand].myLevels.Count; ++i) {
-			if (myLevels[(int)myActiveBallBrand].myLevels[i].myState == ShopLevelState.SLS_LOCKED ||
-			    myLevels[(int)myActiveBallBrand].myLevels[i].myState == ShopLevelState.SLS_NEED_CHECK) {
+			if (myLevels[(int)myActiveBallBrand].myLevels[i].myState == ShopLevelState.LOCKEDFIX ||
+			    myLevels[(int)myActiveBallBrand].myLevels[i].myState == ShopLevelState.LOCKED_SPINNER) {
 				myActiveBalls.SetLockLabelOnSpecificObject(i,myLevels[(int)myActiveBallBrand].myLevels[i].myLockKey);
 			}
 		}
@@ -262,7 +262,7 @@ public class BallShopManager : MonoBehaviour
 		myTitleLabel.text = myCurrentLevel.myName;
 		switch(myCurrentLevel.myState)
 		{
-			case ShopLevelState.SLS_PURCHASABLE:
+			case ShopLevelState.PURCHASE:
                 myInAppPurchaseRoot.SetActive(false);
 				myEquippedRoot.SetActive(false);
 				myEquipRoot.SetActive(false);
@@ -273,7 +273,7 @@ public class BallShopManager : MonoBehaviour
                 int myVideosWatched = NordeRen.UserPrefs.GetInt(myCurrentLevel.myName + "VideosWatched", 0);
                 myNrVideodLabel.text = "Watch " + (myCurrentLevel.myNrOfVideos - myVideosWatched);
 				break;
-			case ShopLevelState.SLS_EQUIPABLE:
+			case ShopLevelState.EQUIPPABLE:
                 myInAppPurchaseRoot.SetActive(false);
                 myPurchaseRoot.SetActive(false);
                 myVideoRoot.SetActive(false);
@@ -281,7 +281,7 @@ public class BallShopManager : MonoBehaviour
 				myEquippedRoot.SetActive(false);
                 mySpinnerRoot.SetActive(false);
 				break;
-			case ShopLevelState.SLS_EQUIPPED:
+			case ShopLevelState.EQUIPPED:
                 myPurchaseRoot.SetActive(false);
                 myVideoRoot.SetActive(false);
                 myEquipRoot.SetActive(false);
@@ -289,7 +289,7 @@ public class BallShopManager : MonoBehaviour
                 myInAppPurchaseRoot.SetActive(false);
                 mySpinnerRoot.SetActive(false);
 				break;
-			case ShopLevelState.SLS_LOCKED:
+			case ShopLevelState.LOCKEDFIX:
                 myPurchaseRoot.SetActive(false);
                 myVideoRoot.SetActive(false);
                 myEquipRoot.SetActive(false);
@@ -297,7 +297,7 @@ public class BallShopManager : MonoBehaviour
                 myInAppPurchaseRoot.SetActive(false);
                 mySpinnerRoot.SetActive(false);
 				break;
-			case ShopLevelState.SLS_IN_APP_PURCHASE:
+			case ShopLevelState.PURCHASE_REAL_MONEY:
                 myInAppPurchaseRoot.SetActive(true);
                 myPurchaseRoot.SetActive(false);
                 myVideoRoot.SetActive(true);
@@ -308,7 +308,7 @@ public class BallShopManager : MonoBehaviour
                 int myVideosWatched2 = NordeRen.UserPrefs.GetInt(myCurrentLevel.myName + "VideosWatched", 0);
                 myNrVideodLabel.text = "Watch " + (myCurrentLevel.myNrOfVideos - myVideosWatched2);
                 break;
-            case ShopLevelState.SLS_NEED_CHECK:
+            case ShopLevelState.LOCKED_SPINNER:
                 myInAppPurchaseRoot.SetActive(false);
                 myPurchaseRoot.SetActive(false);
                 myVideoRoot.SetActive(false);
@@ -360,7 +360,7 @@ public class BallShopManager : MonoBehaviour
                 myBuyParticle.SetActive(true);
 				myBuyParticle.GetComponent<ParticleSystem>().Play();
 				UnEquipCurrentBall();
-				currentBall.myState = ShopLevelState.SLS_EQUIPPED;
+				currentBall.myState = ShopLevelState.EQUIPPED;
 				SetBallState(currentBall.myBall, currentBall.myState);
 				myActiveBalls.SetStateOnSpecificObject(myCurrentActiveBallIndex, currentBall.myState);
 				myCurrentEquippedBallMaterial = currentBall.myBallMaterial;
@@ -369,11 +369,11 @@ public class BallShopManager : MonoBehaviour
             }
             else
             {
-                if (currentBall.myState == ShopLevelState.SLS_LOCKED)
+                if (currentBall.myState == ShopLevelState.LOCKEDFIX)
                 {
 
                 }
-                else if (currentBall.myState == ShopLevelState.SLS_PURCHASABLE)
+                else if (currentBall.myState == ShopLevelState.PURCHASE)
                 {
                     if (RootSingleton.instance.CurrentPlayer.RequestCoinTransaction(currentBall.myCoinCost))
                     {
@@ -382,7 +382,7 @@ public class BallShopManager : MonoBehaviour
                         myBuyParticle.SetActive(true);
                         myBuyParticle.GetComponent<ParticleSystem>().Play();
                         UnEquipCurrentBall();
-                        currentBall.myState = ShopLevelState.SLS_EQUIPPED;
+                        currentBall.myState = ShopLevelState.EQUIPPED;
                         SetBallState(currentBall.myBall, currentBall.myState);
                         myActiveBalls.SetStateOnSpecificObject(myCurrentActiveBallIndex, currentBall.myState);
                         myCurrentEquippedBallMaterial = currentBall.myBallMaterial;
@@ -400,7 +400,7 @@ public class BallShopManager : MonoBehaviour
                         Postmaster.GetInstance().SendMessage(PMMessageType.PM_GUI_SHOW_POP_UP, popUpStruct);
                     }
                 }
-                else if (currentBall.myState == ShopLevelState.SLS_IN_APP_PURCHASE)
+                else if (currentBall.myState == ShopLevelState.PURCHASE_REAL_MONEY)
                 {
                     myInAppData.myProductIdentifier = GetProductIndentifier(currentBall.myBall);
                     // Call in-app here
@@ -409,7 +409,7 @@ public class BallShopManager : MonoBehaviour
                 else
                 {
                     UnEquipCurrentBall();
-                    currentBall.myState = ShopLevelState.SLS_EQUIPPED;
+                    currentBall.myState = ShopLevelState.EQUIPPED;
                     SetBallState(currentBall.myBall, currentBall.myState);
                     myActiveBalls.SetStateOnSpecificObject(myCurrentActiveBallIndex, currentBall.myState);
                     myCurrentEquippedBallMaterial = currentBall.myBallMaterial;
@@ -607,7 +607,7 @@ public class BallShopManager : MonoBehaviour
         myBuyParticle.SetActive(true);
         myBuyParticle.GetComponent<ParticleSystem>().Play();
         UnEquipCurrentBall();
-        currentBall.myState = ShopLevelState.SLS_EQUIPPED;
+        currentBall.myState = ShopLevelState.EQUIPPED;
         SetBallState(currentBall.myBall, currentBall.myState);
         myActiveBalls.SetStateOnSpecificObject(myCurrentActiveBallIndex, currentBall.myState);
         myCurrentEquippedBallMaterial = currentBall.myBallMaterial;
@@ -635,9 +635,9 @@ public class BallShopManager : MonoBehaviour
 	{
 		for(int i = 0; i < myLevels.Count; ++i) {
 			for (int j = 0; j < myLevels[i].myLevels.Count; ++j) {
-				if (myLevels[i].myLevels[j].myState == ShopLevelState.SLS_EQUIPPED) {
+				if (myLevels[i].myLevels[j].myState == ShopLevelState.EQUIPPED) {
 					BallLevel oldBall = myLevels[i].myLevels[j];
-					oldBall.myState = ShopLevelState.SLS_EQUIPABLE;
+					oldBall.myState = ShopLevelState.EQUIPPABLE;
 					SetBallState(oldBall.myBall, oldBall.myState);
 					if (i == (int)myActiveBallBrand) {
 						myActiveBalls.SetStateOnSpecificObject(j, oldBall.myState);
@@ -668,7 +668,7 @@ public class BallShopManager : MonoBehaviour
 				BallPopupMessage message = (BallPopupMessage)(popupMesage.ValueUntyped);
 				myActiveBallBrand = message.myBallBrand;
 				myGymButtons[(int)myActiveBallBrand].Select();
-				myActiveBalls.CenterOnSpecificObject(myCurrentActiveBallIndex);
+				myActiveBalls.CenterOnSpecificObject(message.myBallIndex);
 			}
 		}
 		else if (aMessage.PMMessageType == PMMessageType.PM_BALLSHOP_ACTIVEBALL) {
@@ -689,10 +689,10 @@ public class BallShopManager : MonoBehaviour
             {
                 ShopLevelState myState = (ShopLevelState)(int)((double)myBallStates[restoredBall.ToString()]);
                 CustomUtility.Log("ShopState :" + myState.ToString());
-                if (myState != ShopLevelState.SLS_EQUIPABLE && myState != ShopLevelState.SLS_EQUIPPED)
+                if (myState != ShopLevelState.EQUIPPABLE && myState != ShopLevelState.EQUIPPED)
                 {
                     CustomUtility.Log("RESTORED Item: " + restoredBall.ToString());
-                    SetBallState(restoredBall, ShopLevelState.SLS_EQUIPABLE);
+                    SetBallState(restoredBall, ShopLevelState.EQUIPPABLE);
                     RootSingleton.instance.CurrentPlayer.myStatistics.AddBallsBought();
 
                     Save();
@@ -701,7 +701,7 @@ public class BallShopManager : MonoBehaviour
             else
             {
                 CustomUtility.Log("RESTORED Item: " + restoredBall.ToString());
-                SetBallState(restoredBall, ShopLevelState.SLS_EQUIPABLE);
+                SetBallState(restoredBall, ShopLevelState.EQUIPPABLE);
                 RootSingleton.instance.CurrentPlayer.myStatistics.AddBallsBought();
 
                 Save();

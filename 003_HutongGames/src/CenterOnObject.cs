@@ -138,11 +138,11 @@ public class CenterOnObject : MonoBehaviour
 	
 	public void SetState(SerializableData.ShopLevelState aState)
 	{
-		// Unavailable and UnavailableSecret both show the locked root. Coming hides all four
+		// LOCKEDFIX and LOCKED_SPINNER both show the locked root. PURCHASE hides all four
 		// roots. Any other state leaves the roots as they were.
 		switch(aState)
 		{
-			case SerializableData.ShopLevelState.Equipped:
+			case SerializableData.ShopLevelState.EQUIPPED:
 			{
 				myAvailableRoot.SetActive(false);
 				myEquippedRoot.SetActive(true);
@@ -150,7 +150,7 @@ public class CenterOnObject : MonoBehaviour
 				myRealMoneyRoot.SetActive(false);
 			}
 			break;
-		case SerializableData.ShopLevelState.EquipButton:
+		case SerializableData.ShopLevelState.EQUIPPABLE:
 		{
 			myAvailableRoot.SetActive(true);
 			myEquippedRoot.SetActive(false);
@@ -158,7 +158,7 @@ public class CenterOnObject : MonoBehaviour
 			myRealMoneyRoot.SetActive(false);
 		}
 		break;
-		case SerializableData.ShopLevelState.Unavailable:
+		case SerializableData.ShopLevelState.LOCKEDFIX:
 			{
 				myAvailableRoot.SetActive(false);
 				myEquippedRoot.SetActive(false);
@@ -166,7 +166,7 @@ public class CenterOnObject : MonoBehaviour
 				myRealMoneyRoot.SetActive(false);
 			}
 			break;
-		case SerializableData.ShopLevelState.RealMoney:
+		case SerializableData.ShopLevelState.PURCHASE_REAL_MONEY:
 			{
 				myAvailableRoot.SetActive(false);
 				myEquippedRoot.SetActive(false);
@@ -174,7 +174,7 @@ public class CenterOnObject : MonoBehaviour
 				myRealMoneyRoot.SetActive(true);
 			}
 			break;
-		case SerializableData.ShopLevelState.UnavailableSecret:
+		case SerializableData.ShopLevelState.LOCKED_SPINNER:
 			{
 				myAvailableRoot.SetActive(false);
 				myEquippedRoot.SetActive(false);
@@ -182,7 +182,7 @@ public class CenterOnObject : MonoBehaviour
 				myRealMoneyRoot.SetActive(false);
 			}
 			break;
-		case SerializableData.ShopLevelState.Coming:
+		case SerializableData.ShopLevelState.PURCHASE:
 		{
 			myAvailableRoot.SetActive(false);
 			myEquippedRoot.SetActive(false);

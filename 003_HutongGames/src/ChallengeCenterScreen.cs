@@ -109,7 +109,10 @@ public class ChallengeCenterScreen : MonoBehaviour
 	void OnEnable()
 	{
 		if(!this.once)
+		{
+			this.once = true;
 			return;
+		}
 
 		this.myHasLoggedInToFB = false;
 	}
@@ -350,7 +353,7 @@ public class ChallengeCenterScreen : MonoBehaviour
 			}
 		}
 		
-		userInfo = FacebookOrganizer.GetInstance().GetInstalledUser(reciverID);
+		userInfo = FacebookOrganizer.GetInstance().GetInstalledUser(senderID == myUserId ? reciverID : senderID);
 		
 		GameObject pooledEntry = myEntryPool.Get();
 		ChallengeCenterEntry challengeCenterEntry = pooledEntry.GetComponent<ChallengeCenterEntry>();
@@ -366,7 +369,7 @@ public class ChallengeCenterScreen : MonoBehaviour
 		data.myID = (string)aDict["id"];
 		data.myIsWinner = isWinner;
 		
-		challengeCenterEntry.Setup(userInfo.UserName, reciverID, data, state, this);
+		challengeCenterEntry.Setup(userInfo.UserName, senderID == myUserId ? reciverID : senderID, data, state, this);
 		
 		Transform entryTransform = pooledEntry.transform;
 		

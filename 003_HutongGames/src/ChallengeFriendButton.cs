@@ -65,7 +65,7 @@ public class ChallengeFriendButton : GUI_BaseItem
         MatchData.myCurrentLevelKey = myKey;
         MatchData.myCurrentLevelType = myLevelType;
 
-        myTask.Start();
+        myTask = new Task(GetFriend(), true);
 
         Postmaster.GetInstance().SendMessage(PMMessageType.PM_LOADING_SCREEN, true);
     }

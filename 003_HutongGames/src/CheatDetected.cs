@@ -24,6 +24,6 @@ public class CheatDetected : MonoBehaviour {
     {
         bool isBanned = (NordeRen.UserPrefs.GetString("Banned", "false") == "true");
 
-        gameObject.SetActive(false);
+        gameObject.SetActive(isBanned);
     }
 }

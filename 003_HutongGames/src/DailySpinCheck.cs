@@ -18,10 +18,12 @@ public class DailySpinCheck : MonoBehaviour
 
     private void Awake()
     {
+        AdsController.onApplicationPauseEvent += onApplicationPauseEvent;
     }
 
     private void OnDestroy()
     {
+        AdsController.onApplicationPauseEvent -= onApplicationPauseEvent;
     }
 	
 	public bool CheckDailySpin()

@@ -62,6 +62,7 @@ public class FB_InitState : FacebookState
 
 		Prime31.FacebookManager.sessionOpenedEvent -= LoginSucceededCallback;
 		Prime31.FacebookManager.loginFailedEvent -= LoginFailedCallback;
+		Prime31.FacebookManager.graphRequestFailedEvent -= LoginFailedCallback;
 		CustomUtility.Log("init state done");
     }	
 	

@@ -1,5 +1,4 @@
 using HutongGames.PlayMaker;
-using DataSerializer;
 using UnityEngine;
 
 public class GUI_EndScreen_Share_Button : MonoBehaviour

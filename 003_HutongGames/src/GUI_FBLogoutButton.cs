@@ -2,7 +2,7 @@ using UnityEngine;
 
 public class GUI_FBLogoutButton : MonoBehaviour
 {
-    public Options myOptions;
+    public SetupAccountPopup myOptions;
 
     private void OnClick()
     {

@@ -9,7 +9,7 @@ public class GUI_FB_POTW_Popup_Share_Button : MonoBehaviour
 	
 	private void OnClick()
 	{
-		if (myPOTWPopup.myPopup.myState == PotwPopupState.PLAYER)
+		if (myPOTWPopup.myPopup.myState == PotwPopupState.ME)
         {
             myCaption = Language.Get("PLAYEROFTHEWEEK_TITLE");
             myDescr = Language.Get("SHARE_PLAYEROFTHEWEEK_PLAYER");

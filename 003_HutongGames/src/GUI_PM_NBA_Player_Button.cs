@@ -18,11 +18,11 @@ public class GUI_PM_NBA_Player_Button : MonoBehaviour
 		this.myPlayerData.myVideo2FileName = this.myVideo2FileName;
 		this.myPlayerData.myVideo3FileName = this.myVideo3FileName;
 		this.myPlayerData.myVideoPreviewTextureName = this.myVideoPreviewTextureName;
-		this.myPlayerData.myVideo1InAppData = default(InAppData);
+		this.myPlayerData.myVideo1InAppData = new InAppData();
 		this.myPlayerData.myVideo1InAppData.myProductIdentifier = this.myVideo1ProductId;
-		this.myPlayerData.myVideo2InAppData = default(InAppData);
+		this.myPlayerData.myVideo2InAppData = new InAppData();
 		this.myPlayerData.myVideo2InAppData.myProductIdentifier = this.myVideo2ProductId;
-		this.myPlayerData.myVideo3InAppData = default(InAppData);
+		this.myPlayerData.myVideo3InAppData = new InAppData();
 		this.myPlayerData.myVideo3InAppData.myProductIdentifier = this.myVideo3ProductId;
 	}
 

@@ -6,5 +6,6 @@ public class GUI_SetupAccountLoginButton : MonoBehaviour
 
 	void OnClick()
 	{
+		RootSingleton.instance.myFacebookStateMachine.AddState(new FB_LoginState());
 	}
 }

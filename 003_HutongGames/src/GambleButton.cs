@@ -16,6 +16,7 @@ public class GambleButton : GUI_BaseItem
         {
             myActiveBoxCollider.enabled = false;
         }
+        SetupKey();
     }
 
     public void SetupKey()

@@ -2,8 +2,11 @@
  * The first component of the first scene: the game's start. Its inspector settings (the game
  * backend's base address, the store the build is for, the width asked for profile pictures) are
  * copied in Awake to the statics that the rest of the game reads, so they hold before any other
- * component runs. The start sequence follows the settings in Awake.
+ * component runs. Awake then creates the global state (RootSingleton), loads the server-tuned
+ * settings with their defaults (a ServerPrefsSetup on this object) and the player's save, and
+ * sets the current player, match and courts, before any other component of the scene wakes.
  */
+using System.Collections.Generic;
 using UnityEngine;
 
 public class InitHandler : MonoBehaviour
@@ -27,12 +30,34 @@ public class InitHandler : MonoBehaviour
 	public STORE_ID myStoreID = STORE_ID.GOOGLE_PLAY;
 	public string myProfilePicWidth = "200";
 
+	/// <summary>
+	/// The game's courts, one per court scene.
+	/// </summary>
+	public List<CourtData> myCourts = new List<CourtData>();
+
 	private void Awake()
 	{
 		backendAdress = myBackendAdress;
 		storeID = myStoreID;
 		profilePicWidth = myProfilePicWidth;
 
-		// ---- The start sequence goes here, after the settings. ----
+		RootSingleton.Create();
+		RootSingleton.instance.StartedFromStartupScene = true;
+
+		// Server-tuned settings: the copy saved by the last sync, then the defaults for absent keys.
+		NordeRen.ServerPrefs.Load();
+		ServerPrefsSetup defaults = GetComponent<ServerPrefsSetup>();
+		if (defaults != null)
+		{
+			defaults.Init();
+		}
+
+		NordeRen.UserPrefs.Load();
+		RootSingleton.instance.CurrentPlayer = new Player();
+		RootSingleton.instance.CurrentMatchInfo = new MatchInfo();
+		RootSingleton.instance.myCourtData = myCourts;
+		RootSingleton.instance.myAchievementManager = new AchievementManager();
+		LodManager.Init();
+		MixPanelHelper.Init(string.Empty, false);
 	}
 }

@@ -10,5 +10,9 @@ public enum LodLevel
 
 	Lod_3,
 
-	Lod_4
+	Lod_4,
+
+	MAX = Lod_0,
+
+	MIN = Lod_4
 }

@@ -122,7 +122,7 @@ public class LotteryManager : MonoBehaviour
         mySpinnerGame.Reset();
     }
 
-    public void GetSpinsFromServerCoroutine(int aNrOfSpins, bool showPurchaseSuccess, bool isFromServerFail)
+    public void GetSpinsFromServerCoroutine(int aNrOfSpins, bool showPurchaseSuccess = false, bool isFromServerFail = false)
     {
         myShowPurchaseSuccess = showPurchaseSuccess;
         myIsFromServerFail_Spinner = isFromServerFail;
@@ -199,7 +199,7 @@ public class LotteryManager : MonoBehaviour
         RootSingleton.instance.myFacebookStateMachine.AddState(state, false);
     }
 
-    public void GetScratchersFromServerCoroutine(int aNrOfScratchers, bool showPurchaseSuccess, bool isFromServerFail)
+    public void GetScratchersFromServerCoroutine(int aNrOfScratchers, bool showPurchaseSuccess = false, bool isFromServerFail = false)
     {
         myShowPurchaseSuccess = showPurchaseSuccess;
         myIsFromServerFail_Scratcher = isFromServerFail;

@@ -360,12 +360,12 @@ public static class MixPanelHelper
     }
 	/// <summary>
 	/// Cuts off the prefix by its length alone, without comparing characters, and looks the rest up
-	/// in server prefs. For example, "com.jalnovel.sdb2.coins_1" becomes "coins_1". An id shorter
+	/// in server prefs. For example, "com.calrevios.sdb2.coins_1" becomes "coins_1". An id shorter
 	/// than the prefix makes Substring throw.
 	/// </summary>
 	public static float GetUsPriceFromTier(string aProductIdentifier)
 	{
-		string key = "com.jalnovel.sdb2.";
+		string key = "com.calrevios.sdb2.";
 
 		string realProductID = aProductIdentifier.Substring (key.Length);
 

@@ -36,7 +36,10 @@ public class NewsRoot : MonoBehaviour {
 	void OnEnable() 
 	{
 		if(!this.once)
+		{
+			this.once = true;
 			return;
+		}
 
 		this.once = true;
 

@@ -19,6 +19,7 @@ public class SendChallengesController : MonoBehaviour
 	{
 		myTimeoutCoroutine = new TimeoutCoroutine();
 		myTimeoutCoroutine.ChangeToSendTimeout();
+		myTimeoutCoroutine.OnCurrentFunction = SendChallengeData;
 		myTimeoutCoroutine.onTimeoutRetry += delegate() 
 		{
 			bool retry = false;
@@ -60,6 +61,7 @@ public class SendChallengesController : MonoBehaviour
 		myRecivedChallenges = PlayerPrefs.GetString("RecivedChalleges", "[]").listFromJson();
 
 		RootSingleton.instance.mySendChallengesController = this;
+		AdsController.onApplicationPauseEvent += ApplicationPause;
 
 		Send();
 	}
@@ -69,10 +71,7 @@ public class SendChallengesController : MonoBehaviour
 		if(myRecivedChallenges.Count > 0 || myChallenges.Count > 0)
 		{
 			myIsActive = true;
-			myTimeoutCoroutine.Reinit();
-			myTimeoutCoroutine.StartTimeOutTimer();
-
-			myTask = new Task(SendChallengeData(), true);
+			myTimeoutCoroutine.Start();
 		}
 	}
 

@@ -133,7 +133,8 @@ public class TimeoutCoroutine
 	{		
 		CustomUtility.Log("TimeoutTryAgain - Fail");
 		StopTimeOutTimer();	
-		myTask.Stop();
+		if(myTask != null)
+			myTask.Stop();
 		
 		if(onTimeoutFail != null)
 			onTimeoutFail();
@@ -142,7 +143,8 @@ public class TimeoutCoroutine
 	private void Retry()
 	{		
         StartTimeOutTimer();	
-		myTask.Stop();
+		if(myTask != null)
+			myTask.Stop();
 		bool use = false;
 
 		if (onTimeoutRetry != null)

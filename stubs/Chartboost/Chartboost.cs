@@ -22,6 +22,9 @@ public static class Chartboost
 
     public static event Action<string> didCacheInterstitialEvent;
     public static event Action<string> didFailToCacheInterstitialEvent;
+    // A shown interstitial finishes on the next frame with finishReason ("close", or "click").
+    public static event Action<string> didFinishInterstitialEvent;
+    public static string finishReason = "close";
 
     public static bool hasCachedInterstitial(string location) { return cached.Contains(location); }
 
@@ -44,11 +47,14 @@ public static class Chartboost
     {
         cached.Remove(location);
         shownInterstitials.Add(location);
+        string reason = finishReason;
+        EngineHost.Post(() => { if (didFinishInterstitialEvent != null) didFinishInterstitialEvent(reason); });
     }
 
     public static void Reset()
     {
         noFill = false;
+        finishReason = "close";
         cached.Clear();
         shownInterstitials.Clear();
     }

@@ -1,4 +1,4 @@
-// Stand-in for Prime31's Facebook plug-in: login, Graph answers and dialogs from local settings, no network; callbacks on the next frame.
+// Stand-in for Prime31's Facebook plug-in: login, Graph answers and dialogs from local settings, no network; login and errors call back on the next frame.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -24,6 +24,8 @@ namespace Prime31
         public static string pictureBaseUrl = DefaultPictureBaseUrl;
         // True after a login succeeded (a test may set it to start logged in); logout clears it.
         public static bool sessionOpen;
+        // Set: every Graph request fails (as with the network down).
+        public static bool graphFails;
 
         public static readonly List<string[]> loginRequests = new List<string[]>();
         public static readonly List<string> graphPaths = new List<string>();
@@ -35,7 +37,7 @@ namespace Prime31
             userId = userName = null;
             friends.Clear();
             pictureBaseUrl = DefaultPictureBaseUrl;
-            sessionOpen = false;
+            sessionOpen = graphFails = false;
             loginRequests.Clear();
             graphPaths.Clear();
             shareDialogs.Clear();
@@ -71,19 +73,20 @@ namespace Prime31
             get { return FacebookSettings.sessionOpen && !string.IsNullOrEmpty(FacebookSettings.userId) ? "local-token-" + FacebookSettings.userId : null; }
         }
 
-        // Calls back (error, result) on the next frame; result is the Graph JSON as dictionaries and lists.
+        // Calls back (null, result) at once, the Graph JSON as dictionaries and lists, answered from
+        // the local settings; (error, null) on the next frame.
         public void graphRequest(string path, Action<string, object> completionHandler)
         {
             FacebookSettings.graphPaths.Add(path);
+            object result = FacebookSettings.sessionOpen && !FacebookSettings.graphFails ? P31RestKit.LocalGraph.Answer(path) : null;
+            if (result != null)
+            {
+                if (completionHandler != null) completionHandler(null, result);
+                return;
+            }
             EngineHost.Post(() =>
             {
-                object result = FacebookSettings.sessionOpen ? P31RestKit.LocalGraph.Answer(path) : null;
-                if (result != null)
-                {
-                    if (completionHandler != null) completionHandler(null, result);
-                    return;
-                }
-                string error = FacebookSettings.sessionOpen ? "unknown graph path: " + path : "no open session";
+                string error = !FacebookSettings.sessionOpen ? "no open session" : FacebookSettings.graphFails ? "network down" : "unknown graph path: " + path;
                 if (completionHandler != null) completionHandler(error, null);
                 FacebookManager.GraphRequestFailed(new P31Error(error));
             });

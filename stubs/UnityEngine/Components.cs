@@ -191,13 +191,18 @@ namespace UnityEngine
         public void Clear() { }
     }
 
-    // No physics scene: a ray hits nothing.
+    // No physics scene: a ray hits only the collider that the host or a test puts in its way, if
+    // that collider's layer is in the mask.
     public static class Physics
     {
+        public static Collider arrangedHit;
+
         public static bool Raycast(Ray ray, out RaycastHit hit, float distance, int layerMask)
         {
             hit = default(RaycastHit);
-            return false;
+            if (arrangedHit == null || (layerMask & (1 << arrangedHit.gameObject.layer)) == 0) return false;
+            hit.collider = arrangedHit;
+            return true;
         }
     }
 }

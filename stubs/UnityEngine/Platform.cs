@@ -183,17 +183,25 @@ namespace UnityEngine
 
     public enum KeyCode { None = 0, Space = 32, D = 100 }
 
-    // No input device: every query answers "nothing pressed".
+    // No input device: every query answers "nothing pressed", but for the keys held and the mouse
+    // release that the host or a test sets.
     public static class Input
     {
+        public static readonly HashSet<KeyCode> heldKeys = new HashSet<KeyCode>();
+        public static bool mouseButtonReleased;
+        // Hosts and tests set these: the button went down this frame / is held.
+        public static bool mouseButtonPressed, mouseButtonHeld;
         public static Vector3 mousePosition { get; set; }
-        public static bool GetKey(KeyCode key) { return false; }
-        public static bool GetKeyUp(KeyCode key) { return false; }
+        public static bool GetKey(KeyCode key) { return heldKeys.Contains(key); }
+        // Keys released this frame and axis values ("Mouse ScrollWheel"), set by the host or a test.
+        public static readonly HashSet<KeyCode> releasedKeys = new HashSet<KeyCode>();
+        public static readonly Dictionary<string, float> axes = new Dictionary<string, float>();
+        public static bool GetKeyUp(KeyCode key) { return releasedKeys.Contains(key); }
         public static bool GetKeyDown(KeyCode key) { return false; }
-        public static bool GetMouseButton(int button) { return false; }
-        public static bool GetMouseButtonDown(int button) { return false; }
-        public static bool GetMouseButtonUp(int button) { return false; }
-        public static float GetAxis(string axis) { return 0f; }
+        public static bool GetMouseButton(int button) { return mouseButtonHeld; }
+        public static bool GetMouseButtonDown(int button) { return mouseButtonPressed; }
+        public static bool GetMouseButtonUp(int button) { return mouseButtonReleased; }
+        public static float GetAxis(string axis) { return axes.TryGetValue(axis, out float v) ? v : 0f; }
     }
 
     public enum EventType { MouseDown = 0, MouseUp = 1, MouseDrag = 3, Repaint = 7, Layout = 8 }
@@ -217,7 +225,9 @@ namespace UnityEngine
         public string text { get; set; } = "";
         public bool done { get; set; }
         public bool wasCanceled { get; set; }
-        public static TouchScreenKeyboard Open(string text, TouchScreenKeyboardType type) { return new TouchScreenKeyboard { text = text }; }
+        // The keyboard opened last, for the host or a test to type into.
+        public static TouchScreenKeyboard lastOpened;
+        public static TouchScreenKeyboard Open(string text, TouchScreenKeyboardType type) { return lastOpened = new TouchScreenKeyboard { text = text }; }
     }
 
     public enum FullScreenMovieControlMode { Full, Minimal, CancelOnInput, Hidden }
@@ -225,7 +235,9 @@ namespace UnityEngine
 
     public static class Handheld
     {
-        public static bool PlayFullScreenMovie(string path, Color bg, FullScreenMovieControlMode control, FullScreenMovieScalingMode scaling) { return true; }
+        // The last movie played.
+        public static string lastMovie;
+        public static bool PlayFullScreenMovie(string path, Color bg, FullScreenMovieControlMode control, FullScreenMovieScalingMode scaling) { lastMovie = path; return true; }
     }
 
     public static class QualitySettings

@@ -40,7 +40,19 @@ namespace UnityEngine
         public WWW(string url, byte[] postData, Dictionary<string, string> headers)
         {
             this.url = url;
-            run = Task.Run(() => Fetch(url, postData, headers));
+            run = Task.Run(() => Fetch(Redirect(url), postData, headers));
+        }
+
+        // Hosts that the code names, sent to another base URL (a stand-in on this machine): host → base.
+        public static readonly Dictionary<string, string> hostRedirects = new Dictionary<string, string>();
+
+        static string Redirect(string url)
+        {
+            Uri uri;
+            string target;
+            if (Uri.TryCreate(url, UriKind.Absolute, out uri) && hostRedirects.TryGetValue(uri.Host, out target))
+                return target + uri.PathAndQuery.TrimStart('/');
+            return url;
         }
 
         async Task Fetch(string url, byte[] postData, Dictionary<string, string> headers)

@@ -232,7 +232,7 @@ namespace SeldeVik
 
 			Debug.Log("***** CONNECTING TO FACEBOOK *****");
 
-			BratazoEngine.instance.userManager.addOauthIdentity(null, "facebook",null, token);
+			BratazoEngine.instance.userManager.addOauthIdentity(null, "facebook",null, token, null, null);
 
 		}
 

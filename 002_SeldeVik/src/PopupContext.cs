@@ -1,0 +1,11 @@
+namespace SeldeVik
+{
+	// What a popup window needs to know about where it is shown.
+	public class PopupContext
+	{
+		// Width of a popup that forces portrait mode.
+		public static float portraitWidth = 500;
+
+		public float availablePopupWidth { get; set; }
+	}
+}

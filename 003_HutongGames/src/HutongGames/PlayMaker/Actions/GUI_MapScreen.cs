@@ -1,0 +1,11 @@
+/*
+ * Marks a state of the GUI flow as the map screen. A VDGUI_iTweenMove with usePreviousStateGameObject
+ * that follows such a state tweens no object.
+ */
+namespace HutongGames.PlayMaker.Actions
+{
+	[ActionCategory("JalnoVel GUI")]
+	public class GUI_MapScreen : FsmStateAction
+	{
+	}
+}

@@ -1,0 +1,5 @@
+public enum LOTTERY_TYPE
+{
+    WHEEL,
+    SCRATCHER
+}

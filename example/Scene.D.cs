@@ -1,0 +1,358 @@
+// Area D: login, account and cloud save. The sign-in state machine, the Facebook organizer with its
+// picture cache and Play Games sign-in (managers); the first-start and welcome screens, shown by
+// the main flow (first launch: the first-start screen, which stays up for the second that the
+// change to the welcome screen takes); the top and bottom bars; the ban overlay with its reset;
+// the popups for account setup, sign-in progress, account in use, Game Center sign-in and
+// "needs Facebook". Facebook and Play Games answer from local settings, profile pictures come from
+// the picture stand-in on this machine. When the example is the program, the host then plays the
+// player's part on a timer and logs each outcome.
+using System.Collections.Generic;
+using System.Reflection;
+using HutongGames.PlayMaker;
+using Prime31;
+using Servers;
+using UnityEngine;
+
+public static partial class Scene
+{
+    public static PictureHost Pictures;
+    public static FacebookStateMachine StateMachine;
+    public static FacebookOrganizer Organizer;
+    public static FirstStartScreen FirstStart;
+    public static WelcomeScreen Welcome;
+    public static Topbar_Info Topbar;
+    public static CheatDetected BanOverlay;
+    public static SetupAccountPopup SetupAccount;
+    public static LoggingInGameCenterPopup LoggingIn;
+
+    static partial void AreaD()
+    {
+        if (Pictures == null) Pictures = PictureHost.Start();
+        FacebookSettings.pictureBaseUrl = Pictures.BaseUrl + "picture/";
+        WWW.hostRedirects["graph.facebook.com"] = Pictures.BaseUrl;
+
+        StateMachine = DManager<FacebookStateMachine>("FacebookStateMachine");
+        GameObject organizer = Inactive("FacebookOrganizer", null);
+        Organizer = organizer.AddComponent<FacebookOrganizer>();
+        Organizer.myPictureManager = organizer.AddComponent<FacebookPictureManager>();
+        organizer.SetActive(true);
+        DManager<PlayCenterManager>("PlayCenterManager");
+
+        SetupAccount = DSetupAccount();
+        LoggingIn = DLoggingIn();
+        DPopup(PopUpScreen.PUS_ACCOUNT_IN_USE, "SwitchNow", typeof(GUI_Switch_Now));
+        DPopup(PopUpScreen.PUS_LOGIN_GAMECENTER, "OpenGameCenter", typeof(GUI_OpenGameCenter_Button));
+        GameObject needFacebook = DPopup(PopUpScreen.PUS_NEED_FACEBOOK, "Login", typeof(GUI_SetupAccountLoginButton));
+        DChild("Cancel", needFacebook, typeof(CancelPrepareShareFacebook));
+
+        FirstStart = DFirstStart();
+        Welcome = DWelcome();
+        Topbar = DTopbar();
+        GameObject bottombar = Inactive("Bottombar", null);
+        bottombar.AddComponent<BottombarRoot>().myButtons = new List<BoxCollider> { DCollider("Shop", bottombar), DCollider("Play", bottombar) };
+        bottombar.SetActive(true);
+        BanOverlay = DBanOverlay();
+
+        // The main flow: the first-start screen on a first launch, else the welcome screen (its
+        // state is entered at the next frame, once every area has added its actions).
+        PlayMakerFSM main = Flows[GUI_FlowFsm.FSM_MAIN];
+        main.AddAction("FirstStart", new DFirstStartStep(FirstStart.gameObject, false));
+        main.AddTransition("FirstStart", "FirstStartToWelcome", "FirstStartToWelcome");
+        main.AddAction("FirstStartToWelcome", new DFirstStartStep(FirstStart.gameObject, true));
+        main.AddTransition("FirstStartToWelcome", "FINISHED", "WelcomeScreen");
+        main.AddAction("WelcomeScreen", new GShowScreen(Welcome.gameObject, PMMessageType.NR_OF_MESSAGE_TYPES));
+        bool firstLaunch = NordeRen.UserPrefs.GetBool("FirstTime", true);
+        EngineHost.Post(() => main.SetState(firstLaunch ? "FirstStart" : "WelcomeScreen"));
+        EngineHost.Post(DPotwShareButtons);
+
+        if (Assembly.GetEntryAssembly() == typeof(Scene).Assembly) DDemo();
+    }
+
+    static T DManager<T>(string name) where T : Component
+    {
+        GameObject go = Inactive(name, null);
+        T manager = go.AddComponent<T>();
+        go.SetActive(true);
+        return manager;
+    }
+
+    static GameObject DChild(string name, GameObject parent, params System.Type[] components)
+    {
+        GameObject go = new GameObject(name);
+        go.transform.SetParent(parent.transform);
+        foreach (System.Type t in components) go.AddComponent(t);
+        return go;
+    }
+
+    static BoxCollider DCollider(string name, GameObject parent) { return DChild(name, parent).AddComponent<BoxCollider>(); }
+
+    static IngamePicture DPicture(string name, GameObject parent)
+    {
+        GameObject go = DChild(name, parent);
+        IngamePicture picture = go.AddComponent<IngamePicture>();
+        picture.myMeshRenderer = go.AddComponent<MeshRenderer>();
+        picture.myDefaultMaterial = new Material(Shader.Find("Unlit/Texture"));
+        picture.myDefaultProfileMaterial = picture.myDefaultMaterial;
+        picture.myLoadingRoot = DChild("Loading", go);
+        picture.myLoadingAnimation = picture.myLoadingRoot.AddComponent<Animation>();
+        picture.myLoadingAnimation.AddClip("Spin", 1f);
+        picture.myLoadingAnimationName = "Spin";
+        return picture;
+    }
+
+    // A popup (inactive until shown) for the screen, with one button.
+    static GameObject DPopup(PopUpScreen screen, string button, System.Type handler)
+    {
+        AD_Animation popup = AnimatedPopup<AD_Animation>(screen.ToString(), null);
+        Popups[screen] = popup;
+        DChild(button, popup.gameObject, handler);
+        return popup.gameObject;
+    }
+
+    static SetupAccountPopup DSetupAccount()
+    {
+        AD_Animation popup = AnimatedPopup<AD_Animation>(PopUpScreen.PUS_SETUP_ACCOUNT.ToString(), null);
+        Popups[PopUpScreen.PUS_SETUP_ACCOUNT] = popup;
+        GameObject go = popup.gameObject;
+        SetupAccountPopup setup = go.AddComponent<SetupAccountPopup>();
+        setup.myMaleRoot = DChild("Male", go);
+        setup.myFemaleRoot = DChild("Female", go);
+        setup.myFacebookRoot = DChild("Facebook", go);
+        setup.myGameCenterRoot = DChild("GameCenter", go);
+        setup.myGooglePlayRoot = DChild("GooglePlay", go);
+        setup.myGuestRoot = DChild("Guest", go);
+        setup.myGuestProfilePictureRoot = DChild("Avatars", go);
+        setup.myFacebookPicture = DPicture("Picture", setup.myFacebookRoot);
+        setup.myGameCenterPicture = DPicture("Picture", setup.myGameCenterRoot);
+        setup.myGooglePlayPicture = DPicture("Picture", setup.myGooglePlayRoot);
+        setup.myLabel = DChild("Title", go).AddComponent<UILabel>();
+        setup.myWarningSign = DChild("Warning", go).AddComponent<UISprite>();
+
+        DChild("Login", setup.myGuestRoot, typeof(GUI_SetupAccountLoginButton)).GetComponent<GUI_SetupAccountLoginButton>().mySetup = setup;
+        GUI_GameCenterLoginButton playLogin = DChild("PlayLogin", setup.myGuestRoot, typeof(GUI_GameCenterLoginButton)).GetComponent<GUI_GameCenterLoginButton>();
+        playLogin.myIsIOS = false;
+        playLogin.myOptions = setup;
+        DChild("Logout", setup.myFacebookRoot, typeof(GUI_SetupAccountFBLogoutButton)).GetComponent<GUI_SetupAccountFBLogoutButton>().mySetupAccountPopup = setup;
+        DChild("Logout", setup.myGooglePlayRoot, typeof(GUI_GameCenterLogOutButton)).GetComponent<GUI_GameCenterLogOutButton>().mySetupAccount = setup;
+        DChild("Continue", go, typeof(GUI_SetupAccount_Continue)).GetComponent<GUI_SetupAccount_Continue>().myPopup = setup;
+        var avatars = new List<GuestProfilePictureButton>();
+        foreach (string path in new[] { "Avatars/Guest_1", "Avatars/Guest_2" })
+        {
+            GuestProfilePictureButton avatar = DChild(path.Substring(8), setup.myGuestProfilePictureRoot, typeof(GuestProfilePictureButton)).GetComponent<GuestProfilePictureButton>();
+            avatar.myPicturePath = path;
+            avatar.mySelectedProfile = DChild("Selected", avatar.gameObject);
+            avatar.mySetupAccountPopup = setup;
+            avatars.Add(avatar);
+        }
+        foreach (GuestProfilePictureButton avatar in avatars)
+            avatar.myOtherSelectedProfiles = avatars.FindAll(a => a != avatar).ConvertAll(a => a.mySelectedProfile);
+        return setup;
+    }
+
+    static LoggingInGameCenterPopup DLoggingIn()
+    {
+        AD_Animation popup = AnimatedPopup<AD_Animation>(PopUpScreen.PUS_LOGGING_IN_GAMECENTER.ToString(), null);
+        Popups[PopUpScreen.PUS_LOGGING_IN_GAMECENTER] = popup;
+        GameObject go = popup.gameObject;
+        LoggingInGameCenterPopup loggingIn = go.AddComponent<LoggingInGameCenterPopup>();
+        loggingIn.myFailedRoot = DChild("Failed", go);
+        loggingIn.myLoadingRoot = DChild("Loading", go);
+        loggingIn.mySuccessRoot = DChild("Success", go);
+        loggingIn.myLoadingLocalize = DChild("LoadingText", loggingIn.myLoadingRoot, typeof(UILabel), typeof(LocalizeUILabel)).GetComponent<LocalizeUILabel>();
+        loggingIn.mySuccessLocalize = DChild("SuccessText", loggingIn.mySuccessRoot, typeof(UILabel), typeof(LocalizeUILabel)).GetComponent<LocalizeUILabel>();
+        loggingIn.myTitleLocalize = DChild("Title", go, typeof(UILabel), typeof(LocalizeUILabel)).GetComponent<LocalizeUILabel>();
+        return loggingIn;
+    }
+
+    // The three-button layout of the store build: Google Play, Facebook, guest.
+    static FirstStartScreen DFirstStart()
+    {
+        GameObject go = Inactive("FirstStartScreen", null);
+        FirstStartScreen screen = go.AddComponent<FirstStartScreen>();
+        screen.myLoginGoogleThree = DChild("GooglePlay", go, typeof(GUI_GameCenterLoginButton));
+        GUI_GameCenterLoginButton play = screen.myLoginGoogleThree.GetComponent<GUI_GameCenterLoginButton>();
+        play.myIsFirstStart = true;
+        play.myIsIOS = false;
+        screen.myLoginFBThree = DChild("Facebook", go, typeof(GUI_SetupAccountLoginButton));
+        screen.myLoginGameCenterThree = DChild("GameCenter", go);
+        screen.myGuestButtonThree = DChild("Guest", go, typeof(FirstTimeGuest));
+        screen.myFBInfoThree = DChild("FacebookInfo", go);
+        screen.myLoadingThree = DChild("Loading", go);
+        screen.myLoadingThree.SetActive(false);
+        return screen;
+    }
+
+    static WelcomeScreen DWelcome()
+    {
+        GameObject go = Inactive("WelcomeScreen", null);
+        WelcomeScreen screen = go.AddComponent<WelcomeScreen>();
+        screen.myBottomButton = new List<BoxCollider> { DCollider("Map", go), DCollider("News", go) };
+        screen.myTutorialFingerRoot = DChild("TutorialFinger", go);
+        screen.myLoggedInFB = DChild("LoggedIn", go);
+        screen.myNotLoggedInFB = DChild("NotLoggedIn", go);
+        DChild("Logout", screen.myLoggedInFB, typeof(GUI_FBLogoutButton)).GetComponent<GUI_FBLogoutButton>().myOptions = SetupAccount;
+        GameObject friends = DChild("Friends", go);
+        friends.AddComponent<GUI_FB_Blocker>().myBlocker = DChild("Blocker", friends);
+        return screen;
+    }
+
+    static Topbar_Info DTopbar()
+    {
+        GameObject go = Inactive("Topbar", null);
+        go.AddComponent<TopbarRoot>();
+        Topbar_Info info = go.AddComponent<Topbar_Info>();
+        info.myCoinLabel = DChild("Coins", go).AddComponent<UILabel>();
+        info.myRankLabel = DChild("Rank", go).AddComponent<UILabel>();
+        info.myRankName = DChild("RankName", go).AddComponent<UILabel>();
+        info.myPlayerName = DChild("Name", go).AddComponent<UILabel>();
+        info.myProgressbar = DChild("Exp", go).AddComponent<UISprite>();
+        info.myLowCoinsSprite = DChild("LowCoins", go);
+        info.myFreeCoinsButton = DCollider("FreeCoins", go);
+        info.myAddCurrency = DCollider("AddCurrency", go);
+        info.myBackButton = DCollider("Back", go);
+        info.myProfileButton = DCollider("Profile", go);
+        info.myPicture = DPicture("Picture", go);
+        GUI_Profile_Button profile = info.myProfileButton.gameObject.AddComponent<GUI_Profile_Button>();
+        profile.myClickedPicture = info.myPicture;
+        info.myPicture.myProfileButton = profile;
+        go.AddComponent<TopbarTutorial>().myButtons = new List<BoxCollider> { info.myFreeCoinsButton, info.myAddCurrency, info.myBackButton, info.myProfileButton };
+
+        GameObject bar = DChild("Bar", go);
+        Topbar_Stretch stretch = bar.AddComponent<Topbar_Stretch>();
+        stretch.myLeftPos = DChild("LeftPos", go).transform;
+        stretch.myRightPos = DChild("RightPos", go).transform;
+        stretch.myLeft = DChild("LeftEnd", go).transform;
+        stretch.myRight = DChild("RightEnd", go).transform;
+        stretch.myLeftPos.localPosition = new Vector3(-600f, 0f, 0f);
+        stretch.myRightPos.localPosition = new Vector3(600f, 0f, 0f);
+        stretch.myLeft.localScale = new Vector3(40f, 1f, 1f);
+        stretch.myRight.localScale = new Vector3(40f, 1f, 1f);
+        go.SetActive(true);
+        return info;
+    }
+
+    static CheatDetected DBanOverlay()
+    {
+        GameObject go = Inactive("CheatDetected", null);
+        CheatDetected overlay = go.AddComponent<CheatDetected>();
+        PlayerResetRoot reset = DChild("Reset", go).AddComponent<PlayerResetRoot>();
+        reset.myLoading = DChild("Loading", reset.gameObject);
+        reset.myResetButton = DChild("ResetButton", reset.gameObject, typeof(GUI_Reset_Cheater_Button));
+        reset.myResetButton.GetComponent<GUI_Reset_Cheater_Button>().myRoot = reset;
+        go.SetActive(true);
+        return overlay;
+    }
+
+    // This area's share buttons on the player-of-the-week screen and popup, which area G builds.
+    static void DPotwShareButtons()
+    {
+        if (News != null)
+            DChild("Share", News.myPlayerOfTheWeekScreen.gameObject, typeof(GUI_FB_POTW_Share_Button))
+                .GetComponent<GUI_FB_POTW_Share_Button>().myPOTWScreen = News.myPlayerOfTheWeekScreen;
+        AD_Base popup;
+        if (Popups.TryGetValue(PopUpScreen.PUS_PLAYER_OF_THE_WEEK, out popup))
+            DChild("Share", popup.gameObject, typeof(GUI_FB_POTW_Popup_Share_Button))
+                .GetComponent<GUI_FB_POTW_Popup_Share_Button>().myPOTWPopup = popup.GetComponentInChildren<PlayerOfTheWeekPopup>(true);
+    }
+
+    static void DTap(Component button) { button.gameObject.SendMessage("OnClick"); }
+
+    // The host's part in the example: the player's taps on a timer. The Facebook user (the one
+    // area G's part plays) has played before on another device and is the player of the week; at
+    // the end the backend bans him.
+    static void DDemo()
+    {
+        FacebookSettings.userId = "g-player";
+        FacebookSettings.userName = "Demo Player";
+        FacebookSettings.friends.Add(new FacebookSettings.Friend("g-rival-4", "Rival 4", true));
+        FacebookSettings.friends.Add(new FacebookSettings.Friend("g-rival-2", "Rival 2", true));
+        FacebookSettings.friends.Add(new FacebookSettings.Friend("g-stranger", "Stranger", false));
+        User user = RootSingleton.instance.CurrentPlayer.myUser;
+        EngineHost.After(0.2f, () =>
+        {
+            if (FirstStart.gameObject.activeSelf) DTap(FirstStart.myGuestButtonThree.transform);
+            GSeedPlayer(FacebookSettings.userId, FacebookSettings.userName, true, 70, 900, 9000);
+            Postmaster.GetInstance().SendMessage(PMMessageType.PM_GUI_SHOW_POP_UP, PopUpScreen.PUS_SETUP_ACCOUNT);
+        });
+        EngineHost.After(0.4f, () =>
+        {
+            Debug.Log("Area D: launch as " + user.UserName + " (" + user.myUserID + "), database id " + PlayerPrefs.GetString("DatabaseID")
+                + ", main flow " + Flows[GUI_FlowFsm.FSM_MAIN].ActiveStateName + ", top bar '" + Topbar.myPlayerName.text + "' " + Topbar.myCoinLabel.text
+                + ", bar width " + Topbar.transform.Find("Bar").localScale.x);
+            SetupAccount.gameObject.SendMessage("OnSubmit", "Rookie");
+            DTap(SetupAccount.myGuestProfilePictureRoot.transform.GetChild(1));
+            Debug.Log("Area D: setup account name " + user.UserName + ", avatar " + NordeRen.UserPrefs.GetString("GuestProfilePicturePath", "") + ", guest root " + SetupAccount.myGuestRoot.activeSelf);
+            DTap(SetupAccount.myGuestRoot.transform.Find("Login"));
+            DTap(SetupAccount.transform.Find("Continue"));
+        });
+        EngineHost.After(1.6f, () =>
+        {
+            Debug.Log("Area D: facebook login " + user.UserName + " (" + user.myUserID + ", facebook " + user.myIsFacebookID + "), friends "
+                + Organizer.GetFriendsList().Count + " (" + Organizer.GetInstalledFriendsJSON() + " play), welcome logged in " + Welcome.myLoggedInFB.activeSelf
+                + ", pictures served " + Pictures.Requests + ", account in use popup " + Popups[PopUpScreen.PUS_ACCOUNT_IN_USE].gameObject.activeSelf);
+            DTap(Popups[PopUpScreen.PUS_ACCOUNT_IN_USE].transform.Find("SwitchNow"));
+        });
+        EngineHost.After(2.4f, () =>
+        {
+            Debug.Log("Area D: switched device, the other device's save loaded: winnings " + NordeRen.UserPrefs.GetInt("TotalWinnings", 0)
+                + ", database id " + PlayerPrefs.GetString("DatabaseID"));
+            Organizer.CheckForPotw();
+        });
+        EngineHost.After(3f, () =>
+        {
+            AD_Base potw = Popups[PopUpScreen.PUS_PLAYER_OF_THE_WEEK];
+            Debug.Log("Area D: player of the week popup " + potw.gameObject.activeSelf + " for " + ((AD_Popup_Potw)potw).myState);
+            DTap(potw.transform.Find("Share"));
+            Debug.Log("Area D: shares posted " + FacebookSettings.shareDialogs.Count);
+        });
+        EngineHost.After(7.7f, () =>
+        {
+            DTap(News.myPlayerOfTheWeekScreen.transform.Find("Share"));
+            Debug.Log("Area D: shares posted " + FacebookSettings.shareDialogs.Count + ", last " + FacebookSettings.shareDialogs[FacebookSettings.shareDialogs.Count - 1]["reference"]);
+        });
+        EngineHost.After(9.05f, () =>
+        {
+            Backend.Ban(user.myUserID);
+            StateMachine.AddState(new FB_ServerSyncState());
+        });
+        EngineHost.After(9.4f, () =>
+        {
+            Debug.Log("Area D: banned " + NordeRen.UserPrefs.GetString("Banned", "false") + ", ban overlay shown " + BanOverlay.gameObject.activeSelf);
+            DTap(BanOverlay.transform.Find("Reset/ResetButton"));
+        });
+        EngineHost.After(9.8f, () => Debug.Log("Area D: after the cheater reset banned " + NordeRen.UserPrefs.GetString("Banned", "false")
+            + ", ban overlay shown " + BanOverlay.gameObject.activeSelf + ", coins " + RootSingleton.instance.CurrentPlayer.GetCurrentCoinAmount()));
+    }
+}
+
+// A step of the main flow's first-start states: the first-start screen is shown in its state, and
+// the change to the welcome screen hides it after a second (or when the flow is sent elsewhere).
+public class DFirstStartStep : FsmStateAction
+{
+    readonly GameObject myScreen;
+    readonly bool myLeaving;
+    float myTime;
+
+    public DFirstStartStep(GameObject screen, bool leaving)
+    {
+        myScreen = screen;
+        myLeaving = leaving;
+    }
+
+    public override void OnEnter()
+    {
+        myTime = 0f;
+        if (!myLeaving) myScreen.SetActive(true);
+    }
+
+    public override void OnUpdate()
+    {
+        myTime += Time.deltaTime;
+        if (myLeaving && myTime >= 1f) Finish();
+    }
+
+    public override void OnExit()
+    {
+        if (myLeaving) myScreen.SetActive(false);
+    }
+}

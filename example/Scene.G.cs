@@ -1,0 +1,561 @@
+// Area G: the social and competition screens (achievements, leaderboards, the news hub with the
+// Challenge Center and the player of the week, challenge setup, the friend picker, the tournament
+// bracket), the quick-challenge map tile, the Gumbler map entry, and the managers for the upload
+// queue, push and local notifications, the rate prompt and the native push token. The flows show
+// a screen in the state that an event leads to (the flows' graphs are scene content). When the
+// example is the program, the host then plays the player's part on a timer and logs each outcome.
+using System;
+using System.Collections.Generic;
+using System.Net.Http;
+using System.Reflection;
+using HutongGames.PlayMaker;
+using UnityEngine;
+
+public static partial class Scene
+{
+    public static AchievementScreen Achievements;
+    public static LeaderboardScreen Leaderboard;
+    public static NewsRoot News;
+    public static ChallengeSetup ChallengeSetupScreen;
+    public static SelectFriendToChallengePopup FriendPicker;
+    public static SearchTournament Tournament;
+    public static ChallengeFriendButton QuickChallenge;
+    public static ActivateOnChallenge ChallengeBadge;
+    public static VDGumbler_InfoScreen GumblerInfo;
+    public static GameObject GumblerExitText;
+    public static GameObject RateReceiver;
+    public static GameObject PushTokenReceiver;
+
+    static partial void AreaG()
+    {
+        // Picture URLs that the code builds on a fixed host go to the stand-in backend instead.
+        WWW.hostRedirects["graph.facebook.com"] = Backend.BaseUrl + "facebook/";
+
+        GManager<SendChallengesController>("SendChallengesController");
+        GManager<PushNotificationManager>("PushNotificationManager");
+        RateReceiver = GManager<RateManager>("RateManager").gameObject;
+        PushTokenReceiver = GManager<UrbanRemoteNotification>("UrbanRemoteNotification").gameObject;
+
+        // Prefabs live under an inactive holder: copies are active and wake once placed in a screen.
+        GameObject prefabs = Inactive("G_Prefabs", null);
+        Camera camera = GChild("G_Camera", null).AddComponent<Camera>();
+
+        Achievements = GScreen<AchievementScreen>("AchievementScreen");
+        Achievements.myPrefab = GAchievementRow(prefabs);
+        Achievements.myGridParent = GGrid(Achievements.gameObject, out Achievements.myGrid);
+        Achievements.myCamera = camera;
+
+        Leaderboard = GScreen<LeaderboardScreen>("LeaderboardScreen");
+        GameObject board = Leaderboard.gameObject;
+        Leaderboard.myPrefab = GLeaderboardRow(prefabs);
+        Leaderboard.myLoading = GChild("Loading", board);
+        Leaderboard.myFailRoot = GChild("Fail", board);
+        Leaderboard.myLeaderboardRoot = GChild("List", board);
+        Leaderboard.myUIDraggablePanel = Leaderboard.myLeaderboardRoot.AddComponent<UIDraggablePanel>();
+        Leaderboard.myGridParent = GGrid(Leaderboard.myLeaderboardRoot, out Leaderboard.myGrid);
+        Leaderboard.myScoreCheckbox = GChild("ScoreCheckbox", board).AddComponent<UICheckbox>();
+        Leaderboard.myWinningsCheckbox = GChild("WinningsCheckbox", board).AddComponent<UICheckbox>();
+        Leaderboard.myButtonBlocker = GChild("Blocker", board);
+        Leaderboard.myCamera = camera;
+        Leaderboard.myGlobalTitle = GChild("GlobalTitle", board);
+        Leaderboard.myFriendTitle = GChild("FriendTitle", board);
+        Leaderboard.myGlobalSelected = GChild("GlobalSelected", board);
+        Leaderboard.myFBSelected = GChild("FriendsSelected", board);
+        GLeaderboardTab("GlobalTab", true);
+        GLeaderboardTab("FriendsTab", false);
+
+        News = GScreen<NewsRoot>("NewsRoot");
+        GameObject news = News.gameObject;
+        ChallengeCenterScreen center = GChild("ChallengeCenter", news).AddComponent<ChallengeCenterScreen>();
+        center.myPrefab = GChallengeRow(prefabs);
+        center.myGridParent = GGrid(center.gameObject, out center.myGrid);
+        center.myDragPanel = center.gameObject.AddComponent<UIDraggablePanel>();
+        center.myLoading = GChild("Loading", center.gameObject);
+        center.myHaveChallenges = GChild("HaveChallenges", center.gameObject);
+        center.myNoChallenges = GChild("NoChallenges", center.gameObject);
+        center.myNewChallenge = GChild("NewChallenge", center.gameObject);
+        center.myFailRoot = GChild("Fail", center.gameObject);
+        center.myLoginRoot = GChild("Login", center.gameObject);
+        center.myCamera = camera;
+        News.myChallengeCenterScreen = center;
+        PlayerOfTheWeekScreen potw = GChild("PlayerOfTheWeek", news).AddComponent<PlayerOfTheWeekScreen>();
+        potw.myLoading = GChild("Loading", potw.gameObject);
+        potw.myFailRoot = GChild("Fail", potw.gameObject);
+        potw.myPlayerRoot = GChild("You", potw.gameObject);
+        potw.myFriendRoot = GChild("Friend", potw.gameObject);
+        potw.myOtherRoot = GChild("Other", potw.gameObject);
+        potw.myNameLabel = GLabel("Name", potw.gameObject);
+        potw.myPicture = GPicture("Picture", potw.gameObject);
+        News.myPlayerOfTheWeekScreen = potw;
+        News.myChallengeCenterButton = GChild("ChallengeCenterTab", news).AddComponent<OnClickToParent>();
+        News.myPlayerOfTheWeekButton = GChild("PlayerOfTheWeekTab", news).AddComponent<OnClickToParent>();
+        News.myPlayerOfTheWeekRetryButton = GChild("Retry", news).AddComponent<PlayerOfTheWeekRetryButton>();
+        News.myPlayerOfTheWeekRetryButton.myPlayerOfTheWeekScreen = potw;
+        News.myPlayerOfTheWeekRetryButton.myChallengeCenterScreen = center;
+        News.myChallengeCenterBG = News.myChallengeCenterButton.gameObject.AddComponent<UISprite>();
+        News.myPOTWBG = News.myPlayerOfTheWeekButton.gameObject.AddComponent<UISprite>();
+        News.myChallengeCenterNotisObject = GChild("ChallengeBadge", news);
+        News.myChallengeCenterNotisLabel = GLabel("Count", News.myChallengeCenterNotisObject);
+        News.myPotwNotisObject = GChild("PotwBadge", news);
+        News.myLoginFBObject = GChild("LoginHint", news);
+
+        ChallengeSetupScreen = GScreen<ChallengeSetup>("ChallengeSetup");
+        GBuildChallengeSetup(ChallengeSetupScreen);
+
+        FriendPicker = GScreen<SelectFriendToChallengePopup>("SelectFriendToChallenge");
+        FriendPicker.myPrefab = GFriendRow(prefabs);
+        FriendPicker.myGridParent = GGrid(FriendPicker.gameObject, out FriendPicker.myGrid);
+        FriendPicker.myDragPanel = FriendPicker.gameObject.AddComponent<UIDraggablePanel>();
+        FriendPicker.myCamera = camera;
+        FriendPicker.myLoading = GChild("Loading", FriendPicker.gameObject);
+
+        Tournament = GScreen<SearchTournament>("SearchTournament");
+        GBuildTournament(Tournament);
+
+        // Map pieces: the quick-challenge tile, the Gumbler entry over the map dragger, the badge.
+        GameObject map = Inactive("G_Map", null);
+        map.AddComponent<MapSwitcher>().myCameraTransform = camera.transform;
+        GameObject tile = GChild("ChallengeFriendTile", map);
+        QuickChallenge = tile.AddComponent<ChallengeFriendButton>();
+        QuickChallenge.myActiveObject = GChild("Active", tile);
+        QuickChallenge.myLockedObject = GChild("Locked", tile);
+        QuickChallenge.myChildItem = GChild("Button", tile).AddComponent<GUI_MapButton>();
+        tile.AddComponent<Animation>();
+        GameObject gumbler = GChild("GumblerInfo", map);
+        gumbler.AddComponent<BoxCollider>();
+        GumblerInfo = gumbler.AddComponent<VDGumbler_InfoScreen>();
+        GChild("GumblerOnly", map).AddComponent<VDGumbler_EnableIfGumbler>();
+        GameObject badge = GChild("ChallengeCountBadge", map);
+        GLabel("Count", badge);
+        ChallengeBadge = badge.AddComponent<ActivateOnChallenge>();
+        map.SetActive(true);
+        QuickChallenge.Init(0);
+
+        // Popups of this area: the player of the week, leaving a running tournament, the exit text.
+        AD_Popup_Potw potwPopup = AnimatedPopup<AD_Popup_Potw>(PopUpScreen.PUS_PLAYER_OF_THE_WEEK.ToString(), null);
+        PlayerOfTheWeekPopup potwName = GChild("Content", potwPopup.gameObject).AddComponent<PlayerOfTheWeekPopup>();
+        potwName.myPopup = potwPopup;
+        potwName.myNameLabel = GLabel("Name", potwName.gameObject);
+        Popups[PopUpScreen.PUS_PLAYER_OF_THE_WEEK] = potwPopup;
+        AD_Animation leave = AnimatedPopup<AD_Animation>(PopUpScreen.PUS_LEAVE_TOURNAMENT.ToString(), null);
+        GChild("Confirm", leave.gameObject).AddComponent<GUI_Leave_Tournament_Popup_Button>().myTournament = Tournament;
+        Popups[PopUpScreen.PUS_LEAVE_TOURNAMENT] = leave;
+        GumblerExitText = Inactive("ExitOnGoingMatch", null);
+        GumblerExitText.AddComponent<VDGumbler_ExitOnGoingMatch>().myDesctiptionLabel = GLabel("Description", GumblerExitText);
+
+        // The flows' states that show these screens (and the message a state sends on entry).
+        const PMMessageType none = PMMessageType.NR_OF_MESSAGE_TYPES;
+        GFlow(GUI_FlowFsm.FSM_MAIN, "MapToAchievements", Achievements.gameObject, none);
+        GFlow(GUI_FlowFsm.FSM_MAIN, "MapToLeaderboard", board, PMMessageType.PM_LEADERBOARD_ACTIVATE);
+        GFlow(GUI_FlowFsm.FSM_MAIN, "MapToPlayerOfTheWeek", news, PMMessageType.PM_PLAYER_OF_THE_WEEK_ACTIVATE);
+        GFlow(GUI_FlowFsm.FSM_MAIN, "GlobalToStartChallenge", null, none);
+        GFlow(GUI_FlowFsm.FSM_MAIN, "GlobalToGumblerScreen", null, none);
+        GFlow(GUI_FlowFsm.FSM_CHALLENGE_FRIEND, "SelectFriend", FriendPicker.gameObject, none);
+        GFlow(GUI_FlowFsm.FSM_CHALLENGE_FRIEND, "ChallengeSetup", ChallengeSetupScreen.gameObject, none);
+        GFlow(GUI_FlowFsm.FSM_CHALLENGE_FRIEND, "StartChallenge", null, none);
+        GFlow(GUI_FlowFsm.FSM_BETTING, "FindTournament", Tournament.gameObject, PMMessageType.PM_FIND_TOURNAMENT);
+        GFlow(GUI_FlowFsm.FSM_BETTING, "ContinueTournament", Tournament.gameObject, PMMessageType.PM_CONTINUE_TOURNAMENT);
+        GFlow(GUI_FlowFsm.FSM_BETTING, "LoadGame", null, none);
+        GFlow(GUI_FlowFsm.FSM_BETTING, "LeaveTournament", null, none);
+        GFlow(GUI_FlowFsm.FSM_BETTING, "QuickLeave", null, none);
+
+        if (Assembly.GetEntryAssembly() == typeof(Scene).Assembly) GDemo();
+    }
+
+    // A manager on its own object (the plug-ins call the receivers by object name).
+    static T GManager<T>(string name) where T : Component
+    {
+        GameObject go = Inactive(name, null);
+        T manager = go.AddComponent<T>();
+        go.SetActive(true);
+        return manager;
+    }
+
+    // A screen: active in the scene's first frame (its first enable and Start), then hidden until
+    // its flow state shows it.
+    static T GScreen<T>(string name) where T : Component
+    {
+        GameObject go = Inactive(name, null);
+        T screen = go.AddComponent<T>();
+        EngineHost.Post(() =>
+        {
+            go.SetActive(true);
+            EngineHost.Post(() => go.SetActive(false));
+        });
+        return screen;
+    }
+
+    static GameObject GChild(string name, GameObject parent)
+    {
+        GameObject go = new GameObject(name);
+        if (parent != null) go.transform.SetParent(parent.transform);
+        return go;
+    }
+
+    static UILabel GLabel(string name, GameObject parent) { return GChild(name, parent).AddComponent<UILabel>(); }
+
+    static Transform GGrid(GameObject parent, out UIGrid grid)
+    {
+        GameObject go = GChild("Grid", parent);
+        grid = go.AddComponent<UIGrid>();
+        return go.transform;
+    }
+
+    static IngamePicture GPicture(string name, GameObject parent)
+    {
+        GameObject go = GChild(name, parent);
+        IngamePicture picture = go.AddComponent<IngamePicture>();
+        picture.myMeshRenderer = go.AddComponent<MeshRenderer>();
+        picture.myDefaultMaterial = new Material(Shader.Find("Unlit/Texture"));
+        picture.myDefaultProfileMaterial = picture.myDefaultMaterial;
+        return picture;
+    }
+
+    static void GAnchors(GameObject row, out UIAnchor left, out UIAnchor right)
+    {
+        left = GChild("Left", row).AddComponent<UIAnchor>();
+        right = GChild("Right", row).AddComponent<UIAnchor>();
+    }
+
+    static GameObject GAchievementRow(GameObject prefabs)
+    {
+        GameObject row = GChild("AchievementRow", prefabs);
+        AchievementPrefab entry = row.AddComponent<AchievementPrefab>();
+        entry.myTitle = GLabel("Title", row);
+        entry.myDescr = GLabel("Description", row);
+        entry.myStar = GChild("Star", row);
+        entry.myRenderer = GChild("Badge", row).AddComponent<MeshRenderer>();
+        entry.myDefaultTexture = new Texture2D();
+        GAnchors(row, out entry.myLeftUIAnchor, out entry.myRightUIAnchor);
+        return row;
+    }
+
+    static GameObject GLeaderboardRow(GameObject prefabs)
+    {
+        GameObject row = GChild("LeaderboardRow", prefabs);
+        LeaderboardEntry entry = row.AddComponent<LeaderboardEntry>();
+        entry.myName = GLabel("Name", row);
+        entry.myRankName = GLabel("RankName", row);
+        entry.myLevel = GLabel("Level", row);
+        entry.myPosition = GLabel("Position", row);
+        entry.myScore = GLabel("Score", row);
+        entry.myPlayerHighlight = GChild("PlayerHighlight", row);
+        entry.myPicture = GPicture("Picture", row);
+        GUI_Profile_Button info = entry.myPicture.gameObject.AddComponent<GUI_Profile_Button>();
+        info.myClickedPicture = entry.myPicture;
+        info.myInfoIcon = GChild("InfoIcon", entry.myPicture.gameObject);
+        entry.myPicture.myProfileButton = info;
+        GAnchors(row, out entry.myLeftUIAnchor, out entry.myRightUIAnchor);
+        return row;
+    }
+
+    static void GLeaderboardTab(string name, bool global)
+    {
+        GUI_GlobalLeaderboardButton tab = GChild(name, Leaderboard.gameObject).AddComponent<GUI_GlobalLeaderboardButton>();
+        tab.myActivate = global;
+        tab.myLeaderboard = Leaderboard;
+    }
+
+    static GameObject GChallengeRow(GameObject prefabs)
+    {
+        GameObject row = GChild("ChallengeRow", prefabs);
+        ChallengeCenterEntry entry = row.AddComponent<ChallengeCenterEntry>();
+        entry.myActiveTitle = GChild("ActiveTitle", row);
+        entry.myCompletedTitle = GChild("CompletedTitle", row);
+        entry.myRowRoot = GChild("Row", row);
+        entry.myName = GLabel("Name", entry.myRowRoot);
+        entry.myPicture = GPicture("Picture", entry.myRowRoot);
+        entry.myPlayButton = GChallengeButton("Play", entry.myRowRoot);
+        entry.myInProgress = GChild("InProgress", entry.myRowRoot);
+        entry.myCollectButton = GChallengeButton("Collect", entry.myRowRoot);
+        entry.myChallengeButton = GChallengeButton("Challenge", entry.myRowRoot);
+        entry.myGivenUp = GChild("GivenUp", entry.myRowRoot);
+        return row;
+    }
+
+    static GameObject GChallengeButton(string name, GameObject parent)
+    {
+        GameObject button = GChild(name, parent);
+        button.AddComponent<OnClickToParent>();
+        return button;
+    }
+
+    static GameObject GFriendRow(GameObject prefabs)
+    {
+        GameObject row = GChild("FriendRow", prefabs);
+        SelectFriendEntry entry = row.AddComponent<SelectFriendEntry>();
+        entry.myFriendRoot = GChild("Friend", row);
+        entry.myTitleRoot = GChild("TitleRoot", row);
+        entry.myTitle = GLabel("Title", entry.myTitleRoot);
+        entry.myName = GLabel("Name", entry.myFriendRoot);
+        GAnchors(row, out entry.myLeftUIAnchor, out entry.myRightUIAnchor);
+        entry.myChallengeButton = GFriendButton("Challenge", entry);
+        entry.myChallengeButtonLabel = entry.myChallengeButton.GetComponent<SelectedFriendButton>().myLabel;
+        entry.myInProgress = GChild("InProgress", entry.myFriendRoot);
+        entry.myInviteButton = GFriendButton("Invite", entry);
+        entry.myProfilePic = GPicture("Picture", entry.myFriendRoot).myMeshRenderer;
+        return row;
+    }
+
+    static GameObject GFriendButton(string name, SelectFriendEntry entry)
+    {
+        GameObject button = GChild(name, entry.myFriendRoot);
+        SelectedFriendButton click = button.AddComponent<SelectedFriendButton>();
+        click.myEntry = entry;
+        click.myLabel = GLabel("Label", button);
+        return button;
+    }
+
+    static void GBuildChallengeSetup(ChallengeSetup setup)
+    {
+        GameObject root = setup.gameObject;
+        setup.myCourtList = new List<string>();
+        foreach (CourtData court in Init.myCourts) setup.myCourtList.Add(court.mySceneName);
+        setup.myBetButtons = new List<BetButton>();
+        for (int i = 0; i < 4; i++)
+        {
+            GameObject go = GChild("Bet" + i, root);
+            go.AddComponent<BoxCollider>();
+            go.AddComponent<UIButtonColor>().tweenTarget = GChild("Background", go);
+            go.GetComponent<UIButtonColor>().tweenTarget.AddComponent<UIWidget>();
+            BetButton bet = go.AddComponent<BetButton>();
+            bet.myChallengeSetup = setup;
+            bet.myCoinLabel = GLabel("Coins", go);
+            bet.myIsAllIn = i == 3;
+            setup.myBetButtons.Add(bet);
+        }
+        setup.myOnClickToParent = GChild("Start", root).AddComponent<OnClickToParent>();
+        setup.my1ButtonAccept = GChild("Accept", root).AddComponent<OnClickToParent>();
+        setup.my2ButtonAccept = GChild("AllIn", root).AddComponent<OnClickToParent>();
+        setup.myBuyMoreButton = GChild("BuyMore", root).AddComponent<OnClickToParent>();
+        setup.myCustomBetButton = GChild("CustomBet", root).AddComponent<CustomBetButton>();
+        setup.myCustomBetButton.myChallengeSetup = setup;
+        setup.myTitleLabel = GLabel("Title", root);
+        setup.myPlayerName = GLabel("PlayerName", root);
+        setup.myOpponentName = GLabel("OpponentName", root);
+        setup.myBuyOrAllinLabel = GLabel("BuyOrAllIn", root);
+        setup.myDontHaveEnoughLabel = GLabel("DontHaveEnough", root);
+        setup.myAcceptChallengeLabel = GLabel("AcceptChallenge", root);
+        setup.myPlaceBetLabel = GLabel("PlaceBet", root);
+        setup.myPlayerPicture = GPicture("PlayerPicture", root);
+        setup.myOpponentPicture = GPicture("OpponentPicture", root);
+        setup.myCoinLabels = new List<UILabel> { GLabel("AcceptCoins", root), GLabel("BetCoins", root) };
+        setup.mySetupAmount = new List<GameObject> { GChild("AcceptAmount", root), GChild("BetAmount", root) };
+        setup.myAcceptRoots = new List<GameObject> { GChild("AcceptRoot", root), GChild("BuyMoreRoot", root) };
+    }
+
+    static void GBuildTournament(SearchTournament tournament)
+    {
+        GameObject root = tournament.gameObject;
+        tournament.myScaleDown = new List<Transform> { GChild("Intro", root).transform };
+        tournament.myBaseSlots = new List<BaseTierSlot>();
+        tournament.myNormalSlots = new List<NormalTierSlot>();
+        for (int i = 0; i < 8; i++) tournament.myBaseSlots.Add(GSlot(new BaseTierSlot(), "Base" + i, root));
+        for (int i = 0; i < 6; i++)
+        {
+            NormalTierSlot slot = GSlot(new NormalTierSlot(), "Tier" + i, root);
+            slot.myName = GLabel("Name", slot.myPicture.gameObject);
+            tournament.myNormalSlots.Add(slot);
+        }
+        GameObject sparks = GChild("Particles", root);
+        sparks.AddComponent<ParticleSystem>();
+        tournament.myParticles = root.AddComponent<Animation_Particles>();
+        tournament.myParticles.myParticles = new[] { sparks };
+        tournament.myCountdown = GChild("Countdown", root).AddComponent<CountDown>();
+        tournament.myCountdown.myLabel = tournament.myCountdown.gameObject.AddComponent<UILabel>();
+        tournament.myAnimation = root.AddComponent<Animation>();
+        tournament.myAnimation.AddClip("Bracket", 1f);
+        tournament.myLoading = GChild("Loading", root);
+        tournament.myLeaveButton = GChild("Leave", root);
+        tournament.myLeaveButton.AddComponent<GUI_Leave_Tournament_Button>().myTournament = tournament;
+        tournament.myBackButton = GChild("Back", root);
+        tournament.myPrize = GLabel("Prize", root);
+    }
+
+    static T GSlot<T>(T slot, string name, GameObject parent) where T : TierSlot
+    {
+        slot.myPicture = GPicture(name, parent);
+        slot.myLevel = GLabel("Level", slot.myPicture.gameObject);
+        slot.myMatchStatus = GLabel("Status", slot.myPicture.gameObject);
+        slot.myMedal = GChild("Medal", slot.myPicture.gameObject);
+        return slot;
+    }
+
+    // On the event (from any state) the flow enters a state that shows the screen while it lasts
+    // and sends its message on entry.
+    static void GFlow(GUI_FlowFsm flow, string eventName, GameObject screen, PMMessageType message)
+    {
+        Flows[flow].AddAction(eventName, new GShowScreen(screen, message));
+        Flows[flow].AddTransition(null, eventName, eventName);
+    }
+
+    // Another player's save as his client uploads it (Syncronize.php), for matchmaking, the
+    // leaderboards and challenges; returns his DatabaseID.
+    public static string GSeedPlayer(string id, string name, bool facebook, int average, int highscore, int winnings)
+    {
+        Dictionary<string, object> save = new Dictionary<string, object>
+        {
+            { "PlayerID", id }, { "PlayerName", name }, { "PlayerIsFacebook", facebook ? 1 : 0 }, { "PlayerRank", 3 },
+            { "PlayerRankNameIndex", 1 }, { "PlayerAverage", average }, { "PlayerHighscore", highscore },
+            { "PlayerCoins", 1000 }, { "NrOfTournamentsWon", 0 }, { "LatestWinnings", 0 }, { "TotalWinnings", winnings },
+        };
+        Dictionary<string, object> data = new Dictionary<string, object> { { "DEVICEID", "device-" + id }, { "USERLEVEL", 3 } };
+        string reply = GPost("Syncronize.php?dummy=9", new Dictionary<string, string> { { "FBID", id }, { "JSON", save.toJson() }, { "userData", data.toJson() } });
+        return reply.Split(new[] { "<DatabaseID>" }, StringSplitOptions.None)[1];
+    }
+
+    // A challenge as the players' clients upload it (SendChallengeData.php): sent, or finished
+    // with a winner ("gup:" + id when given up) and collected or not.
+    public static void GSeedChallenge(string sender, string receiver, int bet, string winner = null, string id = "")
+    {
+        Dictionary<string, object> row = new Dictionary<string, object>
+        {
+            { "id", id }, { "senderID", sender }, { "reciverID", receiver }, { "winner", winner ?? "" }, { "CompletedState", "0" },
+            { "senderData", new Dictionary<string, object> { { "Score", 120 }, { "BetAmount", bet }, { "Court", "Court_Street" } } },
+            { "reciverData", new Dictionary<string, object> { { "Score", 90 }, { "BetAmount", bet }, { "Court", "Court_Street" } } },
+        };
+        string rows = new List<object> { row }.toJson();
+        GPost("Challenge/SendChallengeData.php", new Dictionary<string, string>
+        {
+            { "ChallengeData", winner == null ? rows : "[]" }, { "RecivedData", winner == null ? "[]" : rows },
+        });
+    }
+
+    static string GPost(string route, Dictionary<string, string> fields)
+    {
+        using (HttpClient client = new HttpClient())
+        using (HttpResponseMessage reply = client.PostAsync(Backend.BaseUrl + route, new FormUrlEncodedContent(fields)).Result)
+        {
+            return reply.EnsureSuccessStatusCode().Content.ReadAsStringAsync().Result;
+        }
+    }
+
+    // The player as a Facebook user with these friends (id, name, installed), as the login's
+    // friends request leaves them (FacebookOrganizer.SetFriends with the Graph answer).
+    public static void GFacebookPlayer(string id, string name, params (string id, string name, bool installed)[] friends)
+    {
+        User user = RootSingleton.instance.CurrentPlayer.myUser;
+        user.myUserID = id;
+        user.UserName = name;
+        user.myIsFacebookID = true;
+        List<object> data = new List<object>();
+        foreach (var friend in friends)
+        {
+            Dictionary<string, object> picture = new Dictionary<string, object> { { "url", Backend.BaseUrl + "picture/" + friend.id }, { "is_silhouette", "false" } };
+            Dictionary<string, object> row = new Dictionary<string, object> { { "id", friend.id }, { "name", friend.name }, { "picture", new Dictionary<string, object> { { "data", picture } } } };
+            if (friend.installed) row["installed"] = true;
+            data.Add(row);
+        }
+        FacebookOrganizer.GetInstance().SetFriends(new Dictionary<string, object> { { "data", data } });
+    }
+
+    // The host's part in the example: what the player's touches, the flows and the plug-ins would do.
+    static void GDemo()
+    {
+        for (int i = 1; i <= 8; i++) GSeedPlayer(i == 1 ? "123456789" : "g-rival-" + i, "Rival " + i, i % 2 == 0, 40 + i * 10, 300 + i * 50, i * 1000);
+        RootSingleton.instance.myAchievementManager.myAchievements.Add(new Achievement { myGooglePlayID = "ach_first_win", myName = "First win", myDescr = "Win a match", myImage = "Achievements/first_win" });
+        RootSingleton.instance.myAchievementManager.myEarnedAchievements.Add("ach_first_win");
+        RootSingleton.instance.CurrentPlayer.AddCoins(5000, false);
+        RootSingleton.instance.CurrentSceneToLoad = "Court_Street";
+        PlayMakerFSM main = Flows[GUI_FlowFsm.FSM_MAIN];
+        PlayMakerFSM friendFlow = Flows[GUI_FlowFsm.FSM_CHALLENGE_FRIEND];
+        PlayMakerFSM betting = Flows[GUI_FlowFsm.FSM_BETTING];
+        EngineHost.After(0.5f, () =>
+        {
+            GFacebookPlayer("g-player", "Demo Player", ("g-rival-2", "Rival 2", true), ("g-rival-4", "Rival 4", true), ("g-stranger", "Stranger", false));
+            GSeedChallenge("g-rival-2", "g-player", 200);
+            GSeedChallenge("g-player", "g-rival-4", 100, "g-player");
+            main.SendEvent("MapToAchievements");
+            betting.SendEvent("FindTournament");
+            RateReceiver.SendMessage("PromptedForRating");
+            PushTokenReceiver.SendMessage("RemotePushToken", "native-token");
+            GumblerExitText.SetActive(true);
+        });
+        EngineHost.After(1f, () =>
+        {
+            Debug.Log("Area G: achievements " + GActive(Achievements.myGridParent) + " rows, rate popup shown " + Popups[PopUpScreen.PUS_RATE_OUR_GAME].gameObject.activeSelf
+                + ", push token " + PlayerPrefs.GetString("DeviceToken") + ", reminders " + Prime31.EtceteraAndroid.scheduledNotifications.Count
+                + ", exit text '" + GumblerExitText.GetComponentInChildren<UILabel>().text + "'");
+            RateReceiver.SendMessage("UserDeclinedToRate");
+            main.SendEvent("MapToLeaderboard");
+        });
+        EngineHost.After(2f, () =>
+        {
+            Debug.Log("Area G: global leaderboard " + GActive(Leaderboard.myGridParent) + " rows");
+            Leaderboard.transform.Find("FriendsTab").SendMessage("OnClick");
+        });
+        EngineHost.After(3f, () =>
+        {
+            Debug.Log("Area G: friends leaderboard " + GActive(Leaderboard.myGridParent) + " rows, rate popup shown " + Popups[PopUpScreen.PUS_RATE_OUR_GAME].gameObject.activeSelf);
+            GumblerInfo.SendMessage("OnClick");
+            Debug.Log("Area G: Gumbler entry: main flow " + main.ActiveStateName);
+            QuickChallenge.myChildItem.SendMessage("OnClick");
+        });
+        EngineHost.After(4f, () =>
+        {
+            Debug.Log("Area G: quick challenge opponent " + GOpponent() + ", coins " + RootSingleton.instance.CurrentPlayer.GetCurrentCoinAmount() + ", main flow " + main.ActiveStateName);
+            main.SendEvent("MapToPlayerOfTheWeek");
+        });
+        EngineHost.After(5.5f, () =>
+        {
+            Debug.Log("Area G: challenge centre " + GActive(News.myChallengeCenterScreen.myGridParent) + " rows, login hint " + News.myLoginFBObject.activeSelf
+                + ", tournament opponent " + GOpponent() + ", countdown " + Tournament.myCountdown.myLabel.text);
+            News.myPlayerOfTheWeekButton.SendMessage("OnClick");
+            friendFlow.SendEvent("SelectFriend");
+        });
+        EngineHost.After(7f, () =>
+        {
+            Debug.Log("Area G: player of the week '" + News.myPlayerOfTheWeekScreen.myNameLabel.text + "' (friend " + News.myPlayerOfTheWeekScreen.myFriendIsPlayerOfTheWeek
+                + "), friend picker " + GActive(FriendPicker.myGridParent) + " rows, betting flow " + betting.ActiveStateName + ", tier " + RootSingleton.instance.CurrentMatchInfo.myTournamentState);
+            FriendPicker.myGridParent.GetComponentInChildren<SelectedFriendButton>().SendMessage("OnClick");
+            RootSingleton.instance.CurrentMatchInfo.myPlayerWonFlag = true;
+            betting.SendEvent("ContinueTournament");
+        });
+        EngineHost.After(8f, () =>
+        {
+            Debug.Log("Area G: challenge setup '" + ChallengeSetupScreen.myTitleLabel.text + "' bet " + ChallengeSetupScreen.CurrentAmount()
+                + ", tournament next opponent " + GOpponent() + ", tier " + Tournament.myTournamentState);
+            ChallengeSetupScreen.myOnClickToParent.SendMessage("OnClick");
+        });
+        EngineHost.After(9.5f, () => Debug.Log("Area G: challenge flow " + friendFlow.ActiveStateName + ", fee " + MatchData.myChallengeFee
+            + ", coins " + RootSingleton.instance.CurrentPlayer.GetCurrentCoinAmount() + ", analytics events " + Countly.Instance.PostedEvents.Count));
+    }
+
+    static int GActive(Transform parent)
+    {
+        int count = 0;
+        foreach (Transform child in parent) if (child.gameObject.activeSelf) count++;
+        return count;
+    }
+
+    static string GOpponent()
+    {
+        Dictionary<string, object> data = RootSingleton.instance.CurrentMatchInfo.myOpponentData;
+        object name;
+        return data != null && data.TryGetValue("PlayerName", out name) ? (string)name : "none";
+    }
+}
+
+// A state of a flow's graph that shows a screen while the state lasts and sends a message on entry.
+public class GShowScreen : FsmStateAction
+{
+    readonly GameObject myScreen;
+    readonly PMMessageType myMessage;
+
+    public GShowScreen(GameObject screen, PMMessageType message)
+    {
+        myScreen = screen;
+        myMessage = message;
+    }
+
+    public override void OnEnter()
+    {
+        if (myScreen != null) myScreen.SetActive(true);
+        if (myMessage != PMMessageType.NR_OF_MESSAGE_TYPES) Postmaster.GetInstance().SendMessage(myMessage);
+    }
+
+    public override void OnExit()
+    {
+        if (myScreen != null) myScreen.SetActive(false);
+    }
+}

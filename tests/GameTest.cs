@@ -1,0 +1,78 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using UnityEngine;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+// Base of the tests: each test starts from a fresh engine, a fresh data folder and the game's
+// static state as at process start (the game keeps its singletons in statics).
+public abstract class GameTest : IDisposable
+{
+    protected readonly string DataDir;
+
+    protected GameTest()
+    {
+        EngineHost.Reset();
+        DataDir = Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"));
+        Environment.SetEnvironmentVariable("GAME_DATA_DIR", DataDir);
+        ResetStatics(typeof(InitHandler).Assembly);
+    }
+
+    public virtual void Dispose()
+    {
+        EngineHost.Reset();
+    }
+
+    // Builds the first scene as the start does.
+    protected static void StartGame()
+    {
+        Scene.Build();
+        EngineHost.Step();
+    }
+
+    // The game's static fields as they were before the first test, collections with their contents.
+    static List<(FieldInfo field, object value)> initial;
+
+    static void ResetStatics(Assembly game)
+    {
+        if (initial == null)
+        {
+            initial = new List<(FieldInfo, object)>();
+            foreach (Type t in game.GetTypes().Where(t => !t.ContainsGenericParameters))
+                foreach (FieldInfo f in t.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                    if (!f.IsLiteral) initial.Add((f, Copy(f.GetValue(null))));
+        }
+        foreach (var (field, value) in initial)
+        {
+            object current = field.GetValue(null);
+            if (field.IsInitOnly)
+            {
+                if (current is IList list && !(current is Array)) { list.Clear(); foreach (object o in (IList)value) list.Add(o); }
+                else if (current is IDictionary dict) { dict.Clear(); foreach (DictionaryEntry e in (IDictionary)value) dict.Add(e.Key, e.Value); }
+            }
+            else field.SetValue(null, Copy(value));
+        }
+    }
+
+    static object Copy(object value)
+    {
+        if (value is IList list && !(value is Array))
+        {
+            var copy = (IList)Activator.CreateInstance(value.GetType());
+            foreach (object o in list) copy.Add(o);
+            return copy;
+        }
+        if (value is IDictionary dict)
+        {
+            var copy = (IDictionary)Activator.CreateInstance(value.GetType());
+            foreach (DictionaryEntry e in dict) copy.Add(e.Key, e.Value);
+            return copy;
+        }
+        return value;
+    }
+}

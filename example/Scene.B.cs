@@ -1,10 +1,9 @@
 // Area B: the in-game messaging SDK. Its start component (BratazoUIScript, server address pointed at
 // the stand-in SDK backend), the SDK's popup canvas (BratazoPopupManager with its resources, the
-// game's BratazoManagerScript and the screen tracker) and the top bar's SDK button. The stand-in
-// backend serves a small rules script: the SDK button's event answers with an info popup. When the
-// example is the program, the host then clicks the button and the popup's buttons, logging each.
-using System;
-using System.Reflection;
+// game's BratazoManagerScript and the screen tracker), the top bar's SDK button and the in-game
+// gate on SDK popups. The stand-in backend serves a small rules script: the SDK button's event
+// answers with an info popup.
+using HutongGames.PlayMaker.Actions;
 using SeldeVik;
 using UnityEngine;
 using UnityEngine.UI;
@@ -75,6 +74,9 @@ function initFuncs() {
         canvas.AddComponent<BratazoScreenTracker>();
         canvas.SetActive(true);
 
+        // While a match is played the SDK's popups wait (the in-game state's priority action).
+        Flows[GUI_FlowFsm.FSM_INGAME].AddAction("Ingame", new BratazoBookendPriority { priority_in = BratazoEngine.MAX_PRIORITY, priority_out = BratazoEngine.MIN_PRIORITY });
+
         // The top bar (NGUI, under its own camera): with the SDK button and points, or without.
         GameObject ui = Inactive("BratazoTopBarCamera", null);
         ui.AddComponent<Camera>();
@@ -96,58 +98,5 @@ function initFuncs() {
         settings.AddComponent<BratazoSettingsClick>();
         ui.SetActive(true);
         BratazoTopBar.SetActive(true);
-
-        if (Assembly.GetEntryAssembly() == typeof(Scene).Assembly) BDemo();
-    }
-
-    // The player's part: once the SDK is ready the top bar is shown again (as the game's flows
-    // do), the SDK button is clicked, then the popup's "Settings" button and its close button.
-    static void BDemo()
-    {
-        BWhen(() => BratazoEngine.instance.ready, () =>
-        {
-            Debug.Log("Area B: SDK ready, mode " + BratazoEngine.instance.bratazoMode + ", user " + BratazoEngine.instance.userManager.getUserStatus().userId);
-            BratazoTopBar.SetActive(false);
-            BratazoTopBar.SetActive(true);
-            Debug.Log("Area B: top bar with SDK button " + BratazoButton.activeInHierarchy + ", points label '" + BratazoButton.GetComponent<UILabel>().text + "'");
-            BratazoButton.SendMessage("OnClick");
-            BWhen(() => BratazoPopups.getCurrentPopup() != null, () =>
-            {
-                Debug.Log("Area B: popup shown: " + BratazoPopupTexts());
-                BratazoPopupButton("Settings").onClick.Invoke();
-                BWhen(() => BratazoPopups.getCurrentPopup() != null, () =>
-                {
-                    Debug.Log("Area B: popup shown: " + BratazoPopupTexts());
-                    BratazoPopupButton("CloseButton").onClick.Invoke();
-                    Debug.Log("Area B: popup closed, canvas camera on: " + BratazoManager.bratazoCamera.enabled + ", events at the backend: " + SdkServer.Events.Count);
-                });
-            });
-        });
-    }
-
-    // Runs the action on the first frame at which the condition holds.
-    static void BWhen(Func<bool> condition, Action action)
-    {
-        EngineHost.After(0f, () =>
-        {
-            if (condition()) action();
-            else BWhen(condition, action);
-        });
-    }
-
-    public static string BratazoPopupTexts()
-    {
-        return string.Join(" | ", Array.ConvertAll(BratazoPopups.modalBackground.GetComponentsInChildren<Text>(), t => t.text));
-    }
-
-    // A button of the current popup: an action button by its label, or the close button by name.
-    public static Button BratazoPopupButton(string labelOrName)
-    {
-        foreach (Button b in BratazoPopups.modalBackground.GetComponentsInChildren<Button>())
-        {
-            Text label = b.GetComponentInChildren<Text>();
-            if (b.name == labelOrName || (label != null && label.text == labelOrName)) return b;
-        }
-        return null;
     }
 }

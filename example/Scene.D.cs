@@ -4,10 +4,8 @@
 // change to the welcome screen takes); the top and bottom bars; the ban overlay with its reset;
 // the popups for account setup, sign-in progress, account in use, Game Center sign-in and
 // "needs Facebook". Facebook and Play Games answer from local settings, profile pictures come from
-// the picture stand-in on this machine. When the example is the program, the host then plays the
-// player's part on a timer and logs each outcome.
+// the picture stand-in on this machine.
 using System.Collections.Generic;
-using System.Reflection;
 using HutongGames.PlayMaker;
 using Prime31;
 using Servers;
@@ -64,8 +62,6 @@ public static partial class Scene
         bool firstLaunch = NordeRen.UserPrefs.GetBool("FirstTime", true);
         EngineHost.Post(() => main.SetState(firstLaunch ? "FirstStart" : "WelcomeScreen"));
         EngineHost.Post(DPotwShareButtons);
-
-        if (Assembly.GetEntryAssembly() == typeof(Scene).Assembly) DDemo();
     }
 
     static T DManager<T>(string name) where T : Component
@@ -190,6 +186,7 @@ public static partial class Scene
         screen.myTutorialFingerRoot = DChild("TutorialFinger", go);
         screen.myLoggedInFB = DChild("LoggedIn", go);
         screen.myNotLoggedInFB = DChild("NotLoggedIn", go);
+        screen.myLoggedInFB.SetActive(false);
         DChild("Logout", screen.myLoggedInFB, typeof(GUI_FBLogoutButton)).GetComponent<GUI_FBLogoutButton>().myOptions = SetupAccount;
         GameObject friends = DChild("Friends", go);
         friends.AddComponent<GUI_FB_Blocker>().myBlocker = DChild("Blocker", friends);
@@ -253,75 +250,6 @@ public static partial class Scene
         if (Popups.TryGetValue(PopUpScreen.PUS_PLAYER_OF_THE_WEEK, out popup))
             DChild("Share", popup.gameObject, typeof(GUI_FB_POTW_Popup_Share_Button))
                 .GetComponent<GUI_FB_POTW_Popup_Share_Button>().myPOTWPopup = popup.GetComponentInChildren<PlayerOfTheWeekPopup>(true);
-    }
-
-    static void DTap(Component button) { button.gameObject.SendMessage("OnClick"); }
-
-    // The host's part in the example: the player's taps on a timer. The Facebook user (the one
-    // area G's part plays) has played before on another device and is the player of the week; at
-    // the end the backend bans him.
-    static void DDemo()
-    {
-        FacebookSettings.userId = "g-player";
-        FacebookSettings.userName = "Demo Player";
-        FacebookSettings.friends.Add(new FacebookSettings.Friend("g-rival-4", "Rival 4", true));
-        FacebookSettings.friends.Add(new FacebookSettings.Friend("g-rival-2", "Rival 2", true));
-        FacebookSettings.friends.Add(new FacebookSettings.Friend("g-stranger", "Stranger", false));
-        User user = RootSingleton.instance.CurrentPlayer.myUser;
-        EngineHost.After(0.2f, () =>
-        {
-            if (FirstStart.gameObject.activeSelf) DTap(FirstStart.myGuestButtonThree.transform);
-            GSeedPlayer(FacebookSettings.userId, FacebookSettings.userName, true, 70, 900, 9000);
-            Postmaster.GetInstance().SendMessage(PMMessageType.PM_GUI_SHOW_POP_UP, PopUpScreen.PUS_SETUP_ACCOUNT);
-        });
-        EngineHost.After(0.4f, () =>
-        {
-            Debug.Log("Area D: launch as " + user.UserName + " (" + user.myUserID + "), database id " + PlayerPrefs.GetString("DatabaseID")
-                + ", main flow " + Flows[GUI_FlowFsm.FSM_MAIN].ActiveStateName + ", top bar '" + Topbar.myPlayerName.text + "' " + Topbar.myCoinLabel.text
-                + ", bar width " + Topbar.transform.Find("Bar").localScale.x);
-            SetupAccount.gameObject.SendMessage("OnSubmit", "Rookie");
-            DTap(SetupAccount.myGuestProfilePictureRoot.transform.GetChild(1));
-            Debug.Log("Area D: setup account name " + user.UserName + ", avatar " + NordeRen.UserPrefs.GetString("GuestProfilePicturePath", "") + ", guest root " + SetupAccount.myGuestRoot.activeSelf);
-            DTap(SetupAccount.myGuestRoot.transform.Find("Login"));
-            DTap(SetupAccount.transform.Find("Continue"));
-        });
-        EngineHost.After(1.6f, () =>
-        {
-            Debug.Log("Area D: facebook login " + user.UserName + " (" + user.myUserID + ", facebook " + user.myIsFacebookID + "), friends "
-                + Organizer.GetFriendsList().Count + " (" + Organizer.GetInstalledFriendsJSON() + " play), welcome logged in " + Welcome.myLoggedInFB.activeSelf
-                + ", pictures served " + Pictures.Requests + ", account in use popup " + Popups[PopUpScreen.PUS_ACCOUNT_IN_USE].gameObject.activeSelf);
-            DTap(Popups[PopUpScreen.PUS_ACCOUNT_IN_USE].transform.Find("SwitchNow"));
-        });
-        EngineHost.After(2.4f, () =>
-        {
-            Debug.Log("Area D: switched device, the other device's save loaded: winnings " + NordeRen.UserPrefs.GetInt("TotalWinnings", 0)
-                + ", database id " + PlayerPrefs.GetString("DatabaseID"));
-            Organizer.CheckForPotw();
-        });
-        EngineHost.After(3f, () =>
-        {
-            AD_Base potw = Popups[PopUpScreen.PUS_PLAYER_OF_THE_WEEK];
-            Debug.Log("Area D: player of the week popup " + potw.gameObject.activeSelf + " for " + ((AD_Popup_Potw)potw).myState);
-            DTap(potw.transform.Find("Share"));
-            Debug.Log("Area D: shares posted " + FacebookSettings.shareDialogs.Count);
-        });
-        EngineHost.After(7.7f, () =>
-        {
-            DTap(News.myPlayerOfTheWeekScreen.transform.Find("Share"));
-            Debug.Log("Area D: shares posted " + FacebookSettings.shareDialogs.Count + ", last " + FacebookSettings.shareDialogs[FacebookSettings.shareDialogs.Count - 1]["reference"]);
-        });
-        EngineHost.After(9.05f, () =>
-        {
-            Backend.Ban(user.myUserID);
-            StateMachine.AddState(new FB_ServerSyncState());
-        });
-        EngineHost.After(9.4f, () =>
-        {
-            Debug.Log("Area D: banned " + NordeRen.UserPrefs.GetString("Banned", "false") + ", ban overlay shown " + BanOverlay.gameObject.activeSelf);
-            DTap(BanOverlay.transform.Find("Reset/ResetButton"));
-        });
-        EngineHost.After(9.8f, () => Debug.Log("Area D: after the cheater reset banned " + NordeRen.UserPrefs.GetString("Banned", "false")
-            + ", ban overlay shown " + BanOverlay.gameObject.activeSelf + ", coins " + RootSingleton.instance.CurrentPlayer.GetCurrentCoinAmount()));
     }
 }
 

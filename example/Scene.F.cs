@@ -1,14 +1,13 @@
 // Area F: the shop, economy and ads of the first scene: the lottery, billing and ad managers, the
 // minigame screens (awake at load, hidden at Start), the ball shop with its carousel and brand
 // tabs, the shop screens and badge, the pro-player video page (a screen shown later), the popups
-// of this area and the FSM states that hold this area's actions. Touches, clicks and flow events
-// that NGUI and the scene's FSMs would send are sent by the host or the tests.
+// of this area and the FSM states that hold this area's actions.
 using System.Collections.Generic;
-using System.Reflection;
 using HutongGames.PlayMaker;
 using HutongGames.PlayMaker.Actions;
 using SerializableData;
 using UnityEngine;
+using BallId = Balls;
 
 public static partial class Scene
 {
@@ -17,13 +16,14 @@ public static partial class Scene
     public static Scratcher_Painter ScratchCard;
     public static Scratcher_Win ScratcherWin;
     public static ShopNotification ShopBadge;
+    public static MiniGame_Spinner Spinner;
     public static GameObject CurrencyShop, ShopSelection, ProPlayers;
 
     static partial void AreaF()
     {
         // Game data of the start: balls unlocked by rank.
-        RootSingleton.instance.CurrentPlayer.myBonusRewards.Add(new BonusReward { myRewardType = RewardType.RT_BALL, myBallBrand = BallBrands.AVIAN, myBall = Balls.AVIAN_VOLLEY, myLevel = 3 });
-        RootSingleton.instance.CurrentPlayer.myBonusRewards.Add(new BonusReward { myRewardType = RewardType.RT_BALL, myBallBrand = BallBrands.CLASSICA, myBall = Balls.CLASSICA_GERMANY, myLevel = 5 });
+        RootSingleton.instance.CurrentPlayer.myBonusRewards.Add(new BonusReward { myRewardType = RewardType.RT_BALL, myBallBrand = BallBrands.AVIAN, myBall = BallId.AVIAN_VOLLEY, myLevel = 3 });
+        RootSingleton.instance.CurrentPlayer.myBonusRewards.Add(new BonusReward { myRewardType = RewardType.RT_BALL, myBallBrand = BallBrands.CLASSICA, myBall = BallId.CLASSICA_GERMANY, myLevel = 5 });
         List<BallLevelList> catalogue = BallCatalogue();
 
         // Server-pref defaults (the start's ServerPrefsSetup list): the coin price of each ball.
@@ -37,9 +37,8 @@ public static partial class Scene
 
         GameObject adSpinner = Inactive("AdLoadingSpinner", null);
         adSpinner.tag = "AdLoadingSpinner";
-        adSpinner.AddComponent<AdLoadingSpinnerScript>().mySpinner = Part("Spinner", adSpinner.transform);
+        adSpinner.AddComponent<AdLoadingSpinnerScript>().mySpinner = Inactive("Spinner", adSpinner.transform);
         adSpinner.SetActive(true);
-        adSpinner.GetComponent<AdLoadingSpinnerScript>().mySpinner.SetActive(false);
 
         GameObject managers = Inactive("ShopManagers", null);
         managers.AddComponent<LotteryManager>();
@@ -51,7 +50,8 @@ public static partial class Scene
         managers.SetActive(true);
 
         GameObject spinner = Inactive("MiniGame_Spinner", null);
-        spinner.AddComponent<MiniGame_Spinner>().myNrSpinsLabel = Part<UILabel>("NrSpins", spinner.transform);
+        Spinner = spinner.AddComponent<MiniGame_Spinner>();
+        Spinner.myNrSpinsLabel = Part<UILabel>("NrSpins", spinner.transform);
         spinner.AddComponent<DeactivateOnStart>();
         spinner.SetActive(true);
 
@@ -108,126 +108,36 @@ public static partial class Scene
         PlayMakerFSM betting = Flows[GUI_FlowFsm.FSM_BETTING];
         betting.AddAction("WithdrawEntryFee", new VDGUI_WithdrawEntryFee());
         betting.AddAction("RefundEntryFee", new VDGUI_WithdrawEntryFee { myWithdrawEntryFee = false });
-
-        if (Assembly.GetEntryAssembly() == typeof(Scene).Assembly) FDemo();
     }
-
-    // The host's part in the example: the player's taps and drags on a timer; what follows is logged.
-    static void FDemo()
-    {
-        Player player = RootSingleton.instance.CurrentPlayer;
-        PlayMakerFSM inApp = Flows[GUI_FlowFsm.FSM_INAPP_MANAGER];
-        Postmaster.GetInstance().AddSubsriber(m => Debug.Log("Area F: popup requested " + (m.UserData is PopUpStruct p ? p.myScreen : m.UserData)), PMMessageType.PM_GUI_SHOW_POP_UP);
-        EngineHost.After(2.5f, () =>
-        {
-            FTap(BallShop.myGymButtons[(int)BallBrands.CLASSICA]);
-            BallShop.myActiveBalls.myObjects[1].SendMessage("OnPress", false);
-            Debug.Log("Area F: shop " + BallShop.myActiveBalls.myObjects.Count + " balls, centred " + BallShop.myTitleLabel.text + " for " + BallShop.myCoinCostLabel.text
-                + " / " + BallShop.myNrVideodLabel.text + ", equipped " + player.myCurrentBallMaterial + ", spins " + RootSingleton.instance.myLotteryManager.NrSpinsLeft() + ", main flow " + Flows[GUI_FlowFsm.FSM_MAIN].ActiveStateName);
-            FTap(BallShop.myVideoRoot.transform.Find("WatchVideo"));
-        });
-        EngineHost.After(3.2f, () =>
-        {
-            Debug.Log("Area F: after a video " + BallShop.myNrVideodLabel.text + ", watched " + NordeRen.UserPrefs.GetInt("CLASSICA_USAVideosWatched", 0));
-            BallShop.SendMessage("Upgrade");
-            Debug.Log("Area F: bought " + BallShop.myTitleLabel.text + " for coins: " + BallShop.GetCurrentBallLevel().myState + ", equipped root " + BallShop.myEquippedRoot.activeSelf + ", coins " + player.GetCurrentCoinAmount());
-            FTap(BallShop.myGymButtons[(int)BallBrands.GAZELLE]);
-            Debug.Log("Area F: " + BallShop.myTitleLabel.text + " costs " + BallShop.myPriceLabel.text + ", in-app root " + BallShop.myInAppPurchaseRoot.activeSelf);
-            BallShop.SendMessage("Upgrade");
-        });
-        EngineHost.After(4f, () =>
-        {
-            Debug.Log("Area F: purchase flow " + inApp.LastEvent + ", ball state " + BallShop.GetCurrentBallLevel().myState + ", coins " + player.GetCurrentCoinAmount());
-            BallShop.gameObject.SetActive(false);
-            CurrencyShop.SetActive(true);
-            FTap(CurrencyShop.transform.Find("FreeCoinsVideo"));
-            RootSingleton.instance.myLotteryManager.SendMessage("BuyScratchers");
-        });
-        EngineHost.After(5f, () =>
-        {
-            Debug.Log("Area F: after the free-coins video coins " + player.GetCurrentCoinAmount() + ", scratcher purchase " + inApp.LastEvent);
-            FTap(CurrencyShop.transform.Find("CollectCoins"));
-            MatchData.myEntryFee = 20;
-            Flows[GUI_FlowFsm.FSM_BETTING].SetState("WithdrawEntryFee");
-            Debug.Log("Area F: collected and paid the entry fee, coins " + player.GetCurrentCoinAmount());
-            AdsController.ShowAd(AdPoints.AD_BACK_TO_MAP);
-            RootSingleton.instance.myLotteryManager.SendMessage("OnApplicationPause", false);
-        });
-        EngineHost.After(6f, () =>
-        {
-            Debug.Log("Area F: interstitials " + string.Join(",", Chartboost.shownInterstitials) + ", back-to-map closes " + NordeRen.UserPrefs.GetInt("CurrentAdvertPopupCount", 0));
-            WinPopupHandler win = Popups[PopUpScreen.PUS_MINI_GAME_SPINNER_WIN].GetComponent<WinPopupHandler>();
-            win.SetupWithPrize(new LotteryPrize { Amount = 2000, TicketType = LOTTERY_TICKET_TYPE.COIN, LotteryType = LOTTERY_TYPE.WHEEL, Tier = 3 });
-            Postmaster.GetInstance().SendMessage(PMMessageType.PM_GUI_SHOW_POP_UP, PopUpScreen.PUS_MINI_GAME_SPINNER_WIN);
-        });
-        EngineHost.After(7f, () =>
-        {
-            WinPopupHandler win = Popups[PopUpScreen.PUS_MINI_GAME_SPINNER_WIN].GetComponent<WinPopupHandler>();
-            Debug.Log("Area F: prize shown '" + win.myAmountLabel.text + "' coins object " + win.myCoinObject.activeSelf);
-            FTap(win.myCollectPrizeButton);
-            Debug.Log("Area F: prize collected, coins " + player.GetCurrentCoinAmount());
-            ProPlayers.SetActive(true);
-            FTap(ProPlayers.transform.Find("Player_Demarcus"));
-            FTap(ProPlayers.transform.Find("Watch1"));
-            ProPlayers.GetComponent<PlayMakerFSM>().SetState("Show");
-        });
-        EngineHost.After(8.5f, () =>
-        {
-            Transform contents = Popups[PopUpScreen.PUS_DOWNLOADING_VIDEO].transform.Find("Contents");
-            Debug.Log("Area F: pro player " + ProPlayers.transform.Find("Name").GetComponent<UILabel>().text + ", video downloaded " + contents.Find("Success").gameObject.activeSelf);
-            FTap(contents.Find("Success/Button_Continue"));
-            Debug.Log("Area F: playing " + System.IO.Path.GetFileName(Handheld.lastMovie) + ", shop badge " + ShopBadge.myLabel.text);
-            // A drag across the carousel that leaves the fourth ball nearest the middle, then a
-            // scratch across the card.
-            CurrencyShop.SetActive(false);
-            BallShop.gameObject.SetActive(true);
-            FTap(BallShop.myGymButtons[(int)BallBrands.CLASSICA]);
-            BallShop.transform.Find("DragArea").SendMessage("OnDrag", new Vector2(-40f, 0f));
-            for (int i = 0; i < BallShop.myActiveBalls.myObjects.Count; i++)
-                BallShop.myActiveBalls.myObjects[i].transform.position = new Vector3(100f * (i - 3) + 10f, 0f, 0f);
-            BallShop.transform.Find("DragArea").SendMessage("OnPress", false);
-            ScratchCard.transform.parent.gameObject.SetActive(true);
-            Input.mousePosition = new Vector3(4f, 32f, 0f);
-            Input.mouseButtonPressed = Input.mouseButtonHeld = true;
-            EngineHost.Post(() => { Input.mouseButtonPressed = false; Input.mousePosition = new Vector3(60f, 32f, 0f); });
-        });
-        EngineHost.After(9.2f, () =>
-        {
-            Input.mouseButtonHeld = false;
-            Debug.Log("Area F: snapped to " + BallShop.myTitleLabel.text + ", scratched " + ScratchCard.GetPercentageAlpha() + "% of the card");
-        });
-    }
-
-    static void FTap(Component button) { button.gameObject.SendMessage("OnClick"); }
 
     // The catalogue, one list per brand in BallBrands order: the default ball equipped, balls for
     // coins or real money (each also for videos), reward balls locked, the lucky ball for the spinner.
     static List<BallLevelList> BallCatalogue()
     {
-        var s = new Dictionary<Balls, ShopLevelState>
+        var s = new Dictionary<BallId, ShopLevelState>
         {
-            { Balls.APEX_PENTA, ShopLevelState.PURCHASE_REAL_MONEY }, { Balls.AVIAN_VOLLEY, ShopLevelState.LOCKEDFIX },
-            { Balls.AVIAN_LUCKY8, ShopLevelState.LOCKED_SPINNER }, { Balls.CLASSICA_THUNDER, ShopLevelState.EQUIPPED },
-            { Balls.CLASSICA_GERMANY, ShopLevelState.LOCKEDFIX }, { Balls.CLASSICA_BRAZIL, ShopLevelState.PURCHASE_REAL_MONEY },
-            { Balls.CLASSICA_SAUDIARABIA, ShopLevelState.PURCHASE_REAL_MONEY }, { Balls.GAZELLE_HIPPIE, ShopLevelState.PURCHASE_REAL_MONEY },
-            { Balls.OLYMP_ZIGGURAT, ShopLevelState.PURCHASE_REAL_MONEY },
+            { BallId.APEX_PENTA, ShopLevelState.PURCHASE_REAL_MONEY }, { BallId.AVIAN_VOLLEY, ShopLevelState.LOCKEDFIX },
+            { BallId.AVIAN_LUCKY8, ShopLevelState.LOCKED_SPINNER }, { BallId.CLASSICA_THUNDER, ShopLevelState.EQUIPPED },
+            { BallId.CLASSICA_GERMANY, ShopLevelState.LOCKEDFIX }, { BallId.CLASSICA_BRAZIL, ShopLevelState.PURCHASE_REAL_MONEY },
+            { BallId.CLASSICA_SAUDIARABIA, ShopLevelState.PURCHASE_REAL_MONEY }, { BallId.GAZELLE_HIPPIE, ShopLevelState.PURCHASE_REAL_MONEY },
+            { BallId.OLYMP_ZIGGURAT, ShopLevelState.PURCHASE_REAL_MONEY },
         };
         var brands = new[]
         {
-            new[] { Balls.APEX_LASER, Balls.APEX_PENTA },
-            new[] { Balls.AVIAN_VOLLEY, Balls.AVIAN_LUCKY8 },
-            new[] { Balls.CLASSICA_THUNDER, Balls.CLASSICA_USA, Balls.CLASSICA_UK, Balls.CLASSICA_GERMANY, Balls.CLASSICA_BRAZIL,
-                    Balls.CLASSICA_FRANCE, Balls.CLASSICA_CHINA, Balls.CLASSICA_CANADA, Balls.CLASSICA_AUSTRALIA, Balls.CLASSICA_SAUDIARABIA },
-            new[] { Balls.GAZELLE_HIPPIE, Balls.GAZELLE_WAR },
-            new[] { Balls.OLYMP_NOUVEAU, Balls.OLYMP_ZIGGURAT },
-            new[] { Balls.NBA_DEMARCUS_1, Balls.NBA_DEMARCUS_2, Balls.NBA_DEMARCUS_3, Balls.NBA_COREY_1, Balls.NBA_COREY_2,
-                    Balls.NBA_COREY_3, Balls.NBA_IMAN_1, Balls.NBA_IMAN_2, Balls.NBA_IMAN_3 },
+            new[] { BallId.APEX_LASER, BallId.APEX_PENTA },
+            new[] { BallId.AVIAN_VOLLEY, BallId.AVIAN_LUCKY8 },
+            new[] { BallId.CLASSICA_THUNDER, BallId.CLASSICA_USA, BallId.CLASSICA_UK, BallId.CLASSICA_GERMANY, BallId.CLASSICA_BRAZIL,
+                    BallId.CLASSICA_FRANCE, BallId.CLASSICA_CHINA, BallId.CLASSICA_CANADA, BallId.CLASSICA_AUSTRALIA, BallId.CLASSICA_SAUDIARABIA },
+            new[] { BallId.GAZELLE_HIPPIE, BallId.GAZELLE_WAR },
+            new[] { BallId.OLYMP_NOUVEAU, BallId.OLYMP_ZIGGURAT },
+            new[] { BallId.NBA_DEMARCUS_1, BallId.NBA_DEMARCUS_2, BallId.NBA_DEMARCUS_3, BallId.NBA_COREY_1, BallId.NBA_COREY_2,
+                    BallId.NBA_COREY_3, BallId.NBA_IMAN_1, BallId.NBA_IMAN_2, BallId.NBA_IMAN_3 },
         };
         var catalogue = new List<BallLevelList>();
         for (int b = 0; b < brands.Length; b++)
         {
             var list = new BallLevelList { myName = ((BallBrands)b).ToString(), myLevels = new List<BallLevel>() };
-            foreach (Balls ball in brands[b])
+            foreach (BallId ball in brands[b])
             {
                 ShopLevelState state = s.ContainsKey(ball) ? s[ball] : b == (int)BallBrands.NBA ? ShopLevelState.PURCHASE_REAL_MONEY : ShopLevelState.PURCHASE;
                 list.myLevels.Add(new BallLevel

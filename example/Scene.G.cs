@@ -2,12 +2,8 @@
 // Challenge Center and the player of the week, challenge setup, the friend picker, the tournament
 // bracket), the quick-challenge map tile, the Gumbler map entry, and the managers for the upload
 // queue, push and local notifications, the rate prompt and the native push token. The flows show
-// a screen in the state that an event leads to (the flows' graphs are scene content). When the
-// example is the program, the host then plays the player's part on a timer and logs each outcome.
-using System;
+// a screen in the state that an event leads to (the flows' graphs are scene content).
 using System.Collections.Generic;
-using System.Net.Http;
-using System.Reflection;
 using HutongGames.PlayMaker;
 using UnityEngine;
 
@@ -28,9 +24,6 @@ public static partial class Scene
 
     static partial void AreaG()
     {
-        // Picture URLs that the code builds on a fixed host go to the stand-in backend instead.
-        WWW.hostRedirects["graph.facebook.com"] = Backend.BaseUrl + "facebook/";
-
         GManager<SendChallengesController>("SendChallengesController");
         GManager<PushNotificationManager>("PushNotificationManager");
         RateReceiver = GManager<RateManager>("RateManager").gameObject;
@@ -155,11 +148,8 @@ public static partial class Scene
         GFlow(GUI_FlowFsm.FSM_CHALLENGE_FRIEND, "StartChallenge", null, none);
         GFlow(GUI_FlowFsm.FSM_BETTING, "FindTournament", Tournament.gameObject, PMMessageType.PM_FIND_TOURNAMENT);
         GFlow(GUI_FlowFsm.FSM_BETTING, "ContinueTournament", Tournament.gameObject, PMMessageType.PM_CONTINUE_TOURNAMENT);
-        GFlow(GUI_FlowFsm.FSM_BETTING, "LoadGame", null, none);
         GFlow(GUI_FlowFsm.FSM_BETTING, "LeaveTournament", null, none);
         GFlow(GUI_FlowFsm.FSM_BETTING, "QuickLeave", null, none);
-
-        if (Assembly.GetEntryAssembly() == typeof(Scene).Assembly) GDemo();
     }
 
     // A manager on its own object (the plug-ins call the receivers by object name).
@@ -381,158 +371,12 @@ public static partial class Scene
         return slot;
     }
 
-    // On the event (from any state) the flow enters a state that shows the screen while it lasts
-    // and sends its message on entry.
+    // On the event (from any state) the flow enters its state, which shows the screen (if any)
+    // while it lasts and sends its message on entry.
     static void GFlow(GUI_FlowFsm flow, string eventName, GameObject screen, PMMessageType message)
     {
-        Flows[flow].AddAction(eventName, new GShowScreen(screen, message));
+        if (screen != null) Flows[flow].AddAction(eventName, new GShowScreen(screen, message));
         Flows[flow].AddTransition(null, eventName, eventName);
-    }
-
-    // Another player's save as his client uploads it (Syncronize.php), for matchmaking, the
-    // leaderboards and challenges; returns his DatabaseID.
-    public static string GSeedPlayer(string id, string name, bool facebook, int average, int highscore, int winnings)
-    {
-        Dictionary<string, object> save = new Dictionary<string, object>
-        {
-            { "PlayerID", id }, { "PlayerName", name }, { "PlayerIsFacebook", facebook ? 1 : 0 }, { "PlayerRank", 3 },
-            { "PlayerRankNameIndex", 1 }, { "PlayerAverage", average }, { "PlayerHighscore", highscore },
-            { "PlayerCoins", 1000 }, { "NrOfTournamentsWon", 0 }, { "LatestWinnings", 0 }, { "TotalWinnings", winnings },
-        };
-        Dictionary<string, object> data = new Dictionary<string, object> { { "DEVICEID", "device-" + id }, { "USERLEVEL", 3 } };
-        string reply = GPost("Syncronize.php?dummy=9", new Dictionary<string, string> { { "FBID", id }, { "JSON", save.toJson() }, { "userData", data.toJson() } });
-        return reply.Split(new[] { "<DatabaseID>" }, StringSplitOptions.None)[1];
-    }
-
-    // A challenge as the players' clients upload it (SendChallengeData.php): sent, or finished
-    // with a winner ("gup:" + id when given up) and collected or not.
-    public static void GSeedChallenge(string sender, string receiver, int bet, string winner = null, string id = "")
-    {
-        Dictionary<string, object> row = new Dictionary<string, object>
-        {
-            { "id", id }, { "senderID", sender }, { "reciverID", receiver }, { "winner", winner ?? "" }, { "CompletedState", "0" },
-            { "senderData", new Dictionary<string, object> { { "Score", 120 }, { "BetAmount", bet }, { "Court", "Court_Street" } } },
-            { "reciverData", new Dictionary<string, object> { { "Score", 90 }, { "BetAmount", bet }, { "Court", "Court_Street" } } },
-        };
-        string rows = new List<object> { row }.toJson();
-        GPost("Challenge/SendChallengeData.php", new Dictionary<string, string>
-        {
-            { "ChallengeData", winner == null ? rows : "[]" }, { "RecivedData", winner == null ? "[]" : rows },
-        });
-    }
-
-    static string GPost(string route, Dictionary<string, string> fields)
-    {
-        using (HttpClient client = new HttpClient())
-        using (HttpResponseMessage reply = client.PostAsync(Backend.BaseUrl + route, new FormUrlEncodedContent(fields)).Result)
-        {
-            return reply.EnsureSuccessStatusCode().Content.ReadAsStringAsync().Result;
-        }
-    }
-
-    // The player as a Facebook user with these friends (id, name, installed), as the login's
-    // friends request leaves them (FacebookOrganizer.SetFriends with the Graph answer).
-    public static void GFacebookPlayer(string id, string name, params (string id, string name, bool installed)[] friends)
-    {
-        User user = RootSingleton.instance.CurrentPlayer.myUser;
-        user.myUserID = id;
-        user.UserName = name;
-        user.myIsFacebookID = true;
-        List<object> data = new List<object>();
-        foreach (var friend in friends)
-        {
-            Dictionary<string, object> picture = new Dictionary<string, object> { { "url", Backend.BaseUrl + "picture/" + friend.id }, { "is_silhouette", "false" } };
-            Dictionary<string, object> row = new Dictionary<string, object> { { "id", friend.id }, { "name", friend.name }, { "picture", new Dictionary<string, object> { { "data", picture } } } };
-            if (friend.installed) row["installed"] = true;
-            data.Add(row);
-        }
-        FacebookOrganizer.GetInstance().SetFriends(new Dictionary<string, object> { { "data", data } });
-    }
-
-    // The host's part in the example: what the player's touches, the flows and the plug-ins would do.
-    static void GDemo()
-    {
-        for (int i = 1; i <= 8; i++) GSeedPlayer(i == 1 ? "123456789" : "g-rival-" + i, "Rival " + i, i % 2 == 0, 40 + i * 10, 300 + i * 50, i * 1000);
-        RootSingleton.instance.myAchievementManager.myAchievements.Add(new Achievement { myGooglePlayID = "ach_first_win", myName = "First win", myDescr = "Win a match", myImage = "Achievements/first_win" });
-        RootSingleton.instance.myAchievementManager.myEarnedAchievements.Add("ach_first_win");
-        RootSingleton.instance.CurrentPlayer.AddCoins(5000, false);
-        RootSingleton.instance.CurrentSceneToLoad = "Court_Street";
-        PlayMakerFSM main = Flows[GUI_FlowFsm.FSM_MAIN];
-        PlayMakerFSM friendFlow = Flows[GUI_FlowFsm.FSM_CHALLENGE_FRIEND];
-        PlayMakerFSM betting = Flows[GUI_FlowFsm.FSM_BETTING];
-        EngineHost.After(0.5f, () =>
-        {
-            GFacebookPlayer("g-player", "Demo Player", ("g-rival-2", "Rival 2", true), ("g-rival-4", "Rival 4", true), ("g-stranger", "Stranger", false));
-            GSeedChallenge("g-rival-2", "g-player", 200);
-            GSeedChallenge("g-player", "g-rival-4", 100, "g-player");
-            main.SendEvent("MapToAchievements");
-            betting.SendEvent("FindTournament");
-            RateReceiver.SendMessage("PromptedForRating");
-            PushTokenReceiver.SendMessage("RemotePushToken", "native-token");
-            GumblerExitText.SetActive(true);
-        });
-        EngineHost.After(1f, () =>
-        {
-            Debug.Log("Area G: achievements " + GActive(Achievements.myGridParent) + " rows, rate popup shown " + Popups[PopUpScreen.PUS_RATE_OUR_GAME].gameObject.activeSelf
-                + ", push token " + PlayerPrefs.GetString("DeviceToken") + ", reminders " + Prime31.EtceteraAndroid.scheduledNotifications.Count
-                + ", exit text '" + GumblerExitText.GetComponentInChildren<UILabel>().text + "'");
-            RateReceiver.SendMessage("UserDeclinedToRate");
-            main.SendEvent("MapToLeaderboard");
-        });
-        EngineHost.After(2f, () =>
-        {
-            Debug.Log("Area G: global leaderboard " + GActive(Leaderboard.myGridParent) + " rows");
-            Leaderboard.transform.Find("FriendsTab").SendMessage("OnClick");
-        });
-        EngineHost.After(3f, () =>
-        {
-            Debug.Log("Area G: friends leaderboard " + GActive(Leaderboard.myGridParent) + " rows, rate popup shown " + Popups[PopUpScreen.PUS_RATE_OUR_GAME].gameObject.activeSelf);
-            GumblerInfo.SendMessage("OnClick");
-            Debug.Log("Area G: Gumbler entry: main flow " + main.ActiveStateName);
-            QuickChallenge.myChildItem.SendMessage("OnClick");
-        });
-        EngineHost.After(4f, () =>
-        {
-            Debug.Log("Area G: quick challenge opponent " + GOpponent() + ", coins " + RootSingleton.instance.CurrentPlayer.GetCurrentCoinAmount() + ", main flow " + main.ActiveStateName);
-            main.SendEvent("MapToPlayerOfTheWeek");
-        });
-        EngineHost.After(5.5f, () =>
-        {
-            Debug.Log("Area G: challenge centre " + GActive(News.myChallengeCenterScreen.myGridParent) + " rows, login hint " + News.myLoginFBObject.activeSelf
-                + ", tournament opponent " + GOpponent() + ", countdown " + Tournament.myCountdown.myLabel.text);
-            News.myPlayerOfTheWeekButton.SendMessage("OnClick");
-            friendFlow.SendEvent("SelectFriend");
-        });
-        EngineHost.After(7f, () =>
-        {
-            Debug.Log("Area G: player of the week '" + News.myPlayerOfTheWeekScreen.myNameLabel.text + "' (friend " + News.myPlayerOfTheWeekScreen.myFriendIsPlayerOfTheWeek
-                + "), friend picker " + GActive(FriendPicker.myGridParent) + " rows, betting flow " + betting.ActiveStateName + ", tier " + RootSingleton.instance.CurrentMatchInfo.myTournamentState);
-            FriendPicker.myGridParent.GetComponentInChildren<SelectedFriendButton>().SendMessage("OnClick");
-            RootSingleton.instance.CurrentMatchInfo.myPlayerWonFlag = true;
-            betting.SendEvent("ContinueTournament");
-        });
-        EngineHost.After(8f, () =>
-        {
-            Debug.Log("Area G: challenge setup '" + ChallengeSetupScreen.myTitleLabel.text + "' bet " + ChallengeSetupScreen.CurrentAmount()
-                + ", tournament next opponent " + GOpponent() + ", tier " + Tournament.myTournamentState);
-            ChallengeSetupScreen.myOnClickToParent.SendMessage("OnClick");
-        });
-        EngineHost.After(9.5f, () => Debug.Log("Area G: challenge flow " + friendFlow.ActiveStateName + ", fee " + MatchData.myChallengeFee
-            + ", coins " + RootSingleton.instance.CurrentPlayer.GetCurrentCoinAmount() + ", analytics events " + Countly.Instance.PostedEvents.Count));
-    }
-
-    static int GActive(Transform parent)
-    {
-        int count = 0;
-        foreach (Transform child in parent) if (child.gameObject.activeSelf) count++;
-        return count;
-    }
-
-    static string GOpponent()
-    {
-        Dictionary<string, object> data = RootSingleton.instance.CurrentMatchInfo.myOpponentData;
-        object name;
-        return data != null && data.TryGetValue("PlayerName", out name) ? (string)name : "none";
     }
 }
 
@@ -550,12 +394,12 @@ public class GShowScreen : FsmStateAction
 
     public override void OnEnter()
     {
-        if (myScreen != null) myScreen.SetActive(true);
+        myScreen.SetActive(true);
         if (myMessage != PMMessageType.NR_OF_MESSAGE_TYPES) Postmaster.GetInstance().SendMessage(myMessage);
     }
 
     public override void OnExit()
     {
-        if (myScreen != null) myScreen.SetActive(false);
+        myScreen.SetActive(false);
     }
 }

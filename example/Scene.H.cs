@@ -1,7 +1,6 @@
 // Area H: the presentation components of the first scene (volumes, GUI camera, screen-fitted
 // pieces, localized labels, level-of-detail shader, animated and spinning objects) and a GUI flow
-// that slides a screen out with iTween. The clip events and flow events that the scene's clips
-// and buttons would send are sent by the host here, and the outcome is logged.
+// that slides a screen out with iTween.
 using System.Collections.Generic;
 using HutongGames.PlayMaker;
 using HutongGames.PlayMaker.Actions;
@@ -99,7 +98,7 @@ public static partial class Scene
         splash.AddComponent<Animation_Particles>().myParticles = new[] { HObject(sparks) };
         splash.AddComponent<Animation_Deactivate>().myObjectsToDeactivate = new List<GameObject>();
         splash.SetActive(true);
-        GameObject toast = HObject(Inactive("Toast", null), typeof(Animation_Disable));
+        HObject(Inactive("Toast", null), typeof(Animation_Disable));
 
         // A GUI flow: leaving a screen slides it out, then the flow is at the main screen.
         GameObject shop = HObject(Inactive("ShopScreen", null));
@@ -117,31 +116,6 @@ public static partial class Scene
         ScreenFlow.AddTransition("SlideOut", "FINISHED", "Main");
         ScreenFlow.SetState("ShopOpen");
         ScreenFlow.gameObject.SetActive(true);
-
-        // What the scene's clips and buttons would send, then the outcome.
-        EngineHost.After(0.5f, () =>
-        {
-            Postmaster.GetInstance().SendMessage(PMMessageType.PM_GUI_PLAY_ANIMATION, "Pulse");
-            splash.GetComponent<Animation>().Play("Splash");
-            splash.SendMessage("PlayParticle", 0);
-            splash.SendMessage("EndAnimationCallback");
-            toast.SendMessage("Disable");
-            ScreenFlow.SendEvent("ToMain");
-            Debug.Log("Area H: trophy plays " + trophy.GetComponent<Animation>().playingClip + ", sparks playing " + sparks.GetComponent<ParticleSystem>().isPlaying);
-        });
-        EngineHost.After(2.5f, () =>
-        {
-            Debug.Log("Area H: volumes music " + MasterAudio.PlaylistMasterVolume + " sound " + MasterAudio.MasterVolumeLevel
-                + ", sort " + camera.GetComponent<Camera>().transparencySortMode + ", quality " + QualitySettings.level
-                + ", floor shader " + floor.GetComponent<Renderer>().sharedMaterial.shader.name);
-            Debug.Log("Area H: background " + background.transform.localScale + ", curtain " + curtain.myObject.transform.localScale
-                + ", clip " + clip.myPanel.clipRange + ", blocker " + blocker.myCollider.size + ", hint active " + background.transform.Find("LoadingHint").gameObject.activeSelf);
-            Debug.Log("Area H: labels '" + title.GetComponent<UILabel>().text + "' '" + cheat.GetComponent<UILabel>().text + "' shrink " + note.GetComponent<UILabel>().vDShrinkToFit
-                + ", arrow plays " + arrow.GetComponent<Animation>().playingClip + ", mascot plays " + mascot.GetComponent<Animation>().playingClip
-                + ", ball turned " + ball.transform.localEulerAngles.y + ", crowd uv " + crowd.GetComponent<Renderer>().material.GetTextureOffset("_MainTex"));
-            Debug.Log("Area H: splash active " + splash.activeSelf + ", toast active " + toast.activeSelf + ", sparks playing " + sparks.GetComponent<ParticleSystem>().isPlaying
-                + ", flow " + ScreenFlow.ActiveStateName + " after " + string.Join(",", ScreenFlow.sentEvents) + ", shop at " + shop.transform.localPosition + " active " + shop.activeSelf);
-        });
     }
 
     static GameObject HObject(GameObject go, params System.Type[] components)

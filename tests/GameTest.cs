@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Threading;
 using UnityEngine;
 using Xunit;
 
@@ -33,6 +34,44 @@ public abstract class GameTest : IDisposable
     {
         Scene.Build();
         EngineHost.Step();
+    }
+
+    // Runs frames until the condition holds. A frame lasts at least a millisecond of real time
+    // here, so that the stand-in servers' replies can arrive.
+    protected static void Until(Func<bool> condition, int frames = 3000, float deltaTime = EngineHost.DefaultDeltaTime)
+    {
+        EngineHost.RunUntil(() => condition() || Pause(), frames, deltaTime);
+        Assert.True(condition(), "not reached within " + frames + " frames");
+    }
+
+    static bool Pause()
+    {
+        Thread.Sleep(1);
+        return false;
+    }
+
+    protected static Player ThePlayer { get { return RootSingleton.instance.CurrentPlayer; } }
+    protected static PlayMakerFSM Flow(GUI_FlowFsm flow) { return Scene.Flows[flow]; }
+    protected static void Send(PMMessageType type, object data = null) { Postmaster.GetInstance().SendMessage(type, data); }
+    protected static void Tap(Component button) { button.gameObject.SendMessage("OnClick"); }
+
+    // The lines logged while the action runs.
+    protected static string Logged(Action action)
+    {
+        TextWriter console = Console.Out;
+        StringWriter log = new StringWriter();
+        Console.SetOut(log);
+        try { action(); }
+        finally { Console.SetOut(console); }
+        return log.ToString();
+    }
+
+    // The payloads of every message of the type sent from now on.
+    protected static List<object> Watch(PMMessageType type)
+    {
+        List<object> seen = new List<object>();
+        Postmaster.GetInstance().AddSubsriber(m => seen.Add(m.UserData), type);
+        return seen;
     }
 
     // The game's static fields as they were before the first test, collections with their contents.

@@ -10,7 +10,6 @@ namespace SeldeVik
 		{
 			Dictionary<string, object> tz = new Dictionary<string, object>();
 			tz["offset"] = (long)TimeZoneInfo.Local.GetUtcOffset(DateTime.Now).TotalSeconds;
-			tz["name"] = TimeZoneInfo.Local.Id;
 			return tz;
 		}
 	}

@@ -13,7 +13,12 @@ namespace SeldeVik
 		public bool square;
 		public PopupResources popupResources;
 
-		IEnumerator Start()
+		void Start()
+		{
+			StartCoroutine(load());
+		}
+
+		IEnumerator load()
 		{
 			if (popupResources != null && uiImage.sprite == null)
 			{

@@ -8,4 +8,12 @@ namespace SeldeVik
 
 		public float availablePopupWidth { get; set; }
 	}
+
+	public enum WindowOrientation { WindowPortrait, WindowLandscape }
+
+	// Unit of a popup element's width or height.
+	public enum Unit { PX, PCT, MIN, FILL }
 }
+
+// Named by the visuals' 'using' only.
+namespace SeldeVik.Popups { }

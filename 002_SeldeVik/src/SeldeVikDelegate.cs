@@ -20,13 +20,9 @@ namespace SeldeVik
 		Dictionary<string, object> getUserSettings();
 	}
 
+	// A JS global function that takes one string (print, bratazoCallback).
 	public delegate void DispatchMessage(string s);
-
-	public enum Unit { PX, PCT, MIN, FILL }
-
-	public enum WindowOrientation { WindowPortrait, WindowLandscape }
 }
 
-// Named by 'using' only.
-namespace SeldeVik.Popups { }
+// Named by BratazoEngine's 'using' only.
 namespace Engine { }

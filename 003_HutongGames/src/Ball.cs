@@ -75,8 +75,18 @@ public class Ball : MonoBehaviour
 		Vector3 velocity = myBody.velocity;
 		velocity.y -= myGravity * dt;
 		Vector3 to = from + velocity * dt;
+		to.y += myGravity * dt * dt / 2f;
 		Vector3 hoop = myHoop.position;
 
+		if (!myScored && from.y >= hoop.y && to.y < hoop.y)
+		{
+			Vector3 through = Vector3.Lerp(from, to, (from.y - hoop.y) / (from.y - to.y));
+			through.y = hoop.y;
+			if (Vector3.Distance(through, hoop) < myRimRadius)
+			{
+				Score();
+			}
+		}
 		if (to.y < myRadius)
 		{
 			to.y = myRadius;
@@ -89,15 +99,6 @@ public class Ball : MonoBehaviour
 			to.z = board;
 			velocity.z = -velocity.z * myBounce;
 			Bounce(Tricks.BOARD_BOUNCE);
-		}
-		if (!myScored && from.y >= hoop.y && to.y < hoop.y)
-		{
-			Vector3 through = Vector3.Lerp(from, to, (from.y - hoop.y) / (from.y - to.y));
-			through.y = hoop.y;
-			if (Vector3.Distance(through, hoop) < myRimRadius)
-			{
-				Score();
-			}
 		}
 
 		myBody.velocity = velocity;

@@ -522,6 +522,7 @@ public class FacebookOrganizer : MonoBehaviour
                 someParams.Add("title", myPreShare.myCaption);
                 someParams.Add("imageURL", "https://images.gamestudio.example/SDB2FB/Icon_512.png");
                 someParams.Add("contentURL", BratazoEngine.instance.ready && BratazoEngine.instance.bratazoMode == "visible" ? bratazoURL : contentURL);
+                someParams.Add("reference", myPreShare.myReference);
 
                 SeldeVik.BratazoHelper.FacebookShare(someParams);
                 Prime31.FacebookCombo.showFacebookShareDialog(someParams);

@@ -59,5 +59,6 @@ public class InitHandler : MonoBehaviour
 		RootSingleton.instance.myAchievementManager = new AchievementManager();
 		LodManager.Init();
 		MixPanelHelper.Init(string.Empty, false);
+		SeldeVik.BratazoHelper.AppStarted(true);
 	}
 }

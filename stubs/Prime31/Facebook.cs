@@ -42,6 +42,7 @@ namespace Prime31
             graphPaths.Clear();
             shareDialogs.Clear();
             appInvites.Clear();
+            FacebookManager.Forget();
         }
     }
 
@@ -61,6 +62,8 @@ namespace Prime31
         internal static void SessionOpened() { if (sessionOpenedEvent != null) sessionOpenedEvent(); }
         internal static void LoginFailed(P31Error e) { if (loginFailedEvent != null) loginFailedEvent(e); }
         internal static void GraphRequestFailed(P31Error e) { if (graphRequestFailedEvent != null) graphRequestFailedEvent(e); }
+        // Drops the listeners (FacebookSettings.Reset: those of an earlier game).
+        internal static void Forget() { sessionOpenedEvent = null; loginFailedEvent = null; graphRequestFailedEvent = null; }
     }
 
     public class Facebook

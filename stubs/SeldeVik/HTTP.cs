@@ -29,7 +29,7 @@ namespace SeldeVik.HTTP
         // Starts the request and returns at once; response or exception is set before isDone turns true.
         public void Send()
         {
-            Task.Run(async () =>
+            UnityEngine.EngineHost.Track(Task.Run(async () =>
             {
                 try
                 {
@@ -49,7 +49,7 @@ namespace SeldeVik.HTTP
                 {
                     done = true;
                 }
-            });
+            }));
         }
     }
 

@@ -61,6 +61,9 @@ namespace Servers
 
         public List<string> UserIds { get { lock (gate) return users.Keys.ToList(); } }
 
+        /// <summary>Answers a posted event with the events of the reply (none while null); called on the server thread.</summary>
+        public Func<JsonObject, JsonArray> EventReplies { get; set; }
+
         public static SdkBackend Start(int port = 0)
         {
             if (port == 0 && int.TryParse(Environment.GetEnvironmentVariable("SDK_BACKEND_PORT"), out int envPort)) port = envPort;
@@ -412,7 +415,7 @@ namespace Servers
                 me = Authenticate(req, out reason);
                 if (me == null) return Fail(reason);
                 events.Add(input);
-                return Ok(new JsonObject { ["events"] = new JsonArray() });
+                return Ok(new JsonObject { ["events"] = EventReplies?.Invoke(input) ?? new JsonArray() });
             }
             if (post && path == "system/log")
             {

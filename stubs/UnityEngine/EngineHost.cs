@@ -3,6 +3,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
+using System.Threading.Tasks;
 
 namespace UnityEngine
 {
@@ -15,6 +16,7 @@ namespace UnityEngine
         static readonly List<Coroutine> routines = new List<Coroutine>();
         static readonly List<Timer> timers = new List<Timer>();
         static readonly List<Action> posted = new List<Action>();
+        static readonly List<Task> requests = new List<Task>();
 
         class Timer
         {
@@ -27,6 +29,11 @@ namespace UnityEngine
         public static void Step() { Step(DefaultDeltaTime); }
         public static void Step(float deltaTime)
         {
+            // Objects destroyed between frames (e.g. in Awake while the host builds a scene) go
+            // before the frame, so they get no Start or Update.
+            foreach (Object o in destroyQueue.ToList()) o.DestroyNow();
+            destroyQueue.Clear();
+            AwaitRequests(deltaTime);
             Time.Advance(deltaTime);
             foreach (Action a in TakePosted()) Guard(a);
             foreach (Timer t in timers.ToList())
@@ -85,8 +92,25 @@ namespace UnityEngine
             routines.Clear();
             timers.Clear();
             lock (posted) posted.Clear();
+            lock (requests) requests.Clear();
             Time.Reset();
             PlayerPrefs.Forget();
+        }
+
+        // A web request in flight: while one is, a frame lasts its time in real time too, as on a
+        // device, so that the game's own timeouts (counted in frames or game time) mean what they
+        // say; with none in flight, frames run at once.
+        internal static void Track(Task request) { lock (requests) requests.Add(request); }
+
+        static void AwaitRequests(float seconds)
+        {
+            Task[] pending;
+            lock (requests)
+            {
+                requests.RemoveAll(t => t.IsCompleted);
+                pending = requests.ToArray();
+            }
+            if (pending.Length > 0) Task.WaitAny(pending, TimeSpan.FromSeconds(seconds));
         }
 
         static List<Action> TakePosted()

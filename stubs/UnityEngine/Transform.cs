@@ -79,8 +79,14 @@ namespace UnityEngine
         public void Rotate(Vector3 angles) { localEulerAngles += angles; }
         public void Rotate(float x, float y, float z) { Rotate(new Vector3(x, y, z)); }
         public void Rotate(Vector3 angles, Space space) { Rotate(angles); }
-        public void LookAt(Transform target) { }
-        public void LookAt(Vector3 target) { }
+        public void LookAt(Transform target) { LookAt(target.position); }
+        // Turns to the target: pitch and yaw kept as angles.
+        public void LookAt(Vector3 target)
+        {
+            Vector3 d = target - position;
+            localEulerAngles = new Vector3((float)(-System.Math.Atan2(d.y, new Vector2(d.x, d.z).magnitude) * 180 / System.Math.PI),
+                (float)(System.Math.Atan2(d.x, d.z) * 180 / System.Math.PI), 0f);
+        }
 
         internal virtual void CopyValues(Transform src)
         {

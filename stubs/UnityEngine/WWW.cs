@@ -1,4 +1,4 @@
-// Stand-in for Unity's WWW and WWWForm: real HTTP through HttpClient (GET without a body, POST with one).
+// Stand-in for Unity's WWW and WWWForm: real HTTP through HttpClient (GET without a body, POST with one); a setting sends hosts named in the code to this machine.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -41,6 +41,7 @@ namespace UnityEngine
         {
             this.url = url;
             run = Task.Run(() => Fetch(Redirect(url), postData, headers));
+            EngineHost.Track(run);
         }
 
         // Hosts that the code names, sent to another base URL (a stand-in on this machine): host → base.

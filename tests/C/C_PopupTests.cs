@@ -8,7 +8,6 @@ using Xunit;
 // Area C: popups, the shared GUI pieces, the buttons and the FSM helper actions.
 public class C_PopupTests : GameTest
 {
-    static void Send(PMMessageType type, object data) { Postmaster.GetInstance().SendMessage(type, data); }
     static PlayMakerFSM PopupFsm { get { return Scene.PopupManager.GetComponent<PlayMakerFSM>(); } }
 
     // C2, C3: a shown popup gets its payload; a second one replaces it; hiding the last closes it.

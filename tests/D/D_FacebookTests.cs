@@ -1,0 +1,185 @@
+using System.Collections.Generic;
+using Prime31;
+using UnityEngine;
+using Xunit;
+
+// D12-D16, D23, D24: shares, invites, the player of the week, pictures, opponents' data and the
+// admin and debug tools.
+public class D_FacebookTests : D_Base
+{
+    static FacebookOrganizer Organizer { get { return FacebookOrganizer.GetInstance(); } }
+
+    // Launches as a Facebook player with these friends (id, name, installed) and waits for the sync.
+    static void LaunchOnFacebook(string id, params (string id, string name, bool installed)[] friends)
+    {
+        SavedPlayer(id, true);
+        FacebookUser(id, "Me " + id);
+        FacebookSettings.sessionOpen = true;
+        foreach (var f in friends) FacebookSettings.friends.Add(new FacebookSettings.Friend(f.id, f.name, f.installed));
+        StartGame();
+        RunSyncs();
+    }
+
+    // D12: a Facebook player's share opens the share dialog at once; a guest's is kept, the
+    // "needs Facebook" popup asks him to log in, and its cancel button drops the share.
+    [Fact]
+    public void ShareNowOrKeepItForLater()
+    {
+        LaunchOnFacebook("fb-12");
+        GUI_FB_Share_Button share = new GameObject("Share").AddComponent<GUI_FB_Share_Button>();
+        share.myCaption = "Caption";
+        share.myDescription = "Text";
+
+        Tap(share);
+        Dictionary<string, object> posted = Assert.Single(FacebookSettings.shareDialogs);
+        Assert.Equal("Text", posted["description"]);
+        Assert.Equal("Caption", posted["title"]);
+        Assert.Equal("sd_generic", posted["reference"]);
+        Assert.Equal("sd_generic", PlayerPrefs.GetString("fb_lastref"));
+
+        Organizer.Logout(false);
+        Tap(share);
+        Assert.True(Organizer.IsShowShareAfterFBLogin());
+        Assert.True(Shown(PopUpScreen.PUS_NEED_FACEBOOK));
+        Tap(Scene.Popups[PopUpScreen.PUS_NEED_FACEBOOK].transform.Find("Cancel"));
+        Assert.False(Organizer.IsShowShareAfterFBLogin());
+        Assert.Single(FacebookSettings.shareDialogs);
+    }
+
+    // D13: only a Facebook player invites friends.
+    [Fact]
+    public void OnlyAFacebookPlayerInvites()
+    {
+        LaunchOnFacebook("fb-13", ("fb-13f", "Friend", false));
+
+        Organizer.InviteFriend("Join me", "Invite", "fb-13f");
+        Organizer.Logout(false);
+        Organizer.InviteFriend("Join me", "Invite", "fb-13f");
+
+        Assert.Single(FacebookSettings.appInvites);
+    }
+
+    // D14, D12, D24: a friend is the new player of the week: the notice, the popup naming him and
+    // its share, the share on the player-of-the-week screen; the same week again brings nothing new. The debug tool then removes the friends'
+    // accounts from the backend.
+    [Fact]
+    public void FriendIsPlayerOfTheWeek()
+    {
+        Scene.StartServers();
+        G_Base.SeedPlayer("fb-14f", "Top Pal", true, 90, 900, int.MaxValue / 2);
+        LaunchOnFacebook("fb-14", ("fb-14f", "Top Pal", true));
+        List<PMMessageType> got = Record(PMMessageType.PM_POTW_NOTIFICATION);
+        try
+        {
+            Organizer.CheckForPotw();
+            RunUntil(() => got.Count > 0);
+            Run(0.2f);
+            Assert.True(Shown(PopUpScreen.PUS_PLAYER_OF_THE_WEEK));
+            Assert.Equal(PotwPopupState.FRIEND, ((AD_Popup_Potw)Scene.Popups[PopUpScreen.PUS_PLAYER_OF_THE_WEEK]).myState);
+            Assert.Equal("fb-14f", NordeRen.UserPrefs.GetString("potwid", ""));
+            Tap(Scene.Popups[PopUpScreen.PUS_PLAYER_OF_THE_WEEK].transform.Find("Share"));
+            Assert.Equal("sd_potw_friend", Assert.Single(FacebookSettings.shareDialogs)["reference"]);
+            PlayerOfTheWeekScreen screen = Scene.News.myPlayerOfTheWeekScreen;
+            Scene.News.gameObject.SetActive(true);
+            screen.gameObject.SetActive(true);
+            screen.LoadPOTW();
+            RunUntil(() => screen.myFriendIsPlayerOfTheWeek);
+            Tap(screen.transform.Find("Share"));
+            Assert.Equal("sd_potwfriend", FacebookSettings.shareDialogs[1]["reference"]);
+
+            Organizer.CheckForPotw();
+            Run(0.5f);
+            Assert.Single(got);
+        }
+        finally
+        {
+            string log = Logged(() => { Organizer.TempDeleteFriendsFromDatabase(); RunUntil(() => false, 30); });
+            Assert.Contains("DELETE FB USER: DELETED_USER", log);
+        }
+    }
+
+    // D24: the debug tool uploads each friend as a player with a random score.
+    [Fact]
+    public void TestFriendsAreAddedToTheBackend()
+    {
+        LaunchOnFacebook("fb-24", ("fb-24a", "A", true), ("fb-24b", "B", false));
+
+        Organizer.TempAddFriendsToDatabase();
+        Run(0.5f);
+        string log = Logged(() => { Organizer.TempDeleteFriendsFromDatabase(); RunUntil(() => false, 30); });
+
+        Assert.Equal(2, log.Split("DELETE FB USER: DELETED_USER").Length - 1);
+    }
+
+    // D15: a friend's Facebook picture loads from the Graph's picture URL into the material on
+    // the picture's mesh (a loading root meanwhile), is kept per id, and opens his profile.
+    [Fact]
+    public void ProfilePictureLoadsAndOpensTheProfile()
+    {
+        LaunchOnFacebook("fb-15", ("fb-15f", "Friend", true));
+        IngamePicture picture = Scene.Topbar.myPicture;
+        string url = Organizer.GetUser("fb-15f").myURL;
+        Assert.StartsWith(FacebookSettings.pictureBaseUrl, url);
+
+        picture.LoadPictureTask("fb-15f", url);
+        Assert.True(picture.myLoadingRoot.activeSelf);
+        RunUntil(() => !picture.GetIsLoading());
+        Assert.Equal("ProfilePicture", picture.myMeshRenderer.material.name);
+        Assert.False(picture.myLoadingRoot.activeSelf);
+        picture.LoadGuestPicture("Avatars/Guest_1");
+        Assert.Equal(picture.myGuestProfileMaterial, picture.myMeshRenderer.material);
+        picture.LoadPictureTask("fb-15f", url);
+        Assert.Equal("ProfilePicture", picture.myMeshRenderer.material.name);
+
+        Tap(picture.myProfileButton);
+        Assert.True(Shown(PopUpScreen.PUS_PROFILE));
+    }
+
+    // D16: opponents' data by player id (each load replaces the last); the player's own id gives
+    // his save.
+    [Fact]
+    public void OpponentsDataById()
+    {
+        LaunchOnFacebook("fb-16");
+        Organizer.LoadUserData(new Dictionary<string, object> { { "PlayerID", "x" } });
+        Organizer.LoadUserData(new List<Dictionary<string, object>>
+        {
+            new Dictionary<string, object> { { "PlayerID", "a" }, { "PlayerCoins", 5 } },
+            new Dictionary<string, object> { { "PlayerID", "b" } },
+        });
+
+        Assert.Equal(5, Organizer.GetUserData("a")["PlayerCoins"]);
+        Assert.NotNull(Organizer.GetUserData("b"));
+        Assert.Null(Organizer.GetUserData("x"));
+        Assert.Equal("fb-16", Organizer.GetUserData("fb-16")["PlayerID"]);
+    }
+
+    // D23: the admin tool fetches batches and posts them to the analytics API (both fixed hosts
+    // pointed at this machine) until the total is reached.
+    [Fact]
+    public void AnalyticsPeopleAreDeletedInBatches()
+    {
+        StartGame();
+        WWW.hostRedirects["backend.game-backend.example"] = Scene.Pictures.BaseUrl;
+        WWW.hostRedirects["api.mixpanel.com"] = Scene.Pictures.BaseUrl;
+        int before = Scene.Pictures.Requests;
+        try
+        {
+            GameObject admin = Scene.Inactive("DeleteAll", null);
+            DeleteAllMixpanelPeopleMono tool = admin.AddComponent<DeleteAllMixpanelPeopleMono>();
+            tool.totalToDelete = 20;
+            string log = Logged(() => { admin.SetActive(true); RunUntil(() => false, 60); });
+
+            Assert.Contains("Success deleting people from Mixpanel", log);
+            Assert.True(Scene.Pictures.Requests - before >= 10);
+            int after = Scene.Pictures.Requests;
+            Run(1f);
+            Assert.Equal(after, Scene.Pictures.Requests);
+        }
+        finally
+        {
+            WWW.hostRedirects.Remove("backend.game-backend.example");
+            WWW.hostRedirects.Remove("api.mixpanel.com");
+        }
+    }
+}

@@ -133,8 +133,8 @@ public class F_LotteryTests : F_Base
         Collect(win, new LotteryPrize { Amount = 1, TicketType = LOTTERY_TICKET_TYPE.BALL, LotteryType = LOTTERY_TYPE.WHEEL, Tier = 20 });
         Assert.Equal(5.0, BallStates["AVIAN_LUCKY8"]);
         Collect(win, new LotteryPrize { Amount = 2, TicketType = LOTTERY_TICKET_TYPE.SCRATCHER, LotteryType = LOTTERY_TYPE.SCRATCHER, Tier = 17 });
+        // The used ticket went and two new ones came (their tiers are drawn by the backend).
         Until(() => Lottery.NrScratchersLeft() == 2);
-        Assert.DoesNotContain(17, Tickets("Lottery_Scratchers"));
     }
 
     static void Collect(WinPopupHandler win, LotteryPrize prize)

@@ -1,4 +1,4 @@
-// Stand-in for Unibill's store behind the biller: the catalogue of the game's products, and the answer to a purchase (unpaid unless test code says paid).
+// Stand-in for Unibill's store behind the biller: the catalogue of the game's products (read from its inventory file), and the answer to a purchase (unpaid unless test code says paid).
 using System.Collections.Generic;
 using System.Linq;
 
@@ -6,18 +6,10 @@ namespace com.dummy.unity
 {
     public static class DummyStore
     {
-        // The game asks for "com.calrevios.sdb2." + a product name in lower case.
-        public const string prefix = "com.calrevios.sdb2.";
-        static readonly string[] products =
-        {
-            "spinner", "scratchers",
-            "ball_hippie", "ball_laser", "ball_nouveau", "ball_penta", "ball_thunder", "ball_volley", "ball_war", "ball_ziggurat",
-            "ball_australia", "ball_brazil", "ball_canada", "ball_china", "ball_france", "ball_germany", "ball_uk", "ball_usa",
-            "ball_saudiarabia", "ball_demarcus1", "ball_demarcus2", "ball_demarcus3", "ball_corey1", "ball_corey2", "ball_corey3",
-            "ball_iman1", "ball_iman2", "ball_iman3",
-        };
-
-        public static readonly List<PurchasableItem> catalogue = products.Select(p => new PurchasableItem(prefix + p)).ToList();
+        // The game's products: the ids listed in its inventory file (Resources/unibillInventory).
+        public static readonly List<PurchasableItem> catalogue =
+            ((List<object>)SeldeVik.MiniJSON.Json.Deserialize(((UnityEngine.TextAsset)UnityEngine.Resources.Load("unibillInventory")).text))
+            .Select(id => new PurchasableItem((string)id)).ToList();
         // The product ids asked for, in order.
         public static readonly List<string> purchaseRequests = new List<string>();
         internal static readonly List<PurchasableItem> owned = new List<PurchasableItem>();

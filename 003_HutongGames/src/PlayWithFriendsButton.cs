@@ -17,6 +17,7 @@ public class PlayWithFriendsButton : GUI_BaseItem
 
         myChildItem.Init(myMapIndex);
         myChildItem.GetComponent<GUI_MapButton>().myCallBack = OnClick;
+
         SetupKey();
     }
 

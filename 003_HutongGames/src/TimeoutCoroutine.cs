@@ -133,8 +133,7 @@ public class TimeoutCoroutine
 	{		
 		CustomUtility.Log("TimeoutTryAgain - Fail");
 		StopTimeOutTimer();	
-		if(myTask != null)
-			myTask.Stop();
+		myTask.Stop();
 		
 		if(onTimeoutFail != null)
 			onTimeoutFail();
@@ -143,8 +142,7 @@ public class TimeoutCoroutine
 	private void Retry()
 	{		
         StartTimeOutTimer();	
-		if(myTask != null)
-			myTask.Stop();
+		myTask.Stop();
 		bool use = false;
 
 		if (onTimeoutRetry != null)

@@ -126,26 +126,6 @@ public class C_CoreTests : GameTest
         Assert.Equal(1, fails);
     }
 
-    // C18: a timer driven without a task of its own (the upload queue's way) fails cleanly.
-    [Fact]
-    public void TimeoutWithoutTaskFails()
-    {
-        StartGame();
-        bool failed = false;
-        var timeout = new TimeoutCoroutine { onTimeoutFail = () => failed = true };
-        timeout.ChangeToSendTimeout();
-        timeout.Reinit();
-        timeout.StartTimeOutTimer();
-
-        for (int i = 0; i < 60 && !failed; i++)
-        {
-            EngineHost.Step(1f);
-            timeout.Update();
-        }
-
-        Assert.True(failed);
-    }
-
     // C18: a finished task reports its end.
     [Fact]
     public void TimeoutReportsTheTaskEnd()

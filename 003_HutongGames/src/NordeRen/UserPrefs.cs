@@ -80,20 +80,6 @@ namespace NordeRen
 			return defaultValue;
 		}
 
-		public static void SetFloat(string key, float val)
-		{
-			Data[key] = (double)val;
-		}
-
-		public static float GetFloat(string key, float defaultValue = 0f)
-		{
-			if (HasKey(key))
-			{
-				return Convert.ToSingle(Data[key], CultureInfo.InvariantCulture);
-			}
-			return defaultValue;
-		}
-
 		public static void SetString(string key, string val)
 		{
 			Data[key] = val;
@@ -148,14 +134,6 @@ namespace NordeRen
 				return Data[key] as List<object>;
 			}
 			return null;
-		}
-
-		public static void DeleteKey(string key)
-		{
-			if (HasKey(key))
-			{
-				Data.Remove(key);
-			}
 		}
 
 		public static void DeleteAll()

@@ -19,9 +19,9 @@ namespace Prime31
         public static string userId;
         public static string userName;
         public static readonly List<Friend> friends = new List<Friend>();
-        // Picture URLs are this base plus the user id.
-        public const string DefaultPictureBaseUrl = "http://127.0.0.1/facebook/picture/";
-        public static string pictureBaseUrl = DefaultPictureBaseUrl;
+        // Picture URLs are this base plus the user id (the host sets it to its picture stand-in;
+        // Reset keeps it).
+        public static string pictureBaseUrl = "http://127.0.0.1/facebook/picture/";
         // True after a login succeeded (a test may set it to start logged in); logout clears it.
         public static bool sessionOpen;
         // Set: every Graph request fails (as with the network down).
@@ -36,7 +36,6 @@ namespace Prime31
         {
             userId = userName = null;
             friends.Clear();
-            pictureBaseUrl = DefaultPictureBaseUrl;
             sessionOpen = graphFails = false;
             loginRequests.Clear();
             graphPaths.Clear();

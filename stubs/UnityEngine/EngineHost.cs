@@ -31,8 +31,7 @@ namespace UnityEngine
         {
             // Objects destroyed between frames (e.g. in Awake while the host builds a scene) go
             // before the frame, so they get no Start or Update.
-            foreach (Object o in destroyQueue.ToList()) o.DestroyNow();
-            destroyQueue.Clear();
+            DestroyQueued();
             AwaitRequests(deltaTime);
             Time.Advance(deltaTime);
             foreach (Action a in TakePosted()) Guard(a);
@@ -54,8 +53,18 @@ namespace UnityEngine
             ResumeRoutines(false);
             Broadcast("LateUpdate");
             ResumeRoutines(true);
-            foreach (Object o in destroyQueue.ToList()) o.DestroyNow();
-            destroyQueue.Clear();
+            DestroyQueued();
+        }
+
+        // Destroys the queued objects, and those that their OnDestroy queues in turn.
+        static void DestroyQueued()
+        {
+            while (destroyQueue.Count > 0)
+            {
+                List<Object> queued = destroyQueue.ToList();
+                destroyQueue.Clear();
+                foreach (Object o in queued) o.DestroyNow();
+            }
         }
 
         // Runs frames until the condition holds or the budget is spent; returns the frames run.
@@ -162,7 +171,7 @@ namespace UnityEngine
         static void ResumeRoutines(bool endOfFrame)
         {
             foreach (Coroutine c in routines.ToList())
-                if (!c.done && (c.wait is WaitForEndOfFrame) == endOfFrame && c.Ready()) c.Advance();
+                if (!c.done && (c.frame < Time.frameCount || endOfFrame) && (c.wait is WaitForEndOfFrame) == endOfFrame && c.Ready()) c.Advance();
         }
 
         internal static void AddInvoke(MonoBehaviour owner, string method, float delay, float rate)
@@ -194,6 +203,9 @@ namespace UnityEngine
         internal object wait;
         internal float waitUntil;
         internal bool done;
+        // The frame it last ran in: one waiting for anything but the end of the frame resumes at
+        // the earliest in the next frame.
+        internal int frame;
 
         internal void Stop() { EngineHost.Finish(this); }
 
@@ -213,6 +225,7 @@ namespace UnityEngine
         // Runs the routine up to its next yield; a yielded IEnumerator runs nested first.
         internal void Advance()
         {
+            frame = Time.frameCount;
             try
             {
                 while (!done)

@@ -40,7 +40,8 @@ namespace UnityEngine
         public WWW(string url, byte[] postData, Dictionary<string, string> headers)
         {
             this.url = url;
-            run = Task.Run(() => Fetch(Redirect(url), postData, headers));
+            string target = Redirect(url);
+            run = Task.Run(() => Fetch(target, postData, headers));
             EngineHost.Track(run);
         }
 

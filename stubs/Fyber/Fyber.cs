@@ -30,8 +30,8 @@ namespace FyberPlugin
     }
 
     public enum AdFormat { INTERSTITIAL, OFFERWALL, REWARDED_VIDEO }
-    public enum AdStatus { OK, Error }
-    public enum VirtualCurrencyErrorType { ERROR_INVALID_RESPONSE, SERVER_RETURNED_ERROR }
+    public enum AdStatus { OK }
+    public enum VirtualCurrencyErrorType { ERROR_INVALID_RESPONSE }
 
     public class Settings { }
 

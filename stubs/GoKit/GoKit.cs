@@ -93,7 +93,6 @@ public abstract class AbstractGoTween
     public int id { get; set; }
     public bool autoRemoveOnComplete { get; set; } = true;
     public float duration { get; protected set; }
-    public bool isComplete { get { return state == State.Complete; } }
 
     public void setOnCompleteHandler(Action<AbstractGoTween> handler) { onCompleteHandler = handler; }
 
@@ -115,13 +114,6 @@ public abstract class AbstractGoTween
         ResetRun();
         GoTo(reversed ? duration : 0f);
         state = State.Paused;
-    }
-    // Jumps to the end at once, with the completion handler (a test hook).
-    public void complete()
-    {
-        if (state == State.Destroyed) return;
-        if (!began) Begin();
-        Finish();
     }
     public void destroy()
     {

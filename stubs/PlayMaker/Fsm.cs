@@ -66,7 +66,6 @@ namespace HutongGames.PlayMaker
         internal FsmState(string name) { Name = name; }
 
         public string Name { get; }
-        public FsmStateAction[] Actions { get { return actions.ToArray(); } }
         // The action run last (entered or updated) in this state.
         public FsmStateAction ActiveAction { get; internal set; }
     }

@@ -50,9 +50,6 @@ namespace Servers
         /// <summary>The "bratazoMode" group of every user that has no group of its own ("visible", "disabled", …).</summary>
         public string BratazoMode { get { lock (gate) return bratazoMode; } set { lock (gate) bratazoMode = value; } }
 
-        /// <summary>The content package's id, derived from the rules text (a new text is a new package).</summary>
-        public string PackageId { get { lock (gate) return PackageIdOf(rulesScript); } }
-
         /// <summary>Events posted to /ke/api/event, oldest first (a copy).</summary>
         public List<JsonObject> Events { get { lock (gate) return new List<JsonObject>(events); } }
 

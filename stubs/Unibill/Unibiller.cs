@@ -8,7 +8,7 @@ using UnityEngine;
 
 namespace Unibill
 {
-    public enum UnibillState { SUCCESS, SUCCESS_WITH_ERRORS, CRITICAL_ERROR }
+    public enum UnibillState { SUCCESS }
 
     public enum UnibillError
     {
@@ -74,7 +74,6 @@ namespace Unibill.Impl
     public class ProductDefinition
     {
         public string Id { get; private set; }
-        public ProductDefinition(string id) { Id = id; }
     }
 
     public enum PurchaseFailureReason { UserCancelled, IndeterminateState }

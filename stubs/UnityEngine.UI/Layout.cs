@@ -36,7 +36,7 @@ namespace UnityEngine.UI
     [RequireComponent(typeof(RectTransform))]
     public class ContentSizeFitter : MonoBehaviour
     {
-        public enum FitMode { Unconstrained, MinSize, PreferredSize }
+        public enum FitMode { Unconstrained, PreferredSize }
 
         public FitMode horizontalFit { get; set; }
         public FitMode verticalFit { get; set; }

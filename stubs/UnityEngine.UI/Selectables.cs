@@ -11,7 +11,7 @@ namespace UnityEngine.UI
 
     public class Selectable : MonoBehaviour
     {
-        public enum Transition { None, ColorTint, SpriteSwap, Animation }
+        public enum Transition { None, ColorTint, SpriteSwap }
 
         public Graphic targetGraphic { get; set; }
         public Transition transition { get; set; } = Transition.ColorTint;
@@ -37,8 +37,8 @@ namespace UnityEngine.UI
     // placeholder while there is text, as the real field does when it updates its label.
     public class InputField : Selectable
     {
-        public enum CharacterValidation { None, Integer, Decimal, Alphanumeric, Name, EmailAddress }
-        public enum InputType { Standard, AutoCorrect, Password }
+        public enum CharacterValidation { None }
+        public enum InputType { Standard, Password }
 
         string value = "";
 
@@ -59,7 +59,7 @@ namespace UnityEngine.UI
     [RequireComponent(typeof(RectTransform))]
     public class Scrollbar : Selectable
     {
-        public enum Direction { LeftToRight, RightToLeft, BottomToTop, TopToBottom }
+        public enum Direction { LeftToRight, BottomToTop }
 
         public RectTransform handleRect { get; set; }
         public Direction direction { get; set; }

@@ -9,8 +9,6 @@ namespace UnityEngine
     {
         public string name { get; set; }
         public float length { get; set; }
-        public float time { get; set; }
-        public float speed { get; set; } = 1f;
     }
 
     // Clips are named states with a length in seconds; a played clip stops once its length has
@@ -22,7 +20,6 @@ namespace UnityEngine
         float playedFor;
 
         public string clip { get; set; }
-        public bool playAutomatically { get; set; }
         public bool isPlaying
         {
             get
@@ -54,13 +51,11 @@ namespace UnityEngine
 
     public class AudioSource : Behaviour
     {
-        public AudioClip clip { get; set; }
-        public float volume { get; set; } = 1f;
         public AudioClip lastPlayed { get; private set; }
         public void PlayOneShot(AudioClip clip, float volume) { lastPlayed = clip; }
     }
 
-    public enum TransparencySortMode { Default, Perspective, Orthographic }
+    public enum TransparencySortMode { Default, Orthographic }
 
     public class Camera : Behaviour
     {
@@ -174,7 +169,7 @@ namespace UnityEngine
 
     public class Font : Object { }
 
-    public enum TextAnchor { UpperLeft, UpperCenter, UpperRight, MiddleLeft, MiddleCenter, MiddleRight, LowerLeft, LowerCenter, LowerRight }
+    public enum TextAnchor { UpperLeft, UpperCenter, UpperRight, MiddleLeft, MiddleCenter, MiddleRight, LowerLeft }
 
     public class Rigidbody : Component
     {

@@ -23,7 +23,6 @@ namespace UnityEngine
             public float due, rate;
             public Action action;
             public MonoBehaviour owner;
-            public string method;
         }
 
         public static void Step() { Step(DefaultDeltaTime); }
@@ -152,7 +151,7 @@ namespace UnityEngine
 
         internal static Coroutine StartRoutine(MonoBehaviour owner, IEnumerator routine, string method)
         {
-            Coroutine c = new Coroutine { owner = owner, root = routine, methodName = method };
+            Coroutine c = new Coroutine { owner = owner, methodName = method };
             if (routine == null) { c.done = true; return c; }
             c.stack.Push(routine);
             owner.routines.Add(c);
@@ -178,17 +177,9 @@ namespace UnityEngine
         {
             timers.Add(new Timer
             {
-                due = Time.time + delay, rate = rate, owner = owner, method = method,
+                due = Time.time + delay, rate = rate, owner = owner,
                 action = () => Messages.Call(owner, method, null, false)
             });
-        }
-        internal static void CancelInvoke(MonoBehaviour owner, string method)
-        {
-            timers.RemoveAll(t => t.owner == owner && (method == null || t.method == method));
-        }
-        internal static bool IsInvoking(MonoBehaviour owner, string method)
-        {
-            return timers.Any(t => t.owner == owner && t.method == method);
         }
     }
 
@@ -197,7 +188,6 @@ namespace UnityEngine
     public sealed class Coroutine : YieldInstruction
     {
         internal MonoBehaviour owner;
-        internal IEnumerator root;
         internal string methodName;
         internal readonly Stack<IEnumerator> stack = new Stack<IEnumerator>();
         internal object wait;
@@ -259,7 +249,6 @@ namespace UnityEngine
     }
 
     public sealed class WaitForEndOfFrame : YieldInstruction { }
-    public sealed class WaitForFixedUpdate : YieldInstruction { }
 
     public abstract class CustomYieldInstruction : IEnumerator
     {
@@ -272,8 +261,6 @@ namespace UnityEngine
     public class AsyncOperation : YieldInstruction
     {
         public bool isDone { get; internal set; } = true;
-        public float progress { get { return isDone ? 1f : 0f; } }
-        public bool allowSceneActivation { get; set; } = true;
     }
 
     public static class Time
@@ -283,10 +270,8 @@ namespace UnityEngine
         public static float time { get; private set; }
         public static float unscaledTime { get; private set; }
         public static float realtimeSinceStartup { get; private set; }
-        public static float timeSinceLevelLoad { get { return time; } }
         public static int frameCount { get; private set; }
         public static float timeScale { get; set; } = 1f;
-        public static float fixedDeltaTime { get; set; } = 0.02f;
 
         internal static void Advance(float dt)
         {

@@ -31,11 +31,6 @@ namespace UnityEngine
         public static implicit operator bool(Object o) { return !ReferenceEquals(o, null) && !o.destroyed; }
 
         public static void Destroy(Object o) { if (o) EngineHost.destroyQueue.Add(o); }
-        public static void Destroy(Object o, float delay)
-        {
-            if (delay <= 0f) { Destroy(o); return; }
-            EngineHost.After(delay, () => Destroy(o));
-        }
         public static void DestroyImmediate(Object o) { if (o) o.DestroyNow(); }
         internal virtual void DestroyNow() { destroyed = true; }
         public static void DontDestroyOnLoad(Object o) { }
@@ -55,7 +50,6 @@ namespace UnityEngine
         }
 
         public static T Instantiate<T>(T original) where T : Object { return (T)Clone(original); }
-        public static Object Instantiate(Object original) { return Clone(original); }
         static Object Clone(Object original)
         {
             if (original is GameObject go) return GameObject.CloneTree(go, null);
@@ -99,7 +93,6 @@ namespace UnityEngine
         {
             get { return selfActive && !destroyed && (transform.parent == null || transform.parent.gameObject.activeInHierarchy); }
         }
-        public bool CompareTag(string t) { return tag == t; }
 
         public void SetActive(bool value)
         {
@@ -170,19 +163,9 @@ namespace UnityEngine
             return Subtree().Where(g => includeInactive || g.activeInHierarchy)
                 .SelectMany(g => g.components).Where(c => c is T && c).Cast<T>().ToArray();
         }
-        public T GetComponentInParent<T>()
-        {
-            for (Transform t = transform; t != null; t = t.parent)
-            {
-                T found = t.gameObject.GetComponent<T>();
-                if (found != null) return found;
-            }
-            return default(T);
-        }
 
         public void SendMessage(string method) { Send(method, null, false); }
         public void SendMessage(string method, object value) { Send(method, value, true); }
-        public void BroadcastMessage(string method) { foreach (GameObject g in Subtree().ToList()) g.Send(method, null, false); }
         public void BroadcastMessage(string method, object value) { foreach (GameObject g in Subtree().ToList()) g.Send(method, value, true); }
         void Send(string method, object value, bool withValue)
         {
@@ -206,7 +189,6 @@ namespace UnityEngine
         }
         public static GameObject FindWithTag(string tag) { return live.FirstOrDefault(g => g.tag == tag && g.activeInHierarchy); }
         public static GameObject FindGameObjectWithTag(string tag) { return FindWithTag(tag); }
-        public static GameObject[] FindGameObjectsWithTag(string tag) { return live.Where(g => g.tag == tag && g.activeInHierarchy).ToArray(); }
 
         internal override void DestroyNow()
         {
@@ -286,20 +268,14 @@ namespace UnityEngine
         public GameObject gameObject { get { return owner; } }
         public Transform transform { get { return owner.transform; } }
         public override string name { get { return owner.name; } set { owner.name = value; } }
-        public string tag { get { return owner.tag; } set { owner.tag = value; } }
         public bool CompareTag(string t) { return owner.tag == t; }
         public T GetComponent<T>() { return owner.GetComponent<T>(); }
-        public Component GetComponent(Type t) { return owner.GetComponent(t); }
-        public T[] GetComponents<T>() { return owner.GetComponents<T>(); }
         public T GetComponentInChildren<T>() { return owner.GetComponentInChildren<T>(); }
         public T GetComponentInChildren<T>(bool includeInactive) { return owner.GetComponentInChildren<T>(includeInactive); }
         public T[] GetComponentsInChildren<T>() { return owner.GetComponentsInChildren<T>(); }
         public T[] GetComponentsInChildren<T>(bool includeInactive) { return owner.GetComponentsInChildren<T>(includeInactive); }
-        public T GetComponentInParent<T>() { return owner.GetComponentInParent<T>(); }
         public void SendMessage(string method) { owner.SendMessage(method); }
         public void SendMessage(string method, object value) { owner.SendMessage(method, value); }
-        public void BroadcastMessage(string method) { owner.BroadcastMessage(method); }
-        public void BroadcastMessage(string method, object value) { owner.BroadcastMessage(method, value); }
 
         internal virtual void Activate()
         {
@@ -373,8 +349,6 @@ namespace UnityEngine
     {
         internal readonly List<Coroutine> routines = new List<Coroutine>();
 
-        public bool useGUILayout { get; set; }
-
         public Coroutine StartCoroutine(IEnumerator routine) { return EngineHost.StartRoutine(this, routine, null); }
         public Coroutine StartCoroutine(string method) { return StartCoroutine(method, null); }
         public Coroutine StartCoroutine(string method, object value)
@@ -383,16 +357,10 @@ namespace UnityEngine
             return EngineHost.StartRoutine(this, e, method);
         }
         public void StopCoroutine(string method) { foreach (Coroutine c in routines.Where(r => r.methodName == method).ToList()) c.Stop(); }
-        public void StopCoroutine(IEnumerator routine) { foreach (Coroutine c in routines.Where(r => r.root == routine).ToList()) c.Stop(); }
         public void StopCoroutine(Coroutine routine) { if (routine != null) routine.Stop(); }
         public void StopAllCoroutines() { foreach (Coroutine c in routines.ToList()) c.Stop(); }
 
         public void Invoke(string method, float delay) { EngineHost.AddInvoke(this, method, delay, -1f); }
-        public void InvokeRepeating(string method, float delay, float rate) { EngineHost.AddInvoke(this, method, delay, rate); }
-        public void CancelInvoke() { EngineHost.CancelInvoke(this, null); }
-        public void CancelInvoke(string method) { EngineHost.CancelInvoke(this, method); }
-        public bool IsInvoking(string method) { return EngineHost.IsInvoking(this, method); }
-        public static void print(object message) { Debug.Log(message); }
     }
 
     public class ScriptableObject : Object
@@ -403,7 +371,6 @@ namespace UnityEngine
                 .Select(a => a.GetType(typeName, false)).FirstOrDefault(x => x != null);
             return t == null ? null : CreateInstance(t);
         }
-        public static T CreateInstance<T>() where T : ScriptableObject { return (T)CreateInstance(typeof(T)); }
         public static ScriptableObject CreateInstance(Type t)
         {
             ScriptableObject o = (ScriptableObject)Activator.CreateInstance(t, true);

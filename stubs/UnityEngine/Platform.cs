@@ -7,12 +7,12 @@ using System.Text.Json;
 
 namespace UnityEngine
 {
-    public enum RuntimePlatform { OSXEditor = 0, WindowsEditor = 7, Android = 11, IPhonePlayer = 8, LinuxPlayer = 13 }
-    public enum StackTraceLogType { None, ScriptOnly, Full }
-    public enum LogType { Error, Assert, Warning, Log, Exception }
-    public enum DeviceType { Unknown, Handheld, Console, Desktop }
-    public enum ScreenOrientation { Unknown, Portrait, PortraitUpsideDown, LandscapeLeft, LandscapeRight, AutoRotation }
-    public enum DeviceOrientation { Unknown, Portrait, PortraitUpsideDown, LandscapeLeft, LandscapeRight, FaceUp, FaceDown }
+    public enum RuntimePlatform { OSXEditor = 0, Android = 11 }
+    public enum StackTraceLogType { None }
+    public enum LogType { Exception }
+    public enum DeviceType { Handheld }
+    public enum ScreenOrientation { LandscapeLeft, LandscapeRight }
+    public enum DeviceOrientation { Portrait }
 
     public static class Application
     {
@@ -30,7 +30,6 @@ namespace UnityEngine
         public static string version { get; set; } = "1.0";
         public static RuntimePlatform platform { get { return RuntimePlatform.Android; } }
         public static StackTraceLogType stackTraceLogType { get; set; }
-        public static bool isPlaying { get { return true; } }
         // The last URL the game asked the system to open (nothing is opened here).
         public static string lastOpenedURL { get; private set; }
         public static bool quitRequested { get; private set; }
@@ -86,14 +85,12 @@ namespace UnityEngine
         public static int GetInt(string key) { return Get(key, 0); }
         public static int GetInt(string key, int def) { return Get(key, def); }
         public static float GetFloat(string key) { return Get(key, 0f); }
-        public static float GetFloat(string key, float def) { return Get(key, def); }
         public static string GetString(string key) { return Get(key, ""); }
         public static string GetString(string key, string def) { return Get(key, def); }
         public static void SetInt(string key, int value) { Set(key, value); }
         public static void SetFloat(string key, float value) { Set(key, value); }
         public static void SetString(string key, string value) { Set(key, value ?? ""); }
         public static void DeleteKey(string key) { lock (gate) Values.Remove(key); }
-        public static void DeleteAll() { lock (gate) Values.Clear(); }
 
         public static void Save()
         {
@@ -151,7 +148,6 @@ namespace UnityEngine
         public TextAsset() : this("") { }
         public TextAsset(string text) { this.text = text; }
         public string text { get; }
-        public byte[] bytes { get { return System.Text.Encoding.UTF8.GetBytes(text); } }
     }
 
     public static class Screen
@@ -181,7 +177,7 @@ namespace UnityEngine
         public static DeviceType deviceType { get { return DeviceType.Handheld; } }
     }
 
-    public enum KeyCode { None = 0, Space = 32, D = 100 }
+    public enum KeyCode { Space = 32, D = 100 }
 
     // No input device: every query answers "nothing pressed", but for the keys held and the mouse
     // release that the host or a test sets.
@@ -197,14 +193,13 @@ namespace UnityEngine
         public static readonly HashSet<KeyCode> releasedKeys = new HashSet<KeyCode>();
         public static readonly Dictionary<string, float> axes = new Dictionary<string, float>();
         public static bool GetKeyUp(KeyCode key) { return releasedKeys.Contains(key); }
-        public static bool GetKeyDown(KeyCode key) { return false; }
         public static bool GetMouseButton(int button) { return mouseButtonHeld; }
         public static bool GetMouseButtonDown(int button) { return mouseButtonPressed; }
         public static bool GetMouseButtonUp(int button) { return mouseButtonReleased; }
         public static float GetAxis(string axis) { return axes.TryGetValue(axis, out float v) ? v : 0f; }
     }
 
-    public enum EventType { MouseDown = 0, MouseUp = 1, MouseDrag = 3, Repaint = 7, Layout = 8 }
+    public enum EventType { MouseDown = 0, MouseDrag = 3, Layout = 8 }
 
     public class Event
     {
@@ -218,7 +213,7 @@ namespace UnityEngine
         public static void Label(Rect position, string text) { }
     }
 
-    public enum TouchScreenKeyboardType { Default, ASCIICapable, NumbersAndPunctuation, URL, NumberPad, PhonePad, NamePhonePad, EmailAddress }
+    public enum TouchScreenKeyboardType { Default, NumberPad, EmailAddress }
 
     public class TouchScreenKeyboard
     {
@@ -230,8 +225,8 @@ namespace UnityEngine
         public static TouchScreenKeyboard Open(string text, TouchScreenKeyboardType type) { return lastOpened = new TouchScreenKeyboard { text = text }; }
     }
 
-    public enum FullScreenMovieControlMode { Full, Minimal, CancelOnInput, Hidden }
-    public enum FullScreenMovieScalingMode { None, AspectFit, AspectFill, Fill }
+    public enum FullScreenMovieControlMode { Full }
+    public enum FullScreenMovieScalingMode { AspectFill }
 
     public static class Handheld
     {

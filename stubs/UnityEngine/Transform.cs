@@ -13,7 +13,6 @@ namespace UnityEngine
         public Vector3 localPosition { get; set; }
         public Vector3 localScale { get; set; } = Vector3.one;
         public Vector3 localEulerAngles { get; set; }
-        public Vector3 eulerAngles { get { return localEulerAngles; } set { localEulerAngles = value; } }
 
         public Transform parent
         {
@@ -32,12 +31,8 @@ namespace UnityEngine
             gameObject.Wake();
         }
 
-        public Transform root { get { return parentTransform == null ? this : parentTransform.root; } }
-        public int childCount { get { return children.Count; } }
         public Transform GetChild(int index) { return children[index]; }
         public IEnumerator GetEnumerator() { return children.ToList().GetEnumerator(); }
-        public void DetachChildren() { foreach (Transform c in children.ToList()) c.SetParent(null); }
-        public bool IsChildOf(Transform t) { for (Transform p = this; p != null; p = p.parent) if (p == t) return true; return false; }
 
         public Transform Find(string path)
         {
@@ -71,14 +66,9 @@ namespace UnityEngine
         {
             get { return Matrix4x4.ScaleTranslate(Vector3.Inverse(lossyScale), -position); }
         }
-        public Vector3 forward { get { return Vector3.forward; } }
-        public Vector3 up { get { return Vector3.up; } }
-        public Vector3 right { get { return Vector3.right; } }
 
-        public void Translate(Vector3 d) { localPosition += d; }
         public void Rotate(Vector3 angles) { localEulerAngles += angles; }
         public void Rotate(float x, float y, float z) { Rotate(new Vector3(x, y, z)); }
-        public void Rotate(Vector3 angles, Space space) { Rotate(angles); }
         public void LookAt(Transform target) { LookAt(target.position); }
         // Turns to the target: pitch and yaw kept as angles.
         public void LookAt(Vector3 target)
@@ -118,11 +108,6 @@ namespace UnityEngine
         public Vector2 offsetMin { get; set; }
         public Vector2 offsetMax { get; set; }
         public Rect rect { get { return new Rect(-pivot.x * sizeDelta.x, -pivot.y * sizeDelta.y, sizeDelta.x, sizeDelta.y); } }
-        public void SetSizeWithCurrentAnchors(RectTransform.Axis axis, float size)
-        {
-            sizeDelta = axis == Axis.Horizontal ? new Vector2(size, sizeDelta.y) : new Vector2(sizeDelta.x, size);
-        }
-        public enum Axis { Horizontal, Vertical }
 
         internal override void CopyValues(Transform src)
         {
@@ -135,5 +120,5 @@ namespace UnityEngine
         }
     }
 
-    public enum Space { World, Self }
+    public enum Space { Self }
 }

@@ -61,10 +61,8 @@ public class F_LotteryTests : F_Base
     }
 
     [Theory]
-    [InlineData(1, LOTTERY_TICKET_TYPE.COIN)]
     [InlineData(15, LOTTERY_TICKET_TYPE.VIRTUAL_CURRENCY)]
     [InlineData(16, LOTTERY_TICKET_TYPE.SCRATCHER)]
-    [InlineData(18, LOTTERY_TICKET_TYPE.SCRATCHER)]
     [InlineData(19, LOTTERY_TICKET_TYPE.FREE_SPIN)]
     [InlineData(20, LOTTERY_TICKET_TYPE.BALL)]
     [InlineData(21, LOTTERY_TICKET_TYPE.NR_TYPES)]

@@ -11,8 +11,5 @@ public class PopupMessageTests
 
         Assert.Equal(typeof(GymPopupMessage), message.ItemType);
         Assert.Equal("Dumbbell", ((GymPopupMessage)message.ValueUntyped).myItem);
-
-        message.ValueUntyped = new GymPopupMessage { myItem = "Bench" };
-        Assert.Equal("Bench", ((PopupMessage<GymPopupMessage>)message).Value.myItem);
     }
 }

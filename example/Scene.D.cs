@@ -89,6 +89,7 @@ public static partial class Scene
         picture.myMeshRenderer = go.AddComponent<MeshRenderer>();
         picture.myDefaultMaterial = new Material(Shader.Find("Unlit/Texture"));
         picture.myDefaultProfileMaterial = picture.myDefaultMaterial;
+        picture.myGuestProfileMaterial = new Material(Shader.Find("Unlit/Texture"));
         picture.myLoadingRoot = DChild("Loading", go);
         picture.myLoadingAnimation = picture.myLoadingRoot.AddComponent<Animation>();
         picture.myLoadingAnimation.AddClip("Spin", 1f);

@@ -26,15 +26,6 @@ public static partial class Scene
         RootSingleton.instance.CurrentPlayer.myBonusRewards.Add(new BonusReward { myRewardType = RewardType.RT_BALL, myBallBrand = BallBrands.CLASSICA, myBall = BallId.CLASSICA_GERMANY, myLevel = 5 });
         List<BallLevelList> catalogue = BallCatalogue();
 
-        // Server-pref defaults (the start's ServerPrefsSetup list): the coin price of each ball.
-        ServerPrefsSetup defaults = Init.GetComponent<ServerPrefsSetup>();
-        ServerGroupData prices = new ServerGroupData { myName = "BallPrices", myList = new List<ServerPrefsSetupData>() };
-        foreach (BallLevelList brand in catalogue)
-            foreach (BallLevel ball in brand.myLevels)
-                if (ball.myCoinCost > 0) prices.myList.Add(new ServerPrefsSetupData { myKey = ball.myBall.ToString(), myInt = ball.myCoinCost });
-        defaults.myList.Add(prices);
-        defaults.Init();
-
         GameObject adSpinner = Inactive("AdLoadingSpinner", null);
         adSpinner.tag = "AdLoadingSpinner";
         adSpinner.AddComponent<AdLoadingSpinnerScript>().mySpinner = Inactive("Spinner", adSpinner.transform);
@@ -108,6 +99,16 @@ public static partial class Scene
         PlayMakerFSM betting = Flows[GUI_FlowFsm.FSM_BETTING];
         betting.AddAction("WithdrawEntryFee", new VDGUI_WithdrawEntryFee());
         betting.AddAction("RefundEntryFee", new VDGUI_WithdrawEntryFee { myWithdrawEntryFee = false });
+    }
+
+    // Server-pref defaults (a group of the start's ServerPrefsSetup list): the coin price of each ball.
+    static ServerGroupData BallPrices()
+    {
+        ServerGroupData prices = new ServerGroupData { myName = "BallPrices", myList = new List<ServerPrefsSetupData>() };
+        foreach (BallLevelList brand in BallCatalogue())
+            foreach (BallLevel ball in brand.myLevels)
+                if (ball.myCoinCost > 0) prices.myList.Add(new ServerPrefsSetupData { myKey = ball.myBall.ToString(), myInt = ball.myCoinCost });
+        return prices;
     }
 
     // The catalogue, one list per brand in BallBrands order: the default ball equipped, balls for
@@ -194,6 +195,8 @@ public static partial class Scene
             tab.myBallShop = BallShop;
             BallShop.myGymButtons.Add(tab);
         }
+        // A screen: hidden after its first frame until shown.
+        shop.AddComponent<DeactivateOnStart>();
         shop.SetActive(true);
     }
 

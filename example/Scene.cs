@@ -54,6 +54,7 @@ public static partial class Scene
                     Float("SEND_TIMEOUT_TRY_1", 10f), Float("SEND_TIMEOUT_TRY_2", 15f), Float("SEND_TIMEOUT_TRY_3", 20f),
                 },
             },
+            BallPrices(),
         };
         init.SetActive(true);
 

@@ -58,7 +58,7 @@ public class ChallengeCenterEntry : MonoBehaviour
 		myCompletedTitle.SetActive(false);
 		myRowRoot.SetActive(true);
 		myName.text = aName;
-		myPicture.LoadPicture(anOtherID);
+		myPicture.LoadPictureTask(anOtherID, "https://graph.facebook.com/" + anOtherID + "/picture");
 
 		myPlayButton.SetActive(aState == ChallengeButtonState.CBS_RECIVED);
 		myInProgress.SetActive(aState == ChallengeButtonState.CBS_IN_PROGRESS);

@@ -6,6 +6,8 @@ public class GUI_SetupAccountLoginButton : MonoBehaviour
 
 	void OnClick()
 	{
+		NordeRen.UserPrefs.SetBool("FirstTime", false);
+		NordeRen.UserPrefs.Save();
 		RootSingleton.instance.myFacebookStateMachine.AddState(new FB_LoginState());
 	}
 }

@@ -58,7 +58,7 @@ public class PlayerOfTheWeekScreen : MonoBehaviour
 		else if (myFriendIsPlayerOfTheWeek)
 		{
 			myNameLabel.text = FacebookOrganizer.GetInstance().GetUser(potwid).UserName;
-			myPicture.LoadPicture(potwid);
+			myPicture.LoadPictureTask(potwid, "https://graph.facebook.com/" + potwid + "/picture?type=large");
 		}
 		ShowRoots(myIsPlayerOfTheWeek, myFriendIsPlayerOfTheWeek, !myIsPlayerOfTheWeek && !myFriendIsPlayerOfTheWeek);
 	}

@@ -83,7 +83,8 @@ public class C_CoreTests : GameTest
         Assert.Equal(180, NordeRen.UserPrefs.GetInt("Total_GamePlay_Time"));
     }
 
-    // C16, C17: server prefs round-trip through PlayerPrefs as JSON; other JSON kinds give null.
+    // C16, C17: server prefs round-trip through PlayerPrefs as JSON, and text that is no JSON
+    // object leaves them as they are; other JSON kinds give null.
     [Fact]
     public void ServerPrefsRoundTripThroughJson()
     {
@@ -92,7 +93,6 @@ public class C_CoreTests : GameTest
         NordeRen.ServerPrefs.SetBool("C", true);
         NordeRen.ServerPrefs.Save();
         NordeRen.ServerPrefs.DeleteAll();
-        PlayerPrefs.SetString("Broken", "{not json");
 
         NordeRen.ServerPrefs.Load();
 
@@ -100,6 +100,9 @@ public class C_CoreTests : GameTest
         Assert.Equal("text", NordeRen.ServerPrefs.GetString("B"));
         Assert.True(NordeRen.ServerPrefs.GetBool("C"));
         Assert.Equal(9, NordeRen.ServerPrefs.GetInt("Missing", 9));
+        PlayerPrefs.SetString("ServerPrefs", "{not json");
+        NordeRen.ServerPrefs.Load();
+        Assert.Equal(4, NordeRen.ServerPrefs.GetInt("A"));
         Assert.Null("[1,2]".dictionaryFromJson());
         Assert.Equal(2.0, "[1,2]".listFromJson()[1]);
         Assert.Equal("{\"k\":\"v\"}", new Dictionary<string, object> { { "k", "v" } }.toJson());

@@ -195,6 +195,22 @@ public class D_LoginTests : D_Base
         Assert.Equal("Lee Login", Me.UserName);
     }
 
+    // D3, D4: a first launch on Facebook leaves the first-start screen for good: the next launch
+    // signs the player in.
+    [Fact]
+    public void FacebookFirstLaunchEndsTheFirstStart()
+    {
+        FacebookUser("fb-9", "First Face");
+        StartGame();
+
+        Tap(Scene.FirstStart.myLoginFBThree.transform);
+        RunSyncs();
+
+        Assert.True(Me.myIsFacebookID);
+        Assert.False(NordeRen.UserPrefs.GetBool("FirstTime", true));
+        Assert.Contains("FirstStartToWelcome", Scene.Flows[GUI_FlowFsm.FSM_MAIN].sentEvents);
+    }
+
     // D4, D12: a failed Facebook login drops the waiting share and reports it.
     [Fact]
     public void FailedFacebookLoginDropsTheWaitingShare()

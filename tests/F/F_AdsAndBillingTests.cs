@@ -9,10 +9,8 @@ public class F_AdsAndBillingTests : F_Base
 {
     static GameObject Managers { get { return RootSingleton.instance.myLotteryManager.gameObject; } }
 
-    // The currency shop in front (the ball shop behind it is hidden, as the flow does).
     static void OpenCurrencyShop()
     {
-        Shop.gameObject.SetActive(false);
         Scene.CurrencyShop.SetActive(true);
     }
 

@@ -7,12 +7,19 @@ using Xunit;
 // The ball shop: browsing by brand, the carousel, buying and equipping, videos, unlocks.
 public class F_BallShopTests : F_Base
 {
+    // Starts the game and shows the ball shop (a screen, hidden after the first frame).
+    static void OpenShop()
+    {
+        Start();
+        Shop.gameObject.SetActive(true);
+    }
+
     [Fact]
     public void Shop_opens_on_classica_and_a_tab_fills_the_carousel_with_bars_by_state()
     {
         NordeRen.ServerPrefs.SetInt("APEX_LASER", 777);
         NordeRen.ServerPrefs.Save();
-        Start();
+        OpenShop();
         Assert.Equal(10, Shop.myActiveBalls.myObjects.Count);
         Assert.Equal("CLASSICA_THUNDER", Shop.myTitleLabel.text);
         Assert.True(Shop.myEquippedRoot.activeSelf && Item(0).myEquippedRoot.activeSelf);
@@ -38,7 +45,7 @@ public class F_BallShopTests : F_Base
     [Fact]
     public void A_gym_message_switches_brand_and_centres_its_ball()
     {
-        Start();
+        OpenShop();
         Pick(BallBrands.APEX, 0);
         Postmaster.GetInstance().SendMessage(PMMessageType.PM_GUI_GYM, PopupMessage.Create(new BallPopupMessage { myBallBrand = BallBrands.CLASSICA, myBallIndex = 4 }));
         Assert.Equal(10, Shop.myActiveBalls.myObjects.Count);
@@ -48,7 +55,7 @@ public class F_BallShopTests : F_Base
     [Fact]
     public void A_tap_centres_the_ball_and_keeps_only_nearby_textures()
     {
-        Start();
+        OpenShop();
         List<object> active = Watch(PMMessageType.PM_BALLSHOP_ACTIVEBALL);
         Item(3).transform.localPosition = new Vector3(300f, 0f, 0f);
         Item(3).SendMessage("OnPress", false);
@@ -68,7 +75,7 @@ public class F_BallShopTests : F_Base
     [Fact]
     public void A_drag_release_snaps_to_the_nearest_ball_after_a_fifth_of_a_second_unless_dragged_again()
     {
-        Start();
+        OpenShop();
         Transform area = Shop.transform.Find("DragArea");
         area.SendMessage("OnDrag", new Vector2(-40f, 0f));
         for (int i = 0; i < 10; i++) Item(i).transform.position = new Vector3(100f * (i - 6) + 20f, 0f, 0f);
@@ -89,7 +96,7 @@ public class F_BallShopTests : F_Base
     [Fact]
     public void Buying_for_coins_equips_the_ball_and_saves_one_equipped_ball()
     {
-        Start();
+        OpenShop();
         ThePlayer.AddCoins(600, false);
         Pick(BallBrands.CLASSICA, 1);
         Shop.SendMessage("Upgrade");
@@ -114,7 +121,7 @@ public class F_BallShopTests : F_Base
     [Fact]
     public void Too_few_coins_shows_the_shortfall()
     {
-        Start();
+        OpenShop();
         ThePlayer.AddCoins(100, false);
         List<PopUpScreen> popups = Requests();
         Pick(BallBrands.CLASSICA, 1);
@@ -130,7 +137,7 @@ public class F_BallShopTests : F_Base
     [Fact]
     public void A_real_money_ball_asks_the_store_and_its_success_handler_equips_it()
     {
-        Start();
+        OpenShop();
         List<object> items = Watch(PMMessageType.PM_IN_APP_PURCHASE_ITEM);
         List<object> success = Watch(PMMessageType.PM_IN_APP_PURCHASE_SUCCESS);
         Pick(BallBrands.CLASSICA, 4);
@@ -147,7 +154,7 @@ public class F_BallShopTests : F_Base
     [Fact]
     public void Watching_all_of_a_balls_videos_equips_it_one_request_at_a_time()
     {
-        Start();
+        OpenShop();
         Pick(BallBrands.CLASSICA, 1);
         Transform watch = Shop.myVideoRoot.transform.Find("WatchVideo");
         Tap(watch);
@@ -166,7 +173,7 @@ public class F_BallShopTests : F_Base
     [Fact]
     public void No_video_to_show_tells_the_player()
     {
-        Start();
+        OpenShop();
         List<PopUpScreen> popups = Requests();
         Pick(BallBrands.CLASSICA, 1);
         FyberPlugin.FyberSettings.noFill = true;
@@ -185,7 +192,6 @@ public class F_BallShopTests : F_Base
     {
         Start();
         NordeRen.UserPrefs.SetInt("PlayerRank", 5);
-        Shop.gameObject.SetActive(false);
         Shop.gameObject.SetActive(true);
         Assert.Equal(5.0, BallStates["CLASSICA_GERMANY"]);
         Assert.Equal(5.0, BallStates["AVIAN_VOLLEY"]);

@@ -36,7 +36,6 @@ public class F_ShopScreensTests : F_Base
         Assert.Equal(BratazoScreenTracker.TrackScreen.ShopSelection, BratazoScreenTracker.GetLastScreen());
         Scene.CurrencyShop.SetActive(true);
         Assert.Equal(BratazoScreenTracker.TrackScreen.CurrencyShop, BratazoScreenTracker.GetLastScreen());
-        Shop.gameObject.SetActive(false);
         Shop.gameObject.SetActive(true);
         Assert.Equal(BratazoScreenTracker.TrackScreen.BallShop, BratazoScreenTracker.GetLastScreen());
     }

@@ -37,6 +37,8 @@ public class G_ChallengeTests : G_Base
         Assert.True(rows[3].myCompletedTitle.activeSelf);
         Assert.Equal(ChallengeButtonState.CBS_COLLECT, rows[4].CurretnState());
         Assert.Equal("Bert B", rows[4].myName.text); // the other party of a challenge the player received
+        Until(() => !rows[1].myPicture.GetIsLoading());
+        Assert.Equal("ProfilePicture", rows[1].myPicture.myMeshRenderer.material.name);
 
         rows[1].myPlayButton.SendMessage("OnClick");
 

@@ -37,6 +37,8 @@ public class G_NewsTests : G_Base
         Assert.True(potw.myFriendIsPlayerOfTheWeek);
         Assert.False(potw.myIsPlayerOfTheWeek);
         Assert.Equal("Star S", potw.myNameLabel.text);
+        Until(() => !potw.myPicture.GetIsLoading());
+        Assert.Equal("ProfilePicture", potw.myPicture.myMeshRenderer.material.name);
         Assert.True(potw.myFriendRoot.activeSelf);
 
         BackendDown(true);

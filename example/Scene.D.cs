@@ -29,19 +29,19 @@ public static partial class Scene
         FacebookSettings.pictureBaseUrl = Pictures.BaseUrl + "picture/";
         WWW.hostRedirects["graph.facebook.com"] = Pictures.BaseUrl;
 
-        StateMachine = DManager<FacebookStateMachine>("FacebookStateMachine");
+        StateMachine = Manager<FacebookStateMachine>("FacebookStateMachine");
         GameObject organizer = Inactive("FacebookOrganizer", null);
         Organizer = organizer.AddComponent<FacebookOrganizer>();
         Organizer.myPictureManager = organizer.AddComponent<FacebookPictureManager>();
         organizer.SetActive(true);
-        DManager<PlayCenterManager>("PlayCenterManager");
+        Manager<PlayCenterManager>("PlayCenterManager");
 
         SetupAccount = DSetupAccount();
         LoggingIn = DLoggingIn();
         DPopup(PopUpScreen.PUS_ACCOUNT_IN_USE, "SwitchNow", typeof(GUI_Switch_Now));
         DPopup(PopUpScreen.PUS_LOGIN_GAMECENTER, "OpenGameCenter", typeof(GUI_OpenGameCenter_Button));
         GameObject needFacebook = DPopup(PopUpScreen.PUS_NEED_FACEBOOK, "Login", typeof(GUI_SetupAccountLoginButton));
-        DChild("Cancel", needFacebook, typeof(CancelPrepareShareFacebook));
+        Child("Cancel", needFacebook, typeof(CancelPrepareShareFacebook));
 
         FirstStart = DFirstStart();
         Welcome = DWelcome();
@@ -64,33 +64,14 @@ public static partial class Scene
         EngineHost.Post(DPotwShareButtons);
     }
 
-    static T DManager<T>(string name) where T : Component
-    {
-        GameObject go = Inactive(name, null);
-        T manager = go.AddComponent<T>();
-        go.SetActive(true);
-        return manager;
-    }
-
-    static GameObject DChild(string name, GameObject parent, params System.Type[] components)
-    {
-        GameObject go = new GameObject(name);
-        go.transform.SetParent(parent.transform);
-        foreach (System.Type t in components) go.AddComponent(t);
-        return go;
-    }
-
-    static BoxCollider DCollider(string name, GameObject parent) { return DChild(name, parent).AddComponent<BoxCollider>(); }
+    static BoxCollider DCollider(string name, GameObject parent) { return Child(name, parent).AddComponent<BoxCollider>(); }
 
     static IngamePicture DPicture(string name, GameObject parent)
     {
-        GameObject go = DChild(name, parent);
-        IngamePicture picture = go.AddComponent<IngamePicture>();
-        picture.myMeshRenderer = go.AddComponent<MeshRenderer>();
-        picture.myDefaultMaterial = new Material(Shader.Find("Unlit/Texture"));
-        picture.myDefaultProfileMaterial = picture.myDefaultMaterial;
+        IngamePicture picture = Picture(name, parent);
+        GameObject go = picture.gameObject;
         picture.myGuestProfileMaterial = new Material(Shader.Find("Unlit/Texture"));
-        picture.myLoadingRoot = DChild("Loading", go);
+        picture.myLoadingRoot = Child("Loading", go);
         picture.myLoadingAnimation = picture.myLoadingRoot.AddComponent<Animation>();
         picture.myLoadingAnimation.AddClip("Spin", 1f);
         picture.myLoadingAnimationName = "Spin";
@@ -102,7 +83,7 @@ public static partial class Scene
     {
         AD_Animation popup = AnimatedPopup<AD_Animation>(screen.ToString(), null);
         Popups[screen] = popup;
-        DChild(button, popup.gameObject, handler);
+        Child(button, popup.gameObject, handler);
         return popup.gameObject;
     }
 
@@ -112,32 +93,32 @@ public static partial class Scene
         Popups[PopUpScreen.PUS_SETUP_ACCOUNT] = popup;
         GameObject go = popup.gameObject;
         SetupAccountPopup setup = go.AddComponent<SetupAccountPopup>();
-        setup.myMaleRoot = DChild("Male", go);
-        setup.myFemaleRoot = DChild("Female", go);
-        setup.myFacebookRoot = DChild("Facebook", go);
-        setup.myGameCenterRoot = DChild("GameCenter", go);
-        setup.myGooglePlayRoot = DChild("GooglePlay", go);
-        setup.myGuestRoot = DChild("Guest", go);
-        setup.myGuestProfilePictureRoot = DChild("Avatars", go);
+        setup.myMaleRoot = Child("Male", go);
+        setup.myFemaleRoot = Child("Female", go);
+        setup.myFacebookRoot = Child("Facebook", go);
+        setup.myGameCenterRoot = Child("GameCenter", go);
+        setup.myGooglePlayRoot = Child("GooglePlay", go);
+        setup.myGuestRoot = Child("Guest", go);
+        setup.myGuestProfilePictureRoot = Child("Avatars", go);
         setup.myFacebookPicture = DPicture("Picture", setup.myFacebookRoot);
         setup.myGameCenterPicture = DPicture("Picture", setup.myGameCenterRoot);
         setup.myGooglePlayPicture = DPicture("Picture", setup.myGooglePlayRoot);
-        setup.myLabel = DChild("Title", go).AddComponent<UILabel>();
-        setup.myWarningSign = DChild("Warning", go).AddComponent<UISprite>();
+        setup.myLabel = Child("Title", go).AddComponent<UILabel>();
+        setup.myWarningSign = Child("Warning", go).AddComponent<UISprite>();
 
-        DChild("Login", setup.myGuestRoot, typeof(GUI_SetupAccountLoginButton)).GetComponent<GUI_SetupAccountLoginButton>().mySetup = setup;
-        GUI_GameCenterLoginButton playLogin = DChild("PlayLogin", setup.myGuestRoot, typeof(GUI_GameCenterLoginButton)).GetComponent<GUI_GameCenterLoginButton>();
+        Child("Login", setup.myGuestRoot, typeof(GUI_SetupAccountLoginButton)).GetComponent<GUI_SetupAccountLoginButton>().mySetup = setup;
+        GUI_GameCenterLoginButton playLogin = Child("PlayLogin", setup.myGuestRoot, typeof(GUI_GameCenterLoginButton)).GetComponent<GUI_GameCenterLoginButton>();
         playLogin.myIsIOS = false;
         playLogin.myOptions = setup;
-        DChild("Logout", setup.myFacebookRoot, typeof(GUI_SetupAccountFBLogoutButton)).GetComponent<GUI_SetupAccountFBLogoutButton>().mySetupAccountPopup = setup;
-        DChild("Logout", setup.myGooglePlayRoot, typeof(GUI_GameCenterLogOutButton)).GetComponent<GUI_GameCenterLogOutButton>().mySetupAccount = setup;
-        DChild("Continue", go, typeof(GUI_SetupAccount_Continue)).GetComponent<GUI_SetupAccount_Continue>().myPopup = setup;
+        Child("Logout", setup.myFacebookRoot, typeof(GUI_SetupAccountFBLogoutButton)).GetComponent<GUI_SetupAccountFBLogoutButton>().mySetupAccountPopup = setup;
+        Child("Logout", setup.myGooglePlayRoot, typeof(GUI_GameCenterLogOutButton)).GetComponent<GUI_GameCenterLogOutButton>().mySetupAccount = setup;
+        Child("Continue", go, typeof(GUI_SetupAccount_Continue)).GetComponent<GUI_SetupAccount_Continue>().myPopup = setup;
         var avatars = new List<GuestProfilePictureButton>();
         foreach (string path in new[] { "Avatars/Guest_1", "Avatars/Guest_2" })
         {
-            GuestProfilePictureButton avatar = DChild(path.Substring(8), setup.myGuestProfilePictureRoot, typeof(GuestProfilePictureButton)).GetComponent<GuestProfilePictureButton>();
+            GuestProfilePictureButton avatar = Child(path.Substring(8), setup.myGuestProfilePictureRoot, typeof(GuestProfilePictureButton)).GetComponent<GuestProfilePictureButton>();
             avatar.myPicturePath = path;
-            avatar.mySelectedProfile = DChild("Selected", avatar.gameObject);
+            avatar.mySelectedProfile = Child("Selected", avatar.gameObject);
             avatar.mySetupAccountPopup = setup;
             avatars.Add(avatar);
         }
@@ -152,12 +133,12 @@ public static partial class Scene
         Popups[PopUpScreen.PUS_LOGGING_IN_GAMECENTER] = popup;
         GameObject go = popup.gameObject;
         LoggingInGameCenterPopup loggingIn = go.AddComponent<LoggingInGameCenterPopup>();
-        loggingIn.myFailedRoot = DChild("Failed", go);
-        loggingIn.myLoadingRoot = DChild("Loading", go);
-        loggingIn.mySuccessRoot = DChild("Success", go);
-        loggingIn.myLoadingLocalize = DChild("LoadingText", loggingIn.myLoadingRoot, typeof(UILabel), typeof(LocalizeUILabel)).GetComponent<LocalizeUILabel>();
-        loggingIn.mySuccessLocalize = DChild("SuccessText", loggingIn.mySuccessRoot, typeof(UILabel), typeof(LocalizeUILabel)).GetComponent<LocalizeUILabel>();
-        loggingIn.myTitleLocalize = DChild("Title", go, typeof(UILabel), typeof(LocalizeUILabel)).GetComponent<LocalizeUILabel>();
+        loggingIn.myFailedRoot = Child("Failed", go);
+        loggingIn.myLoadingRoot = Child("Loading", go);
+        loggingIn.mySuccessRoot = Child("Success", go);
+        loggingIn.myLoadingLocalize = Child("LoadingText", loggingIn.myLoadingRoot, typeof(UILabel), typeof(LocalizeUILabel)).GetComponent<LocalizeUILabel>();
+        loggingIn.mySuccessLocalize = Child("SuccessText", loggingIn.mySuccessRoot, typeof(UILabel), typeof(LocalizeUILabel)).GetComponent<LocalizeUILabel>();
+        loggingIn.myTitleLocalize = Child("Title", go, typeof(UILabel), typeof(LocalizeUILabel)).GetComponent<LocalizeUILabel>();
         return loggingIn;
     }
 
@@ -166,15 +147,15 @@ public static partial class Scene
     {
         GameObject go = Inactive("FirstStartScreen", null);
         FirstStartScreen screen = go.AddComponent<FirstStartScreen>();
-        screen.myLoginGoogleThree = DChild("GooglePlay", go, typeof(GUI_GameCenterLoginButton));
+        screen.myLoginGoogleThree = Child("GooglePlay", go, typeof(GUI_GameCenterLoginButton));
         GUI_GameCenterLoginButton play = screen.myLoginGoogleThree.GetComponent<GUI_GameCenterLoginButton>();
         play.myIsFirstStart = true;
         play.myIsIOS = false;
-        screen.myLoginFBThree = DChild("Facebook", go, typeof(GUI_SetupAccountLoginButton));
-        screen.myLoginGameCenterThree = DChild("GameCenter", go);
-        screen.myGuestButtonThree = DChild("Guest", go, typeof(FirstTimeGuest));
-        screen.myFBInfoThree = DChild("FacebookInfo", go);
-        screen.myLoadingThree = DChild("Loading", go);
+        screen.myLoginFBThree = Child("Facebook", go, typeof(GUI_SetupAccountLoginButton));
+        screen.myLoginGameCenterThree = Child("GameCenter", go);
+        screen.myGuestButtonThree = Child("Guest", go, typeof(FirstTimeGuest));
+        screen.myFBInfoThree = Child("FacebookInfo", go);
+        screen.myLoadingThree = Child("Loading", go);
         screen.myLoadingThree.SetActive(false);
         return screen;
     }
@@ -184,13 +165,13 @@ public static partial class Scene
         GameObject go = Inactive("WelcomeScreen", null);
         WelcomeScreen screen = go.AddComponent<WelcomeScreen>();
         screen.myBottomButton = new List<BoxCollider> { DCollider("Map", go), DCollider("News", go) };
-        screen.myTutorialFingerRoot = DChild("TutorialFinger", go);
-        screen.myLoggedInFB = DChild("LoggedIn", go);
-        screen.myNotLoggedInFB = DChild("NotLoggedIn", go);
+        screen.myTutorialFingerRoot = Child("TutorialFinger", go);
+        screen.myLoggedInFB = Child("LoggedIn", go);
+        screen.myNotLoggedInFB = Child("NotLoggedIn", go);
         screen.myLoggedInFB.SetActive(false);
-        DChild("Logout", screen.myLoggedInFB, typeof(GUI_FBLogoutButton)).GetComponent<GUI_FBLogoutButton>().myOptions = SetupAccount;
-        GameObject friends = DChild("Friends", go);
-        friends.AddComponent<GUI_FB_Blocker>().myBlocker = DChild("Blocker", friends);
+        Child("Logout", screen.myLoggedInFB, typeof(GUI_FBLogoutButton)).GetComponent<GUI_FBLogoutButton>().myOptions = SetupAccount;
+        GameObject friends = Child("Friends", go);
+        friends.AddComponent<GUI_FB_Blocker>().myBlocker = Child("Blocker", friends);
         return screen;
     }
 
@@ -199,12 +180,12 @@ public static partial class Scene
         GameObject go = Inactive("Topbar", null);
         go.AddComponent<TopbarRoot>();
         Topbar_Info info = go.AddComponent<Topbar_Info>();
-        info.myCoinLabel = DChild("Coins", go).AddComponent<UILabel>();
-        info.myRankLabel = DChild("Rank", go).AddComponent<UILabel>();
-        info.myRankName = DChild("RankName", go).AddComponent<UILabel>();
-        info.myPlayerName = DChild("Name", go).AddComponent<UILabel>();
-        info.myProgressbar = DChild("Exp", go).AddComponent<UISprite>();
-        info.myLowCoinsSprite = DChild("LowCoins", go);
+        info.myCoinLabel = Child("Coins", go).AddComponent<UILabel>();
+        info.myRankLabel = Child("Rank", go).AddComponent<UILabel>();
+        info.myRankName = Child("RankName", go).AddComponent<UILabel>();
+        info.myPlayerName = Child("Name", go).AddComponent<UILabel>();
+        info.myProgressbar = Child("Exp", go).AddComponent<UISprite>();
+        info.myLowCoinsSprite = Child("LowCoins", go);
         info.myFreeCoinsButton = DCollider("FreeCoins", go);
         info.myAddCurrency = DCollider("AddCurrency", go);
         info.myBackButton = DCollider("Back", go);
@@ -215,12 +196,12 @@ public static partial class Scene
         info.myPicture.myProfileButton = profile;
         go.AddComponent<TopbarTutorial>().myButtons = new List<BoxCollider> { info.myFreeCoinsButton, info.myAddCurrency, info.myBackButton, info.myProfileButton };
 
-        GameObject bar = DChild("Bar", go);
+        GameObject bar = Child("Bar", go);
         Topbar_Stretch stretch = bar.AddComponent<Topbar_Stretch>();
-        stretch.myLeftPos = DChild("LeftPos", go).transform;
-        stretch.myRightPos = DChild("RightPos", go).transform;
-        stretch.myLeft = DChild("LeftEnd", go).transform;
-        stretch.myRight = DChild("RightEnd", go).transform;
+        stretch.myLeftPos = Child("LeftPos", go).transform;
+        stretch.myRightPos = Child("RightPos", go).transform;
+        stretch.myLeft = Child("LeftEnd", go).transform;
+        stretch.myRight = Child("RightEnd", go).transform;
         stretch.myLeftPos.localPosition = new Vector3(-600f, 0f, 0f);
         stretch.myRightPos.localPosition = new Vector3(600f, 0f, 0f);
         stretch.myLeft.localScale = new Vector3(40f, 1f, 1f);
@@ -233,9 +214,9 @@ public static partial class Scene
     {
         GameObject go = Inactive("CheatDetected", null);
         CheatDetected overlay = go.AddComponent<CheatDetected>();
-        PlayerResetRoot reset = DChild("Reset", go).AddComponent<PlayerResetRoot>();
-        reset.myLoading = DChild("Loading", reset.gameObject);
-        reset.myResetButton = DChild("ResetButton", reset.gameObject, typeof(GUI_Reset_Cheater_Button));
+        PlayerResetRoot reset = Child("Reset", go).AddComponent<PlayerResetRoot>();
+        reset.myLoading = Child("Loading", reset.gameObject);
+        reset.myResetButton = Child("ResetButton", reset.gameObject, typeof(GUI_Reset_Cheater_Button));
         reset.myResetButton.GetComponent<GUI_Reset_Cheater_Button>().myRoot = reset;
         go.SetActive(true);
         return overlay;
@@ -245,11 +226,11 @@ public static partial class Scene
     static void DPotwShareButtons()
     {
         if (News != null)
-            DChild("Share", News.myPlayerOfTheWeekScreen.gameObject, typeof(GUI_FB_POTW_Share_Button))
+            Child("Share", News.myPlayerOfTheWeekScreen.gameObject, typeof(GUI_FB_POTW_Share_Button))
                 .GetComponent<GUI_FB_POTW_Share_Button>().myPOTWScreen = News.myPlayerOfTheWeekScreen;
         AD_Base popup;
         if (Popups.TryGetValue(PopUpScreen.PUS_PLAYER_OF_THE_WEEK, out popup))
-            DChild("Share", popup.gameObject, typeof(GUI_FB_POTW_Popup_Share_Button))
+            Child("Share", popup.gameObject, typeof(GUI_FB_POTW_Popup_Share_Button))
                 .GetComponent<GUI_FB_POTW_Popup_Share_Button>().myPOTWPopup = popup.GetComponentInChildren<PlayerOfTheWeekPopup>(true);
     }
 }

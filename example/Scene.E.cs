@@ -86,7 +86,7 @@ public static partial class Scene
         bar.SetActive(false);
         TutorialBar = bar.AddComponent<TutorialFocusBar>();
         TutorialBar.myProgressBar = bar.AddComponent<UISlider>();
-        TutorialBar.myFocusAnimation = Clips(bar, "Tutorial_Focus_Start", "Tutorial_Focus_End");
+        TutorialBar.myFocusAnimation = Clips(bar, 0.3f, "Tutorial_Focus_Start", "Tutorial_Focus_End");
         TutorialBar.myStartAnimation = "Tutorial_Focus_Start";
         TutorialBar.myEndAnimation = "Tutorial_Focus_End";
         TutorialBar.myBackgroundTransform = Child("Background", bar).transform;
@@ -178,7 +178,7 @@ public static partial class Scene
         camera.AddComponent<CameraFOVChanger>();
         Effects = camera.AddComponent<CameraEffects>();
         Effects.myVignette = Child("Vignette", camera);
-        Clips(Effects.myVignette, "Ingame_Vignette_Start", "Ingame_Vignette_End");
+        Clips(Effects.myVignette, 0.3f, "Ingame_Vignette_Start", "Ingame_Vignette_End");
         Effects.myVignette.SetActive(false);
         Effects.mySpeedParticle = Child("SpeedParticle", camera);
         Effects.mySpeedParticle.SetActive(false);
@@ -219,7 +219,7 @@ public static partial class Scene
         hud.SetActive(false);
         FocusHud = hud.AddComponent<FocusBar>();
         FocusHud.myProgressBar = hud.AddComponent<UISlider>();
-        FocusHud.myFocusAnimation = Clips(hud, "Focus_Start", "Focus_End");
+        FocusHud.myFocusAnimation = Clips(hud, 0.3f, "Focus_Start", "Focus_End");
         FocusHud.myStartAnimation = "Focus_Start";
         FocusHud.myEndAnimation = "Focus_End";
         FocusHud.myBackgroundTransform = Child("Background", hud).transform;
@@ -249,19 +249,6 @@ public static partial class Scene
         return go.AddComponent<T>();
     }
 
-    static GameObject Child(string name, GameObject parent)
-    {
-        GameObject go = new GameObject(name);
-        go.transform.SetParent(parent.transform);
-        return go;
-    }
-
-    static Animation Clips(GameObject go, params string[] names)
-    {
-        Animation clips = go.AddComponent<Animation>();
-        foreach (string name in names) clips.AddClip(name, 0.3f);
-        return clips;
-    }
 }
 
 // One step of a flow's graph (scene content): does its work on entry, then finishes once its wait

@@ -283,19 +283,9 @@ public static partial class Scene
     }
 
     // A child object, active itself (it wakes with its parent).
-    static GameObject Part(string name, Transform parent)
-    {
-        GameObject go = new GameObject(name);
-        go.transform.SetParent(parent);
-        return go;
-    }
+    static GameObject Part(string name, Transform parent) { return Child(name, parent.gameObject); }
 
-    static T Part<T>(string name, Transform parent) where T : Component
-    {
-        GameObject go = new GameObject(name);
-        go.transform.SetParent(parent);
-        return go.AddComponent<T>();
-    }
+    static T Part<T>(string name, Transform parent) where T : Component { return Part(name, parent).AddComponent<T>(); }
 }
 
 // A step of a scene FSM like PlayMaker's SendMessage action: calls a method by name on an object.

@@ -24,14 +24,14 @@ public static partial class Scene
 
     static partial void AreaG()
     {
-        GManager<SendChallengesController>("SendChallengesController");
-        GManager<PushNotificationManager>("PushNotificationManager");
-        RateReceiver = GManager<RateManager>("RateManager").gameObject;
-        PushTokenReceiver = GManager<UrbanRemoteNotification>("UrbanRemoteNotification").gameObject;
+        Manager<SendChallengesController>("SendChallengesController");
+        Manager<PushNotificationManager>("PushNotificationManager");
+        RateReceiver = Manager<RateManager>("RateManager").gameObject;
+        PushTokenReceiver = Manager<UrbanRemoteNotification>("UrbanRemoteNotification").gameObject;
 
         // Prefabs live under an inactive holder: copies are active and wake once placed in a screen.
         GameObject prefabs = Inactive("G_Prefabs", null);
-        Camera camera = GChild("G_Camera", null).AddComponent<Camera>();
+        Camera camera = Child("G_Camera", null).AddComponent<Camera>();
 
         Achievements = GScreen<AchievementScreen>("AchievementScreen");
         Achievements.myPrefab = GAchievementRow(prefabs);
@@ -41,56 +41,56 @@ public static partial class Scene
         Leaderboard = GScreen<LeaderboardScreen>("LeaderboardScreen");
         GameObject board = Leaderboard.gameObject;
         Leaderboard.myPrefab = GLeaderboardRow(prefabs);
-        Leaderboard.myLoading = GChild("Loading", board);
-        Leaderboard.myFailRoot = GChild("Fail", board);
-        Leaderboard.myLeaderboardRoot = GChild("List", board);
+        Leaderboard.myLoading = Child("Loading", board);
+        Leaderboard.myFailRoot = Child("Fail", board);
+        Leaderboard.myLeaderboardRoot = Child("List", board);
         Leaderboard.myUIDraggablePanel = Leaderboard.myLeaderboardRoot.AddComponent<UIDraggablePanel>();
         Leaderboard.myGridParent = GGrid(Leaderboard.myLeaderboardRoot, out Leaderboard.myGrid);
-        Leaderboard.myScoreCheckbox = GChild("ScoreCheckbox", board).AddComponent<UICheckbox>();
-        Leaderboard.myWinningsCheckbox = GChild("WinningsCheckbox", board).AddComponent<UICheckbox>();
-        Leaderboard.myButtonBlocker = GChild("Blocker", board);
+        Leaderboard.myScoreCheckbox = Child("ScoreCheckbox", board).AddComponent<UICheckbox>();
+        Leaderboard.myWinningsCheckbox = Child("WinningsCheckbox", board).AddComponent<UICheckbox>();
+        Leaderboard.myButtonBlocker = Child("Blocker", board);
         Leaderboard.myCamera = camera;
-        Leaderboard.myGlobalTitle = GChild("GlobalTitle", board);
-        Leaderboard.myFriendTitle = GChild("FriendTitle", board);
-        Leaderboard.myGlobalSelected = GChild("GlobalSelected", board);
-        Leaderboard.myFBSelected = GChild("FriendsSelected", board);
+        Leaderboard.myGlobalTitle = Child("GlobalTitle", board);
+        Leaderboard.myFriendTitle = Child("FriendTitle", board);
+        Leaderboard.myGlobalSelected = Child("GlobalSelected", board);
+        Leaderboard.myFBSelected = Child("FriendsSelected", board);
         GLeaderboardTab("GlobalTab", true);
         GLeaderboardTab("FriendsTab", false);
 
         News = GScreen<NewsRoot>("NewsRoot");
         GameObject news = News.gameObject;
-        ChallengeCenterScreen center = GChild("ChallengeCenter", news).AddComponent<ChallengeCenterScreen>();
+        ChallengeCenterScreen center = Child("ChallengeCenter", news).AddComponent<ChallengeCenterScreen>();
         center.myPrefab = GChallengeRow(prefabs);
         center.myGridParent = GGrid(center.gameObject, out center.myGrid);
         center.myDragPanel = center.gameObject.AddComponent<UIDraggablePanel>();
-        center.myLoading = GChild("Loading", center.gameObject);
-        center.myHaveChallenges = GChild("HaveChallenges", center.gameObject);
-        center.myNoChallenges = GChild("NoChallenges", center.gameObject);
-        center.myNewChallenge = GChild("NewChallenge", center.gameObject);
-        center.myFailRoot = GChild("Fail", center.gameObject);
-        center.myLoginRoot = GChild("Login", center.gameObject);
+        center.myLoading = Child("Loading", center.gameObject);
+        center.myHaveChallenges = Child("HaveChallenges", center.gameObject);
+        center.myNoChallenges = Child("NoChallenges", center.gameObject);
+        center.myNewChallenge = Child("NewChallenge", center.gameObject);
+        center.myFailRoot = Child("Fail", center.gameObject);
+        center.myLoginRoot = Child("Login", center.gameObject);
         center.myCamera = camera;
         News.myChallengeCenterScreen = center;
-        PlayerOfTheWeekScreen potw = GChild("PlayerOfTheWeek", news).AddComponent<PlayerOfTheWeekScreen>();
-        potw.myLoading = GChild("Loading", potw.gameObject);
-        potw.myFailRoot = GChild("Fail", potw.gameObject);
-        potw.myPlayerRoot = GChild("You", potw.gameObject);
-        potw.myFriendRoot = GChild("Friend", potw.gameObject);
-        potw.myOtherRoot = GChild("Other", potw.gameObject);
+        PlayerOfTheWeekScreen potw = Child("PlayerOfTheWeek", news).AddComponent<PlayerOfTheWeekScreen>();
+        potw.myLoading = Child("Loading", potw.gameObject);
+        potw.myFailRoot = Child("Fail", potw.gameObject);
+        potw.myPlayerRoot = Child("You", potw.gameObject);
+        potw.myFriendRoot = Child("Friend", potw.gameObject);
+        potw.myOtherRoot = Child("Other", potw.gameObject);
         potw.myNameLabel = GLabel("Name", potw.gameObject);
-        potw.myPicture = GPicture("Picture", potw.gameObject);
+        potw.myPicture = Picture("Picture", potw.gameObject);
         News.myPlayerOfTheWeekScreen = potw;
-        News.myChallengeCenterButton = GChild("ChallengeCenterTab", news).AddComponent<OnClickToParent>();
-        News.myPlayerOfTheWeekButton = GChild("PlayerOfTheWeekTab", news).AddComponent<OnClickToParent>();
-        News.myPlayerOfTheWeekRetryButton = GChild("Retry", news).AddComponent<PlayerOfTheWeekRetryButton>();
+        News.myChallengeCenterButton = Child("ChallengeCenterTab", news).AddComponent<OnClickToParent>();
+        News.myPlayerOfTheWeekButton = Child("PlayerOfTheWeekTab", news).AddComponent<OnClickToParent>();
+        News.myPlayerOfTheWeekRetryButton = Child("Retry", news).AddComponent<PlayerOfTheWeekRetryButton>();
         News.myPlayerOfTheWeekRetryButton.myPlayerOfTheWeekScreen = potw;
         News.myPlayerOfTheWeekRetryButton.myChallengeCenterScreen = center;
         News.myChallengeCenterBG = News.myChallengeCenterButton.gameObject.AddComponent<UISprite>();
         News.myPOTWBG = News.myPlayerOfTheWeekButton.gameObject.AddComponent<UISprite>();
-        News.myChallengeCenterNotisObject = GChild("ChallengeBadge", news);
+        News.myChallengeCenterNotisObject = Child("ChallengeBadge", news);
         News.myChallengeCenterNotisLabel = GLabel("Count", News.myChallengeCenterNotisObject);
-        News.myPotwNotisObject = GChild("PotwBadge", news);
-        News.myLoginFBObject = GChild("LoginHint", news);
+        News.myPotwNotisObject = Child("PotwBadge", news);
+        News.myLoginFBObject = Child("LoginHint", news);
 
         ChallengeSetupScreen = GScreen<ChallengeSetup>("ChallengeSetup");
         GBuildChallengeSetup(ChallengeSetupScreen);
@@ -100,7 +100,7 @@ public static partial class Scene
         FriendPicker.myGridParent = GGrid(FriendPicker.gameObject, out FriendPicker.myGrid);
         FriendPicker.myDragPanel = FriendPicker.gameObject.AddComponent<UIDraggablePanel>();
         FriendPicker.myCamera = camera;
-        FriendPicker.myLoading = GChild("Loading", FriendPicker.gameObject);
+        FriendPicker.myLoading = Child("Loading", FriendPicker.gameObject);
 
         Tournament = GScreen<SearchTournament>("SearchTournament");
         GBuildTournament(Tournament);
@@ -108,17 +108,17 @@ public static partial class Scene
         // Map pieces: the quick-challenge tile, the Gumbler entry over the map dragger, the badge.
         GameObject map = Inactive("G_Map", null);
         map.AddComponent<MapSwitcher>().myCameraTransform = camera.transform;
-        GameObject tile = GChild("ChallengeFriendTile", map);
+        GameObject tile = Child("ChallengeFriendTile", map);
         QuickChallenge = tile.AddComponent<ChallengeFriendButton>();
-        QuickChallenge.myActiveObject = GChild("Active", tile);
-        QuickChallenge.myLockedObject = GChild("Locked", tile);
-        QuickChallenge.myChildItem = GChild("Button", tile).AddComponent<GUI_MapButton>();
+        QuickChallenge.myActiveObject = Child("Active", tile);
+        QuickChallenge.myLockedObject = Child("Locked", tile);
+        QuickChallenge.myChildItem = Child("Button", tile).AddComponent<GUI_MapButton>();
         tile.AddComponent<Animation>();
-        GameObject gumbler = GChild("GumblerInfo", map);
+        GameObject gumbler = Child("GumblerInfo", map);
         gumbler.AddComponent<BoxCollider>();
         GumblerInfo = gumbler.AddComponent<VDGumbler_InfoScreen>();
-        GChild("GumblerOnly", map).AddComponent<VDGumbler_EnableIfGumbler>();
-        GameObject badge = GChild("ChallengeCountBadge", map);
+        Child("GumblerOnly", map).AddComponent<VDGumbler_EnableIfGumbler>();
+        GameObject badge = Child("ChallengeCountBadge", map);
         GLabel("Count", badge);
         ChallengeBadge = badge.AddComponent<ActivateOnChallenge>();
         map.SetActive(true);
@@ -126,12 +126,12 @@ public static partial class Scene
 
         // Popups of this area: the player of the week, leaving a running tournament, the exit text.
         AD_Popup_Potw potwPopup = AnimatedPopup<AD_Popup_Potw>(PopUpScreen.PUS_PLAYER_OF_THE_WEEK.ToString(), null);
-        PlayerOfTheWeekPopup potwName = GChild("Content", potwPopup.gameObject).AddComponent<PlayerOfTheWeekPopup>();
+        PlayerOfTheWeekPopup potwName = Child("Content", potwPopup.gameObject).AddComponent<PlayerOfTheWeekPopup>();
         potwName.myPopup = potwPopup;
         potwName.myNameLabel = GLabel("Name", potwName.gameObject);
         Popups[PopUpScreen.PUS_PLAYER_OF_THE_WEEK] = potwPopup;
         AD_Animation leave = AnimatedPopup<AD_Animation>(PopUpScreen.PUS_LEAVE_TOURNAMENT.ToString(), null);
-        GChild("Confirm", leave.gameObject).AddComponent<GUI_Leave_Tournament_Popup_Button>().myTournament = Tournament;
+        Child("Confirm", leave.gameObject).AddComponent<GUI_Leave_Tournament_Popup_Button>().myTournament = Tournament;
         Popups[PopUpScreen.PUS_LEAVE_TOURNAMENT] = leave;
         GumblerExitText = Inactive("ExitOnGoingMatch", null);
         GumblerExitText.AddComponent<VDGumbler_ExitOnGoingMatch>().myDesctiptionLabel = GLabel("Description", GumblerExitText);
@@ -153,14 +153,6 @@ public static partial class Scene
     }
 
     // A manager on its own object (the plug-ins call the receivers by object name).
-    static T GManager<T>(string name) where T : Component
-    {
-        GameObject go = Inactive(name, null);
-        T manager = go.AddComponent<T>();
-        go.SetActive(true);
-        return manager;
-    }
-
     // A screen: active in the scene's first frame (its first enable and Start), then hidden until
     // its flow state shows it.
     static T GScreen<T>(string name) where T : Component
@@ -175,46 +167,29 @@ public static partial class Scene
         return screen;
     }
 
-    static GameObject GChild(string name, GameObject parent)
-    {
-        GameObject go = new GameObject(name);
-        if (parent != null) go.transform.SetParent(parent.transform);
-        return go;
-    }
-
-    static UILabel GLabel(string name, GameObject parent) { return GChild(name, parent).AddComponent<UILabel>(); }
+    static UILabel GLabel(string name, GameObject parent) { return Child(name, parent).AddComponent<UILabel>(); }
 
     static Transform GGrid(GameObject parent, out UIGrid grid)
     {
-        GameObject go = GChild("Grid", parent);
+        GameObject go = Child("Grid", parent);
         grid = go.AddComponent<UIGrid>();
         return go.transform;
     }
 
-    static IngamePicture GPicture(string name, GameObject parent)
-    {
-        GameObject go = GChild(name, parent);
-        IngamePicture picture = go.AddComponent<IngamePicture>();
-        picture.myMeshRenderer = go.AddComponent<MeshRenderer>();
-        picture.myDefaultMaterial = new Material(Shader.Find("Unlit/Texture"));
-        picture.myDefaultProfileMaterial = picture.myDefaultMaterial;
-        return picture;
-    }
-
     static void GAnchors(GameObject row, out UIAnchor left, out UIAnchor right)
     {
-        left = GChild("Left", row).AddComponent<UIAnchor>();
-        right = GChild("Right", row).AddComponent<UIAnchor>();
+        left = Child("Left", row).AddComponent<UIAnchor>();
+        right = Child("Right", row).AddComponent<UIAnchor>();
     }
 
     static GameObject GAchievementRow(GameObject prefabs)
     {
-        GameObject row = GChild("AchievementRow", prefabs);
+        GameObject row = Child("AchievementRow", prefabs);
         AchievementPrefab entry = row.AddComponent<AchievementPrefab>();
         entry.myTitle = GLabel("Title", row);
         entry.myDescr = GLabel("Description", row);
-        entry.myStar = GChild("Star", row);
-        entry.myRenderer = GChild("Badge", row).AddComponent<MeshRenderer>();
+        entry.myStar = Child("Star", row);
+        entry.myRenderer = Child("Badge", row).AddComponent<MeshRenderer>();
         entry.myDefaultTexture = new Texture2D();
         GAnchors(row, out entry.myLeftUIAnchor, out entry.myRightUIAnchor);
         return row;
@@ -222,18 +197,18 @@ public static partial class Scene
 
     static GameObject GLeaderboardRow(GameObject prefabs)
     {
-        GameObject row = GChild("LeaderboardRow", prefabs);
+        GameObject row = Child("LeaderboardRow", prefabs);
         LeaderboardEntry entry = row.AddComponent<LeaderboardEntry>();
         entry.myName = GLabel("Name", row);
         entry.myRankName = GLabel("RankName", row);
         entry.myLevel = GLabel("Level", row);
         entry.myPosition = GLabel("Position", row);
         entry.myScore = GLabel("Score", row);
-        entry.myPlayerHighlight = GChild("PlayerHighlight", row);
-        entry.myPicture = GPicture("Picture", row);
+        entry.myPlayerHighlight = Child("PlayerHighlight", row);
+        entry.myPicture = Picture("Picture", row);
         GUI_Profile_Button info = entry.myPicture.gameObject.AddComponent<GUI_Profile_Button>();
         info.myClickedPicture = entry.myPicture;
-        info.myInfoIcon = GChild("InfoIcon", entry.myPicture.gameObject);
+        info.myInfoIcon = Child("InfoIcon", entry.myPicture.gameObject);
         entry.myPicture.myProfileButton = info;
         GAnchors(row, out entry.myLeftUIAnchor, out entry.myRightUIAnchor);
         return row;
@@ -241,55 +216,55 @@ public static partial class Scene
 
     static void GLeaderboardTab(string name, bool global)
     {
-        GUI_GlobalLeaderboardButton tab = GChild(name, Leaderboard.gameObject).AddComponent<GUI_GlobalLeaderboardButton>();
+        GUI_GlobalLeaderboardButton tab = Child(name, Leaderboard.gameObject).AddComponent<GUI_GlobalLeaderboardButton>();
         tab.myActivate = global;
         tab.myLeaderboard = Leaderboard;
     }
 
     static GameObject GChallengeRow(GameObject prefabs)
     {
-        GameObject row = GChild("ChallengeRow", prefabs);
+        GameObject row = Child("ChallengeRow", prefabs);
         ChallengeCenterEntry entry = row.AddComponent<ChallengeCenterEntry>();
-        entry.myActiveTitle = GChild("ActiveTitle", row);
-        entry.myCompletedTitle = GChild("CompletedTitle", row);
-        entry.myRowRoot = GChild("Row", row);
+        entry.myActiveTitle = Child("ActiveTitle", row);
+        entry.myCompletedTitle = Child("CompletedTitle", row);
+        entry.myRowRoot = Child("Row", row);
         entry.myName = GLabel("Name", entry.myRowRoot);
-        entry.myPicture = GPicture("Picture", entry.myRowRoot);
+        entry.myPicture = Picture("Picture", entry.myRowRoot);
         entry.myPlayButton = GChallengeButton("Play", entry.myRowRoot);
-        entry.myInProgress = GChild("InProgress", entry.myRowRoot);
+        entry.myInProgress = Child("InProgress", entry.myRowRoot);
         entry.myCollectButton = GChallengeButton("Collect", entry.myRowRoot);
         entry.myChallengeButton = GChallengeButton("Challenge", entry.myRowRoot);
-        entry.myGivenUp = GChild("GivenUp", entry.myRowRoot);
+        entry.myGivenUp = Child("GivenUp", entry.myRowRoot);
         return row;
     }
 
     static GameObject GChallengeButton(string name, GameObject parent)
     {
-        GameObject button = GChild(name, parent);
+        GameObject button = Child(name, parent);
         button.AddComponent<OnClickToParent>();
         return button;
     }
 
     static GameObject GFriendRow(GameObject prefabs)
     {
-        GameObject row = GChild("FriendRow", prefabs);
+        GameObject row = Child("FriendRow", prefabs);
         SelectFriendEntry entry = row.AddComponent<SelectFriendEntry>();
-        entry.myFriendRoot = GChild("Friend", row);
-        entry.myTitleRoot = GChild("TitleRoot", row);
+        entry.myFriendRoot = Child("Friend", row);
+        entry.myTitleRoot = Child("TitleRoot", row);
         entry.myTitle = GLabel("Title", entry.myTitleRoot);
         entry.myName = GLabel("Name", entry.myFriendRoot);
         GAnchors(row, out entry.myLeftUIAnchor, out entry.myRightUIAnchor);
         entry.myChallengeButton = GFriendButton("Challenge", entry);
         entry.myChallengeButtonLabel = entry.myChallengeButton.GetComponent<SelectedFriendButton>().myLabel;
-        entry.myInProgress = GChild("InProgress", entry.myFriendRoot);
+        entry.myInProgress = Child("InProgress", entry.myFriendRoot);
         entry.myInviteButton = GFriendButton("Invite", entry);
-        entry.myProfilePic = GPicture("Picture", entry.myFriendRoot).myMeshRenderer;
+        entry.myProfilePic = Picture("Picture", entry.myFriendRoot).myMeshRenderer;
         return row;
     }
 
     static GameObject GFriendButton(string name, SelectFriendEntry entry)
     {
-        GameObject button = GChild(name, entry.myFriendRoot);
+        GameObject button = Child(name, entry.myFriendRoot);
         SelectedFriendButton click = button.AddComponent<SelectedFriendButton>();
         click.myEntry = entry;
         click.myLabel = GLabel("Label", button);
@@ -304,9 +279,9 @@ public static partial class Scene
         setup.myBetButtons = new List<BetButton>();
         for (int i = 0; i < 4; i++)
         {
-            GameObject go = GChild("Bet" + i, root);
+            GameObject go = Child("Bet" + i, root);
             go.AddComponent<BoxCollider>();
-            go.AddComponent<UIButtonColor>().tweenTarget = GChild("Background", go);
+            go.AddComponent<UIButtonColor>().tweenTarget = Child("Background", go);
             go.GetComponent<UIButtonColor>().tweenTarget.AddComponent<UIWidget>();
             BetButton bet = go.AddComponent<BetButton>();
             bet.myChallengeSetup = setup;
@@ -314,11 +289,11 @@ public static partial class Scene
             bet.myIsAllIn = i == 3;
             setup.myBetButtons.Add(bet);
         }
-        setup.myOnClickToParent = GChild("Start", root).AddComponent<OnClickToParent>();
-        setup.my1ButtonAccept = GChild("Accept", root).AddComponent<OnClickToParent>();
-        setup.my2ButtonAccept = GChild("AllIn", root).AddComponent<OnClickToParent>();
-        setup.myBuyMoreButton = GChild("BuyMore", root).AddComponent<OnClickToParent>();
-        setup.myCustomBetButton = GChild("CustomBet", root).AddComponent<CustomBetButton>();
+        setup.myOnClickToParent = Child("Start", root).AddComponent<OnClickToParent>();
+        setup.my1ButtonAccept = Child("Accept", root).AddComponent<OnClickToParent>();
+        setup.my2ButtonAccept = Child("AllIn", root).AddComponent<OnClickToParent>();
+        setup.myBuyMoreButton = Child("BuyMore", root).AddComponent<OnClickToParent>();
+        setup.myCustomBetButton = Child("CustomBet", root).AddComponent<CustomBetButton>();
         setup.myCustomBetButton.myChallengeSetup = setup;
         setup.myTitleLabel = GLabel("Title", root);
         setup.myPlayerName = GLabel("PlayerName", root);
@@ -327,17 +302,17 @@ public static partial class Scene
         setup.myDontHaveEnoughLabel = GLabel("DontHaveEnough", root);
         setup.myAcceptChallengeLabel = GLabel("AcceptChallenge", root);
         setup.myPlaceBetLabel = GLabel("PlaceBet", root);
-        setup.myPlayerPicture = GPicture("PlayerPicture", root);
-        setup.myOpponentPicture = GPicture("OpponentPicture", root);
+        setup.myPlayerPicture = Picture("PlayerPicture", root);
+        setup.myOpponentPicture = Picture("OpponentPicture", root);
         setup.myCoinLabels = new List<UILabel> { GLabel("AcceptCoins", root), GLabel("BetCoins", root) };
-        setup.mySetupAmount = new List<GameObject> { GChild("AcceptAmount", root), GChild("BetAmount", root) };
-        setup.myAcceptRoots = new List<GameObject> { GChild("AcceptRoot", root), GChild("BuyMoreRoot", root) };
+        setup.mySetupAmount = new List<GameObject> { Child("AcceptAmount", root), Child("BetAmount", root) };
+        setup.myAcceptRoots = new List<GameObject> { Child("AcceptRoot", root), Child("BuyMoreRoot", root) };
     }
 
     static void GBuildTournament(SearchTournament tournament)
     {
         GameObject root = tournament.gameObject;
-        tournament.myScaleDown = new List<Transform> { GChild("Intro", root).transform };
+        tournament.myScaleDown = new List<Transform> { Child("Intro", root).transform };
         tournament.myBaseSlots = new List<BaseTierSlot>();
         tournament.myNormalSlots = new List<NormalTierSlot>();
         for (int i = 0; i < 8; i++) tournament.myBaseSlots.Add(GSlot(new BaseTierSlot(), "Base" + i, root));
@@ -347,27 +322,27 @@ public static partial class Scene
             slot.myName = GLabel("Name", slot.myPicture.gameObject);
             tournament.myNormalSlots.Add(slot);
         }
-        GameObject sparks = GChild("Particles", root);
+        GameObject sparks = Child("Particles", root);
         sparks.AddComponent<ParticleSystem>();
         tournament.myParticles = root.AddComponent<Animation_Particles>();
         tournament.myParticles.myParticles = new[] { sparks };
-        tournament.myCountdown = GChild("Countdown", root).AddComponent<CountDown>();
+        tournament.myCountdown = Child("Countdown", root).AddComponent<CountDown>();
         tournament.myCountdown.myLabel = tournament.myCountdown.gameObject.AddComponent<UILabel>();
         tournament.myAnimation = root.AddComponent<Animation>();
         tournament.myAnimation.AddClip("Bracket", 1f);
-        tournament.myLoading = GChild("Loading", root);
-        tournament.myLeaveButton = GChild("Leave", root);
+        tournament.myLoading = Child("Loading", root);
+        tournament.myLeaveButton = Child("Leave", root);
         tournament.myLeaveButton.AddComponent<GUI_Leave_Tournament_Button>().myTournament = tournament;
-        tournament.myBackButton = GChild("Back", root);
+        tournament.myBackButton = Child("Back", root);
         tournament.myPrize = GLabel("Prize", root);
     }
 
     static T GSlot<T>(T slot, string name, GameObject parent) where T : TierSlot
     {
-        slot.myPicture = GPicture(name, parent);
+        slot.myPicture = Picture(name, parent);
         slot.myLevel = GLabel("Level", slot.myPicture.gameObject);
         slot.myMatchStatus = GLabel("Status", slot.myPicture.gameObject);
-        slot.myMedal = GChild("Medal", slot.myPicture.gameObject);
+        slot.myMedal = Child("Medal", slot.myPicture.gameObject);
         return slot;
     }
 

@@ -77,21 +77,21 @@ public static partial class Scene
         // Clips: one on request, one replayed after a delay, one chosen at random, and a splash
         // whose clip starts its particles and switches it off at its end.
         GameObject trophy = Inactive("Trophy", null);
-        HClips(trophy, 1f, "Pulse");
+        Clips(trophy, 1f, "Pulse");
         trophy.AddComponent<AnimationListener>().myAnimations = new List<string> { "Pulse" };
         trophy.SetActive(true);
         GameObject arrow = Inactive("HintArrow", null);
-        HClips(arrow, 1f, "Bounce").clip = "Bounce";
+        Clips(arrow, 1f, "Bounce").clip = "Bounce";
         DelayAnimationScript delayed = arrow.AddComponent<DelayAnimationScript>();
         delayed.myDelayTime = 2f;
         delayed.myAnimationState = "Bounce";
         arrow.SetActive(true);
         GameObject mascot = Inactive("Mascot", null);
-        HClips(mascot, 5f, "Wave", "Jump", "Dance");
+        Clips(mascot, 5f, "Wave", "Jump", "Dance");
         mascot.AddComponent<RandomAnimation>();
         mascot.SetActive(true);
         GameObject splash = Inactive("Splash", null);
-        HClips(splash, 1f, "Splash");
+        Clips(splash, 1f, "Splash");
         GameObject sparks = Inactive("Sparks", splash.transform);
         sparks.AddComponent<StopParticleOnDisable>();
         sparks.AddComponent<ParticleSystem>();
@@ -125,10 +125,4 @@ public static partial class Scene
         return go;
     }
 
-    static Animation HClips(GameObject go, float seconds, params string[] names)
-    {
-        Animation clips = go.AddComponent<Animation>();
-        foreach (string name in names) clips.AddClip(name, seconds);
-        return clips;
-    }
 }

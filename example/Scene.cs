@@ -129,9 +129,7 @@ public static partial class Scene
     public static T AnimatedPopup<T>(string name, Transform parent) where T : AD_Base
     {
         GameObject go = Inactive(name, parent);
-        Animation clips = go.AddComponent<Animation>();
-        clips.AddClip("Start", 0.25f);
-        clips.AddClip("End", 0.25f);
+        Clips(go, 0.25f, "Start", "End");
         T popup = go.AddComponent<T>();
         if (popup is AD_Animation animated)
         {
@@ -148,6 +146,41 @@ public static partial class Scene
         go.SetActive(false);
         if (parent != null) go.transform.SetParent(parent);
         return go;
+    }
+
+    static GameObject Child(string name, GameObject parent, params Type[] components)
+    {
+        GameObject go = new GameObject(name);
+        if (parent != null) go.transform.SetParent(parent.transform);
+        foreach (Type t in components) go.AddComponent(t);
+        return go;
+    }
+
+    // A manager: an active object with its component.
+    static T Manager<T>(string name) where T : Component
+    {
+        GameObject go = Inactive(name, null);
+        T manager = go.AddComponent<T>();
+        go.SetActive(true);
+        return manager;
+    }
+
+    static Animation Clips(GameObject go, float seconds, params string[] names)
+    {
+        Animation clips = go.AddComponent<Animation>();
+        foreach (string name in names) clips.AddClip(name, seconds);
+        return clips;
+    }
+
+    // A profile picture on a mesh, with the default material.
+    static IngamePicture Picture(string name, GameObject parent)
+    {
+        GameObject go = Child(name, parent);
+        IngamePicture picture = go.AddComponent<IngamePicture>();
+        picture.myMeshRenderer = go.AddComponent<MeshRenderer>();
+        picture.myDefaultMaterial = new Material(Shader.Find("Unlit/Texture"));
+        picture.myDefaultProfileMaterial = picture.myDefaultMaterial;
+        return picture;
     }
 
     static CourtData Court(string scene, string music)

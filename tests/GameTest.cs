@@ -54,6 +54,7 @@ public abstract class GameTest : IDisposable
     protected static PlayMakerFSM Flow(GUI_FlowFsm flow) { return Scene.Flows[flow]; }
     protected static void Send(PMMessageType type, object data = null) { Postmaster.GetInstance().SendMessage(type, data); }
     protected static void Tap(Component button) { button.gameObject.SendMessage("OnClick"); }
+    protected static bool Shown(PopUpScreen screen) { return Scene.Popups[screen].gameObject.activeSelf; }
 
     // The lines logged while the action runs.
     protected static string Logged(Action action)

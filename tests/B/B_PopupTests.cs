@@ -75,7 +75,7 @@ rules.offer = function(evt) {
         Click("Share");
         Assert.Null(Popup);
         Frames(30);
-        Assert.True(Scene.Popups[PopUpScreen.PUS_NEED_FACEBOOK].gameObject.activeSelf);
+        Assert.True(Shown(PopUpScreen.PUS_NEED_FACEBOOK));
         Assert.Single(FacebookSettings.shareDialogs);
     }
 

@@ -19,8 +19,6 @@ public abstract class D_Base : GameTest
 
     protected static User Me { get { return RootSingleton.instance.CurrentPlayer.myUser; } }
 
-    protected static bool Shown(PopUpScreen screen) { return Scene.Popups[screen].gameObject.activeSelf; }
-
     // Frames of game time; each also lets a little real time pass, for the replies of the
     // stand-in servers.
     protected static void Run(float seconds) { RunUntil(() => false, (int)(seconds * 30f)); }

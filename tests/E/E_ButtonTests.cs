@@ -63,7 +63,7 @@ public class E_ButtonTests : E_Base
         Send(PMMessageType.PM_GUI_SHOW_POP_UP, new PopUpStruct { myScreen = PopUpScreen.PUS_INGAME_TUTORIAL_START });
         Scene.TutorialStart.SendMessage("OnClick");
         Assert.Equal("TutorialGame", Flow(GUI_FlowFsm.FSM_GAMEPLAY_TUTORIAL).ActiveStateName);
-        Until(() => !Scene.Popups[PopUpScreen.PUS_INGAME_TUTORIAL_START].gameObject.activeSelf, 30);
+        Until(() => !Shown(PopUpScreen.PUS_INGAME_TUTORIAL_START), 30);
         Assert.Equal(1f, Scene.TutorialBar.myProgressBar.sliderValue);
         Assert.True(Scene.TutorialBar.myFocusEffect.activeSelf);
         Assert.Equal(new object[] { true }, aiming);
@@ -78,7 +78,7 @@ public class E_ButtonTests : E_Base
         Assert.Equal(3, scales.Zip(scales.Skip(1), (a, b) => a > 0.9f && b < 0.9f).Count(down => down));
         Assert.True(finger.myStartTimer);
 
-        Until(() => Scene.Popups[PopUpScreen.PUS_INGAME_TUTORIAL_END].gameObject.activeSelf, 60);
+        Until(() => Shown(PopUpScreen.PUS_INGAME_TUTORIAL_END), 60);
         Assert.Equal(0f, Scene.TutorialBar.myProgressBar.sliderValue);
         int coins = RootSingleton.instance.CurrentPlayer.GetCurrentCoinAmount();
         Scene.TutorialEnd.SendMessage("OnClick");
@@ -102,7 +102,7 @@ public class E_ButtonTests : E_Base
         Flow(GUI_FlowFsm.FSM_GAMEPLAY_TUTORIAL).SendEvent("IngameTutorialStartGame");
         AD_Base popup = Scene.Popups[PopUpScreen.PUS_INGAME_TUTORIAL_END_NO_COINS];
         Until(() => popup.gameObject.activeSelf, 90);
-        Assert.False(Scene.Popups[PopUpScreen.PUS_INGAME_TUTORIAL_END].gameObject.activeSelf);
+        Assert.False(Shown(PopUpScreen.PUS_INGAME_TUTORIAL_END));
         int coins = RootSingleton.instance.CurrentPlayer.GetCurrentCoinAmount();
         MasterAudio.Calls.Clear();
         popup.GetComponentInChildren<GUI_IngameTutorial_End_Button>().SendMessage("OnClick");

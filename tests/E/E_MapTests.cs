@@ -29,7 +29,7 @@ public class E_MapTests : E_Base
         Assert.Equal(new object[] { PopUpScreen.PUS_CHOSE_LEVEL }, hidden);
         Assert.Equal("Court_Street", RootSingleton.instance.CurrentSceneToLoad);
         Assert.Equal("StreetMusic", FsmVariables.GlobalVariables.FindFsmString("CourtMusic").Value);
-        Until(() => !Scene.Popups[PopUpScreen.PUS_CHOSE_LEVEL].gameObject.activeSelf, 30);
+        Until(() => !Shown(PopUpScreen.PUS_CHOSE_LEVEL), 30);
         Assert.Null(first.myLevelImage.material.mainTexture);
     }
 
@@ -72,7 +72,7 @@ public class E_MapTests : E_Base
         Assert.True(Scene.FriendsTile.myActiveBoxCollider.enabled);
 
         Scene.FriendsTile.myChildItem.SendMessage("OnClick");
-        Assert.True(Scene.Popups[PopUpScreen.PUS_NEED_FACEBOOK].gameObject.activeSelf);
+        Assert.True(Shown(PopUpScreen.PUS_NEED_FACEBOOK));
         RootSingleton.instance.CurrentPlayer.myUser.myIsFacebookID = true;
         Scene.FriendsTile.myChildItem.SendMessage("OnClick");
         Assert.Equal("MapToPlayerOfTheWeek", Flow(GUI_FlowFsm.FSM_MAIN).LastEvent);

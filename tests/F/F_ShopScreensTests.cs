@@ -54,13 +54,13 @@ public class F_ShopScreensTests : F_Base
 
         Tap(Page("Watch1"));
         Until(() => Download("Success").gameObject.activeSelf);
-        Assert.True(Scene.Popups[PopUpScreen.PUS_DOWNLOADING_VIDEO].gameObject.activeSelf);
+        Assert.True(Shown(PopUpScreen.PUS_DOWNLOADING_VIDEO));
         string cached = Path.Combine(Application.persistentDataPath, CustomUtility.Base64Encode("demarcus1.mp4") + ".mp4");
         Assert.True(new FileInfo(cached).Length > 0);
         Assert.Null(Handheld.lastMovie);
         Tap(Download("Success/Button_Continue"));
         Assert.Equal(cached, Handheld.lastMovie);
-        Until(() => !Scene.Popups[PopUpScreen.PUS_DOWNLOADING_VIDEO].gameObject.activeSelf);
+        Until(() => !Shown(PopUpScreen.PUS_DOWNLOADING_VIDEO));
 
         Handheld.lastMovie = null;
         Tap(Page("Watch1"));

@@ -32,8 +32,6 @@ public abstract class G_Base : GameTest
 
     protected static string NewId(string tag) { return tag + "-" + Guid.NewGuid().ToString("N").Substring(0, 8); }
 
-    protected static bool Shown(PopUpScreen screen) { return Scene.Popups[screen].gameObject.activeSelf; }
-
     // The active rows under a list's grid.
     protected static List<T> Rows<T>(Transform grid) where T : Component
     {

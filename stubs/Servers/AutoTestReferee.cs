@@ -41,20 +41,8 @@ namespace Servers
             AutoTestReferee r = new AutoTestReferee();
             r.udp = new UdpClient(new IPEndPoint(IPAddress.Loopback, udpPort));
             r.UdpPort = ((IPEndPoint)r.udp.Client.LocalEndPoint).Port;
-            for (int attempt = 0; ; attempt++)
-            {
-                TcpListener t = new TcpListener(IPAddress.Loopback, 0);
-                t.Start();
-                int p = ((IPEndPoint)t.LocalEndpoint).Port;
-                t.Stop();
-                HttpListener l = new HttpListener();
-                l.Prefixes.Add("http://127.0.0.1:" + p + "/");
-                try { l.Start(); }
-                catch (HttpListenerException) when (attempt < 5) { l.Close(); continue; }
-                r.listener = l;
-                r.ServerUrl = "http://127.0.0.1:" + p;
-                break;
-            }
+            r.listener = Loopback.Listen(0, out int p);
+            r.ServerUrl = "http://127.0.0.1:" + p;
             new Thread(r.UdpLoop) { IsBackground = true, Name = "AutoTestReferee.udp" }.Start();
             new Thread(r.HttpLoop) { IsBackground = true, Name = "AutoTestReferee.http" }.Start();
             return r;

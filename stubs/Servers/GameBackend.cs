@@ -6,7 +6,6 @@ using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Net;
-using System.Net.Sockets;
 using System.Security.Cryptography;
 using System.Text;
 using System.Text.Json;
@@ -93,19 +92,8 @@ namespace Servers
 
 		private void Listen(int port)
 		{
-			// port 0: a port the system has just handed out and freed
-			int freePort = port;
-			if (freePort == 0)
-			{
-				TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
-				probe.Start();
-				freePort = ((IPEndPoint)probe.LocalEndpoint).Port;
-				probe.Stop();
-			}
-			BaseUrl = "http://127.0.0.1:" + freePort + "/";
-			myListener = new HttpListener();
-			myListener.Prefixes.Add(BaseUrl);
-			myListener.Start();
+			myListener = Loopback.Listen(port, out int boundPort);
+			BaseUrl = "http://127.0.0.1:" + boundPort + "/";
 			myThread = new Thread(Serve) { IsBackground = true, Name = "GameBackend" };
 			myThread.Start();
 		}

@@ -1,7 +1,6 @@
 // Stand-in for the Facebook picture host: any GET on 127.0.0.1 answers a small PNG (images are not decoded: a loaded picture is a blank texture).
 using System;
 using System.Net;
-using System.Net.Sockets;
 using System.Threading;
 
 namespace Servers
@@ -24,17 +23,9 @@ namespace Servers
 		// Starts listening on the given port (0 = a free port).
 		public static PictureHost Start(int port = 0)
 		{
-			if (port == 0)
-			{
-				TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
-				probe.Start();
-				port = ((IPEndPoint)probe.LocalEndpoint).Port;
-				probe.Stop();
-			}
-			PictureHost host = new PictureHost { BaseUrl = "http://127.0.0.1:" + port + "/" };
-			host.myListener = new HttpListener();
-			host.myListener.Prefixes.Add(host.BaseUrl);
-			host.myListener.Start();
+			PictureHost host = new PictureHost();
+			host.myListener = Loopback.Listen(port, out int boundPort);
+			host.BaseUrl = "http://127.0.0.1:" + boundPort + "/";
 			new Thread(host.Serve) { IsBackground = true, Name = "PictureHost" }.Start();
 			return host;
 		}

@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Net;
-using System.Net.Sockets;
 using System.Security.Cryptography;
 using System.Text;
 using System.Text.Json.Nodes;
@@ -65,18 +64,9 @@ namespace Servers
         {
             if (port == 0 && int.TryParse(Environment.GetEnvironmentVariable("SDK_BACKEND_PORT"), out int envPort)) port = envPort;
             SdkBackend b = new SdkBackend();
-            for (int attempt = 0; ; attempt++)
-            {
-                int p = port != 0 ? port : FreePort();
-                HttpListener l = new HttpListener();
-                l.Prefixes.Add("http://127.0.0.1:" + p + "/");
-                try { l.Start(); }
-                catch (HttpListenerException) when (port == 0 && attempt < 5) { l.Close(); continue; }
-                b.listener = l;
-                b.Port = p;
-                b.BaseUrl = "http://127.0.0.1:" + p;
-                break;
-            }
+            b.listener = Loopback.Listen(port, out int p);
+            b.Port = p;
+            b.BaseUrl = "http://127.0.0.1:" + p;
             Thread t = new Thread(b.Loop) { IsBackground = true, Name = "SdkBackend" };
             t.Start();
             return b;
@@ -97,15 +87,6 @@ namespace Servers
         public void SetSupport(string userId, string gameId, string causeId, long kp)
         {
             lock (gate) users[userId].Support[gameId + "\n" + causeId] = kp;
-        }
-
-        static int FreePort()
-        {
-            TcpListener t = new TcpListener(IPAddress.Loopback, 0);
-            t.Start();
-            int p = ((IPEndPoint)t.LocalEndpoint).Port;
-            t.Stop();
-            return p;
         }
 
         static string PackageIdOf(string text)

@@ -137,12 +137,7 @@ public class BallController : MonoBehaviour
 
 	public void StartGame()
 	{
-		myLastChance = false;
-		myCanceled = false;
-		myPressed = false;
-		myIsActive = true;
-		CheckForNewBall();
-		myCurrentBall.Place(myStartPosition);
+		Begin(false, myStartPosition);
 	}
 
 	public void EndGame()
@@ -152,12 +147,17 @@ public class BallController : MonoBehaviour
 
 	public void ActivateLastChance()
 	{
-		myLastChance = true;
+		Begin(true, myLastChancePosition);
+	}
+
+	private void Begin(bool aLastChance, Vector3 aPosition)
+	{
+		myLastChance = aLastChance;
 		myCanceled = false;
 		myPressed = false;
 		myIsActive = true;
 		CheckForNewBall();
-		myCurrentBall.Place(myLastChancePosition);
+		myCurrentBall.Place(aPosition);
 	}
 
 	public bool CheckForActiveBalls()

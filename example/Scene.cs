@@ -108,7 +108,7 @@ public static partial class Scene
         foreach (PopUpScreen screen in Enum.GetValues(typeof(PopUpScreen)))
         {
             if (!Popups.ContainsKey(screen)) Popups[screen] = AnimatedPopup<AD_Animation>(screen.ToString(), null);
-            Popups[screen].transform.SetParent(go.transform);
+            Popups[screen].transform.SetParent(go.transform, false);
             PopupManager.myPopUps.Add(Popups[screen]);
         }
         go.SetActive(true);
@@ -144,14 +144,14 @@ public static partial class Scene
     {
         GameObject go = new GameObject(name);
         go.SetActive(false);
-        if (parent != null) go.transform.SetParent(parent);
+        if (parent != null) go.transform.SetParent(parent, false);
         return go;
     }
 
     static GameObject Child(string name, GameObject parent, params Type[] components)
     {
         GameObject go = new GameObject(name);
-        if (parent != null) go.transform.SetParent(parent.transform);
+        if (parent != null) go.transform.SetParent(parent.transform, false);
         foreach (Type t in components) go.AddComponent(t);
         return go;
     }

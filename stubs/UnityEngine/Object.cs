@@ -212,7 +212,7 @@ namespace UnityEngine
                 if (pair.Key is Component src && !(src is Transform)) CopyFields(src, (Component)pair.Value, map);
             foreach (var pair in map)
                 if (pair.Key is Transform srcT) ((Transform)pair.Value).CopyValues(srcT);
-            copy.transform.SetParent(parent != null ? parent : original.transform.parent);
+            copy.transform.SetParent(parent != null ? parent : original.transform.parent, false);
             copy.Wake();
             return copy;
         }

@@ -20,13 +20,20 @@ namespace UnityEngine
             set { SetParent(value); }
         }
         public void SetParent(Transform newParent) { SetParent(newParent, true); }
+        // With worldPositionStays the object keeps its world position and scale, and its local values change.
         public void SetParent(Transform newParent, bool worldPositionStays)
         {
             if (newParent == this) return;
+            Vector3 worldPosition = position, worldScale = lossyScale;
             var wasActive = gameObject.Subtree().Where(g => g.activeInHierarchy).ToList();
             if (parentTransform != null) parentTransform.children.Remove(this);
             parentTransform = newParent;
             if (newParent != null) newParent.children.Add(this);
+            if (worldPositionStays)
+            {
+                position = worldPosition;
+                localScale = newParent == null ? worldScale : Vector3.Scale(worldScale, Vector3.Inverse(newParent.lossyScale));
+            }
             foreach (GameObject g in wasActive) if (!g.activeInHierarchy) g.OnDeactivated();
             gameObject.Wake();
         }

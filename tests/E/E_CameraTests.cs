@@ -56,9 +56,11 @@ public class E_CameraTests : E_Base
         Transform sign = Scene.CourtScene.transform.Find("rot_OpponentSign/OpponentSign");
         Assert.NotNull(sign);
         Assert.Equal(new Vector3(0f, 5f, 1f), sign.parent.position);
+        Assert.Equal(new Vector3(0f, 5f, 1f), sign.position);
         Assert.Equal(Scene.CourtScene.transform, sign.parent.parent);
         camera.transform.position = sign.position + new Vector3(0f, 0f, -10f);
         EngineHost.Step();
         Assert.Equal(new Vector3(0f, 180f, 0f), sign.localEulerAngles);
+        Assert.Equal(new Vector3(0f, 5f, 1f), sign.position);
     }
 }

@@ -52,13 +52,15 @@ public static partial class Scene
         BanOverlay = DBanOverlay();
 
         // The main flow: the first-start screen on a first launch, else the welcome screen (its
-        // state is entered at the next frame, once every area has added its actions).
+        // state is entered at the next frame, once every area has added its actions), which
+        // checks for a new player of the week.
         PlayMakerFSM main = Flows[GUI_FlowFsm.FSM_MAIN];
         main.AddAction("FirstStart", new DFirstStartStep(FirstStart.gameObject, false));
         main.AddTransition("FirstStart", "FirstStartToWelcome", "FirstStartToWelcome");
         main.AddAction("FirstStartToWelcome", new DFirstStartStep(FirstStart.gameObject, true));
         main.AddTransition("FirstStartToWelcome", "FINISHED", "WelcomeScreen");
         main.AddAction("WelcomeScreen", new GShowScreen(Welcome.gameObject, PMMessageType.NR_OF_MESSAGE_TYPES));
+        main.AddAction("WelcomeScreen", new SendMessageStep(organizer, "CheckForPotw"));
         bool firstLaunch = NordeRen.UserPrefs.GetBool("FirstTime", true);
         EngineHost.Post(() => main.SetState(firstLaunch ? "FirstStart" : "WelcomeScreen"));
         EngineHost.Post(DPotwShareButtons);

@@ -2,8 +2,8 @@
 // a game runs), the court choice and tutorial popups, the tutorial HUD and the tutorial flow's
 // graph, the in-game flow's graph, the suspend check and the mini-game screen. LoadCourt builds a
 // court scene as its scene file would (camera with its effects, hoop with a billboard, ball area
-// and ball, the in-game managers, the HUD and the end screen); the betting flow's "LoadGame"
-// loads it.
+// and ball, the in-game managers, the HUD and the end screen with its share button); the betting
+// flow's "LoadGame" loads it.
 using System;
 using System.Collections.Generic;
 using HutongGames.PlayMaker;
@@ -147,6 +147,11 @@ public static partial class Scene
             Postmaster.GetInstance().SendMessage(PMMessageType.PM_GAME_END);
             SuspendCheck.Check(false);
             EndScreen.SetActive(true);
+            // The end screen's share button tells of the match that just ended.
+            MatchInfo match = RootSingleton.instance.CurrentMatchInfo;
+            object opponent = null;
+            match.myOpponentData?.TryGetValue("PlayerName", out opponent);
+            EndScreen.GetComponentInChildren<GUI_EndScreen_Share_Button>().PrepareShareButton(match, match.myPlayerScore.ToString(), match.myPot.ToString(), opponent as string);
         }));
         ingame.AddTransition("Endscreen", "Rematch", "Init");
         // The betting flow loads the chosen court, but not over a match that is still running.
@@ -227,12 +232,13 @@ public static partial class Scene
         FocusHud.myFocusEffect.SetActive(false);
         hud.SetActive(true);
 
-        // The end screen: rematch (not offered in friend challenges) and challenge again.
+        // The end screen: rematch (not offered in friend challenges), challenge again and share.
         EndScreen = Child("EndScreen", CourtScene);
         EndScreen.SetActive(false);
         GameObject rematch = Child("Rematch", EndScreen);
         rematch.AddComponent<GUI_Rematch_Button>();
         Child("ChallengeAgain", EndScreen).AddComponent<GUI_EndScreen_ChallengeAgain>();
+        Child("Share", EndScreen).AddComponent<GUI_EndScreen_Share_Button>();
         EndScreen.AddComponent<LevelTypeController>().myDeactivateOnChallenge = rematch;
 
         CourtScene.SetActive(true);

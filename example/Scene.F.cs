@@ -21,9 +21,6 @@ public static partial class Scene
 
     static partial void AreaF()
     {
-        // Game data of the start: balls unlocked by rank.
-        RootSingleton.instance.CurrentPlayer.myBonusRewards.Add(new BonusReward { myRewardType = RewardType.RT_BALL, myBallBrand = BallBrands.AVIAN, myBall = BallId.AVIAN_VOLLEY, myLevel = 3 });
-        RootSingleton.instance.CurrentPlayer.myBonusRewards.Add(new BonusReward { myRewardType = RewardType.RT_BALL, myBallBrand = BallBrands.CLASSICA, myBall = BallId.CLASSICA_GERMANY, myLevel = 5 });
         List<BallLevelList> catalogue = BallCatalogue();
 
         GameObject adSpinner = Inactive("AdLoadingSpinner", null);

@@ -10,6 +10,7 @@
  * new values announced; the identity of the running session is kept.
  */
 using System.Collections.Generic;
+using SerializableData;
 using UnityEngine;
 using VP_Player_Info;
 
@@ -31,10 +32,13 @@ public class Player
 	public PlayerStatistics myStatistics;
 
 	/// <summary>
-	/// Rewards unlocked by reaching a rank (balls in the shop). The list is game data set up by
-	/// the start; it may be empty.
+	/// Rewards unlocked by reaching a rank: balls in the shop.
 	/// </summary>
-	public List<BonusReward> myBonusRewards = new List<BonusReward>();
+	public List<BonusReward> myBonusRewards = new List<BonusReward>
+	{
+		new BonusReward { myRewardType = RewardType.RT_BALL, myBallBrand = BallBrands.AVIAN, myBall = Balls.AVIAN_VOLLEY, myLevel = 3 },
+		new BonusReward { myRewardType = RewardType.RT_BALL, myBallBrand = BallBrands.CLASSICA, myBall = Balls.CLASSICA_GERMANY, myLevel = 5 },
+	};
 
 	public Player()
 	{

@@ -184,6 +184,7 @@ namespace Servers
 				case "GetPotwID.php": return PlayerOfTheWeek();
 				case "TempDeleteUser.php": return myAccounts.Remove(form["FBID"] ?? "") ? "DELETED_USER" : "NO_SUCH_USER";
 				case "BanCheck.php": return BanCheck(form);
+				case "DeleteMixpanelPeople.php": return AnalyticsDeleteBatch(form);
 				case "Challenge/GetCurrentChallenges.php": return CurrentChallenges(form);
 				case "Challenge/GetOpponentData.php": return OpponentData(form);
 				case "Challenge/GetActiveChallenges.php": return ActiveChallenges(form);
@@ -313,6 +314,19 @@ namespace Servers
 			JsonArray nullIds = new JsonArray(batch.Except(withSave).Select(a => (JsonNode)a.FBID).ToArray());
 			return "OK<COUNT>" + banned + "<COUNT><UNBAN>" + (withSave.Count - banned) + "<UNBAN><OFFSET>" + (offset + count)
 				+ "<OFFSET><NULLCOUNT>" + nullIds.Count + "<NULLCOUNT><IDS>" + nullIds.ToJsonString() + "<IDS>";
+		}
+
+		// DeleteAllMixpanelPeople: one batch of players in DatabaseID order as the analytics
+		// service's delete updates (the tool posts them on as they are); "0" past the last player.
+		private string AnalyticsDeleteBatch(NameValueCollection form)
+		{
+			int offset = ParseInt(form["offset"]);
+			if (offset >= myAccounts.Count)
+			{
+				return "0";
+			}
+			return new JsonArray(myAccounts.Values.OrderBy(a => a.DatabaseID).Skip(offset).Take(ParseInt(form["count"]))
+				.Select(a => (JsonNode)new JsonObject { ["$distinct_id"] = a.FBID, ["$delete"] = "" }).ToArray()).ToJsonString();
 		}
 
 		#endregion

@@ -1,6 +1,8 @@
 // Part of the server stand-ins: opens their HTTP listeners on 127.0.0.1.
+using System;
 using System.Net;
 using System.Net.Sockets;
+using System.Threading;
 
 namespace Servers
 {
@@ -22,6 +24,28 @@ namespace Servers
                 }
                 catch (HttpListenerException) when (port == 0 && attempt < 5) { listener.Close(); }
             }
+        }
+
+        // Listens as Listen does and answers each request on a background thread until the
+        // listener is closed; gives the base URL "http://127.0.0.1:<port>/".
+        internal static HttpListener Serve(int port, string name, Action<HttpListenerContext> answer, out string baseUrl)
+        {
+            HttpListener listener = Listen(port, out int bound);
+            baseUrl = "http://127.0.0.1:" + bound + "/";
+            new Thread(() =>
+            {
+                while (listener.IsListening)
+                {
+                    try
+                    {
+                        answer(listener.GetContext());
+                    }
+                    catch (Exception) // stopped, or the client went away mid-reply
+                    {
+                    }
+                }
+            }) { IsBackground = true, Name = name }.Start();
+            return listener;
         }
 
         static int FreePort()

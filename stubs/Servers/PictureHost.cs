@@ -24,9 +24,8 @@ namespace Servers
 		public static PictureHost Start(int port = 0)
 		{
 			PictureHost host = new PictureHost();
-			host.myListener = Loopback.Listen(port, out int boundPort);
-			host.BaseUrl = "http://127.0.0.1:" + boundPort + "/";
-			new Thread(host.Serve) { IsBackground = true, Name = "PictureHost" }.Start();
+			host.myListener = Loopback.Serve(port, "PictureHost", host.Answer, out string baseUrl);
+			host.BaseUrl = baseUrl;
 			return host;
 		}
 
@@ -35,23 +34,13 @@ namespace Servers
 			myListener.Close();
 		}
 
-		private void Serve()
+		private void Answer(HttpListenerContext context)
 		{
-			while (myListener.IsListening)
-			{
-				try
-				{
-					HttpListenerContext context = myListener.GetContext();
-					Interlocked.Increment(ref myRequests);
-					context.Response.ContentType = "image/png";
-					context.Response.ContentLength64 = Picture.Length;
-					context.Response.OutputStream.Write(Picture, 0, Picture.Length);
-					context.Response.Close();
-				}
-				catch (Exception)
-				{
-				}
-			}
+			Interlocked.Increment(ref myRequests);
+			context.Response.ContentType = "image/png";
+			context.Response.ContentLength64 = Picture.Length;
+			context.Response.OutputStream.Write(Picture, 0, Picture.Length);
+			context.Response.Close();
 		}
 	}
 }

@@ -1,5 +1,8 @@
 using System.Collections.Generic;
+using System.Linq;
+using System.Net.Http;
 using Prime31;
+using Servers;
 using UnityEngine;
 using Xunit;
 
@@ -59,20 +62,18 @@ public class D_FacebookTests : D_Base
         Assert.Single(FacebookSettings.appInvites);
     }
 
-    // D14, D12, D24: a friend is the new player of the week: the notice, the popup naming him and
-    // its share, the share on the player-of-the-week screen; the same week again brings nothing new. The debug tool then removes the friends'
-    // accounts from the backend.
+    // D14, D12, D24: a friend is the new player of the week: the welcome screen's check brings the
+    // popup naming him and its share, the share on the player-of-the-week screen; the same week
+    // again brings nothing new. The debug tool then removes the friends' accounts from the backend.
     [Fact]
     public void FriendIsPlayerOfTheWeek()
     {
         Scene.StartServers();
         G_Base.SeedPlayer("fb-14f", "Top Pal", true, 90, 900, int.MaxValue / 2);
         LaunchOnFacebook("fb-14", ("fb-14f", "Top Pal", true));
-        List<PMMessageType> got = Record(PMMessageType.PM_POTW_NOTIFICATION);
         try
         {
-            Organizer.CheckForPotw();
-            RunUntil(() => got.Count > 0);
+            RunUntil(() => Shown(PopUpScreen.PUS_PLAYER_OF_THE_WEEK));
             Run(0.2f);
             Assert.True(Shown(PopUpScreen.PUS_PLAYER_OF_THE_WEEK));
             Assert.Equal(PotwPopupState.FRIEND, ((AD_Popup_Potw)Scene.Popups[PopUpScreen.PUS_PLAYER_OF_THE_WEEK]).myState);
@@ -87,9 +88,10 @@ public class D_FacebookTests : D_Base
             Tap(screen.transform.Find("Share"));
             Assert.Equal("sd_potwfriend", FacebookSettings.shareDialogs[1]["reference"]);
 
+            List<PMMessageType> got = Record(PMMessageType.PM_POTW_NOTIFICATION);
             Organizer.CheckForPotw();
             Run(0.5f);
-            Assert.Single(got);
+            Assert.Empty(got);
         }
         finally
         {
@@ -154,32 +156,38 @@ public class D_FacebookTests : D_Base
         Assert.Equal("fb-16", Organizer.GetUserData("fb-16")["PlayerID"]);
     }
 
-    // D23: the admin tool fetches batches and posts them to the analytics API (both fixed hosts
-    // pointed at this machine) until the total is reached.
+    // D23: the admin tool fetches the backend's players in batches and deletes them from the
+    // analytics service (both fixed hosts pointed at stand-ins on this machine); a batch past the
+    // last player deletes nobody, and once the total is reached no batch follows.
     [Fact]
     public void AnalyticsPeopleAreDeletedInBatches()
     {
         StartGame();
-        WWW.hostRedirects["backend.game-backend.example"] = Scene.Pictures.BaseUrl;
-        WWW.hostRedirects["api.mixpanel.com"] = Scene.Pictures.BaseUrl;
-        int before = Scene.Pictures.Requests;
+        GameBackend backend = GameBackend.Start();
+        AnalyticsApi analytics = AnalyticsApi.Start();
+        WWW.hostRedirects["backend.game-backend.example"] = backend.BaseUrl;
+        WWW.hostRedirects["api.mixpanel.com"] = analytics.BaseUrl;
         try
         {
+            using (HttpClient client = new HttpClient())
+                foreach (string id in new[] { "d23-a", "d23-b", "d23-c" })
+                    client.PostAsync(backend.BaseUrl + "Syncronize.php", new FormUrlEncodedContent(new Dictionary<string, string> { { "FBID", id } })).Result.EnsureSuccessStatusCode();
             GameObject admin = Scene.Inactive("DeleteAll", null);
             DeleteAllMixpanelPeopleMono tool = admin.AddComponent<DeleteAllMixpanelPeopleMono>();
-            tool.totalToDelete = 20;
+            tool.nrDeletes = 2;
+            tool.totalToDelete = 2;
             string log = Logged(() => { admin.SetActive(true); RunUntil(() => false, 60); });
 
-            Assert.Contains("Success deleting people from Mixpanel", log);
-            Assert.True(Scene.Pictures.Requests - before >= 10);
-            int after = Scene.Pictures.Requests;
-            Run(1f);
-            Assert.Equal(after, Scene.Pictures.Requests);
+            Assert.Contains("Success deleting people from Mixpanel: 1", log);
+            Assert.Contains("Error deleting people from Mixpanel: 0", log);
+            Assert.Equal(new[] { "d23-a", "d23-b", "d23-c" }, analytics.Deleted.OrderBy(id => id));
         }
         finally
         {
             WWW.hostRedirects.Remove("backend.game-backend.example");
             WWW.hostRedirects.Remove("api.mixpanel.com");
+            backend.Stop();
+            analytics.Stop();
         }
     }
 }

@@ -126,4 +126,31 @@ public class E_MatchTests : E_Base
         Assert.True(Scene.Balls.GetCanceled());
         Assert.Empty(fov);
     }
+
+    // D12: the end screen's share button tells of the match that just ended: a duel won, a
+    // tournament final won, anything else the regular text.
+    [Fact]
+    public void EndScreenSharesTheMatchThatEnded()
+    {
+        StartMatch();
+        RootSingleton.instance.CurrentPlayer.myUser.myIsFacebookID = true;
+        Ingame.SendEvent("LastChance");
+        Shooter.Swipe(new Vector3(0f, -200f, 0f));
+        Until(() => Ingame.ActiveStateName == "Endscreen", 10);
+        GUI_EndScreen_Share_Button share = Scene.EndScreen.GetComponentInChildren<GUI_EndScreen_Share_Button>();
+        Tap(share);
+        Assert.Equal("sd_regular", Prime31.FacebookSettings.shareDialogs.Last()["reference"]);
+
+        MatchInfo match = RootSingleton.instance.CurrentMatchInfo;
+        match.myPlayerWonFlag = true;
+        foreach (var (level, final, reference) in new[] { (LevelType.LT_LEADERBOARD_FRIENDLY, false, "sd_headtoheadwon"),
+            (LevelType.LT_TOURNAMENT, true, "sd_tournamentwon"), (LevelType.LT_TOURNAMENT, false, "sd_regular") })
+        {
+            MatchData.myCurrentLevelType = level;
+            match.myIsInTournamentFinal = final;
+            Ingame.SetState("Endscreen");
+            Tap(share);
+            Assert.Equal(reference, Prime31.FacebookSettings.shareDialogs.Last()["reference"]);
+        }
+    }
 }

@@ -263,6 +263,7 @@ public class GameLogic : MonoBehaviour
 		myScoreManager.CompleteMatchRecording();
 
 		matchInfo.myPlayerScore = myScoreManager.GetPlayerScore();
+		matchInfo.myPlayerWonFlag = matchInfo.myPlayerScore > matchInfo.myOpponentScore;
 
 		myGameState = GameState.INACTIVE;
 		myBallController.EndGame();

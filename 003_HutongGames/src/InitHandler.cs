@@ -2,7 +2,8 @@
  * The first component of the first scene: the game's start. Its inspector settings (the game
  * backend's base address, the store the build is for, the width asked for profile pictures) are
  * copied in Awake to the statics that the rest of the game reads, so they hold before any other
- * component runs. Awake then creates the global state (RootSingleton), loads the server-tuned
+ * component runs. Awake then creates the global state (RootSingleton), whose player-of-the-week
+ * flag (read by the News screen) follows PM_POTW_NOTIFICATION from then on, loads the server-tuned
  * settings with their defaults (a ServerPrefsSetup on this object) and the player's save, and
  * sets the current player, match and courts, before any other component of the scene wakes.
  */
@@ -43,6 +44,7 @@ public class InitHandler : MonoBehaviour
 
 		RootSingleton.Create();
 		RootSingleton.instance.StartedFromStartupScene = true;
+		Postmaster.GetInstance().AddSubsriber(aMessage => RootSingleton.instance.myHasPOTW = (bool)aMessage.UserData, PMMessageType.PM_POTW_NOTIFICATION);
 
 		// Server-tuned settings: the copy saved by the last sync, then the defaults for absent keys.
 		NordeRen.ServerPrefs.Load();

@@ -63,7 +63,7 @@ public class D_FacebookTests : D_Base
     }
 
     // D14, D12, D24: a friend is the new player of the week: the welcome screen's check brings the
-    // popup naming him and its share, the share on the player-of-the-week screen; the same week
+    // popup naming him and its share, the News screen's badge and its share; the same week
     // again brings nothing new. The debug tool then removes the friends' accounts from the backend.
     [Fact]
     public void FriendIsPlayerOfTheWeek()
@@ -81,9 +81,9 @@ public class D_FacebookTests : D_Base
             Tap(Scene.Popups[PopUpScreen.PUS_PLAYER_OF_THE_WEEK].transform.Find("Share"));
             Assert.Equal("sd_potw_friend", Assert.Single(FacebookSettings.shareDialogs)["reference"]);
             PlayerOfTheWeekScreen screen = Scene.News.myPlayerOfTheWeekScreen;
-            Scene.News.gameObject.SetActive(true);
-            screen.gameObject.SetActive(true);
-            screen.LoadPOTW();
+            Send(PMMessageType.PM_SELECT_NEWS_SCREEN, 1);
+            Flow(GUI_FlowFsm.FSM_MAIN).SendEvent("MapToPlayerOfTheWeek");
+            Assert.True(Scene.News.myPotwNotisObject.activeSelf);
             RunUntil(() => screen.myFriendIsPlayerOfTheWeek);
             Tap(screen.transform.Find("Share"));
             Assert.Equal("sd_potwfriend", FacebookSettings.shareDialogs[1]["reference"]);

@@ -127,26 +127,36 @@ public class E_MatchTests : E_Base
         Assert.Empty(fov);
     }
 
-    // D12: the end screen's share button tells of the match that just ended: a duel won, a
-    // tournament final won, anything else the regular text.
+    // D12: the end screen's share button tells of the match that just ended: a duel won against
+    // the opponent's recorded score, a tournament final won, anything else the regular text.
     [Fact]
     public void EndScreenSharesTheMatchThatEnded()
     {
-        StartMatch();
+        StartGame();
         RootSingleton.instance.CurrentPlayer.myUser.myIsFacebookID = true;
-        Ingame.SendEvent("LastChance");
-        Shooter.Swipe(new Vector3(0f, -200f, 0f));
-        Until(() => Ingame.ActiveStateName == "Endscreen", 10);
-        GUI_EndScreen_Share_Button share = Scene.EndScreen.GetComponentInChildren<GUI_EndScreen_Share_Button>();
-        Tap(share);
-        Assert.Equal("sd_regular", Prime31.FacebookSettings.shareDialogs.Last()["reference"]);
+        RootSingleton.instance.CurrentMatchInfo.myOpponentData["MatchScoreList"] =
+            new List<object> { new Dictionary<string, object> { { "150", 0.0 } } };
+        MatchData.myCurrentLevelType = LevelType.LT_LEADERBOARD_FRIENDLY;
+        GUI_EndScreen_Share_Button share = null;
+        foreach (bool scores in new[] { false, true })
+        {
+            Flow(GUI_FlowFsm.FSM_BETTING).SendEvent("LoadGame");
+            Until(() => Ingame.ActiveStateName == "Ingame");
+            Ingame.SendEvent("LastChance");
+            EngineHost.Run(20);
+            if (scores) Shoot();
+            else Shooter.Swipe(new Vector3(0f, -200f, 0f));
+            Until(() => Ingame.ActiveStateName == "Endscreen", 200);
+            share = Scene.EndScreen.GetComponentInChildren<GUI_EndScreen_Share_Button>();
+            Tap(share);
+            Assert.Equal(scores ? "sd_headtoheadwon" : "sd_regular", Prime31.FacebookSettings.shareDialogs.Last()["reference"]);
+        }
 
         MatchInfo match = RootSingleton.instance.CurrentMatchInfo;
-        match.myPlayerWonFlag = true;
-        foreach (var (level, final, reference) in new[] { (LevelType.LT_LEADERBOARD_FRIENDLY, false, "sd_headtoheadwon"),
-            (LevelType.LT_TOURNAMENT, true, "sd_tournamentwon"), (LevelType.LT_TOURNAMENT, false, "sd_regular") })
+        Assert.Equal(150, match.myOpponentScore);
+        foreach (var (final, reference) in new[] { (true, "sd_tournamentwon"), (false, "sd_regular") })
         {
-            MatchData.myCurrentLevelType = level;
+            MatchData.myCurrentLevelType = LevelType.LT_TOURNAMENT;
             match.myIsInTournamentFinal = final;
             Ingame.SetState("Endscreen");
             Tap(share);

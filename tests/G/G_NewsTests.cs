@@ -1,7 +1,7 @@
 using UnityEngine;
 using Xunit;
 
-// The news hub: badges, the player-of-the-week tab with its retry, the player-of-the-week popup.
+// The news hub: the challenge badge, the player-of-the-week tab with its retry, the player-of-the-week popup.
 public class G_NewsTests : G_Base
 {
     // G13, POTW screen, G14.
@@ -18,7 +18,6 @@ public class G_NewsTests : G_Base
 
     void ShowsTheFriend(string star)
     {
-        RootSingleton.instance.myHasPOTW = true;
         RootSingleton.instance.myChallengeNotificationCount = 2;
         NewsRoot news = Scene.News;
         PlayerOfTheWeekScreen potw = news.myPlayerOfTheWeekScreen;
@@ -26,7 +25,6 @@ public class G_NewsTests : G_Base
         Postmaster.GetInstance().SendMessage(PMMessageType.PM_SELECT_NEWS_SCREEN, 1);
         Flow(GUI_FlowFsm.FSM_MAIN).SendEvent("MapToPlayerOfTheWeek");
 
-        Assert.True(news.myPotwNotisObject.activeSelf);
         Assert.True(news.myChallengeCenterNotisObject.activeSelf);
         Assert.Equal("2", news.myChallengeCenterNotisLabel.text);
         Assert.True(potw.gameObject.activeSelf);

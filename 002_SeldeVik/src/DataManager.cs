@@ -123,8 +123,8 @@ namespace SeldeVik
 		/// <summary>
 		/// Converts the flat name-to-value map into one row per setting, all tagged with the same
 		/// gameId. For example, {"sound": true} with gameId "g1" is posted as {"settings":
-		/// [{"gameId":"g1", "name":"sound", "value":true}]}. The response is only logged on
-		/// success.
+		/// [{"gameId":"g1", "name":"sound", "value":true}]}. The response is logged on success
+		/// and passed to cb.
 		/// </summary>
 		public void SetUserSettings(string userId, string gameId, Dictionary<string,object> settings, Func<KarmaDataResult<UserSettings>, object> cb) {
 
@@ -147,6 +147,7 @@ namespace SeldeVik
 				if (System.String.Equals ("success", response ["status"])) {
 					Logger.debug ("DataManager.SetUserSettings: SET succeeded ");
 				}
+				if (cb != null) cb (new KarmaDataResult<UserSettings> (response));
 				return null;
 			});
 		}

@@ -189,9 +189,8 @@ namespace SeldeVik
 
         /// <summary>
         /// A row matches only if it has the given type and every query field is present with an
-        /// equal value. With an empty query, the inner loop never runs and match stays true, so
-        /// every row of every type is returned. A null query value throws NullReferenceException on
-        /// Equals.
+        /// equal value. With an empty query, every row of the type is returned. A null query value
+        /// throws NullReferenceException on Equals.
         /// </summary>
         public List<Dictionary<string, System.Object>> getAllByQuery(string type, Dictionary<string, System.Object> query)
         {
@@ -199,7 +198,7 @@ namespace SeldeVik
             foreach (var k in objectsDict.Keys)
             {
                 Dictionary <string, System.Object> row = objectsDict[k];
-                bool match = true; // may change to false if conditions do not match
+                bool match = row["_type"].Equals(type); // may change to false if conditions do not match
                 foreach (var queryKey in query.Keys)
                 {
                     if (!(row["_type"].Equals(type) && row.ContainsKey(queryKey) && query[queryKey].Equals(row[queryKey])))
@@ -484,8 +483,8 @@ namespace SeldeVik
         }
 
         /// <summary>
-        /// Empty-query behavior follows getAllByQuery, so an empty query returns every row in the
-        /// store.
+        /// Empty-query behavior follows getAllByQuery, so an empty query returns every UserSupport
+        /// row.
         /// </summary>
         public List<Dictionary<string, System.Object>> getSupports(Dictionary<string, System.Object> query)
         {
@@ -755,7 +754,7 @@ namespace SeldeVik
         }
 
         /// <summary>
-        /// An empty query returns every row in the store, as getAllByQuery does.
+        /// An empty query returns every UserExpGroup row, as getAllByQuery does.
         /// </summary>
         public List<Dictionary<string, System.Object>> searchUserExpGroup(Dictionary<string, System.Object> query)
         {

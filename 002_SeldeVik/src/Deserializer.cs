@@ -19,7 +19,7 @@ namespace SeldeVik {
 					result = System.Convert.ToSingle (data);
 				} 
 				else if (type.Equals (typeof(double))) {
-					result = (double) data;
+					result = System.Convert.ToDouble (data);
 				}
 				else if (type.Equals (typeof(int))) {
 					if (data.GetType() == typeof(string)) {

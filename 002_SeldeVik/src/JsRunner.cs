@@ -472,6 +472,11 @@ namespace SeldeVik {
                                 object res = BratazoEngine.instance.database.userEng.getUserExpGroups(userId) ;
                                 outputDict ["status"] = "success";
                                 outputDict ["data"] = res;
+                            } else if (fname.Equals("getUserCredentials")) {
+                                string userId = (string) inputDict ["userId"];
+                                object res = BratazoEngine.instance.database.userEng.getUserCredentials(userId) ;
+                                outputDict ["status"] = "success";
+                                outputDict ["data"] = res;
                             } else {
                                 outputDict ["status"] = "fail";
                                 outputDict ["reason"] = "Method not found: " + fname;

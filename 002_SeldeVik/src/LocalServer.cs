@@ -124,12 +124,21 @@ namespace SeldeVik
             Logger.debug(info, Logger.Priority.INFO);
 
             string crh = context.Request.Headers.Get("Access-Control-Request-Headers");
+            // Only this server's own pages (and callers that are no page) may call it.
+            string origin = context.Request.Headers.Get("Origin");
+            string ownOrigin = context.Request.Url.GetLeftPart(UriPartial.Authority);
+            if (origin != null && origin != ownOrigin)
+            {
+                context.Response.StatusCode = 403;
+                context.Response.Close();
+                return;
+            }
             if (context.Request.HttpMethod.Equals("OPTIONS"))
             {
-                context.Response.AddHeader("Access-Control-Allow-Origin", "*");
+                context.Response.AddHeader("Access-Control-Allow-Origin", ownOrigin);
                 context.Response.AddHeader("Access-Control-Allow-Methods", "GET, POST, OPTIONS");
                 if (crh!=null)
-                    context.Response.AddHeader("Access-Control-Allow-Headers", crh);
+                    context.Response.AddHeader("Access-Control-Allow-Headers", "Content-Type");
                 context.Response.AddHeader("Content-Type", "application/json");
                 context.Response.ContentLength64 = 0;
                 context.Response.StatusCode = 200;
@@ -195,6 +204,8 @@ namespace SeldeVik
                 } catch (Exception e)
                 {
                         Logger.debug("LocalServer: POST failed " + e, Logger.Priority.INFO);
+                        context.Response.StatusCode = 500;
+                        context.Response.Close();
                 }
             }
         }
@@ -228,6 +239,7 @@ namespace SeldeVik
         public void restart()
         {
             this.httpServer.Stop();
+            this.httpServer = new HttpServer(3);
             this.httpServer.Start(this.port);
         }
         public string status()
@@ -373,6 +385,8 @@ namespace SeldeVik
                       catch (Exception exception)
                       {
                           Logger.debug("LocalServer.Listen: Got exception " + exception + " Listener " + this._listener.GetHashCode(), Logger.Priority.INFO | Logger.Priority.REMOTE);
+                          if (this._listener.IsListening)
+                              continue;
                           this._listener.Abort();
                           break;
                       }
@@ -391,12 +405,21 @@ namespace SeldeVik
               Logger.debug(str, Logger.Priority.INFO);
 
               string crh = context.Request.Headers.Get("Access-Control-Request-Headers");
+              // Only this server's own pages (and callers that are no page) may call it.
+              string origin = context.Request.Headers.Get("Origin");
+              string ownOrigin = context.Request.Url.GetLeftPart(UriPartial.Authority);
+              if (origin != null && origin != ownOrigin)
+              {
+                  context.Response.StatusCode = 403;
+                  context.Response.Close();
+                  return;
+              }
               if (context.Request.HttpMethod.Equals("OPTIONS"))
               {
-                  context.Response.AddHeader("Access-Control-Allow-Origin", "*");
+                  context.Response.AddHeader("Access-Control-Allow-Origin", ownOrigin);
                   context.Response.AddHeader("Access-Control-Allow-Methods", "GET, POST, OPTIONS");
                   if (crh != null)
-                      context.Response.AddHeader("Access-Control-Allow-Headers", crh);
+                      context.Response.AddHeader("Access-Control-Allow-Headers", "Content-Type");
                   context.Response.AddHeader("Content-Type", "application/json");
                   context.Response.ContentLength64 = 0;
                   context.Response.StatusCode = 200;
@@ -461,6 +484,8 @@ namespace SeldeVik
                   } catch (Exception e)
                   {
                           Logger.debug("LocalServer: POST failed " + e, Logger.Priority.INFO);
+                          context.Response.StatusCode = 500;
+                          context.Response.Close();
                   }
               }
 

@@ -533,6 +533,15 @@ namespace SeldeVik {
 					BratazoEngine.instance.currentUserChanged();
 					updateUser(null);
 					componentReady();
+				} else {
+					componentReady();
+					UserEvent userEvent = new UserEvent ();
+					userEvent.status = "loginFailed";
+					userEvent.dict = new Dictionary<string, object> () {
+						{ "kind", "loginFailed" },
+						{ "reason", result.reason }
+					};
+					BratazoEngine.instance.sendEvent (userEvent);
 				}
 				return null;
 			});
@@ -632,6 +641,9 @@ namespace SeldeVik {
 									}
 								} else {
 									Logger.debug("registerUser: /user/user/me failed");
+									if(cb != null) {
+										cb(null);
+									}
 								}
 								return null;
 							});
@@ -720,9 +732,9 @@ namespace SeldeVik {
 					foreach(UserSupport us in res.data) {
 						storedUser.kpsInGame += us.kp;
 					}
-					if(cb != null) {
-						cb(null);
-					}
+				}
+				if(cb != null) {
+					cb(null);
 				}
 				return null;
 			});
@@ -770,7 +782,7 @@ namespace SeldeVik {
 		public void syncExpGroups(Func<System.Object, System.Object> cb)
 		{
 			BratazoEngine.instance.server.Get("/exp/user/" + storedUser.userId, (Dictionary<string, System.Object> response) => {
-				Logger.debug("UserManager.syncExpGroups: status " + response["status"] + " data " + response["data"].GetType());
+				Logger.debug("UserManager.syncExpGroups: status " + response["status"] + " data " + (response.ContainsKey("data") ? response["data"].GetType() : null));
 				if((string)response["status"] == "success") {
 					List<string> eraseList = new List<string>();
 					List<string> expList = new List<string>();

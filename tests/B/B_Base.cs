@@ -101,6 +101,15 @@ public abstract class B_Base : GameTest
         using (HttpClient http = new HttpClient())
             return (JsonObject)JsonNode.Parse(http.PostAsync("http://127.0.0.1:" + Sdk.localServer.port + "/", new StringContent(body, Encoding.UTF8)).Result.Content.ReadAsStringAsync().Result);
     }
+
+    // A request to a local server ("http://127.0.0.1:<port>"), from a page of the origin given (none: no page).
+    protected static HttpResponseMessage Send(HttpClient http, HttpMethod method, string server, string origin, string body)
+    {
+        HttpRequestMessage request = new HttpRequestMessage(method, server + "/");
+        if (origin != null) request.Headers.Add("Origin", origin);
+        if (body != null) request.Content = new StringContent(body);
+        return http.SendAsync(request).Result;
+    }
 }
 
 // The SDK's test delegate: records what the SDK tells it.

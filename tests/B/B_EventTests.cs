@@ -1,5 +1,8 @@
+using System;
 using System.IO;
 using System.Linq;
+using System.Net;
+using System.Net.Http;
 using System.Text.Json.Nodes;
 using SeldeVik;
 using UnityEngine;
@@ -25,6 +28,10 @@ rules.whoAmI = function(evt) {
   var me = user_eng.getCurrentUser();
   user_eng.setUserSetting(me.userId, 'basketball', 'seen', 'yes');
   return {kind: 'setVar', key: 'me', value: me.userId + '/' + user_eng.getUserSetting(me.userId, 'basketball', 'seen')};
+};
+rules.lookUp = function(evt) {
+  var id = user_eng.getCurrentUser().userId;
+  return {kind: 'setVar', key: 'found', value: exp_eng.searchUserExpGroup({}).length + '/' + (user_eng.getUserCredentials(id) != null)};
 };
 rules.networkError = function(evt) {
   return {kind: 'info', msg: {title: 'Offline', priority: 50, content: [], actions: [{label: 'OK', action: 'closePopup'}]}};
@@ -146,6 +153,29 @@ rules.networkError = function(evt) {
         Assert.Equal(Me.userId, (string)user["data"]["userId"]);
         JsonObject wrong = CallLocal("{\"c\":\"shop_eng\",\"f\":\"buy\"}");
         Assert.Equal("fail", (string)wrong["status"]);
+
+        // a search with no conditions gives the rows of its kind only; every wrapper has its native call
+        Event("lookUp");
+        Until(() => Me.settings.ContainsKey("found"));
+        Assert.Equal("1/true", Me.settings["found"]);
+    }
+
+    // B13: the local server answers its own pages and callers that are no page, refuses a page of
+    // another site, and answers a body it can't read.
+    [Fact]
+    public void LocalServerAnswersOnlyItsOwnPages()
+    {
+        Ready();
+        string own = "http://127.0.0.1:" + Sdk.localServer.port;
+        string call = "{\"c\":\"user_eng\",\"f\":\"getCurrentUser\"}";
+        using (HttpClient http = new HttpClient { Timeout = TimeSpan.FromSeconds(5) })
+        {
+            Assert.Equal(HttpStatusCode.OK, Send(http, HttpMethod.Post, own, own, call).StatusCode);
+            Assert.Equal(HttpStatusCode.Forbidden, Send(http, HttpMethod.Options, own, "http://example.test", null).StatusCode);
+            Assert.Equal(HttpStatusCode.Forbidden, Send(http, HttpMethod.Post, own, "http://example.test", call).StatusCode);
+            Assert.Equal(HttpStatusCode.InternalServerError, Send(http, HttpMethod.Post, own, null, "[1]").StatusCode);
+        }
+        Assert.Equal("success", (string)CallLocal(call)["status"]);
     }
 
     // B5 (error paths): a failed send follows the event's onError: "ignore" drops it, "report"

@@ -1,4 +1,7 @@
+using System;
 using System.Collections.Generic;
+using System.Net;
+using System.Net.Http;
 using System.Reflection;
 using SeldeVik;
 using SeldeVik.MiniJSON;
@@ -67,6 +70,55 @@ public class B_StartTests : B_Base
         EngineHost.Step();
         Assert.Equal("40", Scene.BratazoButton.GetComponent<UILabel>().text);
         Assert.True(Scene.BratazoButton.GetComponent<BoxCollider>().enabled);
+    }
+
+    // B2 (error paths): a first start that can't create its user, and a later start whose profile
+    // can't be fetched once logged in, still end the user's part of the start (the SDK stays not ready).
+    [Fact]
+    public void UserPartEndsWhenItsRequestsFail()
+    {
+        Scene.Build();
+        Scene.Bratazo.BratazoServer = "http://127.0.0.1:1";
+        Until(() => Sdk.userManager != null && Sdk.userManager.ready);
+        Assert.Null(Me.userId);
+        Quit();
+
+        Ready();
+        Scene.SdkServer.SetSupport(Me.userId, Scene.BratazoAppId, "water", 40);
+        Quit();
+        StartGame();
+        Until(() => Sdk.userManager != null && Me.kpsInGame == 40);
+        Sdk.BratazoServer = "http://127.0.0.1:1";
+        Until(() => Sdk.userManager.ready);
+        Assert.False(Sdk.ready);
+    }
+
+    // B2 (error path): a stored user id that the server no longer knows (its settings and points
+    // fail) is replaced by the account's own once logged in; the start goes on to ready.
+    [Fact]
+    public void UnknownStoredUserIdIsReplacedAtLogin()
+    {
+        Ready();
+        string id = Me.userId;
+        Quit();
+        Dictionary<string, object> stored = Stored;
+        stored["userId"] = "gone";
+        PlayerPrefs.SetString("bratazo_dict", Json.Serialize(stored));
+        PlayerPrefs.Save();
+
+        StartGame();
+        Until(() => Sdk.ready);
+        Assert.Equal(id, Me.userId);
+    }
+
+    // B2: a setting saved through the SDK tells its caller when the server has answered.
+    [Fact]
+    public void SavedSettingAnswersItsCaller()
+    {
+        Ready();
+        bool answered = false;
+        Sdk.userManager.setUserSetting("sound", "off", o => { answered = true; return null; });
+        Until(() => answered);
     }
 
     // B2: credentials the server refuses are dropped; a network error keeps them.
@@ -141,6 +193,29 @@ public class B_StartTests : B_Base
 
         Assert.Equal(Sdk.localServer.port, Js.GetGlobalValue("localPort"));
         Assert.Equal("<html></html>", LocalPage());
+    }
+
+    // B18: the worker-based local server restarts on its port, refuses a page of another site and
+    // answers a body it can't read.
+    [Fact]
+    public void WorkerLocalServerRestartsAndAnswersItsOwn()
+    {
+        Ready();
+        LocalServer1 server = new LocalServer1();
+        try
+        {
+            server.restart();
+            string own = "http://127.0.0.1:" + server.port;
+            string call = "{\"c\":\"user_eng\",\"f\":\"getCurrentUser\"}";
+            using (HttpClient http = new HttpClient { Timeout = TimeSpan.FromSeconds(5) })
+            {
+                Assert.Contains("\"success\"", Send(http, HttpMethod.Post, own, null, call).Content.ReadAsStringAsync().Result);
+                Assert.Equal(HttpStatusCode.Forbidden, Send(http, HttpMethod.Options, own, "http://example.test", null).StatusCode);
+                Assert.Equal(HttpStatusCode.Forbidden, Send(http, HttpMethod.Post, own, "http://example.test", call).StatusCode);
+                Assert.Equal(HttpStatusCode.InternalServerError, Send(http, HttpMethod.Post, own, null, "[1]").StatusCode);
+            }
+        }
+        finally { ((IDisposable)typeof(LocalServer1).GetField("httpServer", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(server)).Dispose(); }
     }
 
     static global::Jurassic.ScriptEngine Js

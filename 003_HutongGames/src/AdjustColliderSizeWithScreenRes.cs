@@ -26,6 +26,6 @@ public class AdjustColliderSizeWithScreenRes : MonoBehaviour
 			newScale *= max / tmpHeight; 
 		}
 
-		myCollider.size = new Vector3(Screen.width + myOffset.x, newScale.z + myOffset.y, 1.0f);
+		myCollider.size = new Vector3(newScale.x + myOffset.x, newScale.z + myOffset.y, 1.0f);
 	}
 }

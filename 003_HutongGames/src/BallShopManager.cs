@@ -141,7 +141,8 @@ public class BallShopManager : MonoBehaviour
 						myLevels[(int)bonusRewards[i].myBallBrand].myLevels[j].myLockKey = Language.Get("BALLSHOP_LOCKED");
 					}
 					
-					if (myLevels[(int)bonusRewards[i].myBallBrand].myLevels[j].myState == ShopLevelState.LOCKEDFIX && currentRank >= bonusRewards[i].myLevel) {
+					if (myLevels[(int)bonusRewards[i].myBallBrand].myLevels[j].myBall == bonusRewards[i].myBall &&
+					    myLevels[(int)bonusRewards[i].myBallBrand].myLevels[j].myState == ShopLevelState.LOCKEDFIX && currentRank >= bonusRewards[i].myLevel) {
 						myLevels[(int)bonusRewards[i].myBallBrand].myLevels[j].myState = ShopLevelState.EQUIPPABLE;
 						SetBallState(myLevels[(int)bonusRewards[i].myBallBrand].myLevels[j].myBall, ShopLevelState.EQUIPPABLE);
 					}

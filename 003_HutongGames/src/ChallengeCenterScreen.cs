@@ -245,6 +245,8 @@ public class ChallengeCenterScreen : MonoBehaviour
 
 			if(activeChallenges.Count == 0 && completedChallenges.Count == 0)
 			{
+				this.Clear();
+				this.myHaveChallenges.SetActive(false);
 				this.myNoChallenges.SetActive(true);
 				return;
 			}
@@ -264,7 +266,7 @@ public class ChallengeCenterScreen : MonoBehaviour
 
 					this.myHaveChallenges.SetActive(false);
 					this.myNoChallenges.SetActive(false);
-					this.myNewChallenge.SetActive(false);
+					this.myNewChallenge.SetActive(true);
 					this.myFailRoot.SetActive(false);
 				}
 				this.mySavedMd5Sum = md5;
@@ -311,7 +313,7 @@ public class ChallengeCenterScreen : MonoBehaviour
 		string frontUserID = senderID;
 		string reciverID = (string)aDict["reciverID"];
 		bool isWinner = false;
-		bool isSender = true;
+		bool isSender = senderID == myUserId;
 		User userInfo = null;
 		ChallengeData data = new ChallengeData();
 		data.mySenderData = (Dictionary<string, object>)aDict["senderData"];

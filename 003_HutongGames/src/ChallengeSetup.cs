@@ -262,6 +262,10 @@ public class ChallengeSetup : MonoBehaviour
 			{
 				Invoke("StartChallenge", 0.4f);
 			}	
+			else if(myFriendTask == null || !myFriendTask.Running)
+			{
+				Postmaster.GetInstance().SendMessage(PMMessageType.PM_LOADING_SCREEN, false);
+			}
 		}
 	}
 
@@ -289,6 +293,10 @@ public class ChallengeSetup : MonoBehaviour
 			{
 				Invoke("StartChallenge", 0.4f);
 			}		
+			else if(myFriendTask == null || !myFriendTask.Running)
+			{
+				Postmaster.GetInstance().SendMessage(PMMessageType.PM_LOADING_SCREEN, false);
+			}
 		}
 	}
 

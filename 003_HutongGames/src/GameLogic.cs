@@ -297,6 +297,7 @@ public class GameLogic : MonoBehaviour
 		myTimeUp = false;
 		myEnding = false;
 		myEndingTimer = 0;
+		countdownStarted = false;
 
 		Postmaster.GetInstance().SendMessage(PMMessageType.PM_GUI_TIME_LEFT, myGameTotalTime);
 	}

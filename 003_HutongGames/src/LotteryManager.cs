@@ -17,6 +17,8 @@ public class LotteryManager : MonoBehaviour
     private InAppData myScratcherInAppData;
     private WWW myRequestSpin;
     private WWW myRequestSchratcher;
+    private int myPendingSpins;
+    private int myPendingScratchers;
 
     // Use this for initialization
     void Awake()
@@ -124,6 +126,11 @@ public class LotteryManager : MonoBehaviour
 
     public void GetSpinsFromServerCoroutine(int aNrOfSpins, bool showPurchaseSuccess = false, bool isFromServerFail = false)
     {
+        if (myPendingSpins > 0 && !myIsFromServerFail_Spinner)
+        {
+            NordeRen.UserPrefs.SetInt("Lottery_Spins_Server_Fails", NordeRen.UserPrefs.GetInt("Lottery_Spins_Server_Fails", 0) + myPendingSpins);
+        }
+
         myShowPurchaseSuccess = showPurchaseSuccess;
         myIsFromServerFail_Spinner = isFromServerFail;
 
@@ -145,7 +152,9 @@ public class LotteryManager : MonoBehaviour
         form.AddField("LotteryType", 0);
  
         myRequestSpin = new WWW(InitHandler.backendAdress + "GetLotteryTickets.php?dummy=9", form);
+        myPendingSpins = aNrOfSpins;
         yield return myRequestSpin;
+        myPendingSpins = 0;
 
         if (myRequestSpin.error != null)
         {
@@ -201,6 +210,11 @@ public class LotteryManager : MonoBehaviour
 
     public void GetScratchersFromServerCoroutine(int aNrOfScratchers, bool showPurchaseSuccess = false, bool isFromServerFail = false)
     {
+        if (myPendingScratchers > 0 && !myIsFromServerFail_Scratcher)
+        {
+            NordeRen.UserPrefs.SetInt("Lottery_Scratchers_Server_Fails", NordeRen.UserPrefs.GetInt("Lottery_Scratchers_Server_Fails", 0) + myPendingScratchers);
+        }
+
         myShowPurchaseSuccess = showPurchaseSuccess;
         myIsFromServerFail_Scratcher = isFromServerFail;
 
@@ -222,7 +236,9 @@ public class LotteryManager : MonoBehaviour
         form.AddField("LotteryType", 1);
         
         myRequestSchratcher = new WWW(InitHandler.backendAdress + "GetLotteryTickets.php?dummy=9", form);
+        myPendingScratchers = aNrOfScratchers;
         yield return myRequestSchratcher;
+        myPendingScratchers = 0;
 
         if (myRequestSchratcher.error != null)
         {

@@ -14,6 +14,8 @@ public class SendChallengesController : MonoBehaviour
 	private WWW myRequest;
 	private bool myHidePopUp;
 	private bool myIsActive;
+	private int mySentChallenges;
+	private int mySentRecivedChallenges;
 
 	private void Awake()
 	{
@@ -99,6 +101,8 @@ public class SendChallengesController : MonoBehaviour
 	{
 		
 		WWWForm form = new WWWForm();
+		mySentChallenges = myChallenges.Count;
+		mySentRecivedChallenges = myRecivedChallenges.Count;
 		form.AddField( "ChallengeData", myChallenges.toJson() );	
 		form.AddField( "RecivedData", myRecivedChallenges.toJson() );	
 		myRequest = new WWW( InitHandler.backendAdress + "Challenge/SendChallengeData.php", form);
@@ -114,8 +118,8 @@ public class SendChallengesController : MonoBehaviour
 		{
 			CustomUtility.Log(myRequest.text);
 			CustomUtility.Log("SendChallengeData IS DONE!!!" );
-			myChallenges.Clear();
-			myRecivedChallenges.Clear();
+			myChallenges.RemoveRange(0, mySentChallenges);
+			myRecivedChallenges.RemoveRange(0, mySentRecivedChallenges);
 			PlayerPrefs.SetString("ChallegeFriends", myChallenges.toJson());
 			PlayerPrefs.SetString("RecivedChalleges", myRecivedChallenges.toJson());
 			PlayerPrefs.Save();

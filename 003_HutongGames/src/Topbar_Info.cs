@@ -27,18 +27,18 @@ public class Topbar_Info : MonoBehaviour {
 	void OnEnable () {
 		PlayCenterManager aPlayCenterManager = RootSingleton.instance.myPlayCenterManager;
 		Player aPlayer = RootSingleton.instance.CurrentPlayer;
-		myPlayerName.text = aPlayer.myUser.UserName;
-		if (aPlayer.myUser.myIsFacebookID) {
-			myPicture.LoadPictureTask(aPlayer.myUser.myUserID, "https://graph.facebook.com/" + aPlayer.myUser.myUserID + "/picture?type=large");
-		} else {
-			if (aPlayer.myUser.myIsGameCenter && aPlayCenterManager.HasPicture()) {
-				myPicture.LoadGCPicture(aPlayCenterManager.myGameCenterID);
-			} else {
-				myPicture.UnloadPicture();
-				myPicture.LoadGuestPicture(NordeRen.UserPrefs.GetString("GuestProfilePicturePath", String.Empty));
-			}
-		}
 		if (aPlayer != null) {
+			myPlayerName.text = aPlayer.myUser.UserName;
+			if (aPlayer.myUser.myIsFacebookID) {
+				myPicture.LoadPictureTask(aPlayer.myUser.myUserID, "https://graph.facebook.com/" + aPlayer.myUser.myUserID + "/picture?type=large");
+			} else {
+				if (aPlayer.myUser.myIsGameCenter && aPlayCenterManager.HasPicture()) {
+					myPicture.LoadGCPicture(aPlayCenterManager.myGameCenterID);
+				} else {
+					myPicture.UnloadPicture();
+					myPicture.LoadGuestPicture(NordeRen.UserPrefs.GetString("GuestProfilePicturePath", String.Empty));
+				}
+			}
 			myCoinLabel.text = CustomUtility.IntToSpacedString(aPlayer.GetCurrentCoinAmount()) + " " + CustomUtility.Coin;
 			if (aPlayer.GetCurrentCoinAmount() < 100) {
 				myLowCoinsSprite.SetActive(true);

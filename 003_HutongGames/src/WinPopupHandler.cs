@@ -92,7 +92,7 @@ public class WinPopupHandler : MonoBehaviour
         }
         else if( myCurrentPrize.TicketType == LOTTERY_TICKET_TYPE.FREE_SPIN )
         {
-            RootSingleton.instance.myLotteryManager.GetSpinsFromServerCoroutine( 1 );
+            RootSingleton.instance.myLotteryManager.GetSpinsFromServerCoroutine( myCurrentPrize.Amount );
         }
         else if( myCurrentPrize.TicketType == LOTTERY_TICKET_TYPE.SCRATCHER )
         {
@@ -140,8 +140,7 @@ public class WinPopupHandler : MonoBehaviour
         
         if ( aAmount >= 1000 )
         {
-            aAmount /= 1000;
-            text = aAmount.ToString() + " 000";
+            text = CustomUtility.IntToSpacedString( aAmount );
         }
         
         return text;

@@ -71,6 +71,23 @@ public class D_BarsTests : D_Base
         Assert.True(Scene.Topbar.gameObject.activeSelf);
     }
 
+    // D17: a top bar enabled before there is a player still sets up its buttons.
+    [Fact]
+    public void TopBarWithoutAPlayerStillSetsItsButtons()
+    {
+        GameObject go = Scene.Inactive("OtherTopbar", null);
+        Topbar_Info bar = go.AddComponent<Topbar_Info>();
+        bar.myFreeCoinsButton = new GameObject("FreeCoins").AddComponent<BoxCollider>();
+        bar.myAddCurrency = new GameObject("AddCurrency").AddComponent<BoxCollider>();
+        bar.myBackButton = new GameObject("Back").AddComponent<BoxCollider>();
+        bar.myProfileButton = new GameObject("Profile").AddComponent<BoxCollider>();
+        bar.myFreeCoinsButton.enabled = false;
+
+        go.SetActive(true);
+
+        Assert.True(Enabled(bar));
+    }
+
     // D19, D20: the welcome screen during the intro (tutorial finger, bottom buttons locked),
     // then for a guest (not-logged-in root, friends blocked), then on Facebook login.
     [Fact]

@@ -192,8 +192,10 @@ public class F_BallShopTests : F_Base
     {
         Start();
         NordeRen.UserPrefs.SetInt("PlayerRank", 5);
+        Shop.myLevels[(int)BallBrands.CLASSICA].myLevels[1].myState = ShopLevelState.LOCKEDFIX;
         Shop.gameObject.SetActive(true);
         Assert.Equal(5.0, BallStates["CLASSICA_GERMANY"]);
+        Assert.False(BallStates.ContainsKey("CLASSICA_USA"));
         Assert.Equal(5.0, BallStates["AVIAN_VOLLEY"]);
         Assert.True(Item(3).myAvailableRoot.activeSelf);
 

@@ -35,6 +35,20 @@ public class F_LotteryTests : F_Base
     }
 
     [Fact]
+    public void A_request_that_replaces_a_pending_one_counts_the_pending_tickets_as_failed()
+    {
+        NordeRen.UserPrefs.SetInt("DailySpinTimeStamp", CustomUtility.GetTimeStamp());
+        NordeRen.UserPrefs.Save();
+        Start();
+        Postmaster.GetInstance().SendMessage(PMMessageType.PM_IN_APP_PURCHASE_SUCCESS, "spinner");
+        Lottery.GetSpinsFromServerCoroutine(1);
+        Until(() => Lottery.NrSpinsLeft() == 1);
+        Assert.Equal(5, NordeRen.UserPrefs.GetInt("Lottery_Spins_Server_Fails"));
+        Lottery.SendMessage("OnApplicationPause", false);
+        Until(() => Lottery.NrSpinsLeft() == 6);
+    }
+
+    [Fact]
     public void A_bought_pack_brings_five_tickets_and_its_purchase_popup()
     {
         Start();
@@ -133,6 +147,18 @@ public class F_LotteryTests : F_Base
         Collect(win, new LotteryPrize { Amount = 2, TicketType = LOTTERY_TICKET_TYPE.SCRATCHER, LotteryType = LOTTERY_TYPE.SCRATCHER, Tier = 17 });
         // The used ticket went and two new ones came (their tiers are drawn by the backend).
         Until(() => Lottery.NrScratchersLeft() == 2);
+    }
+
+    [Fact]
+    public void A_free_spin_prize_brings_as_many_spins_as_it_shows()
+    {
+        NordeRen.UserPrefs.SetInt("DailySpinTimeStamp", CustomUtility.GetTimeStamp());
+        NordeRen.UserPrefs.Save();
+        Start();
+        WinPopupHandler win = Scene.Popups[PopUpScreen.PUS_MINI_GAME_SPINNER_WIN].GetComponent<WinPopupHandler>();
+        Collect(win, new LotteryPrize { Amount = 2, TicketType = LOTTERY_TICKET_TYPE.FREE_SPIN, LotteryType = LOTTERY_TYPE.WHEEL, Tier = 19 });
+        Assert.Equal("2", win.myAmountLabel.text);
+        Until(() => Lottery.NrSpinsLeft() == 2);
     }
 
     static void Collect(WinPopupHandler win, LotteryPrize prize)

@@ -99,6 +99,49 @@ public class G_ChallengeTests : G_Base
         Assert.False(center.myLoading.activeSelf);
     }
 
+    // G6: a refresh that brings a changed list keeps the new-challenge button; one that brings
+    // no challenges takes the old rows away with the no-challenges notice.
+    [Fact]
+    public void ChallengeCentreRefreshKeepsTheNewButtonAndEmptiesTheList()
+    {
+        Start();
+        string me = NewId("me"), jon = NewId("jon");
+        FacebookPlayer(me, "Me", (jon, "Jon J", true));
+        SeedChallenge(me, jon, 50);
+        Flow(GUI_FlowFsm.FSM_MAIN).SendEvent("MapToPlayerOfTheWeek");
+        ChallengeCenterScreen center = Scene.News.myChallengeCenterScreen;
+        Until(() => Rows<ChallengeCenterEntry>(center.myGridParent).Count == 2);
+
+        SeedChallenge(me, jon, 60);
+        Until(() => Rows<ChallengeCenterEntry>(center.myGridParent).Count == 3);
+        Assert.True(center.myNewChallenge.activeSelf);
+
+        RootSingleton.instance.CurrentPlayer.myUser.myUserID = NewId("none");
+        Until(() => center.myNoChallenges.activeSelf);
+        Assert.Empty(Rows<ChallengeCenterEntry>(center.myGridParent));
+        Assert.False(center.myHaveChallenges.activeSelf);
+    }
+
+    // G5: accepting after the opponent lookup came back empty hides the loading screen again.
+    [Fact]
+    public void AcceptingWithoutOpponentDataEndsTheLoading()
+    {
+        Start();
+        FacebookPlayer(NewId("me"), "Me", (NewId("kim"), "Kim K", true));
+        ThePlayer.AddCoins(500, false);
+        List<object> loading = Watch(PMMessageType.PM_LOADING_SCREEN);
+        MatchData.myCurrentLevelType = LevelType.LT_CHALLENGE_FRIEND;
+        MatchData.myOpponentChallengeData.myName = "Kim";
+        MatchData.myOpponentChallengeData.myFBID = NewId("kim");
+        Flow(GUI_FlowFsm.FSM_CHALLENGE_FRIEND).SendEvent("ChallengeSetup");
+        Until(() => loading.Contains(false));
+
+        Scene.ChallengeSetupScreen.myOnClickToParent.SendMessage("OnClick");
+        EngineHost.Run(30);
+        Assert.Equal(new object[] { false, true, false }, loading);
+        Assert.NotEqual("StartChallenge", Flow(GUI_FlowFsm.FSM_CHALLENGE_FRIEND).LastEvent);
+    }
+
     // G5, G3: bets from the court's entry fees, the first pressed, another picked, then the start
     // once the opponent's data is in.
     [Fact]
@@ -260,5 +303,21 @@ public class G_ChallengeTests : G_Base
         Transform grid = Scene.News.myChallengeCenterScreen.myGridParent;
         Until(() => Rows<ChallengeCenterEntry>(grid).Count == 2);
         Assert.Equal(ChallengeButtonState.CBS_IN_PROGRESS, Rows<ChallengeCenterEntry>(grid)[1].CurretnState());
+    }
+
+    // G12: a challenge queued while the upload is under way stays queued for the next one.
+    [Fact]
+    public void UploadQueueKeepsAChallengeAddedWhileSending()
+    {
+        Start();
+        string me = NewId("me"), lou = NewId("lou"), max = NewId("max");
+        SendChallengesController queue = RootSingleton.instance.mySendChallengesController;
+        queue.AddChallengeFriend(new Dictionary<string, object> { { "senderID", me }, { "reciverID", lou }, { "winner", "" } });
+        queue.Send();
+        EngineHost.Step();
+        queue.AddChallengeFriend(new Dictionary<string, object> { { "senderID", me }, { "reciverID", max }, { "winner", "" } });
+
+        Until(() => !PlayerPrefs.GetString("ChallegeFriends").Contains(lou));
+        Assert.Contains(max, PlayerPrefs.GetString("ChallegeFriends"));
     }
 }

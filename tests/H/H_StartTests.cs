@@ -22,7 +22,7 @@ public class H_StartTests : H_Base
         Vector4 clip = background.Find("ScrollPanel").GetComponent<UIPanel>().clipRange;
         Near(1400f, clip.z);
         Near(height * f, clip.w);
-        Near(new Vector3(width, height * f, 1f), background.GetComponent<BoxCollider>().size);
+        Near(new Vector3(width * f, height * f, 1f), background.GetComponent<BoxCollider>().size);
     }
 
     // H5, H11: the loading hint hides after the first frame; the GUI camera sorts as in 2D.

@@ -56,6 +56,7 @@ public class BanBla : MonoBehaviour
 			if(!string.IsNullOrEmpty(myRequest.error))
 			{
 				Debug.Log ("Error: " + myRequest.error);
+				myRequest.Dispose();
 				yield break;
 			}
             Debug.Log(myRequest.text);

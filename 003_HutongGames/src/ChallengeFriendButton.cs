@@ -101,6 +101,12 @@ public class ChallengeFriendButton : GUI_BaseItem
 
                 FacebookOrganizer.GetInstance().LoadUserData(myOpponentData);
             }
+            else
+            {
+                hasClicked = false;
+                Postmaster.GetInstance().SendMessage(PMMessageType.PM_LOADING_SCREEN, false);
+                yield break;
+            }
             CustomUtility.Log("USER_FOUND");
             CustomUtility.Log(jsonString);
             RootSingleton.instance.GetPlayMakerFsm(GUI_FlowFsm.FSM_MAIN).SendEvent("GlobalToStartChallenge");

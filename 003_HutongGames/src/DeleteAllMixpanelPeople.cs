@@ -6,11 +6,14 @@ using System.Collections;
 
 public static class DeleteAllMixpanelPeople
 {
+    class CoroutineHost : MonoBehaviour { }
+
     private static MonoBehaviour _coroutineObject;
     static int nrDeleted = 0;
     public static int originalOffset = 0;
 
     static int nrWWW = 0;
+    static int nrChains = 0;
 
     static string backendAdress = "http://backend.game-backend.example/";
     
@@ -21,7 +24,8 @@ public static class DeleteAllMixpanelPeople
             return;
 
         Debug.Log("Offest: " + offset + " / NrDeleted: " + nrDeleted + " / TotalToDelete: " + totalToDelete + " / NrWWW: "+nrWWW);
-        for (int i = 0; i < 5 - nrWWW; i++)
+        nrChains = 5 - nrWWW;
+        for (int i = 0; i < nrChains; i++)
             StartCoroutine(DeleteCoroutine(offset + i * nrToDelete, nrToDelete, totalToDelete));
     }
     public static IEnumerator DeleteCoroutine(int offset, int nrToDelete, int totalToDelete)
@@ -36,15 +40,14 @@ public static class DeleteAllMixpanelPeople
 
         yield return www;
 
+         string mixurl = "http://api.mixpanel.com/engage/";
+
         if (www.error != null)
             Debug.LogWarning("Error getting people Event from server: " + www.error);
         else if (www.text.Trim() == "0")
             Debug.LogWarning("Error gettin people Event froms server: " + www.text);
-
-         string mixurl = "http://api.mixpanel.com/engage/";
-
-         
-        StartCoroutine(SendEventCoroutine(mixurl, CustomUtility.Base64Encode(www.text),offset,nrToDelete,totalToDelete));
+        else
+            StartCoroutine(SendEventCoroutine(mixurl, CustomUtility.Base64Encode(www.text),offset,nrToDelete,totalToDelete));
 
         www.Dispose();
         nrWWW--;
@@ -62,11 +65,13 @@ public static class DeleteAllMixpanelPeople
             Debug.LogWarning("Error deleting people from Mixpanel: " + www.error);
         else if (www.text.Trim().Contains("0"))
             Debug.LogWarning("Error deleting people from Mixpanel: " + www.text);
-
-        Debug.Log("Success deleting people from Mixpanel: " + www.text);
+        else
+            Debug.Log("Success deleting people from Mixpanel: " + www.text);
         nrDeleted+= nrToDelete;
-        offset = originalOffset + nrDeleted;
-        DeletAll(offset, nrToDelete, totalToDelete);
+        // Each of the chains DeletAll started goes on past the batches of the others.
+        offset += nrChains * nrToDelete;
+        if (offset < totalToDelete)
+            StartCoroutine(DeleteCoroutine(offset, nrToDelete, totalToDelete));
         www.Dispose();
 
 
@@ -78,7 +83,7 @@ public static class DeleteAllMixpanelPeople
         {
             var newCoroutineObject = new GameObject("Mixpanel_Delete_Coroutines");
             GameObject.DontDestroyOnLoad(newCoroutineObject);
-            _coroutineObject = newCoroutineObject.AddComponent<MonoBehaviour>();
+            _coroutineObject = newCoroutineObject.AddComponent<CoroutineHost>();
         }
          
 

@@ -1,10 +1,10 @@
 /*
  * Requests public profiles from the Graph API one id at a time, from myID toward myLimit, and adds
  * each parsed response as a fake friend. A coroutine run through FacebookOrganizer fetches one id
- * and advances myID. On success it calls the callback. On error, or when the callback wants more,
- * it sets myStartNewCoRoutine, so the next Update starts the next fetch. Once the limit is
- * reached, the collected friends are written to the database and Update returns true to end the
- * state.
+ * and advances myID. On success it calls the callback. On error below the limit, or when the
+ * callback wants more, it sets myStartNewCoRoutine, so the next Update starts the next fetch. Once
+ * the limit is reached, after a success or an error, the collected friends are written to the
+ * database and Update returns true to end the state.
  */
 using UnityEngine;
 using System.Collections.Generic;
@@ -63,7 +63,15 @@ public class FB_GetFakeFriends : FacebookState
 		if (!string.IsNullOrEmpty (request.error)) {
 			CustomUtility.Log("GetFriends Failed..");
 			myID++;
-			this.myStartNewCoRoutine = true;
+			if(myID >= myLimit)
+			{
+				myReturnFlag = true;
+				FacebookOrganizer.GetInstance().TempAddFriendsToDatabase();
+			}
+			else
+			{
+				this.myStartNewCoRoutine = true;
+			}
 		} else {
 			myID++;
 			Dictionary<string, object> responseDictionary = request.text.dictionaryFromJson();

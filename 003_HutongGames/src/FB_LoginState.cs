@@ -85,6 +85,10 @@ public class FB_LoginState : FacebookState
 		}
 		
 		CustomUtility.Log("login state done");
+
+		Prime31.FacebookManager.sessionOpenedEvent -= LoginSucceededCallback;
+		Prime31.FacebookManager.loginFailedEvent -= LoginFailedCallback;
+		Prime31.FacebookManager.graphRequestFailedEvent -= graphRequestFailedEvent;
     }
 	
 	private System.Collections.IEnumerator VerifyInternetConnection()
@@ -162,7 +166,6 @@ public class FB_LoginState : FacebookState
 		}
 		CustomUtility.Log("LoginSucceededCallback count: " + count + " loginstate: " + loginState);
 		myTimeoutTimer = myTimeoutTime;
-		ReauthorizationSucceeded();
 		count ++;
 	}
 
@@ -224,6 +227,7 @@ public class FB_LoginState : FacebookState
 			Debug.Log("GetMeCallback " + aString + anObject.ToString() );
 			FacebookOrganizer.GetInstance().SetUser(anObject);
 			myTimeoutTimer = myTimeoutTime;
+			ReauthorizationSucceeded();
 		}
 	}
 	

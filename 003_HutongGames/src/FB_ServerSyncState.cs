@@ -310,12 +310,17 @@ public class FB_ServerSyncState : FacebookState
 			MixPanelHelper.LogSwitchedDevice();
 		}
 
-		//Reset state
-		NordeRen.UserPrefs.SetInt("LatestWinnings", 0);
-		NordeRen.UserPrefs.Save();
+		//Reset state once the server has taken or sent the save; an account in use elsewhere keeps
+		//the player for the account-in-use popup's switch, any other reply is a failure
+		bool theSynced = aRequest.text.Contains("REGISTERED_NEW_USER:") || aRequest.text.Contains("LOAD_SUCCESS:") || aRequest.text.Contains("SAVED_SUCCESS:");
+		if( theSynced )
+		{
+			NordeRen.UserPrefs.SetInt("LatestWinnings", 0);
+			NordeRen.UserPrefs.Save();
+		}
 		PlayerPrefs.Save();
 		myReturnFlag = true;
-		mySuccessFlag = true;
+		mySuccessFlag = theSynced || aRequest.text.Contains("SESSION_ALREADY_ACTIVE");
 	}
 	
 	private void SaveServerPrefs( string aJson )

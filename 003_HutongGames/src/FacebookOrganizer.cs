@@ -185,7 +185,7 @@ public class FacebookOrganizer : MonoBehaviour
             Dictionary<string, object> pictureContainer = data["picture"] as Dictionary<string, object>;
             Dictionary<string, object> pictureData = pictureContainer["data"] as Dictionary<string, object>;
             user.myURL = pictureData["url"] as string;
-            user.myUserDefaultPicture = System.Convert.ToBoolean(pictureData["is_silhouette"] as string);
+            user.myUserDefaultPicture = System.Convert.ToBoolean(pictureData["is_silhouette"]);
             myPictureManager.LoadPicture(user.myUserID, user.myURL);
             user.Save();
         }
@@ -207,7 +207,7 @@ public class FacebookOrganizer : MonoBehaviour
         Dictionary<string, object> pictureContainer = facebookFriend["picture"] as Dictionary<string, object>;
         Dictionary<string, object> pictureData = pictureContainer["data"] as Dictionary<string, object>;
         friend.myURL = pictureData["url"] as string;
-        friend.myUserDefaultPicture = System.Convert.ToBoolean(pictureData["is_silhouette"] as string);
+        friend.myUserDefaultPicture = System.Convert.ToBoolean(pictureData["is_silhouette"]);
 
         if (!myFriends.ContainsKey(friend.myUserID))
         {
@@ -242,7 +242,7 @@ public class FacebookOrganizer : MonoBehaviour
             Dictionary<string, object> pictureContainer = facebookFriend["picture"] as Dictionary<string, object>;
             Dictionary<string, object> pictureData = pictureContainer["data"] as Dictionary<string, object>;
             friend.myURL = pictureData["url"] as string;
-            friend.myUserDefaultPicture = System.Convert.ToBoolean(pictureData["is_silhouette"] as string);
+            friend.myUserDefaultPicture = System.Convert.ToBoolean(pictureData["is_silhouette"]);
 
             if (facebookFriend.ContainsKey("installed"))
             {
@@ -388,6 +388,10 @@ public class FacebookOrganizer : MonoBehaviour
 			{
 				StartCoroutine(LoadPictureWithID(anID, aCallback));
 			}
+		}
+		else
+		{
+			aCallback.Invoke(null, false);
 		}
 	}
 
@@ -960,7 +964,7 @@ public class FacebookPictureManager : MonoBehaviour
 		else
 		{
 			FacebookPicture picture = new FacebookPicture();
-			picture.LoadPicture(aUserID);
+			picture.LoadPicture("https://graph.facebook.com/" + aUserID + "/picture?type=large");
 			myPictures.Add(aUserID, picture);
 			return picture;
 		}
@@ -975,7 +979,7 @@ public class FacebookPictureManager : MonoBehaviour
         else
         {
             FacebookPicture picture = new FacebookPicture();
-            picture.LoadPicture(aUserID);
+            picture.LoadPicture("https://graph.facebook.com/" + aUserID + "/picture");
             myLowResPictures.Add(aUserID, picture);
             return picture;
         }

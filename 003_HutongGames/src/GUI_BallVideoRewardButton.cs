@@ -61,7 +61,8 @@ public class GUI_BallVideoRewardButton : MonoBehaviour {
 
 	private void OnAdFinished(FyberPlugin.AdResult result)
 	{
-		if (result.AdFormat == FyberPlugin.AdFormat.REWARDED_VIDEO) {
+		// Only the video this button asked for: the coin shop's rewarded videos finish here too.
+		if (myIsWatchingVideo && result.AdFormat == FyberPlugin.AdFormat.REWARDED_VIDEO) {
 			myIsWatchingVideo = false;
 			
 			// Ad finished showing. Check the status code to see whether the user watched the entire video

@@ -19,6 +19,11 @@ public class GUI_NBA_Watch_Video : MonoBehaviour
 		Postmaster.GetInstance().AddSubsriber(new Action<EventMessage>(this.ReceiveMessage), PMMessageType.PM_GUI_HIDE_POP_UP);
 	}
 
+	private void OnDestroy()
+	{
+		Postmaster.GetInstance().RemoveSubscriber(new Action<EventMessage>(this.ReceiveMessage), PMMessageType.PM_GUI_HIDE_POP_UP);
+	}
+
 	private void OnDisable()
 	{
 		this.myFailedObject.transform.FindChild("Button_TryAgain").GetComponent<GUI_NBA_Try_Again_Button>().tryAgainEvent -= this.TryAgain;

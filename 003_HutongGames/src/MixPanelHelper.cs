@@ -374,7 +374,7 @@ public static class MixPanelHelper
 		float priceInFloat = 0;
 		// A missing entry comes back as an empty string, which fails to parse, so unknown products
 		// report a price of 0.
-		if (float.TryParse (priceString, out priceInFloat))
+		if (float.TryParse (priceString, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out priceInFloat))
 		{
 			return priceInFloat;
 		}

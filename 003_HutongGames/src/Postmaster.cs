@@ -72,17 +72,20 @@ public class Postmaster : ScriptableObject
         int idx = (int)aMessage.PMMessageType;
 
         // A subscriber may remove itself while it is being called, so the count is tracked. When
-        // the list shrinks, i steps back so that the entry which slid into the current slot still
-        // runs. Example: with three subscribers, the first removes itself at i=0, the count drops
-        // from 3 to 2, i returns to 0, and the old second subscriber runs next.
+        // the list shrinks and the current subscriber has left its slot, i steps back so that the
+        // entry which slid into the current slot still runs. Example: with three subscribers, the
+        // first removes itself at i=0, the count drops from 3 to 2, i returns to 0, and the old
+        // second subscriber runs next. A later subscriber removed leaves i where it is.
         int tempListValue = myDistributionList[idx].Count;
         for (int i = 0; i < myDistributionList[idx].Count; i++)
         {
-            myDistributionList[idx][i](aMessage);
+            Action<EventMessage> current = myDistributionList[idx][i];
+            current(aMessage);
 
             if (tempListValue > myDistributionList[idx].Count)
             {
-                i--;
+                if (i >= myDistributionList[idx].Count || myDistributionList[idx][i] != current)
+                    i--;
 
                 tempListValue = myDistributionList[idx].Count;
             }

@@ -260,6 +260,12 @@ public class PushNotificationManager : MonoBehaviour
 	void OnDestroy()
 	{
 		Postmaster.GetInstance().RemoveSubscriber(ReceiveMessage, PMMessageType.PM_UPDATE_NOTIFICATIONS);
+
+		GoogleCloudMessagingManager.notificationReceivedEvent -= NotificationReceivedEvent;
+		GoogleCloudMessagingManager.registrationSucceededEvent -= RemoteRegistrationSucceededEvent;
+		GoogleCloudMessagingManager.registrationFailedEvent -= RegistrationFailedEvent;
+		GoogleCloudMessagingManager.unregistrationFailedEvent -= UnregistrationFailedEvent;
+		GoogleCloudMessagingManager.unregistrationSucceededEvent -= UnregistrationSuccededEvent;
 	}
 
 	void ChangedLanguage(LanguageCode code)

@@ -336,6 +336,7 @@ public class SearchTournament : MonoBehaviour
 		myRequest = new WWW(InitHandler.backendAdress + "TournamentMatchmaking.php?dummy=9", form);
 		yield return myRequest;
 		WWWDone();
+		myRequest.Dispose();
 	}
 
 	private void WWWDone()

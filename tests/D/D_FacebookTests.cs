@@ -137,6 +137,41 @@ public class D_FacebookTests : D_Base
         Assert.True(Shown(PopUpScreen.PUS_PROFILE));
     }
 
+    // D15: a picture asked for by id alone loads from the Graph's picture URL; a non-friend's by
+    // id fails at once, and loads from its URL when asked again.
+    [Fact]
+    public void PicturesByIdLoadOrFail()
+    {
+        StartGame();
+        FacebookPictureManager pictures = Organizer.myPictureManager;
+        FacebookPicture high = pictures.GetPicture("fb-31a");
+        FacebookPicture low = pictures.GetLowResPicture("fb-31b");
+        RunUntil(() => !high.IsLoading() && !low.IsLoading());
+        Assert.True(high.IsDone() && low.IsDone());
+
+        string url = FacebookSettings.pictureBaseUrl + "fb-38";
+        FacebookPicture stranger = pictures.GetPicture("fb-38", url);
+        Assert.False(stranger.IsLoading());
+        pictures.GetPicture("fb-38", url);
+        RunUntil(() => stranger.IsDone());
+        Assert.True(stranger.IsDone());
+    }
+
+    // D24: the debug tool that fetches public profiles ends at its limit when the Graph fails.
+    [Fact]
+    public void FakeFriendsEndAtTheLimitWhenRequestsFail()
+    {
+        StartGame();
+        WWW.hostRedirects["graph.facebook.com"] = "http://127.0.0.1:1/";
+        try
+        {
+            RootSingleton.instance.myFacebookStateMachine.AddState(new FB_GetFakeFriends { myID = 348 });
+            string log = Logged(() => RunUntil(() => false, 60));
+            Assert.Contains("GetFriends state done", log);
+        }
+        finally { WWW.hostRedirects["graph.facebook.com"] = Scene.Pictures.BaseUrl; }
+    }
+
     // D16: opponents' data by player id (each load replaces the last); the player's own id gives
     // his save.
     [Fact]
@@ -157,8 +192,8 @@ public class D_FacebookTests : D_Base
     }
 
     // D23: the admin tool fetches the backend's players in batches and deletes them from the
-    // analytics service (both fixed hosts pointed at stand-ins on this machine); a batch past the
-    // last player deletes nobody, and once the total is reached no batch follows.
+    // analytics service (both fixed hosts pointed at stand-ins on this machine), each batch once;
+    // a batch past the last player sends no delete, and once the total is reached no batch follows.
     [Fact]
     public void AnalyticsPeopleAreDeletedInBatches()
     {
@@ -174,12 +209,12 @@ public class D_FacebookTests : D_Base
                     client.PostAsync(backend.BaseUrl + "Syncronize.php", new FormUrlEncodedContent(new Dictionary<string, string> { { "FBID", id } })).Result.EnsureSuccessStatusCode();
             GameObject admin = Scene.Inactive("DeleteAll", null);
             DeleteAllMixpanelPeopleMono tool = admin.AddComponent<DeleteAllMixpanelPeopleMono>();
-            tool.nrDeletes = 2;
-            tool.totalToDelete = 2;
+            tool.nrDeletes = 1;
+            tool.totalToDelete = 3;
             string log = Logged(() => { admin.SetActive(true); RunUntil(() => false, 60); });
 
             Assert.Contains("Success deleting people from Mixpanel: 1", log);
-            Assert.Contains("Error deleting people from Mixpanel: 0", log);
+            Assert.Contains("Error gettin people Event froms server: 0", log);
             Assert.Equal(new[] { "d23-a", "d23-b", "d23-c" }, analytics.Deleted.OrderBy(id => id));
         }
         finally

@@ -211,6 +211,22 @@ public class D_LoginTests : D_Base
         Assert.Contains("FirstStartToWelcome", Scene.Flows[GUI_FlowFsm.FSM_MAIN].sentEvents);
     }
 
+    // D4: a login that failed takes no part in the next one: the profile is asked for once.
+    [Fact]
+    public void FailedLoginLeavesTheNextLoginAlone()
+    {
+        StartGame();
+        Tap(Scene.FirstStart.myLoginFBThree.transform);
+        Run(0.5f);
+        FacebookUser("fb-34", "Second Try");
+
+        Tap(Scene.FirstStart.myLoginFBThree.transform);
+        RunSyncs();
+
+        Assert.Single(FacebookSettings.graphPaths, p => p.StartsWith("me?"));
+        Assert.Equal("fb-34", Me.myUserID);
+    }
+
     // D4, D12: a failed Facebook login drops the waiting share and reports it.
     [Fact]
     public void FailedFacebookLoginDropsTheWaitingShare()

@@ -62,6 +62,22 @@ public class D_SyncTests : D_Base
         Assert.Equal(NoConnectionTargetEnum.SERVERSYNC, ((AD_NoConnection_Popup)Scene.Popups[PopUpScreen.PUS_NO_CONNECTION]).myTarget);
     }
 
+    // D6: a reply that is none of the sync's answers (here a picture from another host) fails the
+    // sync and keeps the latest winnings for the next one.
+    [Fact]
+    public void UnknownReplyFailsTheSync()
+    {
+        SavedPlayer("device", false);
+        StartGame();
+        RunSyncs();
+        NordeRen.UserPrefs.SetInt("LatestWinnings", 50);
+        InitHandler.backendAdress = Scene.Pictures.BaseUrl;
+
+        Assert.Equal(new[] { false }, Sync());
+
+        Assert.Equal(50, NordeRen.UserPrefs.GetInt("LatestWinnings", 0));
+    }
+
     // D6: a newer store version stops the game at the sync: the top bar shows the update and the
     // sync never ends, so nothing queued after it runs.
     [Fact]
@@ -89,6 +105,7 @@ public class D_SyncTests : D_Base
     {
         Scene.StartServers();
         G_Base.SeedPlayer("fb-d7", "Other Device", true, 60, 800, 70);
+        NordeRen.UserPrefs.SetInt("LatestWinnings", 30);
         SavedPlayer("fb-d7", true);
         FacebookUser("fb-d7", "Dee Seven");
         FacebookSettings.sessionOpen = true;
@@ -96,6 +113,7 @@ public class D_SyncTests : D_Base
         RunSyncs();
         Assert.True(Shown(PopUpScreen.PUS_ACCOUNT_IN_USE));
         Assert.Equal(0, NordeRen.UserPrefs.GetInt("TotalWinnings", 0));
+        Assert.Equal(30, NordeRen.UserPrefs.GetInt("LatestWinnings", 0));
 
         Tap(Scene.Popups[PopUpScreen.PUS_ACCOUNT_IN_USE].transform.Find("SwitchNow"));
         RunSyncs();

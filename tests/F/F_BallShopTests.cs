@@ -171,6 +171,23 @@ public class F_BallShopTests : F_Base
     }
 
     [Fact]
+    public void A_coin_video_leaves_the_ball_videos_alone()
+    {
+        OpenShop();
+        Pick(BallBrands.CLASSICA, 1);
+        Scene.CurrencyShop.SetActive(true);
+        Transform coins = Scene.CurrencyShop.transform.Find("FreeCoinsVideo");
+        string log = Logged(() => { Tap(coins); Until(() => ThePlayer.GetCurrentCoinAmount() == 15); });
+        Assert.DoesNotContain("NullReferenceException", log);
+        Tap(Shop.myVideoRoot.transform.Find("WatchVideo"));
+        Until(() => Shop.myNrVideodLabel.text == "Watch 2");
+        Tap(coins);
+        Until(() => ThePlayer.GetCurrentCoinAmount() == 30);
+        Assert.Equal(1, NordeRen.UserPrefs.GetInt("CLASSICA_USAVideosWatched"));
+        Assert.Equal("Watch 2", Shop.myNrVideodLabel.text);
+    }
+
+    [Fact]
     public void No_video_to_show_tells_the_player()
     {
         OpenShop();

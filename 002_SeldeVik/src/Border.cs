@@ -69,8 +69,8 @@ namespace SeldeVik
 		{
 			base.OnPopulateMesh (toFill);
 
-			VertexHelper vh = new VertexHelper (toFill);
 			toFill.Clear ();
+			VertexHelper vh = new VertexHelper (toFill);
 
 			// well, we can be smart going out, but we cant be smart coming in.
 			// i.e. we cant inset.

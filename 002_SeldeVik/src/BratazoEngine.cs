@@ -288,6 +288,10 @@ namespace SeldeVik
 
         public String sendEvent(BratazoEvent ke, Func<BratazoMessage, bool> cb = null)
         {
+            if (ke.dict == null) {
+                ke.dict = new Dictionary<string, object>();
+            }
+
             // Allow other threads to set requestId, if they know how
             if (ke.dict.ContainsKey("requestId") && ke.dict["requestId"] != null)
             {
@@ -302,10 +306,6 @@ namespace SeldeVik
             Logger.debug("SeldeVik.sendEvent: Sending " + ke.kind + " ID=" + ke.requestId + 
                 " " + Json.Serialize(redactSecrets(ke.dict)) + " mode=" + bratazoMode, Logger.Priority.INFO);
             messageCallback = cb;
-
-            if (ke.dict == null) {
-                ke.dict = new Dictionary<string, object>();
-            }
 
             ke.dict["timeCreated"] = unixTimestampNow();
             ke.dict["timeUtcOffset"] = Device.getTzDict()["offset"];
@@ -1272,6 +1272,7 @@ namespace SeldeVik
                 if (schres.status == "fail")
                 {
                     Logger.debug("SeldeVik.Start: Get schedule failed: " + schres.reason);
+                    cb.Invoke(false);
                     return null;
                 }
                 Logger.debug("GOT SCHEDULE " + schres.data.content);
@@ -1308,6 +1309,14 @@ namespace SeldeVik
                             return null;
                         });
                     }
+                    else
+                    {
+                        cb.Invoke(false);
+                    }
+                }
+                else
+                {
+                    cb.Invoke(false);
                 }
                 return null;
             });
@@ -1380,7 +1389,10 @@ namespace SeldeVik
 
         public void executeOnMainThread(Action act)
         {
-            executeOnMainThreadQueue.Enqueue(act);
+            lock (executeOnMainThreadQueue)
+            {
+                executeOnMainThreadQueue.Enqueue(act);
+            }
         }
 
         public void Update()
@@ -1399,14 +1411,18 @@ namespace SeldeVik
 
             while (executeOnMainThreadQueue.Count > 0)
             {
-                Action act = executeOnMainThreadQueue.Dequeue();
+                Action act;
+                lock (executeOnMainThreadQueue)
+                {
+                    act = executeOnMainThreadQueue.Dequeue();
+                }
                 act.Invoke();
             }
             while (eventQueue.Count > 0 && webViewReady)
             {
                 BratazoEvent ke = eventQueue[0];
-                handleEvent(ke);
                 eventQueue.RemoveAt(0);
+                handleEvent(ke);
             }
 
             maybeNotifyPendingEvents();

@@ -44,6 +44,9 @@ namespace SeldeVik
 		}
 
 		public object get (object sel) {
+			if (value == null) {
+				return nullValue;
+			}
 			System.Type t1 = value.GetType ();
 			System.Type t2 = sel.GetType ();
 			if (t1.IsGenericType && (t1.GetGenericTypeDefinition () == typeof (List<>)) && (t2 == typeof (int))) {

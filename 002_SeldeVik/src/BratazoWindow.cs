@@ -270,7 +270,7 @@ namespace SeldeVik
 	                                        }
 	                                        cb(list.action);
 	                                        if (list.action.ContainsKey("evt")) {
-	                                            list.action["id"] = null;
+	                                            ((Dictionary<string, object>)list.action["evt"])["id"] = null;
 	                                        }
 	                                    }
 	                                }

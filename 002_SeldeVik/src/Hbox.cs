@@ -189,7 +189,7 @@ namespace SeldeVik
 			}
 
 			foreach (VisualObject o in children) {
-				if (o is VisualFill) {
+				if ((o is VisualFill) || (o.targetWidth.unit == Unit.FILL)) {
 					o.targetWidth.unit = Unit.PX;
 					o.targetWidth.value = multipliedWidth;
 				}

@@ -14,7 +14,7 @@ namespace SeldeVik
     Image background;
 
     // layout properties
-    List<DocElement> childrenList;
+    List<DocElement> childrenList = new List<DocElement>();
     float alignmentPoint = 0.0f;
     float margin = 0;
     float padding = 0;
@@ -35,7 +35,8 @@ namespace SeldeVik
 
     public Scrollbox (string _name, float width, float height) {
       name = _name;
-      targetWidth = new Dimension(100,Unit.PCT);
+      id = _name;
+      targetWidth = new Dimension(width,Unit.PX);
       targetHeight = new Dimension(height,Unit.PX);
       realise();
     }

@@ -46,7 +46,7 @@ namespace SeldeVik
 				object protoVal = fields [i].GetValue (prototype);
 				bool unset = false;
 				if ((fieldType == typeof (int)) || (fieldType == typeof (int)) || (fieldType == typeof (long))) {
-					unset = (int)val == 0;
+					unset = System.Convert.ToInt64 (val) == 0;
 				} else {
 					unset = (val == null);
 				}

@@ -93,7 +93,7 @@ namespace SeldeVik
         fl.fileUrl = be.imageNormal;
         fl.run(FileLoader.CbType.TEXTURE,(o) => {
           Texture2D tex = (Texture2D)o;
-          imageNormal = Sprite.Create(tex,new Rect(0.0f,0.0f,tex.width,tex.height),new Vector2(tex.width/2.0f,tex.height/2.0f));
+          imageNormal = Sprite.Create(tex,new Rect(0.0f,0.0f,tex.width,tex.height),new Vector2(0.5f,0.5f));
           uiImage.sprite = imageNormal;
           return null;
         });
@@ -104,7 +104,7 @@ namespace SeldeVik
         fl.fileUrl = be.imagePressed;
         fl.run(FileLoader.CbType.TEXTURE,(o) => {
           Texture2D tex = (Texture2D)o;
-          imagePressed = Sprite.Create(tex,new Rect(0.0f,0.0f,tex.width,tex.height),new Vector2(tex.width/2.0f,tex.height/2.0f));
+          imagePressed = Sprite.Create(tex,new Rect(0.0f,0.0f,tex.width,tex.height),new Vector2(0.5f,0.5f));
           uiButton.spriteState = new SpriteState { pressedSprite = imagePressed };
           return null;
         });

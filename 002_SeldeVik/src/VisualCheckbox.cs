@@ -16,7 +16,7 @@ namespace SeldeVik {
         GridLayoutGroup glg;
         string imageOn;
         string imageOff;
-        public VisualCheckbox(CheckboxElement cbe) {
+        public VisualCheckbox(CheckboxElement cbe) : this(cbe.id, cbe.id, cbe.value) {
             init(cbe);
         }
 

@@ -7,7 +7,7 @@ namespace SeldeVik
   {
     public Image image;
 
-    public VisualFill (FillElement vfe)
+    public VisualFill (FillElement vfe) : this()
     {
       init(vfe);
     }

@@ -15,6 +15,7 @@ namespace SeldeVik
     private InputField inputField;
 
     public VisualLabelledTextInput(string name, string id, string placeholder, string description, string value, string contentType)  {
+      this.id = id;
       int textFieldFontSize = 20;
       int textFieldLabelFontSize = 18;
       int textFieldPaddingHeight = 48;
@@ -28,7 +29,7 @@ namespace SeldeVik
       holder.color = Color.clear;
       holder.rectTransform.sizeDelta = new Vector2(textFieldWidth,textFieldPaddingHeight);
       txt = new GameObject(name).AddComponent<Text>();
-      txt.text = "Label";
+      txt.text = description;
       txt.rectTransform.SetParent(holder.transform);
       txt.fontSize = textFieldLabelFontSize;
       txt.font = popupResources.m_font;
@@ -56,7 +57,7 @@ namespace SeldeVik
       content.padding = new RectOffset(5,5,5,0);
 
       inputField.textComponent = new GameObject("Label").AddComponent<Text>();
-      inputField.textComponent.text = value;
+      inputField.text = value;
       inputField.textComponent.font = popupResources.m_font;
       inputField.textComponent.fontSize = textFieldFontSize;
       inputField.textComponent.alignment = TextAnchor.MiddleCenter;

@@ -132,6 +132,17 @@ rules.networkError = function(evt) {
         Assert.Equal("", BratazoHelper.GetNotificationMessage("DAILY_SPIN_7"));
     }
 
+    // B3: an event whose handler fails (kpEarned without its kp) is dropped, not retried ahead of
+    // the rest; an event given by its kind alone is queued like any other.
+    [Fact]
+    public void QueuedEventsGoOnPastAFailedOne()
+    {
+        Ready(Rules);
+        Event("kpEarned");
+        Sdk.sendEvent(new BratazoEvent { kind = "texts" });
+        Until(() => BratazoHelper.GetNotificationMessage("DAILY_SPIN_1") == "Spin again!", 300);
+    }
+
     // B13: the rules read and write the local rows; a web page reaches the same API over HTTP.
     [Fact]
     public void RulesAndLocalServerReadTheLocalRows()

@@ -5,6 +5,7 @@ using Prime31;
 using SeldeVik;
 using Servers;
 using UnityEngine;
+using UnityEngine.UI;
 using Xunit;
 
 // Area B: the SDK's popups, their buttons, the game's gates on them, the Facebook link and the
@@ -20,6 +21,11 @@ rules.offer = function(evt) {
     actions: [{label: 'Share', action: 'function', options: ['dontDestroyPopup'],
                param: {function: 'share', shareMsg: {reference: 'offer1', title: 'Join me'}}},
               {label: 'Remind me', action: 'function', param: {function: 'notify', notifyMsg: {DAILY_SPIN_1: 'Come back!'}}}]}};
+};
+rules.form = function(evt) {
+  return {kind: 'info', msg: {title: 'Join', priority: 50, actions: [], content: [
+    {type: 'InputElement', id: 'nick', description: 'Nickname', placeholder: 'Your name', value: 'Ann'},
+    {type: 'HboxElement', children: [{type: 'ButtonElement', label: 'Send', width: 'fill', onClick: {action: 'sendEvent', evt: {kind: 'joined'}}}]}]}};
 };
 ";
 
@@ -77,6 +83,22 @@ rules.offer = function(evt) {
         Frames(30);
         Assert.True(Shown(PopUpScreen.PUS_NEED_FACEBOOK));
         Assert.Single(FacebookSettings.shareDialogs);
+    }
+
+    // B8: a form's input shows its description and starting value and is sent under its id; a
+    // button of "fill" width takes the row's free width.
+    [Fact]
+    public void FormInputIsSentWithItsButton()
+    {
+        Ready(Rules);
+        Event("form");
+        Until(() => Popup != null);
+        Assert.Equal("Join | Nickname | Ann | Your name | Send", Popup);
+        Button send = Scene.BratazoPopups.modalBackground.GetComponentsInChildren<Button>().Single(b => b.GetComponentInChildren<Text>().text == "Send");
+        Assert.True(((RectTransform)send.transform).sizeDelta.x > 0);
+        Click("Send");
+        Until(() => Posted("joined").Count == 1);
+        Assert.Equal("Ann", (string)Posted("joined")[0]["nick"]);
     }
 
     // B9: while the game's state allows only higher priorities, lower messages wait; leaving the

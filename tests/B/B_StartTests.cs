@@ -110,6 +110,18 @@ public class B_StartTests : B_Base
         Until(() => Popup != null);
     }
 
+    // B1 (error path): a schedule that can't be fetched is asked for again until it comes.
+    [Fact]
+    public void ScheduleIsFetchedAgainUntilServed()
+    {
+        Scene.Build();
+        Until(() => (string)typeof(BratazoEngine).GetField("bootstrapNextState", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(Sdk) == "GetRulesFromServer");
+        Sdk.BratazoServer = "http://127.0.0.1:1";
+        EngineHost.Step();
+        Sdk.BratazoServer = Scene.SdkServer.BaseUrl;
+        Until(() => Sdk.ready, 1500);
+    }
+
     // B14: a user in the "disabled" group sends no game events and gets the bar without the SDK.
     [Fact]
     public void DisabledModeSendsNothing()

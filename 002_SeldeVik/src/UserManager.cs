@@ -353,6 +353,7 @@ namespace SeldeVik {
 					writeStored();
 					BratazoEngine.instance.currentUserChanged();
 					updateUser((User user) => {
+						if (user == null) return null;
 						UserEvent userEvent = new UserEvent ();
 						userEvent.status = "loggedIn";
 						userEvent.dict = new Dictionary<string, object> () {
@@ -409,6 +410,7 @@ namespace SeldeVik {
 					writeStored();
 					BratazoEngine.instance.currentUserChanged();
 					updateUser((User user) => {
+						if (user == null) return null;
 						UserEvent userEvent = new UserEvent ();
 						userEvent.status = "loggedIn";
 						userEvent.dict = new Dictionary<string, object> () {
@@ -571,6 +573,7 @@ namespace SeldeVik {
 					writeStored();
 					BratazoEngine.instance.currentUserChanged();
 					updateUser((User user) => {
+						if (user == null) return null;
 						UserEvent userEvent = new UserEvent ();
 						userEvent.status = "loggedIn";
 						userEvent.dict = new Dictionary<string, object> () {

@@ -357,7 +357,7 @@ namespace Servers
 		}
 
 		// SendChallengesController: ChallengeData rows are new challenges (active), RecivedData rows
-		// finish a challenge (completed; merged by id). Any error-free reply clears the client's queues.
+		// finish a challenge (completed; merged by id). Any error-free reply takes the sent rows off the client's queues.
 		private string StoreChallenges(NameValueCollection form)
 		{
 			List<JsonObject> sent = Objects(form["ChallengeData"]).ToList();

@@ -113,6 +113,19 @@ namespace SeldeVik
             }
         }
 
+        // Only this server's own pages (and callers that are no page) may call it: a request from
+        // another origin is answered 403 and closed. ownOrigin is the server's own origin.
+        internal static bool RefuseForeignOrigin(HttpListenerContext context, out string ownOrigin)
+        {
+            string origin = context.Request.Headers.Get("Origin");
+            ownOrigin = context.Request.Url.GetLeftPart(UriPartial.Authority);
+            if (origin == null || origin == ownOrigin)
+                return false;
+            context.Response.StatusCode = 403;
+            context.Response.Close();
+            return true;
+        }
+
         private void Process(HttpListenerContext context)
         {
             string info = "LocalServer.Process: URL " + context.Request.Url + "\n";
@@ -124,15 +137,9 @@ namespace SeldeVik
             Logger.debug(info, Logger.Priority.INFO);
 
             string crh = context.Request.Headers.Get("Access-Control-Request-Headers");
-            // Only this server's own pages (and callers that are no page) may call it.
-            string origin = context.Request.Headers.Get("Origin");
-            string ownOrigin = context.Request.Url.GetLeftPart(UriPartial.Authority);
-            if (origin != null && origin != ownOrigin)
-            {
-                context.Response.StatusCode = 403;
-                context.Response.Close();
+            string ownOrigin;
+            if (RefuseForeignOrigin(context, out ownOrigin))
                 return;
-            }
             if (context.Request.HttpMethod.Equals("OPTIONS"))
             {
                 context.Response.AddHeader("Access-Control-Allow-Origin", ownOrigin);
@@ -405,15 +412,9 @@ namespace SeldeVik
               Logger.debug(str, Logger.Priority.INFO);
 
               string crh = context.Request.Headers.Get("Access-Control-Request-Headers");
-              // Only this server's own pages (and callers that are no page) may call it.
-              string origin = context.Request.Headers.Get("Origin");
-              string ownOrigin = context.Request.Url.GetLeftPart(UriPartial.Authority);
-              if (origin != null && origin != ownOrigin)
-              {
-                  context.Response.StatusCode = 403;
-                  context.Response.Close();
+              string ownOrigin;
+              if (HttpServer.RefuseForeignOrigin(context, out ownOrigin))
                   return;
-              }
               if (context.Request.HttpMethod.Equals("OPTIONS"))
               {
                   context.Response.AddHeader("Access-Control-Allow-Origin", ownOrigin);

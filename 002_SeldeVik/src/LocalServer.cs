@@ -392,7 +392,7 @@ namespace SeldeVik
                       catch (Exception exception)
                       {
                           Logger.debug("LocalServer.Listen: Got exception " + exception + " Listener " + this._listener.GetHashCode(), Logger.Priority.INFO | Logger.Priority.REMOTE);
-                          if (this._listener.IsListening)
+                          if (this._listener.IsListening && !this.isRestarting)
                               continue;
                           this._listener.Abort();
                           break;

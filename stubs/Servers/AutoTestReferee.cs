@@ -104,7 +104,7 @@ namespace Servers
                     ctx.Response.OutputStream.Write(reply, 0, reply.Length);
                     ctx.Response.Close();
                 }
-                catch (Exception e) when (e is HttpListenerException || e is IOException) { }
+                catch (Exception e) when (e is HttpListenerException || e is IOException || e is InvalidOperationException) { }
             }
         }
     }

@@ -66,31 +66,31 @@ public sealed class DataSerializer : TypeModel {
 			// Owned, so this table and the one in Read must change together.
 			switch (val4) {
 				case SerializableData.ShopLevelState.SelectedForPurchase:
-					ProtoWriter.WriteInt32((Int32) 1, dest);
+					ProtoWriter.WriteInt32(1, dest);
 					break;
 				case SerializableData.ShopLevelState.Owned:
-					ProtoWriter.WriteInt32((Int32) 2, dest);
+					ProtoWriter.WriteInt32(2, dest);
 					break;
 				case SerializableData.ShopLevelState.NotOwned:
-					ProtoWriter.WriteInt32((Int32) 3, dest);
+					ProtoWriter.WriteInt32(3, dest);
 					break;
 				case SerializableData.ShopLevelState.Disabled:
-					ProtoWriter.WriteInt32((Int32) 4, dest);
+					ProtoWriter.WriteInt32(4, dest);
 					break;
 				case SerializableData.ShopLevelState.Standing1:
-					ProtoWriter.WriteInt32((Int32) 5, dest);
+					ProtoWriter.WriteInt32(5, dest);
 					break;
 				case SerializableData.ShopLevelState.Standing2:
-					ProtoWriter.WriteInt32((Int32) 6, dest);
+					ProtoWriter.WriteInt32(6, dest);
 					break;
 				case SerializableData.ShopLevelState.Standing3:
-					ProtoWriter.WriteInt32((Int32) 7, dest);
+					ProtoWriter.WriteInt32(7, dest);
 					break;
 				case SerializableData.ShopLevelState.Dumbbell:
-					ProtoWriter.WriteInt32((Int32) 8, dest);
+					ProtoWriter.WriteInt32(8, dest);
 					break;
 				case SerializableData.ShopLevelState.LayingBack:
-					ProtoWriter.WriteInt32((Int32) 9, dest);
+					ProtoWriter.WriteInt32(9, dest);
 					break;
 				// A value not named in the table, such as an integer cast to the enum, throws
 				// instead of writing something Read could not map back.
@@ -216,31 +216,31 @@ public sealed class DataSerializer : TypeModel {
 			ProtoWriter.WriteFieldHeader(5, WireType.Variant, dest);
 			switch (val5) {
 				case SerializableData.ShopLevelState.SelectedForPurchase:
-					ProtoWriter.WriteInt32((Int32) 1, dest);
+					ProtoWriter.WriteInt32(1, dest);
 					break;
 				case SerializableData.ShopLevelState.Owned:
-					ProtoWriter.WriteInt32((Int32) 2, dest);
+					ProtoWriter.WriteInt32(2, dest);
 					break;
 				case SerializableData.ShopLevelState.NotOwned:
-					ProtoWriter.WriteInt32((Int32) 3, dest);
+					ProtoWriter.WriteInt32(3, dest);
 					break;
 				case SerializableData.ShopLevelState.Disabled:
-					ProtoWriter.WriteInt32((Int32) 4, dest);
+					ProtoWriter.WriteInt32(4, dest);
 					break;
 				case SerializableData.ShopLevelState.Standing1:
-					ProtoWriter.WriteInt32((Int32) 5, dest);
+					ProtoWriter.WriteInt32(5, dest);
 					break;
 				case SerializableData.ShopLevelState.Standing2:
-					ProtoWriter.WriteInt32((Int32) 6, dest);
+					ProtoWriter.WriteInt32(6, dest);
 					break;
 				case SerializableData.ShopLevelState.Standing3:
-					ProtoWriter.WriteInt32((Int32) 7, dest);
+					ProtoWriter.WriteInt32(7, dest);
 					break;
 				case SerializableData.ShopLevelState.Dumbbell:
-					ProtoWriter.WriteInt32((Int32) 8, dest);
+					ProtoWriter.WriteInt32(8, dest);
 					break;
 				case SerializableData.ShopLevelState.LayingBack:
-					ProtoWriter.WriteInt32((Int32) 9, dest);
+					ProtoWriter.WriteInt32(9, dest);
 					break;
 				default:
 					ProtoWriter.ThrowEnumException(dest, val5);
@@ -644,31 +644,31 @@ public sealed class DataSerializer : TypeModel {
 		ProtoWriter.WriteFieldHeader(1, WireType.Variant, dest);
 		switch (obj) {
 			case SerializableData.ShopLevelState.SelectedForPurchase:
-				ProtoWriter.WriteInt32((Int32) 1, dest);
+				ProtoWriter.WriteInt32(1, dest);
 				break;
 			case SerializableData.ShopLevelState.Owned:
-				ProtoWriter.WriteInt32((Int32) 2, dest);
+				ProtoWriter.WriteInt32(2, dest);
 				break;
 			case SerializableData.ShopLevelState.NotOwned:
-				ProtoWriter.WriteInt32((Int32) 3, dest);
+				ProtoWriter.WriteInt32(3, dest);
 				break;
 			case SerializableData.ShopLevelState.Disabled:
-				ProtoWriter.WriteInt32((Int32) 4, dest);
+				ProtoWriter.WriteInt32(4, dest);
 				break;
 			case SerializableData.ShopLevelState.Standing1:
-				ProtoWriter.WriteInt32((Int32) 5, dest);
+				ProtoWriter.WriteInt32(5, dest);
 				break;
 			case SerializableData.ShopLevelState.Standing2:
-				ProtoWriter.WriteInt32((Int32) 6, dest);
+				ProtoWriter.WriteInt32(6, dest);
 				break;
 			case SerializableData.ShopLevelState.Standing3:
-				ProtoWriter.WriteInt32((Int32) 7, dest);
+				ProtoWriter.WriteInt32(7, dest);
 				break;
 			case SerializableData.ShopLevelState.Dumbbell:
-				ProtoWriter.WriteInt32((Int32) 8, dest);
+				ProtoWriter.WriteInt32(8, dest);
 				break;
 			case SerializableData.ShopLevelState.LayingBack:
-				ProtoWriter.WriteInt32((Int32) 9, dest);
+				ProtoWriter.WriteInt32(9, dest);
 				break;
 			default:
 				ProtoWriter.ThrowEnumException(dest, obj);
@@ -726,22 +726,22 @@ public sealed class DataSerializer : TypeModel {
 			ProtoWriter.WriteFieldHeader(2, WireType.Variant, dest);
 			switch (val2) {
 				case SerializableData.GymExercises.NoExercise:
-					ProtoWriter.WriteInt32((Int32) 0, dest);
+					ProtoWriter.WriteInt32(0, dest);
 					break;
 				case SerializableData.GymExercises.SquatPull:
-					ProtoWriter.WriteInt32((Int32) 1, dest);
+					ProtoWriter.WriteInt32(1, dest);
 					break;
 				case SerializableData.GymExercises.DumbbellRow:
-					ProtoWriter.WriteInt32((Int32) 2, dest);
+					ProtoWriter.WriteInt32(2, dest);
 					break;
 				case SerializableData.GymExercises.ChestPress:
-					ProtoWriter.WriteInt32((Int32) 3, dest);
+					ProtoWriter.WriteInt32(3, dest);
 					break;
 				case SerializableData.GymExercises.OverheadPress:
-					ProtoWriter.WriteInt32((Int32) 4, dest);
+					ProtoWriter.WriteInt32(4, dest);
 					break;
 				case SerializableData.GymExercises.LayingBack:
-					ProtoWriter.WriteInt32((Int32) 5, dest);
+					ProtoWriter.WriteInt32(5, dest);
 					break;
 				default:
 					ProtoWriter.ThrowEnumException(dest, val2);
@@ -841,22 +841,22 @@ public sealed class DataSerializer : TypeModel {
 			ProtoWriter.WriteFieldHeader(2, WireType.Variant, dest);
 			switch (val2) {
 				case SerializableData.BallBrands.Pace3:
-					ProtoWriter.WriteInt32((Int32) 0, dest);
+					ProtoWriter.WriteInt32(0, dest);
 					break;
 				case SerializableData.BallBrands.Pace4:
-					ProtoWriter.WriteInt32((Int32) 1, dest);
+					ProtoWriter.WriteInt32(1, dest);
 					break;
 				case SerializableData.BallBrands.Pace5:
-					ProtoWriter.WriteInt32((Int32) 2, dest);
+					ProtoWriter.WriteInt32(2, dest);
 					break;
 				case SerializableData.BallBrands.Pace6:
-					ProtoWriter.WriteInt32((Int32) 3, dest);
+					ProtoWriter.WriteInt32(3, dest);
 					break;
 				case SerializableData.BallBrands.Pace8:
-					ProtoWriter.WriteInt32((Int32) 4, dest);
+					ProtoWriter.WriteInt32(4, dest);
 					break;
 				case SerializableData.BallBrands.Pace10:
-					ProtoWriter.WriteInt32((Int32) 5, dest);
+					ProtoWriter.WriteInt32(5, dest);
 					break;
 				default:
 					ProtoWriter.ThrowEnumException(dest, val2);
@@ -958,22 +958,22 @@ public sealed class DataSerializer : TypeModel {
 		ProtoWriter.WriteFieldHeader(1, WireType.Variant, dest);
 		switch (obj) {
 			case SerializableData.GymExercises.NoExercise:
-				ProtoWriter.WriteInt32((Int32) 0, dest);
+				ProtoWriter.WriteInt32(0, dest);
 				break;
 			case SerializableData.GymExercises.SquatPull:
-				ProtoWriter.WriteInt32((Int32) 1, dest);
+				ProtoWriter.WriteInt32(1, dest);
 				break;
 			case SerializableData.GymExercises.DumbbellRow:
-				ProtoWriter.WriteInt32((Int32) 2, dest);
+				ProtoWriter.WriteInt32(2, dest);
 				break;
 			case SerializableData.GymExercises.ChestPress:
-				ProtoWriter.WriteInt32((Int32) 3, dest);
+				ProtoWriter.WriteInt32(3, dest);
 				break;
 			case SerializableData.GymExercises.OverheadPress:
-				ProtoWriter.WriteInt32((Int32) 4, dest);
+				ProtoWriter.WriteInt32(4, dest);
 				break;
 			case SerializableData.GymExercises.LayingBack:
-				ProtoWriter.WriteInt32((Int32) 5, dest);
+				ProtoWriter.WriteInt32(5, dest);
 				break;
 			default:
 				ProtoWriter.ThrowEnumException(dest, obj);
@@ -1013,22 +1013,22 @@ public sealed class DataSerializer : TypeModel {
 		ProtoWriter.WriteFieldHeader(1, WireType.Variant, dest);
 		switch (obj) {
 			case SerializableData.BallBrands.Pace3:
-				ProtoWriter.WriteInt32((Int32) 0, dest);
+				ProtoWriter.WriteInt32(0, dest);
 				break;
 			case SerializableData.BallBrands.Pace4:
-				ProtoWriter.WriteInt32((Int32) 1, dest);
+				ProtoWriter.WriteInt32(1, dest);
 				break;
 			case SerializableData.BallBrands.Pace5:
-				ProtoWriter.WriteInt32((Int32) 2, dest);
+				ProtoWriter.WriteInt32(2, dest);
 				break;
 			case SerializableData.BallBrands.Pace6:
-				ProtoWriter.WriteInt32((Int32) 3, dest);
+				ProtoWriter.WriteInt32(3, dest);
 				break;
 			case SerializableData.BallBrands.Pace8:
-				ProtoWriter.WriteInt32((Int32) 4, dest);
+				ProtoWriter.WriteInt32(4, dest);
 				break;
 			case SerializableData.BallBrands.Pace10:
-				ProtoWriter.WriteInt32((Int32) 5, dest);
+				ProtoWriter.WriteInt32(5, dest);
 				break;
 			default:
 				ProtoWriter.ThrowEnumException(dest, obj);

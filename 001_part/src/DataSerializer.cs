@@ -122,7 +122,7 @@ public sealed class DataSerializer : TypeModel {
 				break;
 			case 1:
 				if (obj == null) {obj = new global::SerializableData.CurrentExerciseLevel(); ProtoReader.NoteObject(obj, source);}
-				int num2 = (int) source.ReadInt32();
+				int num2 = source.ReadInt32();
 				obj.myCurrentIndex = num2;
 				break;
 			case 2:
@@ -270,7 +270,7 @@ public sealed class DataSerializer : TypeModel {
 				break;
 			case 1:
 				if (obj == null) {obj = new global::SerializableData.CurrentBallLevel(); ProtoReader.NoteObject(obj, source);}
-				int num2 = (int) source.ReadInt32();
+				int num2 = source.ReadInt32();
 				obj.myCurrentIndex = num2;
 				break;
 			case 2:
@@ -353,7 +353,7 @@ public sealed class DataSerializer : TypeModel {
 				// StartSubItem reserves a length prefix that EndSubItem fills in after the
 				// element's fields are written. The element is passed so the writer can track it
 				// while nested.
-				SubItemToken val3 = ProtoWriter.StartSubItem((object) item, dest);
+				SubItemToken val3 = ProtoWriter.StartSubItem(item, dest);
 				Write(item, dest);
 				ProtoWriter.EndSubItem(val3, dest);
 			}
@@ -390,7 +390,7 @@ public sealed class DataSerializer : TypeModel {
 					olist.Add(Read((global::SerializableData.CurrentExerciseLevel) null, source));
 					ProtoReader.EndSubItem(val4, source);
 				} while (source.TryReadFieldHeader(fieldNumber));
-				if ((object) list != (object) olist) obj.myList = olist;
+				if (list != olist) obj.myList = olist;
 				break;
 			}
 		}
@@ -404,7 +404,7 @@ public sealed class DataSerializer : TypeModel {
 	/// the gym popup and field 3 for the ball popup.
 	/// </summary>
 	private static void Write(SerializableData.PopupMessage obj, ProtoWriter dest) {
-		SerializableData.PopupMessage<global::SerializableData.GymPopupMessage> val = (object)obj as SerializableData.PopupMessage<global::SerializableData.GymPopupMessage>;
+		SerializableData.PopupMessage<global::SerializableData.GymPopupMessage> val = obj as SerializableData.PopupMessage<global::SerializableData.GymPopupMessage>;
 		if (val != null) {
 			ProtoWriter.WriteFieldHeader(1, WireType.String, dest);
 			// The wrapper sub-item is given no object, so only the inner Value sub-item passes an
@@ -416,7 +416,7 @@ public sealed class DataSerializer : TypeModel {
 		}
 		else {
 			
-			SerializableData.PopupMessage<global::SerializableData.BallPopupMessage> val4 = (object)obj as SerializableData.PopupMessage<global::SerializableData.BallPopupMessage>;
+			SerializableData.PopupMessage<global::SerializableData.BallPopupMessage> val4 = obj as SerializableData.PopupMessage<global::SerializableData.BallPopupMessage>;
 			if (val4 != null) {
 				// The tag here is (3 << 3) | 2 = 26, against (1 << 3) | 2 = 10 for the gym branch,
 				// which is how Read tells the two apart.
@@ -458,7 +458,7 @@ public sealed class DataSerializer : TypeModel {
 				// If the caller passed an object of another popup type, a new gym popup is created
 				// and ProtoReader.Merge carries obj's data over into it, so the result has the
 				// type the stream calls for.
-				if (obj != null && !(((object) obj) is SerializableData.PopupMessage<global::SerializableData.GymPopupMessage>)) {
+				if (obj != null && !(obj is SerializableData.PopupMessage<global::SerializableData.GymPopupMessage>)) {
 					var tmp = new global::SerializableData.PopupMessage<global::SerializableData.GymPopupMessage>();
 					ProtoReader.NoteObject(tmp, source);
 					obj = (global::SerializableData.PopupMessage) ProtoReader.Merge(source, obj, tmp);
@@ -471,12 +471,12 @@ public sealed class DataSerializer : TypeModel {
 				ProtoReader.EndSubItem(val4, source);
 				// The result replaces obj, so later fields in the loop, including a second wrapper
 				// field, act on this instance.
-				obj = (global::SerializableData.PopupMessage) val5;
+				obj = val5;
 				break;
 			case 3:
 				// Ball-popup counterpart of the branch above: an object of another popup type is
 				// merged into a new ball popup before reading.
-				if (obj != null && !(((object) obj) is SerializableData.PopupMessage<global::SerializableData.BallPopupMessage>)) {
+				if (obj != null && !(obj is SerializableData.PopupMessage<global::SerializableData.BallPopupMessage>)) {
 					var tmp = new global::SerializableData.PopupMessage<global::SerializableData.BallPopupMessage>();
 					ProtoReader.NoteObject(tmp, source);
 					obj = (global::SerializableData.PopupMessage) ProtoReader.Merge(source, obj, tmp);
@@ -485,7 +485,7 @@ public sealed class DataSerializer : TypeModel {
 				SubItemToken val6 = ProtoReader.StartSubItem(source);
 				SerializableData.PopupMessage<global::SerializableData.BallPopupMessage> val7 = Read(obj3, source);
 				ProtoReader.EndSubItem(val6, source);
-				obj = (global::SerializableData.PopupMessage) val7;
+				obj = val7;
 				break;
 			}
 		}
@@ -507,7 +507,7 @@ public sealed class DataSerializer : TypeModel {
 		global::SerializableData.BallPopupMessage val = obj.Value;
 		if (val != null) {
 			ProtoWriter.WriteFieldHeader(2, WireType.String, dest);
-			SubItemToken val3 = ProtoWriter.StartSubItem((object) val, dest);
+			SubItemToken val3 = ProtoWriter.StartSubItem(val, dest);
 			Write(val, dest);
 			ProtoWriter.EndSubItem(val3, dest);
 		}
@@ -552,7 +552,7 @@ public sealed class DataSerializer : TypeModel {
 		global::SerializableData.GymPopupMessage val = obj.Value;
 		if (val != null) {
 			ProtoWriter.WriteFieldHeader(2, WireType.String, dest);
-			SubItemToken val3 = ProtoWriter.StartSubItem((object) val, dest);
+			SubItemToken val3 = ProtoWriter.StartSubItem(val, dest);
 			Write(val, dest);
 			ProtoWriter.EndSubItem(val3, dest);
 		}
@@ -597,7 +597,7 @@ public sealed class DataSerializer : TypeModel {
 			
 			foreach (var item in obj2) {
 				ProtoWriter.WriteFieldHeader(1, WireType.String, dest);
-				SubItemToken val3 = ProtoWriter.StartSubItem((object) item, dest);
+				SubItemToken val3 = ProtoWriter.StartSubItem(item, dest);
 				Write(item, dest);
 				ProtoWriter.EndSubItem(val3, dest);
 			}
@@ -628,7 +628,7 @@ public sealed class DataSerializer : TypeModel {
 					olist.Add(Read((global::SerializableData.CurrentBallLevel) null, source));
 					ProtoReader.EndSubItem(val4, source);
 				} while (source.TryReadFieldHeader(fieldNumber));
-				if ((object) list != (object) olist) obj.myList = olist;
+				if (list != olist) obj.myList = olist;
 				break;
 			}
 		}
@@ -932,7 +932,7 @@ public sealed class DataSerializer : TypeModel {
 				if (obj == null) {obj = new global::SerializableData.BallPopupMessage(); ProtoReader.NoteObject(obj, source);}
 				// The index is stored as read, including negative values; no bounds are checked
 				// here.
-				int num3 = (int) source.ReadInt32();
+				int num3 = source.ReadInt32();
 				obj.myBallIndex = num3;
 				break;
 			case 4:

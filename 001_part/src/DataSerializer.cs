@@ -122,18 +122,15 @@ public sealed class DataSerializer : TypeModel {
 				break;
 			case 1:
 				if (obj == null) {obj = new global::SerializableData.CurrentExerciseLevel(); ProtoReader.NoteObject(obj, source);}
-				int num2 = source.ReadInt32();
-				obj.myCurrentIndex = num2;
+				obj.myCurrentIndex = source.ReadInt32();
 				break;
 			case 2:
 				if (obj == null) {obj = new global::SerializableData.CurrentExerciseLevel(); ProtoReader.NoteObject(obj, source);}
-				bool flag = source.ReadBoolean();
-				obj.myOnTimer = flag;
+				obj.myOnTimer = source.ReadBoolean();
 				break;
 			case 3:
 				if (obj == null) {obj = new global::SerializableData.CurrentExerciseLevel(); ProtoReader.NoteObject(obj, source);}
-				bool flag2 = source.ReadBoolean();
-				obj.myReadyToBeRetrieved = flag2;
+				obj.myReadyToBeRetrieved = source.ReadBoolean();
 				break;
 			case 4:
 				if (obj == null) {obj = new global::SerializableData.CurrentExerciseLevel(); ProtoReader.NoteObject(obj, source);}
@@ -270,23 +267,19 @@ public sealed class DataSerializer : TypeModel {
 				break;
 			case 1:
 				if (obj == null) {obj = new global::SerializableData.CurrentBallLevel(); ProtoReader.NoteObject(obj, source);}
-				int num2 = source.ReadInt32();
-				obj.myCurrentIndex = num2;
+				obj.myCurrentIndex = source.ReadInt32();
 				break;
 			case 2:
 				if (obj == null) {obj = new global::SerializableData.CurrentBallLevel(); ProtoReader.NoteObject(obj, source);}
-				bool flag = source.ReadBoolean();
-				obj.myOnTimer = flag;
+				obj.myOnTimer = source.ReadBoolean();
 				break;
 			case 3:
 				if (obj == null) {obj = new global::SerializableData.CurrentBallLevel(); ProtoReader.NoteObject(obj, source);}
-				bool flag2 = source.ReadBoolean();
-				obj.myReadyToBeRetrieved = flag2;
+				obj.myReadyToBeRetrieved = source.ReadBoolean();
 				break;
 			case 4:
 				if (obj == null) {obj = new global::SerializableData.CurrentBallLevel(); ProtoReader.NoteObject(obj, source);}
-				bool flag3 = source.ReadBoolean();
-				obj.myIsLocked = flag3;
+				obj.myIsLocked = source.ReadBoolean();
 				break;
 			case 5:
 				if (obj == null) {obj = new global::SerializableData.CurrentBallLevel(); ProtoReader.NoteObject(obj, source);}
@@ -346,9 +339,7 @@ public sealed class DataSerializer : TypeModel {
 		
 		List<global::SerializableData.CurrentExerciseLevel> val = obj.myList;
 		if (val != null) {
-			List<global::SerializableData.CurrentExerciseLevel> obj2 = val;
-			
-			foreach (var item in obj2) {
+			foreach (var item in val) {
 				ProtoWriter.WriteFieldHeader(1, WireType.String, dest);
 				// StartSubItem reserves a length prefix that EndSubItem fills in after the
 				// element's fields are written. The element is passed so the writer can track it
@@ -530,12 +521,10 @@ public sealed class DataSerializer : TypeModel {
 				if (obj == null) {obj = new global::SerializableData.PopupMessage<global::SerializableData.BallPopupMessage>(); ProtoReader.NoteObject(obj, source);}
 				// The current Value is passed down; the nested Read returns it after filling its
 				// fields, or returns a new BallPopupMessage if it was null.
-				global::SerializableData.BallPopupMessage obj2 = obj.Value;
 				SubItemToken val3 = ProtoReader.StartSubItem(source);
-				global::SerializableData.BallPopupMessage val4 = Read(obj2, source);
+				global::SerializableData.BallPopupMessage val4 = Read(obj.Value, source);
 				ProtoReader.EndSubItem(val3, source);
-				global::SerializableData.BallPopupMessage val5 = val4;
-				if (val5 != null) obj.Value = val5;
+				if (val4 != null) obj.Value = val4;
 				break;
 			}
 		}
@@ -573,12 +562,10 @@ public sealed class DataSerializer : TypeModel {
 				break;
 			case 2:
 				if (obj == null) {obj = new global::SerializableData.PopupMessage<global::SerializableData.GymPopupMessage>(); ProtoReader.NoteObject(obj, source);}
-				global::SerializableData.GymPopupMessage obj2 = obj.Value;
 				SubItemToken val3 = ProtoReader.StartSubItem(source);
-				global::SerializableData.GymPopupMessage val4 = Read(obj2, source);
+				global::SerializableData.GymPopupMessage val4 = Read(obj.Value, source);
 				ProtoReader.EndSubItem(val3, source);
-				global::SerializableData.GymPopupMessage val5 = val4;
-				if (val5 != null) obj.Value = val5;
+				if (val4 != null) obj.Value = val4;
 				break;
 			}
 		}
@@ -593,9 +580,7 @@ public sealed class DataSerializer : TypeModel {
 		
 		List<global::SerializableData.CurrentBallLevel> val = obj.myList;
 		if (val != null) {
-			List<global::SerializableData.CurrentBallLevel> obj2 = val;
-			
-			foreach (var item in obj2) {
+			foreach (var item in val) {
 				ProtoWriter.WriteFieldHeader(1, WireType.String, dest);
 				SubItemToken val3 = ProtoWriter.StartSubItem(item, dest);
 				Write(item, dest);
@@ -932,8 +917,7 @@ public sealed class DataSerializer : TypeModel {
 				if (obj == null) {obj = new global::SerializableData.BallPopupMessage(); ProtoReader.NoteObject(obj, source);}
 				// The index is stored as read, including negative values; no bounds are checked
 				// here.
-				int num3 = source.ReadInt32();
-				obj.myBallIndex = num3;
+				obj.myBallIndex = source.ReadInt32();
 				break;
 			case 4:
 				if (obj == null) {obj = new global::SerializableData.BallPopupMessage(); ProtoReader.NoteObject(obj, source);}

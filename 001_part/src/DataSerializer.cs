@@ -106,12 +106,12 @@ public sealed class DataSerializer : TypeModel {
 	/// </summary>
 	private static SerializableData.CurrentExerciseLevel Read(SerializableData.CurrentExerciseLevel obj, ProtoReader source) {
 		
-		int num;
+		int field;
 		// ReadFieldHeader returns zero at the end of the enclosing message, which ends the loop.
 		// Field numbers can arrive in any order, and a repeated field overwrites the earlier
 		// value.
-		while ((num = source.ReadFieldHeader()) > 0) {
-			switch (num)
+		while ((field = source.ReadFieldHeader()) > 0) {
+			switch (field)
 			{
 			default:
 				// The object is created on the first field, whatever its number, and NoteObject
@@ -136,8 +136,8 @@ public sealed class DataSerializer : TypeModel {
 				if (obj == null) {obj = new global::SerializableData.CurrentExerciseLevel(); ProtoReader.NoteObject(obj, source);}
 				// Wire 0 and anything above 9 fall to the default branch and throw; Write never
 				// produces 0 because Null is omitted.
-				int num3 = source.ReadInt32();
-				switch (num3) {
+				int wireValue = source.ReadInt32();
+				switch (wireValue) {
 					case 1:
 						obj.myState = SerializableData.ShopLevelState.SelectedForPurchase;
 						break;
@@ -168,7 +168,7 @@ public sealed class DataSerializer : TypeModel {
 					default:
 						// The enum type and the bad number go into the exception, and myState is
 						// not assigned.
-						source.ThrowEnumException(typeof(global::SerializableData.ShopLevelState), num3);
+						source.ThrowEnumException(typeof(global::SerializableData.ShopLevelState), wireValue);
 						break;
 				}
 				break;
@@ -257,9 +257,9 @@ public sealed class DataSerializer : TypeModel {
 	/// </summary>
 	private static SerializableData.CurrentBallLevel Read(SerializableData.CurrentBallLevel obj, ProtoReader source) {
 		
-		int num;
-		while ((num = source.ReadFieldHeader()) > 0) {
-			switch (num)
+		int field;
+		while ((field = source.ReadFieldHeader()) > 0) {
+			switch (field)
 			{
 			default:
 				if (obj == null) {obj = new global::SerializableData.CurrentBallLevel(); ProtoReader.NoteObject(obj, source);}
@@ -283,8 +283,8 @@ public sealed class DataSerializer : TypeModel {
 				break;
 			case 5:
 				if (obj == null) {obj = new global::SerializableData.CurrentBallLevel(); ProtoReader.NoteObject(obj, source);}
-				int num3 = source.ReadInt32();
-				switch (num3) {
+				int wireValue = source.ReadInt32();
+				switch (wireValue) {
 					case 1:
 						obj.myState = SerializableData.ShopLevelState.SelectedForPurchase;
 						break;
@@ -313,7 +313,7 @@ public sealed class DataSerializer : TypeModel {
 						obj.myState = SerializableData.ShopLevelState.LayingBack;
 						break;
 					default:
-						source.ThrowEnumException(typeof(global::SerializableData.ShopLevelState), num3);
+						source.ThrowEnumException(typeof(global::SerializableData.ShopLevelState), wireValue);
 						break;
 				}
 				break;
@@ -355,9 +355,9 @@ public sealed class DataSerializer : TypeModel {
 	/// </summary>
 	private static SerializableData.ExerciseList Read(SerializableData.ExerciseList obj, ProtoReader source) {
 		
-		int num;
-		while ((num = source.ReadFieldHeader()) > 0) {
-			switch (num)
+		int field;
+		while ((field = source.ReadFieldHeader()) > 0) {
+			switch (field)
 			{
 			default:
 				if (obj == null) {obj = new global::SerializableData.ExerciseList(); ProtoReader.NoteObject(obj, source);}
@@ -432,9 +432,9 @@ public sealed class DataSerializer : TypeModel {
 	/// </summary>
 	private static SerializableData.PopupMessage Read(SerializableData.PopupMessage obj, ProtoReader source) {
 		
-		int num;
-		while ((num = source.ReadFieldHeader()) > 0) {
-			switch (num)
+		int field;
+		while ((field = source.ReadFieldHeader()) > 0) {
+			switch (field)
 			{
 			default:
 				// The base type is never instantiated here: if no target was passed in and an
@@ -509,9 +509,9 @@ public sealed class DataSerializer : TypeModel {
 	/// </summary>
 	private static SerializableData.PopupMessage<global::SerializableData.BallPopupMessage> Read(SerializableData.PopupMessage<global::SerializableData.BallPopupMessage> obj, ProtoReader source) {
 		
-		int num;
-		while ((num = source.ReadFieldHeader()) > 0) {
-			switch (num)
+		int field;
+		while ((field = source.ReadFieldHeader()) > 0) {
+			switch (field)
 			{
 			default:
 				if (obj == null) {obj = new global::SerializableData.PopupMessage<global::SerializableData.BallPopupMessage>(); ProtoReader.NoteObject(obj, source);}
@@ -552,9 +552,9 @@ public sealed class DataSerializer : TypeModel {
 	/// </summary>
 	private static SerializableData.PopupMessage<global::SerializableData.GymPopupMessage> Read(SerializableData.PopupMessage<global::SerializableData.GymPopupMessage> obj, ProtoReader source) {
 		
-		int num;
-		while ((num = source.ReadFieldHeader()) > 0) {
-			switch (num)
+		int field;
+		while ((field = source.ReadFieldHeader()) > 0) {
+			switch (field)
 			{
 			default:
 				if (obj == null) {obj = new global::SerializableData.PopupMessage<global::SerializableData.GymPopupMessage>(); ProtoReader.NoteObject(obj, source);}
@@ -594,9 +594,9 @@ public sealed class DataSerializer : TypeModel {
 	/// </summary>
 	private static SerializableData.CurrentBallLevelList Read(SerializableData.CurrentBallLevelList obj, ProtoReader source) {
 		
-		int num;
-		while ((num = source.ReadFieldHeader()) > 0) {
-			switch (num)
+		int field;
+		while ((field = source.ReadFieldHeader()) > 0) {
+			switch (field)
 			{
 			default:
 				if (obj == null) {obj = new global::SerializableData.CurrentBallLevelList(); ProtoReader.NoteObject(obj, source);}
@@ -666,8 +666,8 @@ public sealed class DataSerializer : TypeModel {
 	/// </summary>
 	private static SerializableData.ShopLevelState Read(SerializableData.ShopLevelState obj, ProtoReader source) {
 		
-		int num = source.ReadInt32();
-		switch (num) {
+		int wireValue = source.ReadInt32();
+		switch (wireValue) {
 			case 1:
 				return SerializableData.ShopLevelState.SelectedForPurchase;
 			case 2:
@@ -687,7 +687,7 @@ public sealed class DataSerializer : TypeModel {
 			case 9:
 				return SerializableData.ShopLevelState.LayingBack;
 			default:
-				source.ThrowEnumException(typeof(global::SerializableData.ShopLevelState), num);
+				source.ThrowEnumException(typeof(global::SerializableData.ShopLevelState), wireValue);
 				break;
 		}
 		return obj;
@@ -750,9 +750,9 @@ public sealed class DataSerializer : TypeModel {
 	/// </summary>
 	private static SerializableData.GymPopupMessage Read(SerializableData.GymPopupMessage obj, ProtoReader source) {
 		
-		int num;
-		while ((num = source.ReadFieldHeader()) > 0) {
-			switch (num)
+		int field;
+		while ((field = source.ReadFieldHeader()) > 0) {
+			switch (field)
 			{
 			default:
 				if (obj == null) {obj = new global::SerializableData.GymPopupMessage(); ProtoReader.NoteObject(obj, source);}
@@ -767,8 +767,8 @@ public sealed class DataSerializer : TypeModel {
 				if (obj == null) {obj = new global::SerializableData.GymPopupMessage(); ProtoReader.NoteObject(obj, source);}
 				// Unlike ShopLevelState, wire 0 is accepted here and maps to NoExercise; negative
 				// values and values above 5 throw.
-				int num2 = source.ReadInt32();
-				switch (num2) {
+				int wireValue = source.ReadInt32();
+				switch (wireValue) {
 					case 0:
 						obj.myExercise = SerializableData.GymExercises.NoExercise;
 						break;
@@ -788,7 +788,7 @@ public sealed class DataSerializer : TypeModel {
 						obj.myExercise = SerializableData.GymExercises.LayingBack;
 						break;
 					default:
-						source.ThrowEnumException(typeof(global::SerializableData.GymExercises), num2);
+						source.ThrowEnumException(typeof(global::SerializableData.GymExercises), wireValue);
 						break;
 				}
 				break;
@@ -872,9 +872,9 @@ public sealed class DataSerializer : TypeModel {
 	/// </summary>
 	private static SerializableData.BallPopupMessage Read(SerializableData.BallPopupMessage obj, ProtoReader source) {
 		
-		int num;
-		while ((num = source.ReadFieldHeader()) > 0) {
-			switch (num)
+		int field;
+		while ((field = source.ReadFieldHeader()) > 0) {
+			switch (field)
 			{
 			default:
 				if (obj == null) {obj = new global::SerializableData.BallPopupMessage(); ProtoReader.NoteObject(obj, source);}
@@ -888,8 +888,8 @@ public sealed class DataSerializer : TypeModel {
 			case 2:
 				if (obj == null) {obj = new global::SerializableData.BallPopupMessage(); ProtoReader.NoteObject(obj, source);}
 				// For example, varint 4 becomes Pace8 and varint 0 becomes Pace3.
-				int num2 = source.ReadInt32();
-				switch (num2) {
+				int wireValue = source.ReadInt32();
+				switch (wireValue) {
 					case 0:
 						obj.myBallBrand = SerializableData.BallBrands.Pace3;
 						break;
@@ -909,7 +909,7 @@ public sealed class DataSerializer : TypeModel {
 						obj.myBallBrand = SerializableData.BallBrands.Pace10;
 						break;
 					default:
-						source.ThrowEnumException(typeof(global::SerializableData.BallBrands), num2);
+						source.ThrowEnumException(typeof(global::SerializableData.BallBrands), wireValue);
 						break;
 				}
 				break;
@@ -970,8 +970,8 @@ public sealed class DataSerializer : TypeModel {
 	/// </summary>
 	private static SerializableData.GymExercises Read(SerializableData.GymExercises obj, ProtoReader source) {
 		
-		int num = source.ReadInt32();
-		switch (num) {
+		int wireValue = source.ReadInt32();
+		switch (wireValue) {
 			case 0:
 				return SerializableData.GymExercises.NoExercise;
 			case 1:
@@ -985,7 +985,7 @@ public sealed class DataSerializer : TypeModel {
 			case 5:
 				return SerializableData.GymExercises.LayingBack;
 			default:
-				source.ThrowEnumException(typeof(global::SerializableData.GymExercises), num);
+				source.ThrowEnumException(typeof(global::SerializableData.GymExercises), wireValue);
 				break;
 		}
 		return obj;
@@ -1024,8 +1024,8 @@ public sealed class DataSerializer : TypeModel {
 	/// </summary>
 	private static SerializableData.BallBrands Read(SerializableData.BallBrands obj, ProtoReader source) {
 		
-		int num = source.ReadInt32();
-		switch (num) {
+		int wireValue = source.ReadInt32();
+		switch (wireValue) {
 			case 0:
 				return SerializableData.BallBrands.Pace3;
 			case 1:
@@ -1039,7 +1039,7 @@ public sealed class DataSerializer : TypeModel {
 			case 5:
 				return SerializableData.BallBrands.Pace10;
 			default:
-				source.ThrowEnumException(typeof(global::SerializableData.BallBrands), num);
+				source.ThrowEnumException(typeof(global::SerializableData.BallBrands), wireValue);
 				break;
 		}
 		return obj;
@@ -1049,16 +1049,16 @@ public sealed class DataSerializer : TypeModel {
 	/// that both generic popup types share the base PopupMessage key.
 	/// </summary>
 	protected override int GetKeyImpl(System.Type type) {
-		int num = ((System.Collections.IList) knownTypes).IndexOf(type);
+		int index = ((System.Collections.IList) knownTypes).IndexOf(type);
 		// For example, PopupMessage of GymPopupMessage sits at index 1 and returns 5, so it is
 		// written through the base Write with wrapper field 1; ExerciseList at index 4 returns 4;
 		// a type not in the array returns -1.
-		switch (num) {
+		switch (index) {
 			case 0:
 			case 1:
 				return 5;
 			default:
-				return num;
+				return index;
 		}
 	}
 	/// <summary>

@@ -37,34 +37,34 @@ public sealed class DataSerializer : TypeModel {
 		
 		// Zero is omitted, so on reading, a missing field 1 leaves myCurrentIndex as it already
 		// is, which is zero on a fresh object.
-		int val = obj.myCurrentIndex;
-		if (val != 0) {
+		int currentIndex = obj.myCurrentIndex;
+		if (currentIndex != 0) {
 			// Field 1 uses the Variant wire type, so small indexes take one byte after the tag;
 			// for example, index 5 becomes tag (1 << 3) | 0 = 8 followed by the byte 5.
 			ProtoWriter.WriteFieldHeader(1, WireType.Variant, dest);
-			ProtoWriter.WriteInt32(val, dest);
+			ProtoWriter.WriteInt32(currentIndex, dest);
 		}
 		// Booleans are written only when true, so false never appears on the wire and reading into
 		// an existing instance leaves such a member as it was.
-		bool val2 = obj.myOnTimer;
-		if (val2) {
+		bool onTimer = obj.myOnTimer;
+		if (onTimer) {
 			ProtoWriter.WriteFieldHeader(2, WireType.Variant, dest);
-			ProtoWriter.WriteBoolean(val2, dest);
+			ProtoWriter.WriteBoolean(onTimer, dest);
 		}
-		bool val3 = obj.myReadyToBeRetrieved;
-		if (val3) {
+		bool readyToBeRetrieved = obj.myReadyToBeRetrieved;
+		if (readyToBeRetrieved) {
 			ProtoWriter.WriteFieldHeader(3, WireType.Variant, dest);
-			ProtoWriter.WriteBoolean(val3, dest);
+			ProtoWriter.WriteBoolean(readyToBeRetrieved, dest);
 		}
 		// ShopLevelState.Null is treated as the default and left out; every other member is sent
 		// as a fixed wire number from 1 to 9 taken from the table below, not from the enum's own
 		// values.
-		SerializableData.ShopLevelState val4 = obj.myState;
-		if (val4 != SerializableData.ShopLevelState.Null) {
+		SerializableData.ShopLevelState state = obj.myState;
+		if (state != SerializableData.ShopLevelState.Null) {
 			ProtoWriter.WriteFieldHeader(4, WireType.Variant, dest);
 			// For example, Owned is written as field 4 with varint 2, and Read maps 2 back to
 			// Owned, so this table and the one in Read must change together.
-			switch (val4) {
+			switch (state) {
 				case SerializableData.ShopLevelState.SelectedForPurchase:
 					ProtoWriter.WriteInt32(1, dest);
 					break;
@@ -95,7 +95,7 @@ public sealed class DataSerializer : TypeModel {
 				// A value not named in the table, such as an integer cast to the enum, throws
 				// instead of writing something Read could not map back.
 				default:
-					ProtoWriter.ThrowEnumException(dest, val4);
+					ProtoWriter.ThrowEnumException(dest, state);
 					break;
 			}
 		}
@@ -187,31 +187,31 @@ public sealed class DataSerializer : TypeModel {
 	private static void Write(SerializableData.CurrentBallLevel obj, ProtoWriter dest) {
 		if ((object)obj.GetType() != (object)typeof(SerializableData.CurrentBallLevel)) ProtoBuf.Meta.TypeModel.ThrowUnexpectedSubtype(typeof(SerializableData.CurrentBallLevel), obj.GetType());
 		
-		int val = obj.myCurrentIndex;
-		if (val != 0) {
+		int currentIndex = obj.myCurrentIndex;
+		if (currentIndex != 0) {
 			ProtoWriter.WriteFieldHeader(1, WireType.Variant, dest);
-			ProtoWriter.WriteInt32(val, dest);
+			ProtoWriter.WriteInt32(currentIndex, dest);
 		}
-		bool val2 = obj.myOnTimer;
-		if (val2) {
+		bool onTimer = obj.myOnTimer;
+		if (onTimer) {
 			ProtoWriter.WriteFieldHeader(2, WireType.Variant, dest);
-			ProtoWriter.WriteBoolean(val2, dest);
+			ProtoWriter.WriteBoolean(onTimer, dest);
 		}
-		bool val3 = obj.myReadyToBeRetrieved;
-		if (val3) {
+		bool readyToBeRetrieved = obj.myReadyToBeRetrieved;
+		if (readyToBeRetrieved) {
 			ProtoWriter.WriteFieldHeader(3, WireType.Variant, dest);
-			ProtoWriter.WriteBoolean(val3, dest);
+			ProtoWriter.WriteBoolean(readyToBeRetrieved, dest);
 		}
 		// myIsLocked follows the same rule as the other booleans: only true is written.
-		bool val4 = obj.myIsLocked;
-		if (val4) {
+		bool isLocked = obj.myIsLocked;
+		if (isLocked) {
 			ProtoWriter.WriteFieldHeader(4, WireType.Variant, dest);
-			ProtoWriter.WriteBoolean(val4, dest);
+			ProtoWriter.WriteBoolean(isLocked, dest);
 		}
-		SerializableData.ShopLevelState val5 = obj.myState;
-		if (val5 != SerializableData.ShopLevelState.Null) {
+		SerializableData.ShopLevelState state = obj.myState;
+		if (state != SerializableData.ShopLevelState.Null) {
 			ProtoWriter.WriteFieldHeader(5, WireType.Variant, dest);
-			switch (val5) {
+			switch (state) {
 				case SerializableData.ShopLevelState.SelectedForPurchase:
 					ProtoWriter.WriteInt32(1, dest);
 					break;
@@ -240,15 +240,15 @@ public sealed class DataSerializer : TypeModel {
 					ProtoWriter.WriteInt32(9, dest);
 					break;
 				default:
-					ProtoWriter.ThrowEnumException(dest, val5);
+					ProtoWriter.ThrowEnumException(dest, state);
 					break;
 			}
 		}
 		// A null key is omitted; an empty string is still written as a zero-length field.
-		string val6 = obj.myLockKey;
-		if (val6 != null) {
+		string lockKey = obj.myLockKey;
+		if (lockKey != null) {
 			ProtoWriter.WriteFieldHeader(6, WireType.String, dest);
-			ProtoWriter.WriteString(val6, dest);
+			ProtoWriter.WriteString(lockKey, dest);
 		}
 	}
 	/// <summary>
@@ -319,10 +319,10 @@ public sealed class DataSerializer : TypeModel {
 				break;
 			case 6:
 				if (obj == null) {obj = new global::SerializableData.CurrentBallLevel(); ProtoReader.NoteObject(obj, source);}
-				string text = source.ReadString();
+				string lockKey = source.ReadString();
 				// Only non-null text replaces the stored key, so an absent field 6 keeps whatever
 				// the passed-in instance already held.
-				if (text != null) obj.myLockKey = text;
+				if (lockKey != null) obj.myLockKey = lockKey;
 				break;
 			}
 		}
@@ -699,17 +699,17 @@ public sealed class DataSerializer : TypeModel {
 	private static void Write(SerializableData.GymPopupMessage obj, ProtoWriter dest) {
 		if ((object)obj.GetType() != (object)typeof(SerializableData.GymPopupMessage)) ProtoBuf.Meta.TypeModel.ThrowUnexpectedSubtype(typeof(SerializableData.GymPopupMessage), obj.GetType());
 		
-		string val = obj.myPlayMakerPath;
-		if (val != null) {
+		string playMakerPath = obj.myPlayMakerPath;
+		if (playMakerPath != null) {
 			ProtoWriter.WriteFieldHeader(1, WireType.String, dest);
-			ProtoWriter.WriteString(val, dest);
+			ProtoWriter.WriteString(playMakerPath, dest);
 		}
-		SerializableData.GymExercises val2 = obj.myExercise;
+		SerializableData.GymExercises exercise = obj.myExercise;
 		// NoExercise is the omitted default; the other members go out as wire numbers 1 to 5. For
 		// example, ChestPress is written as varint 3.
-		if (val2 != SerializableData.GymExercises.NoExercise) {
+		if (exercise != SerializableData.GymExercises.NoExercise) {
 			ProtoWriter.WriteFieldHeader(2, WireType.Variant, dest);
-			switch (val2) {
+			switch (exercise) {
 				case SerializableData.GymExercises.NoExercise:
 					ProtoWriter.WriteInt32(0, dest);
 					break;
@@ -729,20 +729,20 @@ public sealed class DataSerializer : TypeModel {
 					ProtoWriter.WriteInt32(5, dest);
 					break;
 				default:
-					ProtoWriter.ThrowEnumException(dest, val2);
+					ProtoWriter.ThrowEnumException(dest, exercise);
 					break;
 			}
 		}
 		// The location and item strings follow as fields 3 and 4, each only when non-null.
-		string val3 = obj.myLocation;
-		if (val3 != null) {
+		string location = obj.myLocation;
+		if (location != null) {
 			ProtoWriter.WriteFieldHeader(3, WireType.String, dest);
-			ProtoWriter.WriteString(val3, dest);
+			ProtoWriter.WriteString(location, dest);
 		}
-		string val4 = obj.myItem;
-		if (val4 != null) {
+		string item = obj.myItem;
+		if (item != null) {
 			ProtoWriter.WriteFieldHeader(4, WireType.String, dest);
-			ProtoWriter.WriteString(val4, dest);
+			ProtoWriter.WriteString(item, dest);
 		}
 	}
 	/// <summary>
@@ -760,8 +760,8 @@ public sealed class DataSerializer : TypeModel {
 				break;
 			case 1:
 				if (obj == null) {obj = new global::SerializableData.GymPopupMessage(); ProtoReader.NoteObject(obj, source);}
-				string text = source.ReadString();
-				if (text != null) obj.myPlayMakerPath = text;
+				string playMakerPath = source.ReadString();
+				if (playMakerPath != null) obj.myPlayMakerPath = playMakerPath;
 				break;
 			case 2:
 				if (obj == null) {obj = new global::SerializableData.GymPopupMessage(); ProtoReader.NoteObject(obj, source);}
@@ -794,13 +794,13 @@ public sealed class DataSerializer : TypeModel {
 				break;
 			case 3:
 				if (obj == null) {obj = new global::SerializableData.GymPopupMessage(); ProtoReader.NoteObject(obj, source);}
-				string text2 = source.ReadString();
-				if (text2 != null) obj.myLocation = text2;
+				string location = source.ReadString();
+				if (location != null) obj.myLocation = location;
 				break;
 			case 4:
 				if (obj == null) {obj = new global::SerializableData.GymPopupMessage(); ProtoReader.NoteObject(obj, source);}
-				string text3 = source.ReadString();
-				if (text3 != null) obj.myItem = text3;
+				string item = source.ReadString();
+				if (item != null) obj.myItem = item;
 				break;
 			}
 		}
@@ -814,17 +814,17 @@ public sealed class DataSerializer : TypeModel {
 	private static void Write(SerializableData.BallPopupMessage obj, ProtoWriter dest) {
 		if ((object)obj.GetType() != (object)typeof(SerializableData.BallPopupMessage)) ProtoBuf.Meta.TypeModel.ThrowUnexpectedSubtype(typeof(SerializableData.BallPopupMessage), obj.GetType());
 		
-		string val = obj.myPlayMakerPath;
-		if (val != null) {
+		string playMakerPath = obj.myPlayMakerPath;
+		if (playMakerPath != null) {
 			ProtoWriter.WriteFieldHeader(1, WireType.String, dest);
-			ProtoWriter.WriteString(val, dest);
+			ProtoWriter.WriteString(playMakerPath, dest);
 		}
-		SerializableData.BallBrands val2 = obj.myBallBrand;
+		SerializableData.BallBrands ballBrand = obj.myBallBrand;
 		// Pace4 through Pace10 go out as wire numbers 1 to 5, so Pace8 is written as 4, not 8; the
 		// digits in the names are not the wire values.
-		if (val2 != SerializableData.BallBrands.Pace3) {
+		if (ballBrand != SerializableData.BallBrands.Pace3) {
 			ProtoWriter.WriteFieldHeader(2, WireType.Variant, dest);
-			switch (val2) {
+			switch (ballBrand) {
 				case SerializableData.BallBrands.Pace3:
 					ProtoWriter.WriteInt32(0, dest);
 					break;
@@ -844,26 +844,26 @@ public sealed class DataSerializer : TypeModel {
 					ProtoWriter.WriteInt32(5, dest);
 					break;
 				default:
-					ProtoWriter.ThrowEnumException(dest, val2);
+					ProtoWriter.ThrowEnumException(dest, ballBrand);
 					break;
 			}
 		}
 		// A negative index is still written, and as a protocol-buffer int32 it takes ten bytes
 		// because negative values are sign-extended.
-		int val3 = obj.myBallIndex;
-		if (val3 != 0) {
+		int ballIndex = obj.myBallIndex;
+		if (ballIndex != 0) {
 			ProtoWriter.WriteFieldHeader(3, WireType.Variant, dest);
-			ProtoWriter.WriteInt32(val3, dest);
+			ProtoWriter.WriteInt32(ballIndex, dest);
 		}
-		string val4 = obj.myLocation;
-		if (val4 != null) {
+		string location = obj.myLocation;
+		if (location != null) {
 			ProtoWriter.WriteFieldHeader(4, WireType.String, dest);
-			ProtoWriter.WriteString(val4, dest);
+			ProtoWriter.WriteString(location, dest);
 		}
-		string val5 = obj.myItem;
-		if (val5 != null) {
+		string item = obj.myItem;
+		if (item != null) {
 			ProtoWriter.WriteFieldHeader(5, WireType.String, dest);
-			ProtoWriter.WriteString(val5, dest);
+			ProtoWriter.WriteString(item, dest);
 		}
 	}
 	/// <summary>
@@ -882,8 +882,8 @@ public sealed class DataSerializer : TypeModel {
 				break;
 			case 1:
 				if (obj == null) {obj = new global::SerializableData.BallPopupMessage(); ProtoReader.NoteObject(obj, source);}
-				string text = source.ReadString();
-				if (text != null) obj.myPlayMakerPath = text;
+				string playMakerPath = source.ReadString();
+				if (playMakerPath != null) obj.myPlayMakerPath = playMakerPath;
 				break;
 			case 2:
 				if (obj == null) {obj = new global::SerializableData.BallPopupMessage(); ProtoReader.NoteObject(obj, source);}
@@ -921,13 +921,13 @@ public sealed class DataSerializer : TypeModel {
 				break;
 			case 4:
 				if (obj == null) {obj = new global::SerializableData.BallPopupMessage(); ProtoReader.NoteObject(obj, source);}
-				string text2 = source.ReadString();
-				if (text2 != null) obj.myLocation = text2;
+				string location = source.ReadString();
+				if (location != null) obj.myLocation = location;
 				break;
 			case 5:
 				if (obj == null) {obj = new global::SerializableData.BallPopupMessage(); ProtoReader.NoteObject(obj, source);}
-				string text3 = source.ReadString();
-				if (text3 != null) obj.myItem = text3;
+				string item = source.ReadString();
+				if (item != null) obj.myItem = item;
 				break;
 			}
 		}

@@ -337,16 +337,16 @@ public sealed class DataSerializer : TypeModel {
 	private static void Write(SerializableData.ExerciseList obj, ProtoWriter dest) {
 		if ((object)obj.GetType() != (object)typeof(SerializableData.ExerciseList)) ProtoBuf.Meta.TypeModel.ThrowUnexpectedSubtype(typeof(SerializableData.ExerciseList), obj.GetType());
 		
-		List<global::SerializableData.CurrentExerciseLevel> val = obj.myList;
-		if (val != null) {
-			foreach (var item in val) {
+		List<global::SerializableData.CurrentExerciseLevel> list = obj.myList;
+		if (list != null) {
+			foreach (var item in list) {
 				ProtoWriter.WriteFieldHeader(1, WireType.String, dest);
 				// StartSubItem reserves a length prefix that EndSubItem fills in after the
 				// element's fields are written. The element is passed so the writer can track it
 				// while nested.
-				SubItemToken val3 = ProtoWriter.StartSubItem(item, dest);
+				SubItemToken token = ProtoWriter.StartSubItem(item, dest);
 				Write(item, dest);
-				ProtoWriter.EndSubItem(val3, dest);
+				ProtoWriter.EndSubItem(token, dest);
 			}
 		}
 	}
@@ -365,10 +365,10 @@ public sealed class DataSerializer : TypeModel {
 				break;
 			case 1:
 				if (obj == null) {obj = new global::SerializableData.ExerciseList(); ProtoReader.NoteObject(obj, source);}
-				// list keeps the original reference so that the member is assigned only when a new
-				// list had to be created; an existing list is appended to, not cleared.
-				List<global::SerializableData.CurrentExerciseLevel> olist = obj.myList, list = olist;
-				if (olist == null) olist = new List<global::SerializableData.CurrentExerciseLevel>();
+				// originalList keeps the original reference so that the member is assigned only when a
+				// new list had to be created; an existing list is appended to, not cleared.
+				List<global::SerializableData.CurrentExerciseLevel> levels = obj.myList, originalList = levels;
+				if (levels == null) levels = new List<global::SerializableData.CurrentExerciseLevel>();
 				// Remembering the field number lets the loop below pull in further field 1 entries
 				// directly, without going back to the outer switch.
 				int fieldNumber = source.FieldNumber;
@@ -377,11 +377,11 @@ public sealed class DataSerializer : TypeModel {
 				// for every entry; for example, three consecutive field 1 entries give three Add
 				// calls in one pass.
 				do {
-					SubItemToken val4 = ProtoReader.StartSubItem(source);
-					olist.Add(Read((global::SerializableData.CurrentExerciseLevel) null, source));
-					ProtoReader.EndSubItem(val4, source);
+					SubItemToken token = ProtoReader.StartSubItem(source);
+					levels.Add(Read((global::SerializableData.CurrentExerciseLevel) null, source));
+					ProtoReader.EndSubItem(token, source);
 				} while (source.TryReadFieldHeader(fieldNumber));
-				if (list != olist) obj.myList = olist;
+				if (originalList != levels) obj.myList = levels;
 				break;
 			}
 		}
@@ -395,26 +395,26 @@ public sealed class DataSerializer : TypeModel {
 	/// the gym popup and field 3 for the ball popup.
 	/// </summary>
 	private static void Write(SerializableData.PopupMessage obj, ProtoWriter dest) {
-		SerializableData.PopupMessage<global::SerializableData.GymPopupMessage> val = obj as SerializableData.PopupMessage<global::SerializableData.GymPopupMessage>;
-		if (val != null) {
+		SerializableData.PopupMessage<global::SerializableData.GymPopupMessage> gymPopup = obj as SerializableData.PopupMessage<global::SerializableData.GymPopupMessage>;
+		if (gymPopup != null) {
 			ProtoWriter.WriteFieldHeader(1, WireType.String, dest);
 			// The wrapper sub-item is given no object, so only the inner Value sub-item passes an
 			// object to the writer. The subtype writer then places its Value in field 2 of this
 			// sub-item, giving two levels of nesting before the message's own fields.
-			SubItemToken val3 = ProtoWriter.StartSubItem(null, dest);
-			Write(val, dest);
-			ProtoWriter.EndSubItem(val3, dest);
+			SubItemToken token = ProtoWriter.StartSubItem(null, dest);
+			Write(gymPopup, dest);
+			ProtoWriter.EndSubItem(token, dest);
 		}
 		else {
 			
-			SerializableData.PopupMessage<global::SerializableData.BallPopupMessage> val4 = obj as SerializableData.PopupMessage<global::SerializableData.BallPopupMessage>;
-			if (val4 != null) {
+			SerializableData.PopupMessage<global::SerializableData.BallPopupMessage> ballPopup = obj as SerializableData.PopupMessage<global::SerializableData.BallPopupMessage>;
+			if (ballPopup != null) {
 				// The tag here is (3 << 3) | 2 = 26, against (1 << 3) | 2 = 10 for the gym branch,
 				// which is how Read tells the two apart.
 				ProtoWriter.WriteFieldHeader(3, WireType.String, dest);
-				SubItemToken val6 = ProtoWriter.StartSubItem(null, dest);
-				Write(val4, dest);
-				ProtoWriter.EndSubItem(val6, dest);
+				SubItemToken token = ProtoWriter.StartSubItem(null, dest);
+				Write(ballPopup, dest);
+				ProtoWriter.EndSubItem(token, dest);
 			}
 			else
 			{
@@ -450,33 +450,33 @@ public sealed class DataSerializer : TypeModel {
 				// and ProtoReader.Merge carries obj's data over into it, so the result has the
 				// type the stream calls for.
 				if (obj != null && !(obj is SerializableData.PopupMessage<global::SerializableData.GymPopupMessage>)) {
-					var tmp = new global::SerializableData.PopupMessage<global::SerializableData.GymPopupMessage>();
-					ProtoReader.NoteObject(tmp, source);
-					obj = (global::SerializableData.PopupMessage) ProtoReader.Merge(source, obj, tmp);
+					var replacement = new global::SerializableData.PopupMessage<global::SerializableData.GymPopupMessage>();
+					ProtoReader.NoteObject(replacement, source);
+					obj = (global::SerializableData.PopupMessage) ProtoReader.Merge(source, obj, replacement);
 				}
 				// When obj is null this cast yields null and the subtype Read creates the
 				// instance; otherwise obj is already a gym popup and is read into in place.
-				SerializableData.PopupMessage<global::SerializableData.GymPopupMessage> obj2 = (SerializableData.PopupMessage<global::SerializableData.GymPopupMessage>) obj;
-				SubItemToken val4 = ProtoReader.StartSubItem(source);
-				SerializableData.PopupMessage<global::SerializableData.GymPopupMessage> val5 = Read(obj2, source);
-				ProtoReader.EndSubItem(val4, source);
+				SerializableData.PopupMessage<global::SerializableData.GymPopupMessage> gymTarget = (SerializableData.PopupMessage<global::SerializableData.GymPopupMessage>) obj;
+				SubItemToken gymToken = ProtoReader.StartSubItem(source);
+				SerializableData.PopupMessage<global::SerializableData.GymPopupMessage> gymPopup = Read(gymTarget, source);
+				ProtoReader.EndSubItem(gymToken, source);
 				// The result replaces obj, so later fields in the loop, including a second wrapper
 				// field, act on this instance.
-				obj = val5;
+				obj = gymPopup;
 				break;
 			case 3:
 				// Ball-popup counterpart of the branch above: an object of another popup type is
 				// merged into a new ball popup before reading.
 				if (obj != null && !(obj is SerializableData.PopupMessage<global::SerializableData.BallPopupMessage>)) {
-					var tmp = new global::SerializableData.PopupMessage<global::SerializableData.BallPopupMessage>();
-					ProtoReader.NoteObject(tmp, source);
-					obj = (global::SerializableData.PopupMessage) ProtoReader.Merge(source, obj, tmp);
+					var replacement = new global::SerializableData.PopupMessage<global::SerializableData.BallPopupMessage>();
+					ProtoReader.NoteObject(replacement, source);
+					obj = (global::SerializableData.PopupMessage) ProtoReader.Merge(source, obj, replacement);
 				}
-				SerializableData.PopupMessage<global::SerializableData.BallPopupMessage> obj3 = (SerializableData.PopupMessage<global::SerializableData.BallPopupMessage>) obj;
-				SubItemToken val6 = ProtoReader.StartSubItem(source);
-				SerializableData.PopupMessage<global::SerializableData.BallPopupMessage> val7 = Read(obj3, source);
-				ProtoReader.EndSubItem(val6, source);
-				obj = val7;
+				SerializableData.PopupMessage<global::SerializableData.BallPopupMessage> ballTarget = (SerializableData.PopupMessage<global::SerializableData.BallPopupMessage>) obj;
+				SubItemToken ballToken = ProtoReader.StartSubItem(source);
+				SerializableData.PopupMessage<global::SerializableData.BallPopupMessage> ballPopup = Read(ballTarget, source);
+				ProtoReader.EndSubItem(ballToken, source);
+				obj = ballPopup;
 				break;
 			}
 		}
@@ -495,12 +495,12 @@ public sealed class DataSerializer : TypeModel {
 	private static void Write(SerializableData.PopupMessage<global::SerializableData.BallPopupMessage> obj, ProtoWriter dest) {
 		if ((object)obj.GetType() != (object)typeof(SerializableData.PopupMessage<global::SerializableData.BallPopupMessage>)) ProtoBuf.Meta.TypeModel.ThrowUnexpectedSubtype(typeof(SerializableData.PopupMessage<global::SerializableData.BallPopupMessage>), obj.GetType());
 		
-		global::SerializableData.BallPopupMessage val = obj.Value;
-		if (val != null) {
+		global::SerializableData.BallPopupMessage value = obj.Value;
+		if (value != null) {
 			ProtoWriter.WriteFieldHeader(2, WireType.String, dest);
-			SubItemToken val3 = ProtoWriter.StartSubItem(val, dest);
-			Write(val, dest);
-			ProtoWriter.EndSubItem(val3, dest);
+			SubItemToken token = ProtoWriter.StartSubItem(value, dest);
+			Write(value, dest);
+			ProtoWriter.EndSubItem(token, dest);
 		}
 	}
 	/// <summary>
@@ -521,10 +521,10 @@ public sealed class DataSerializer : TypeModel {
 				if (obj == null) {obj = new global::SerializableData.PopupMessage<global::SerializableData.BallPopupMessage>(); ProtoReader.NoteObject(obj, source);}
 				// The current Value is passed down; the nested Read returns it after filling its
 				// fields, or returns a new BallPopupMessage if it was null.
-				SubItemToken val3 = ProtoReader.StartSubItem(source);
-				global::SerializableData.BallPopupMessage val4 = Read(obj.Value, source);
-				ProtoReader.EndSubItem(val3, source);
-				if (val4 != null) obj.Value = val4;
+				SubItemToken token = ProtoReader.StartSubItem(source);
+				global::SerializableData.BallPopupMessage value = Read(obj.Value, source);
+				ProtoReader.EndSubItem(token, source);
+				if (value != null) obj.Value = value;
 				break;
 			}
 		}
@@ -538,12 +538,12 @@ public sealed class DataSerializer : TypeModel {
 	private static void Write(SerializableData.PopupMessage<global::SerializableData.GymPopupMessage> obj, ProtoWriter dest) {
 		if ((object)obj.GetType() != (object)typeof(SerializableData.PopupMessage<global::SerializableData.GymPopupMessage>)) ProtoBuf.Meta.TypeModel.ThrowUnexpectedSubtype(typeof(SerializableData.PopupMessage<global::SerializableData.GymPopupMessage>), obj.GetType());
 		
-		global::SerializableData.GymPopupMessage val = obj.Value;
-		if (val != null) {
+		global::SerializableData.GymPopupMessage value = obj.Value;
+		if (value != null) {
 			ProtoWriter.WriteFieldHeader(2, WireType.String, dest);
-			SubItemToken val3 = ProtoWriter.StartSubItem(val, dest);
-			Write(val, dest);
-			ProtoWriter.EndSubItem(val3, dest);
+			SubItemToken token = ProtoWriter.StartSubItem(value, dest);
+			Write(value, dest);
+			ProtoWriter.EndSubItem(token, dest);
 		}
 	}
 	/// <summary>
@@ -562,10 +562,10 @@ public sealed class DataSerializer : TypeModel {
 				break;
 			case 2:
 				if (obj == null) {obj = new global::SerializableData.PopupMessage<global::SerializableData.GymPopupMessage>(); ProtoReader.NoteObject(obj, source);}
-				SubItemToken val3 = ProtoReader.StartSubItem(source);
-				global::SerializableData.GymPopupMessage val4 = Read(obj.Value, source);
-				ProtoReader.EndSubItem(val3, source);
-				if (val4 != null) obj.Value = val4;
+				SubItemToken token = ProtoReader.StartSubItem(source);
+				global::SerializableData.GymPopupMessage value = Read(obj.Value, source);
+				ProtoReader.EndSubItem(token, source);
+				if (value != null) obj.Value = value;
 				break;
 			}
 		}
@@ -578,13 +578,13 @@ public sealed class DataSerializer : TypeModel {
 	private static void Write(SerializableData.CurrentBallLevelList obj, ProtoWriter dest) {
 		if ((object)obj.GetType() != (object)typeof(SerializableData.CurrentBallLevelList)) ProtoBuf.Meta.TypeModel.ThrowUnexpectedSubtype(typeof(SerializableData.CurrentBallLevelList), obj.GetType());
 		
-		List<global::SerializableData.CurrentBallLevel> val = obj.myList;
-		if (val != null) {
-			foreach (var item in val) {
+		List<global::SerializableData.CurrentBallLevel> list = obj.myList;
+		if (list != null) {
+			foreach (var item in list) {
 				ProtoWriter.WriteFieldHeader(1, WireType.String, dest);
-				SubItemToken val3 = ProtoWriter.StartSubItem(item, dest);
+				SubItemToken token = ProtoWriter.StartSubItem(item, dest);
 				Write(item, dest);
-				ProtoWriter.EndSubItem(val3, dest);
+				ProtoWriter.EndSubItem(token, dest);
 			}
 		}
 	}
@@ -604,16 +604,16 @@ public sealed class DataSerializer : TypeModel {
 				break;
 			case 1:
 				if (obj == null) {obj = new global::SerializableData.CurrentBallLevelList(); ProtoReader.NoteObject(obj, source);}
-				List<global::SerializableData.CurrentBallLevel> olist = obj.myList, list = olist;
-				if (olist == null) olist = new List<global::SerializableData.CurrentBallLevel>();
+				List<global::SerializableData.CurrentBallLevel> levels = obj.myList, originalList = levels;
+				if (levels == null) levels = new List<global::SerializableData.CurrentBallLevel>();
 				int fieldNumber = source.FieldNumber;
 
 				do {
-					SubItemToken val4 = ProtoReader.StartSubItem(source);
-					olist.Add(Read((global::SerializableData.CurrentBallLevel) null, source));
-					ProtoReader.EndSubItem(val4, source);
+					SubItemToken token = ProtoReader.StartSubItem(source);
+					levels.Add(Read((global::SerializableData.CurrentBallLevel) null, source));
+					ProtoReader.EndSubItem(token, source);
 				} while (source.TryReadFieldHeader(fieldNumber));
-				if (list != olist) obj.myList = olist;
+				if (originalList != levels) obj.myList = levels;
 				break;
 			}
 		}

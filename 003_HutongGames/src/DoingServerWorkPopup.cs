@@ -15,15 +15,15 @@ public class DoingServerWorkPopup : MonoBehaviour
    		myLoading.SetActive(true);
    		mySuccess.SetActive(false);
    		
-		Postmaster.GetInstance().AddSubsriber(ReciveMessage, PMMessageType.PM_DOING_SERVER_WORK_DONE);           
+		Postmaster.GetInstance().AddSubsriber(ReceiveMessage, PMMessageType.PM_DOING_SERVER_WORK_DONE);           
    	}
 
    	private void OnDisable()
    	{
-    	Postmaster.GetInstance().RemoveSubscriber(ReciveMessage, PMMessageType.PM_DOING_SERVER_WORK_DONE);
+    	Postmaster.GetInstance().RemoveSubscriber(ReceiveMessage, PMMessageType.PM_DOING_SERVER_WORK_DONE);
    	}
    
-   	private void ReciveMessage(EventMessage aMessage)
+   	private void ReceiveMessage(EventMessage aMessage)
    	{
    		if(aMessage.PMMessageType == PMMessageType.PM_DOING_SERVER_WORK_DONE)
 		{

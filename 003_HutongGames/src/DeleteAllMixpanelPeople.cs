@@ -17,7 +17,7 @@ public static class DeleteAllMixpanelPeople
 
     static string backendAdress = "http://backend.game-backend.example/";
     
-    public static void DeletAll(int offset, int nrToDelete, int totalToDelete)
+    public static void DeleteAll(int offset, int nrToDelete, int totalToDelete)
     {
 
         if (originalOffset + nrDeleted >= totalToDelete)
@@ -68,7 +68,7 @@ public static class DeleteAllMixpanelPeople
         else
             Debug.Log("Success deleting people from Mixpanel: " + www.text);
         nrDeleted+= nrToDelete;
-        // Each of the chains DeletAll started goes on past the batches of the others.
+        // Each of the chains DeleteAll started goes on past the batches of the others.
         offset += nrChains * nrToDelete;
         if (offset < totalToDelete)
             StartCoroutine(DeleteCoroutine(offset, nrToDelete, totalToDelete));
@@ -98,7 +98,7 @@ public class DeleteAllMixpanelPeopleMono : MonoBehaviour
     
 	void Start () {
         DeleteAllMixpanelPeople.originalOffset = offset;
-        DeleteAllMixpanelPeople.DeletAll(offset, nrDeletes, totalToDelete);
+        DeleteAllMixpanelPeople.DeleteAll(offset, nrDeletes, totalToDelete);
 	}
 	
 }

@@ -87,8 +87,7 @@ public class FB_ServerSyncState : FacebookState
     {
         Debug.Log("OnEnter:" + myName);
 		
-		CoR mySyncWithServerCoR = new CoR(ConnectToServer);
-        FacebookOrganizer.GetInstance().StartCoR(mySyncWithServerCoR);
+        FacebookOrganizer.GetInstance().StartCoR(new CoR(ConnectToServer));
     }
     public override void OnExit()
     {
@@ -140,9 +139,9 @@ public class FB_ServerSyncState : FacebookState
 		
 		CustomUtility.Log("serverHash :" + theServerHash);
 			
-        string myLatestHash = PlayerPrefs.GetString("LatestHash", theServerHash );
+        string theLatestHash = PlayerPrefs.GetString("LatestHash", theServerHash );
 		
-		string myDeviceToken = PlayerPrefs.GetString("DeviceToken", "notoken" );
+		string theDeviceToken = PlayerPrefs.GetString("DeviceToken", "notoken" );
 		
 		string requestHash = "notimplemented";
 
@@ -154,14 +153,14 @@ public class FB_ServerSyncState : FacebookState
         Dictionary<string, object> dic = new Dictionary<string, object>(8);
 		
 		dic["DEVICEID"] = theDeviceID;		
-		dic["DEVICETOKEN"] = myDeviceToken;
+		dic["DEVICETOKEN"] = theDeviceToken;
 		dic["USERLEVEL"] = RootSingleton.instance.CurrentPlayer.GetRank();
 		dic["USERAVG"] = RootSingleton.instance.CurrentPlayer.myAverage.GetAverage();
 		dic["USERHIGHSCORE"] = RootSingleton.instance.CurrentPlayer.myAverage.GetHighScore();
 		dic["USERWINNINGS"] = NordeRen.UserPrefs.GetInt("TotalWinnings", 0 );
 		dic["LATESTWINNINGS"] = NordeRen.UserPrefs.GetInt("LatestWinnings", 0 );
         dic["LATESTSCORE"] = RootSingleton.instance.CurrentPlayer.myAverage.GetLatestScore();
-		dic["latestHash"] = myLatestHash;
+		dic["latestHash"] = theLatestHash;
 		dic["switchDevice"] = mySwitchDevice;
 		dic["requestHash"] = requestHash;
 		dic["hasPlayed"] = System.Convert.ToInt32(RootSingleton.instance.CurrentPlayer.myAverage.HasPlayed());
@@ -271,9 +270,9 @@ public class FB_ServerSyncState : FacebookState
 			CustomUtility.Log( theDatajson );
 			
 			NordeRen.UserPrefs.LoadServerData(theDatajson);
-			string theServerHash2 = CustomUtility.Md5Sum(theUser.myUserID + NordeRen.UserPrefs.GetJson() + "HASH_SALT_PLACEHOLDER");
+			string theServerHash = CustomUtility.Md5Sum(theUser.myUserID + NordeRen.UserPrefs.GetJson() + "HASH_SALT_PLACEHOLDER");
 
-			PlayerPrefs.SetString("LatestHash", theServerHash2 );
+			PlayerPrefs.SetString("LatestHash", theServerHash );
 			PlayerPrefs.Save();
 		}
 
@@ -325,27 +324,27 @@ public class FB_ServerSyncState : FacebookState
 	
 	private void SaveServerPrefs( string aJson )
 	{
-		List<object> myList = PelvoViaNewExtensions.listFromJson(aJson);
-		for(int i = 0; i < myList.Count; i++)
+		List<object> thePrefGroups = PelvoViaNewExtensions.listFromJson(aJson);
+		for(int i = 0; i < thePrefGroups.Count; i++)
 		{	
-			Dictionary<string, object> myDic = (Dictionary<string, object>)myList[i];
-			List<object> myPrefList = (List<object>)myDic["list"];
-			for(int j = 0; j < myPrefList.Count; j++)
+			Dictionary<string, object> theGroup = (Dictionary<string, object>)thePrefGroups[i];
+			List<object> thePrefList = (List<object>)theGroup["list"];
+			for(int j = 0; j < thePrefList.Count; j++)
 			{
-				Dictionary<string, object> myTempDic = (Dictionary<string, object>)myPrefList[j];
-				string theKey = (string)myTempDic["Key"];
-				int theType = (int)(double)(myTempDic["PopupIndex"]);
+				Dictionary<string, object> thePref = (Dictionary<string, object>)thePrefList[j];
+				string theKey = (string)thePref["Key"];
+				int theType = (int)(double)(thePref["PopupIndex"]);
 				if( theType == 0 )
 				{
-					NordeRen.ServerPrefs.SetInt(theKey, ((int)((double)(myTempDic["Int"]))) );
+					NordeRen.ServerPrefs.SetInt(theKey, ((int)((double)(thePref["Int"]))) );
 				}
 				else if( theType == 1 )
 				{
-					NordeRen.ServerPrefs.SetString(theKey, (string)myTempDic["String"] );
+					NordeRen.ServerPrefs.SetString(theKey, (string)thePref["String"] );
 				}
 				else
 				{
-					NordeRen.ServerPrefs.SetFloat(theKey, ((float)((double)(myTempDic["Float"]))) );
+					NordeRen.ServerPrefs.SetFloat(theKey, ((float)((double)(thePref["Float"]))) );
 				}
 			}
 		}

@@ -26,8 +26,7 @@ public class FB_InitState : FacebookState
     public override void OnEnter()
     {
         Debug.Log("OnEnter:" + myName);
-		CoR myInitStateCoR = new CoR(VerifyInternetConnection);
-        FacebookOrganizer.GetInstance().StartCoR(myInitStateCoR);
+        FacebookOrganizer.GetInstance().StartCoR(new CoR(VerifyInternetConnection));
     }
     public override void OnExit()
     {
@@ -51,7 +50,7 @@ public class FB_InitState : FacebookState
 		{
 			Postmaster.GetInstance().SendMessage(PMMessageType.PM_GUI_HIDE_POP_UP, PopUpScreen.PUS_NO_CONNECTION );
 			FacebookStateMachine.myCheckOnApplicationPause = true;
-			bool aRunOnceFlag = NordeRen.UserPrefs.GetBool("FacebookReauthorize", false);
+			bool isReauthorized = NordeRen.UserPrefs.GetBool("FacebookReauthorize", false);
 
 			if(!FacebookCombo.isSessionValid())
 			{

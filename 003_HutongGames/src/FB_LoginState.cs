@@ -14,7 +14,7 @@ public class FB_LoginState : FacebookState
 
         Prime31.FacebookManager.sessionOpenedEvent += LoginSucceededCallback;
 		Prime31.FacebookManager.loginFailedEvent += LoginFailedCallback;
-		Prime31.FacebookManager.graphRequestFailedEvent += graphRequestFailedEvent;
+		Prime31.FacebookManager.graphRequestFailedEvent += GraphRequestFailedCallback;
 	}
 	
     private bool mySuccessFlag = false;
@@ -22,7 +22,7 @@ public class FB_LoginState : FacebookState
 	private bool myTimerActive = false;
 	private float myTimeoutTimer = 0;
 	private float myTimeoutTime = 30f;
-	private int count = 1;
+	private int myLoginCallbackCount = 1;
 	
 	private int loginState = 0;
 	
@@ -54,8 +54,7 @@ public class FB_LoginState : FacebookState
     public override void OnEnter()
     {
 		Debug.Log("OnEnter:" + myName );
-		CoR myInitStateCoR = new CoR(VerifyInternetConnection);
-        FacebookOrganizer.GetInstance().StartCoR(myInitStateCoR);
+        FacebookOrganizer.GetInstance().StartCoR(new CoR(VerifyInternetConnection));
 		myTimeoutTimer = myTimeoutTime;
 		myTimerActive = true;
     }
@@ -88,7 +87,7 @@ public class FB_LoginState : FacebookState
 
 		Prime31.FacebookManager.sessionOpenedEvent -= LoginSucceededCallback;
 		Prime31.FacebookManager.loginFailedEvent -= LoginFailedCallback;
-		Prime31.FacebookManager.graphRequestFailedEvent -= graphRequestFailedEvent;
+		Prime31.FacebookManager.graphRequestFailedEvent -= GraphRequestFailedCallback;
     }
 	
 	private System.Collections.IEnumerator VerifyInternetConnection()
@@ -164,9 +163,9 @@ public class FB_LoginState : FacebookState
 				Debug.Log("accessToken");
 			Facebook.instance.graphRequest("me?fields=id,name,picture.width(" + InitHandler.profilePicWidth + ")&access_token=" + Facebook.instance.accessToken, new System.Action<string,object>( GetMeCallback ));
 		}
-		CustomUtility.Log("LoginSucceededCallback count: " + count + " loginstate: " + loginState);
+		CustomUtility.Log("LoginSucceededCallback count: " + myLoginCallbackCount + " loginstate: " + loginState);
 		myTimeoutTimer = myTimeoutTime;
-		count ++;
+		myLoginCallbackCount ++;
 	}
 
 	
@@ -195,7 +194,7 @@ public class FB_LoginState : FacebookState
 		}
     }
 
-	private void graphRequestFailedEvent(P31Error aError)
+	private void GraphRequestFailedCallback(P31Error aError)
 	{
 		CustomUtility.Log("graphRequestFailedEvent Error: " + aError.ToString());
 	}

@@ -18,16 +18,14 @@ public class FB_GetFakeFriends : FacebookState
 	public override void OnEnter()
 	{
 		CustomUtility.Log("FAKE FRIENDS STARTED");
-		CoR aCoR = new CoR (GetFriendsEditor);
-		FacebookOrganizer.GetInstance().StartCoR(aCoR);
+		FacebookOrganizer.GetInstance().StartCoR(new CoR (GetFriendsEditor));
 	}
 	
 	public override bool Update()
 	{
 		if (myStartNewCoRoutine)
 		{
-			CoR aCoR = new CoR (GetFriendsEditor);
-			FacebookOrganizer.GetInstance().StartCoR(aCoR);
+			FacebookOrganizer.GetInstance().StartCoR(new CoR (GetFriendsEditor));
 			myStartNewCoRoutine = false;
 		}
 		return myReturnFlag;

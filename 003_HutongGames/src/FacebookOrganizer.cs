@@ -271,9 +271,7 @@ public class FacebookOrganizer : MonoBehaviour
 			kvp.Value.Save();
             RootSingleton.instance.CurrentPlayer.myAverage.RandomScore();
 
-            string jason = NordeRen.UserPrefs.GetJson();
-
-            StartCoroutine(TempAddFBFriends(kvp.Value, jason));
+            StartCoroutine(TempAddFBFriends(kvp.Value, NordeRen.UserPrefs.GetJson()));
 		}
 	}
 
@@ -320,8 +318,7 @@ public class FacebookOrganizer : MonoBehaviour
 	{
         int level = NordeRen.UserPrefs.GetInt("PlayerRank", 0);
 
-        string jason = aJson;
-        string serverHash = CustomUtility.Md5Sum(aUser.myUserID + jason + "YOUR_SERVER_SALT");
+        string serverHash = CustomUtility.Md5Sum(aUser.myUserID + aJson + "YOUR_SERVER_SALT");
 
         string latestHash = PlayerPrefs.GetString("LatestHash", serverHash);
         string deviceToken = PlayerPrefs.GetString("DeviceToken", "notoken");
@@ -330,7 +327,7 @@ public class FacebookOrganizer : MonoBehaviour
 
         WWWForm form = new WWWForm();
         form.AddField("FBID", aUser.myUserID);
-        form.AddField("JSON", jason);
+        form.AddField("JSON", aJson);
 
         Dictionary<string, object> dic = new Dictionary<string, object>(8);
         dic["DEVICEID"] = deviceID;
@@ -347,7 +344,7 @@ public class FacebookOrganizer : MonoBehaviour
         dic["hasPlayed"] = System.Convert.ToInt32(RootSingleton.instance.CurrentPlayer.myAverage.HasPlayed());
         dic["storeID"] = (int)InitHandler.storeID;
         dic["gameVersion"] = CurrentBundleVersion.version;
-        dic["versionCode"] = PlayerPrefs.GetInt("VersionCode:" + InitHandler.storeID.ToString()); ;
+        dic["versionCode"] = PlayerPrefs.GetInt("VersionCode:" + InitHandler.storeID.ToString());
 
         form.AddField("userData", dic.toJson());
         WWW request = new WWW(InitHandler.backendAdress + "Syncronize.php?dummy=9", form);
@@ -395,14 +392,14 @@ public class FacebookOrganizer : MonoBehaviour
 		}
 	}
 
-    public void Logout(bool abool = false)
+    public void Logout(bool aClearName = false)
     {
         FacebookCombo.logout();
         myFriends.Clear();
         myInstalledFriends.Clear();
         myInstalledFriendsList.Clear();
         myFriendsList.Clear();
-        RootSingleton.instance.CurrentPlayer.myUser.Reset(abool);
+        RootSingleton.instance.CurrentPlayer.myUser.Reset(aClearName);
     }
 
 
@@ -802,7 +799,7 @@ public class FacebookPicture : Object
 
 public class FacebookPictureManager : MonoBehaviour
 {
-	private int count;
+	private int myClearedCount;
 
 	private Dictionary<string, FacebookPicture> myPictures = new Dictionary<string, FacebookPicture>();
     private Dictionary<string, FacebookPicture> myLowResPictures = new Dictionary<string, FacebookPicture>();
@@ -866,10 +863,10 @@ public class FacebookPictureManager : MonoBehaviour
             myLowResPictures[aUserID].UnloadAsset();
             myLowResPictures.Remove(aUserID);
 
-            ++count;
-            if (count == 12)
+            ++myClearedCount;
+            if (myClearedCount == 12)
             {
-                count = 0;
+                myClearedCount = 0;
                 Resources.UnloadUnusedAssets();
             }
         }

@@ -24,8 +24,8 @@ public class FacebookStateMachine : MonoBehaviour
 	{
 		if(!NordeRen.UserPrefs.GetBool("FirstTime", true))
 		{
-			FB_InitState aStateObject = new FB_InitState();
-			RootSingleton.instance.myFacebookStateMachine.AddState(aStateObject);
+			FB_InitState initState = new FB_InitState();
+			RootSingleton.instance.myFacebookStateMachine.AddState(initState);
 		}
 	}
 	
@@ -58,8 +58,8 @@ public class FacebookStateMachine : MonoBehaviour
 				myActiveState = myStates[myStates.Count - 1];
 				myActiveState.OnEnter();
 			}
-			bool aFinishedState = myActiveState.Update();
-			if(aFinishedState)
+			bool isFinished = myActiveState.Update();
+			if(isFinished)
 			{
 				myActiveState.OnExit();
 				myActiveState = null;

@@ -99,12 +99,12 @@ public class FirstStartScreen : MonoBehaviour
 			RootSingleton.instance.GetPlayMakerFsm(GUI_FlowFsm.FSM_MAIN).SendEvent("FirstStartToWelcome");
 
 			// if facebook, set back to facebook guest.
-			User myUser = RootSingleton.instance.CurrentPlayer.myUser;
+			User theUser = RootSingleton.instance.CurrentPlayer.myUser;
 			
-			if(myUser.myIsGameCenter)
+			if(theUser.myIsGameCenter)
 				RootSingleton.instance.myPlayCenterManager.ResetInfo();
-			else if (myUser.myIsFacebookID)
-				myUser.FirstStartFBReset();
+			else if (theUser.myIsFacebookID)
+				theUser.FirstStartFBReset();
 			
 			Postmaster.GetInstance().SendMessage(PMMessageType.PM_GUI_SHOW_POP_UP, PopUpScreen.PUS_FAIL_TO_CONNECT_TO_SERVER);
 			

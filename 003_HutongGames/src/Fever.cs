@@ -14,13 +14,13 @@ public class Fever : MonoBehaviour
 	public float myDuration = 8f;
 
 	private int myScore;
-	private bool myIsActive;
+	private bool myInFever;
 	private bool myTimeToEndFever;
 	private float myTimeLeft;
 
 	void Update()
 	{
-		if (!myIsActive)
+		if (!myInFever)
 		{
 			return;
 		}
@@ -35,7 +35,7 @@ public class Fever : MonoBehaviour
 
 	public void AddScore(int aScore)
 	{
-		if (!myActive || myIsActive)
+		if (!myActive || myInFever)
 		{
 			return;
 		}
@@ -44,7 +44,7 @@ public class Fever : MonoBehaviour
 		Postmaster.GetInstance().SendMessage(PMMessageType.PM_GAME_FOCUSBAR, (float)myScore / myMaxScore);
 		if (myScore >= myMaxScore)
 		{
-			myIsActive = true;
+			myInFever = true;
 			myTimeLeft = myDuration;
 			Postmaster.GetInstance().SendMessage(PMMessageType.PM_GUI_FOCUS_TOGGLE, true);
 			Postmaster.GetInstance().SendMessage(PMMessageType.PM_GAME_AIMING_LINE, true);
@@ -55,12 +55,12 @@ public class Fever : MonoBehaviour
 
 	public void EndFever()
 	{
-		if (!myIsActive)
+		if (!myInFever)
 		{
 			return;
 		}
 
-		myIsActive = false;
+		myInFever = false;
 		myScore = 0;
 		myTimeToEndFever = true;
 		Postmaster.GetInstance().SendMessage(PMMessageType.PM_GAME_FOCUSBAR, 0f);
@@ -70,7 +70,7 @@ public class Fever : MonoBehaviour
 
 	public bool GetIsActive()
 	{
-		return myIsActive;
+		return myInFever;
 	}
 
 	public bool GetTimeToEndFever()

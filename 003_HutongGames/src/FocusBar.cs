@@ -62,9 +62,7 @@ public class FocusBar : MonoBehaviour
         if (aMessage.PMMessageType == PMMessageType.PM_GAME_FOCUSBAR)
         {
             // UserData must be a boxed float; unboxing any other type throws InvalidCastException.
-            float value = (float)aMessage.UserData;
-
-            myProgressBar.sliderValue = value;
+            myProgressBar.sliderValue = (float)aMessage.UserData;
         }
         else if (aMessage.PMMessageType == PMMessageType.PM_GUI_FOCUS_TOGGLE)
         {

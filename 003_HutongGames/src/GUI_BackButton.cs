@@ -7,15 +7,15 @@ public class GUI_BackButton : GUI_BaseItem
 
     private PlayMakerFSM myTopbarFsm;
     public GameObject myRoot;
-    private Transform myRootTrasform;
+    private Transform myRootTransform;
     private BoxCollider myBoxCollider;
     private bool myIsMovedOut = true;
 
     private void Awake()
     {
-        myRootTrasform = myRoot.transform;
+        myRootTransform = myRoot.transform;
         myBoxCollider = GetComponent<BoxCollider>();
-        myRootTrasform.localPosition = new Vector3(-70f, 0f, 0f);
+        myRootTransform.localPosition = new Vector3(-70f, 0f, 0f);
 
         Postmaster.GetInstance().AddSubsriber(ReceiveMessage, PMMessageType.PM_BACKBUTTON_ACTIVATE);
         Postmaster.GetInstance().AddSubsriber(ReceiveMessage, PMMessageType.PM_TOPBAR_SET);
@@ -50,8 +50,8 @@ public class GUI_BackButton : GUI_BaseItem
                 myBoxCollider = GetComponent<BoxCollider>();
             }
 
-            bool lOn = (bool)aMessage.UserData;
-            myBoxCollider.enabled = lOn;
+            bool lEnabled = (bool)aMessage.UserData;
+            myBoxCollider.enabled = lEnabled;
         }
         else if (aMessage.PMMessageType == PMMessageType.PM_TOPBAR_SET)
         {
@@ -60,9 +60,7 @@ public class GUI_BackButton : GUI_BaseItem
 
             float lX = (lIdle) ? -70f : -140f;
 
-            Vector3 lNewPos = new Vector3(lX, 0f, 0f);
-
-            myRootTrasform.localPosition = lNewPos;
+            myRootTransform.localPosition = new Vector3(lX, 0f, 0f);
         }
     }
 
@@ -135,7 +133,7 @@ public class GUI_BackButton : GUI_BaseItem
 
         myIsMovedOut = true;
 
-        myRootTrasform.localPosition = new Vector3(-70f, 0f, 0f);
+        myRootTransform.localPosition = new Vector3(-70f, 0f, 0f);
 
         Hashtable lParams = new Hashtable();
         lParams.Add("position", new Vector3(-140f, 0f, 0f));
@@ -154,7 +152,7 @@ public class GUI_BackButton : GUI_BaseItem
 
         myIsMovedOut = false;
 
-        myRootTrasform.localPosition = new Vector3(-140f, 0f, 0f);
+        myRootTransform.localPosition = new Vector3(-140f, 0f, 0f);
 
         Hashtable lParams = new Hashtable();
         lParams.Add("position", new Vector3(-70f, 0f, 0f));

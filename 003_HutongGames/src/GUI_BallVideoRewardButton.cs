@@ -47,8 +47,7 @@ public class GUI_BallVideoRewardButton : MonoBehaviour {
 	
 	private void OnAdStarted(FyberPlugin.Ad ad)
 	{
-		FyberPlugin.AdFormat adFormat = ad.AdFormat;
-		switch (adFormat)
+		switch (ad.AdFormat)
 		{
 		case FyberPlugin.AdFormat.OFFERWALL:
 			break;

@@ -12,8 +12,8 @@ public class GUI_GameCenterLoginButton : MonoBehaviour
 
 	private void OnClick()
 	{
-		bool flag = RootSingleton.instance.myPlayCenterManager.TryLogin(this.myIsFirstStart);
-		if (flag)
+		bool isLoggedIn = RootSingleton.instance.myPlayCenterManager.TryLogin(this.myIsFirstStart);
+		if (isLoggedIn)
 		{
 			if (this.myIsFirstStart)
 			{

@@ -7,21 +7,21 @@ public class GUI_NBA_Watch_Video : MonoBehaviour
 {
 	private void Awake()
 	{
-		GameObject gameObject = RootSingleton.instance.myPopupManager.GetPopup(PopUpScreen.PUS_DOWNLOADING_VIDEO).transform.FindChild("Contents").gameObject;
-		this.myFailedObject = gameObject.transform.FindChild("Failed").gameObject;
-		this.mySuccessObject = gameObject.transform.FindChild("Success").gameObject;
-		this.myLoadingObject = gameObject.transform.FindChild("Loading").gameObject;
+		GameObject contents = RootSingleton.instance.myPopupManager.GetPopup(PopUpScreen.PUS_DOWNLOADING_VIDEO).transform.FindChild("Contents").gameObject;
+		this.myFailedObject = contents.transform.FindChild("Failed").gameObject;
+		this.mySuccessObject = contents.transform.FindChild("Success").gameObject;
+		this.myLoadingObject = contents.transform.FindChild("Loading").gameObject;
 		this.myProgressObject = this.myLoadingObject.transform.FindChild("Progress").gameObject;
 		this.myScrollBar = this.myProgressObject.GetComponent<UIScrollBar>();
 		this.myFailedObject.SetActive(false);
 		this.mySuccessObject.SetActive(false);
 		this.myLoadingObject.SetActive(true);
-		Postmaster.GetInstance().AddSubsriber(new Action<EventMessage>(this.ReceiveMessage), PMMessageType.PM_GUI_HIDE_POP_UP);
+		Postmaster.GetInstance().AddSubsriber(this.ReceiveMessage, PMMessageType.PM_GUI_HIDE_POP_UP);
 	}
 
 	private void OnDestroy()
 	{
-		Postmaster.GetInstance().RemoveSubscriber(new Action<EventMessage>(this.ReceiveMessage), PMMessageType.PM_GUI_HIDE_POP_UP);
+		Postmaster.GetInstance().RemoveSubscriber(this.ReceiveMessage, PMMessageType.PM_GUI_HIDE_POP_UP);
 	}
 
 	private void OnDisable()
@@ -42,8 +42,7 @@ public class GUI_NBA_Watch_Video : MonoBehaviour
 		FileInfo fileInfo = new FileInfo(this.mySavePath);
 		if (fileInfo.Exists)
 		{
-			string path = this.mySavePath;
-			Handheld.PlayFullScreenMovie(path, Color.black, FullScreenMovieControlMode.Full, FullScreenMovieScalingMode.AspectFill);
+			Handheld.PlayFullScreenMovie(this.mySavePath, Color.black, FullScreenMovieControlMode.Full, FullScreenMovieScalingMode.AspectFill);
 		}
 		else
 		{
@@ -110,8 +109,7 @@ public class GUI_NBA_Watch_Video : MonoBehaviour
 		FileInfo fileInfo = new FileInfo(this.mySavePath);
 		if (fileInfo.Exists)
 		{
-			string path = this.mySavePath;
-			Handheld.PlayFullScreenMovie(path, Color.black, FullScreenMovieControlMode.Full, FullScreenMovieScalingMode.AspectFill);
+			Handheld.PlayFullScreenMovie(this.mySavePath, Color.black, FullScreenMovieControlMode.Full, FullScreenMovieScalingMode.AspectFill);
 		}
 	}
 

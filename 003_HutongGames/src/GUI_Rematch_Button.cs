@@ -5,22 +5,22 @@ public class GUI_Rematch_Button : MonoBehaviour
 	void OnClick()
 	{
 		Player player = RootSingleton.instance.CurrentPlayer;
-		int myFee = MatchData.myEntryFee;
+		int fee = MatchData.myEntryFee;
 		int currentCoins = player.GetCurrentCoinAmount();
 
-		if (currentCoins >= myFee)
+		if (currentCoins >= fee)
 		{
 			RootSingleton.instance.GetPlayMakerFsm(GUI_FlowFsm.FSM_INGAME).SendEvent("Rematch");
 		}
 		else
 		{
-			int diff = myFee - currentCoins;
-			PopUpStruct spawnpopup = new PopUpStruct();
-			spawnpopup.myScreen = PopUpScreen.PUS_NO_COINS;
-			SerializableData.PopupMessage popupMessage = SerializableData.PopupMessage.Create<int>(diff);		
-			spawnpopup.myMessage = popupMessage;
+			int missingCoins = fee - currentCoins;
+			PopUpStruct noCoinsPopup = new PopUpStruct();
+			noCoinsPopup.myScreen = PopUpScreen.PUS_NO_COINS;
+			SerializableData.PopupMessage popupMessage = SerializableData.PopupMessage.Create<int>(missingCoins);		
+			noCoinsPopup.myMessage = popupMessage;
 			
-			Postmaster.GetInstance().SendMessage(PMMessageType.PM_GUI_SHOW_POP_UP, spawnpopup);	
+			Postmaster.GetInstance().SendMessage(PMMessageType.PM_GUI_SHOW_POP_UP, noCoinsPopup);	
 		}
 	}
 }

@@ -68,39 +68,39 @@ public class SearchTournament : MonoBehaviour
 		myTimeoutCoroutine.OnCurrentFunction = GetPlayerFromServer;
 		myTimeoutCoroutine.onTimeoutRetry += delegate
 		{
-			bool result = false;
+			bool requestDone = false;
 			myTimer = 0f;
 			if (myRequest != null)
 			{
 				if (myRequest.isDone)
 				{
-					result = true;
+					requestDone = true;
 					WWWDone();
 					myTimeoutCoroutine.StopTimeOutTimer();
 				}
 				myRequest.Dispose();
 			}
-			return result;
+			return requestDone;
 		};
 		myTimeoutCoroutine.onTimeoutFail += delegate
 		{
-			bool flag = false;
+			bool requestDone = false;
 			if (myRequest != null)
 			{
 				if (myRequest.isDone)
 				{
-					flag = true;
+					requestDone = true;
 					WWWDone();
 				}
 				myRequest.Dispose();
 			}
-			if (!flag)
+			if (!requestDone)
 			{
 				MixPanelHelper.LogSearchingForPlayerFail(LevelType.LT_TOURNAMENT);
 				Fail();
 			}
 		};
-		myCountdown.myCallback = (Action)Delegate.Combine(myCountdown.myCallback, new Action(StartMatch));
+		myCountdown.myCallback += StartMatch;
 		Postmaster.GetInstance().AddSubsriber(ReceiveMessage, PMMessageType.PM_RESET_TOURNAMENT);
 	}
 
@@ -144,9 +144,7 @@ public class SearchTournament : MonoBehaviour
 		NoConnectionData noConnectionData = new NoConnectionData();
 		noConnectionData.myTarget = NoConnectionTargetEnum.TOURNAMENT;
 		noConnectionData.myInternetDown = true;
-		NoConnectionData aData = noConnectionData;
-		PopupMessage myMessage = PopupMessage.Create(aData);
-		popUpStruct.myMessage = myMessage;
+		popUpStruct.myMessage = PopupMessage.Create(noConnectionData);
 		Postmaster.GetInstance().SendMessage(PMMessageType.PM_GUI_SHOW_POP_UP, popUpStruct);
 	}
 
@@ -190,9 +188,9 @@ public class SearchTournament : MonoBehaviour
 			baseTierSlot.myMatchStatus.text = string.Empty;
 			baseTierSlot.myLevel.text = string.Empty;
 		}
-		for (int j = 0; j < myNormalSlots.Count; j++)
+		for (int i = 0; i < myNormalSlots.Count; i++)
 		{
-			NormalTierSlot normalTierSlot = myNormalSlots[j];
+			NormalTierSlot normalTierSlot = myNormalSlots[i];
 			normalTierSlot.myPicture.UnloadPicture();
 			normalTierSlot.myPicture.Toggle(false);
 			normalTierSlot.SetOutcome(false);
@@ -210,9 +208,9 @@ public class SearchTournament : MonoBehaviour
 			myBaseSlots[i].myMatchStatus.text = myFindingPlayersStatus;
 			myBaseSlots[i].myPicture.Toggle(false);
 		}
-		for (int j = 0; j < myNormalSlots.Count; j++)
+		for (int i = 0; i < myNormalSlots.Count; i++)
 		{
-			myNormalSlots[j].myPicture.Toggle(false);
+			myNormalSlots[i].myPicture.Toggle(false);
 		}
 		myIsActive = true;
 		if (!myServerRequestInProgress)
@@ -231,20 +229,20 @@ public class SearchTournament : MonoBehaviour
 		{
 		case TournamentState.TIER_3:
 		{
-			for (int j = 0; j < myBaseSlots.Count; j++)
+			for (int i = 0; i < myBaseSlots.Count; i++)
 			{
-				myBaseSlots[j].myMatchStatus.text = myStartingMatchStatus;
-				myBaseSlots[j].myLevel.text = myBaseSlots[j].myLevelString;
-				myBaseSlots[j].myPicture.Toggle(true);
+				myBaseSlots[i].myMatchStatus.text = myStartingMatchStatus;
+				myBaseSlots[i].myLevel.text = myBaseSlots[i].myLevelString;
+				myBaseSlots[i].myPicture.Toggle(true);
 			}
 			break;
 		}
 		case TournamentState.TIER_2:
 		{
-			for (int k = 0; k < 4; k++)
+			for (int i = 0; i < 4; i++)
 			{
-				myNormalSlots[k].myMatchStatus.text = myStartingMatchStatus;
-				myNormalSlots[k].myPicture.Toggle(true);
+				myNormalSlots[i].myMatchStatus.text = myStartingMatchStatus;
+				myNormalSlots[i].myPicture.Toggle(true);
 			}
 			break;
 		}
@@ -303,10 +301,10 @@ public class SearchTournament : MonoBehaviour
 			{
 				CalcTierMatch(myNormalSlots[0], myNormalSlots[1], myNormalSlots[4]);
 				CalcTierMatch(myNormalSlots[2], myNormalSlots[3], myNormalSlots[5]);
-				for (int j = 4; j < 6; j++)
+				for (int i = 4; i < 6; i++)
 				{
-					myNormalSlots[j].myMatchStatus.text = myInProgressStatus;
-					myNormalSlots[j].myPicture.Toggle(true);
+					myNormalSlots[i].myMatchStatus.text = myInProgressStatus;
+					myNormalSlots[i].myPicture.Toggle(true);
 				}
 				myTournamentState = TournamentState.TIER_1;
 				break;
@@ -352,53 +350,52 @@ public class SearchTournament : MonoBehaviour
 		if (myRequest.text.Contains("USERS_FOUND:"))
 		{
 			CustomUtility.Log("GetPlayerFromServer USERS_FOUND");
-			string json = myRequest.text.Split(new string[1] { "USERS_FOUND:" }, StringSplitOptions.None)[1];
-			List<object> list = (List<object>)PelvoViaNew.jsonDecode(json);
+			string json = myRequest.text.Split(new string[] { "USERS_FOUND:" }, StringSplitOptions.None)[1];
+			List<object> opponentJsons = (List<object>)PelvoViaNew.jsonDecode(json);
 			myOpponents.Clear();
-			for (int i = 0; i < list.Count; i++)
+			for (int i = 0; i < opponentJsons.Count; i++)
 			{
-				Dictionary<string, object> dictionary = (Dictionary<string, object>)PelvoViaNew.jsonDecode(list[i] as string);
-				bool flag = Convert.ToInt32(dictionary["PlayerIsFacebook"]) == 1;
-				bool flag2 = false;
-				if (dictionary.ContainsKey("PlayerIsGameCenter"))
+				Dictionary<string, object> opponent = (Dictionary<string, object>)PelvoViaNew.jsonDecode(opponentJsons[i] as string);
+				bool isFacebook = Convert.ToInt32(opponent["PlayerIsFacebook"]) == 1;
+				bool isGameCenter = false;
+				if (opponent.ContainsKey("PlayerIsGameCenter"))
 				{
-					flag2 = Convert.ToInt32(dictionary["PlayerIsGameCenter"]) == 1;
+					isGameCenter = Convert.ToInt32(opponent["PlayerIsGameCenter"]) == 1;
 				}
-				bool flag3 = false;
-				if (dictionary.ContainsKey("HasGCProfilePicture"))
+				bool hasGCPicture = false;
+				if (opponent.ContainsKey("HasGCProfilePicture"))
 				{
-					flag3 = Convert.ToInt32(dictionary["HasGCProfilePicture"]) == 1;
+					hasGCPicture = Convert.ToInt32(opponent["HasGCProfilePicture"]) == 1;
 				}
-				string text = dictionary["PlayerID"] as string;
-				if (flag)
+				string playerID = opponent["PlayerID"] as string;
+				if (isFacebook)
 				{
-					myBaseSlots[i + 1].myPicture.LoadPictureTask(text, "https://graph.facebook.com/" + text + "/picture?type=large");
+					myBaseSlots[i + 1].myPicture.LoadPictureTask(playerID, "https://graph.facebook.com/" + playerID + "/picture?type=large");
 				}
-				else if (flag2 && flag3 && RootSingleton.instance.myPlayCenterManager.myIsPlayCenter)
+				else if (isGameCenter && hasGCPicture && RootSingleton.instance.myPlayCenterManager.myIsPlayCenter)
 				{
-					myBaseSlots[i + 1].myPicture.LoadGCPicture(text);
-					myBaseSlots[i + 1].myPicture.SetID(text);
+					myBaseSlots[i + 1].myPicture.LoadGCPicture(playerID);
+					myBaseSlots[i + 1].myPicture.SetID(playerID);
 				}
 				else
 				{
-					myBaseSlots[i + 1].myPicture.SetID(text);
-					if (dictionary.ContainsKey("GuestProfilePicturePath"))
+					myBaseSlots[i + 1].myPicture.SetID(playerID);
+					if (opponent.ContainsKey("GuestProfilePicturePath"))
 					{
-						myBaseSlots[i + 1].myPicture.LoadGuestPicture(dictionary["GuestProfilePicturePath"] as string);
+						myBaseSlots[i + 1].myPicture.LoadGuestPicture(opponent["GuestProfilePicturePath"] as string);
 					}
 				}
 				myBaseSlots[i + 1].myOpponentIndex = i;
 				myBaseSlots[i + 1].myLevelString = "1";
-				if (dictionary.ContainsKey("PlayerRank"))
+				if (opponent.ContainsKey("PlayerRank"))
 				{
-					myBaseSlots[i + 1].myLevelString = Convert.ToInt32(dictionary["PlayerRank"]).ToString();
+					myBaseSlots[i + 1].myLevelString = Convert.ToInt32(opponent["PlayerRank"]).ToString();
 				}
-				dictionary["PlayerName"] = CustomUtility.DecodeHtmlChars((string)dictionary["PlayerName"]);
-				myOpponents.Add(dictionary);
+				opponent["PlayerName"] = CustomUtility.DecodeHtmlChars((string)opponent["PlayerName"]);
+				myOpponents.Add(opponent);
 			}
 			myTimeoutCoroutine.StopTimeOutTimer();
-			MatchInfo currentMatchInfo = RootSingleton.instance.CurrentMatchInfo;
-			currentMatchInfo.myOpponentData = myOpponents[0];
+			RootSingleton.instance.CurrentMatchInfo.myOpponentData = myOpponents[0];
 			myPlayerFound = true;
 			FacebookOrganizer.GetInstance().LoadUserData(myOpponents);
 		}
@@ -413,23 +410,23 @@ public class SearchTournament : MonoBehaviour
 
 	private void SetPlayerInfo()
 	{
-		PlayCenterManager myPlayCenterManager = RootSingleton.instance.myPlayCenterManager;
-		User myUser = RootSingleton.instance.CurrentPlayer.myUser;
-		string aiString = CustomUtility.SplitName(myUser.UserName);
+		PlayCenterManager playCenterManager = RootSingleton.instance.myPlayCenterManager;
+		User user = RootSingleton.instance.CurrentPlayer.myUser;
+		string firstName = CustomUtility.SplitName(user.UserName);
 		switch (myTournamentState)
 		{
 		case TournamentState.TIER_3:
-			if (myUser.myIsFacebookID)
+			if (user.myIsFacebookID)
 			{
-				myBaseSlots[0].myPicture.LoadPictureTask(myUser.myUserID, "https://graph.facebook.com/" + myUser.myUserID + "/picture?type=large");
+				myBaseSlots[0].myPicture.LoadPictureTask(user.myUserID, "https://graph.facebook.com/" + user.myUserID + "/picture?type=large");
 			}
-			else if (myUser.myIsGameCenter && myPlayCenterManager.HasPicture())
+			else if (user.myIsGameCenter && playCenterManager.HasPicture())
 			{
-				myBaseSlots[0].myPicture.LoadGCPicture(myPlayCenterManager.myGameCenterID);
+				myBaseSlots[0].myPicture.LoadGCPicture(playCenterManager.myGameCenterID);
 			}
 			else
 			{
-				myBaseSlots[0].myPicture.SetID(myUser.myUserID);
+				myBaseSlots[0].myPicture.SetID(user.myUserID);
 				myBaseSlots[0].myPicture.UnloadPicture();
 				myBaseSlots[0].myPicture.LoadGuestPicture(NordeRen.UserPrefs.GetString("GuestProfilePicturePath"));
 			}
@@ -437,36 +434,36 @@ public class SearchTournament : MonoBehaviour
 			myBaseSlots[0].myLevelString = RootSingleton.instance.CurrentPlayer.GetRank().ToString();
 			break;
 		case TournamentState.TIER_2:
-			myNormalSlots[0].myName.text = aiString;
-			if (myUser.myIsFacebookID)
+			myNormalSlots[0].myName.text = firstName;
+			if (user.myIsFacebookID)
 			{
-				myNormalSlots[0].myPicture.LoadPictureTask(myUser.myUserID, "https://graph.facebook.com/" + myUser.myUserID + "/picture?type=large");
+				myNormalSlots[0].myPicture.LoadPictureTask(user.myUserID, "https://graph.facebook.com/" + user.myUserID + "/picture?type=large");
 			}
-			else if (myUser.myIsGameCenter && myPlayCenterManager.HasPicture())
+			else if (user.myIsGameCenter && playCenterManager.HasPicture())
 			{
-				myNormalSlots[0].myPicture.LoadGCPicture(myPlayCenterManager.myGameCenterID);
+				myNormalSlots[0].myPicture.LoadGCPicture(playCenterManager.myGameCenterID);
 			}
 			else
 			{
-				myNormalSlots[0].myPicture.SetID(myUser.myUserID);
+				myNormalSlots[0].myPicture.SetID(user.myUserID);
 				myNormalSlots[0].myPicture.SetDefaultProfilePicture();
 				myNormalSlots[0].myPicture.LoadGuestPicture(NordeRen.UserPrefs.GetString("GuestProfilePicturePath"));
 			}
 			myNormalSlots[0].myLevel.text = RootSingleton.instance.CurrentPlayer.GetRank().ToString();
 			break;
 		case TournamentState.TIER_1:
-			myNormalSlots[4].myName.text = aiString;
-			if (myUser.myIsFacebookID)
+			myNormalSlots[4].myName.text = firstName;
+			if (user.myIsFacebookID)
 			{
-				myNormalSlots[4].myPicture.LoadPictureTask(myUser.myUserID, "https://graph.facebook.com/" + myUser.myUserID + "/picture?type=large");
+				myNormalSlots[4].myPicture.LoadPictureTask(user.myUserID, "https://graph.facebook.com/" + user.myUserID + "/picture?type=large");
 			}
-			else if (myUser.myIsGameCenter && myPlayCenterManager.HasPicture())
+			else if (user.myIsGameCenter && playCenterManager.HasPicture())
 			{
-				myNormalSlots[4].myPicture.LoadGCPicture(myPlayCenterManager.myGameCenterID);
+				myNormalSlots[4].myPicture.LoadGCPicture(playCenterManager.myGameCenterID);
 			}
 			else
 			{
-				myNormalSlots[4].myPicture.SetID(myUser.myUserID);
+				myNormalSlots[4].myPicture.SetID(user.myUserID);
 				myNormalSlots[4].myPicture.SetDefaultProfilePicture();
 				myNormalSlots[4].myPicture.LoadGuestPicture(NordeRen.UserPrefs.GetString("GuestProfilePicturePath"));
 			}
@@ -477,44 +474,43 @@ public class SearchTournament : MonoBehaviour
 
 	private void AddTournamentPlayedInOpponentData(int anIndex)
 	{
-		int num = Convert.ToInt32(myOpponents[anIndex]["NrOfTournamentsWon"]);
-		int num2 = Convert.ToInt32(myOpponents[anIndex]["PlayerCoins"]);
-		int num3 = Convert.ToInt32(myOpponents[anIndex]["LatestWinnings"]);
-		int num4 = Convert.ToInt32(myOpponents[anIndex]["TotalWinnings"]);
-		num++;
-		num2 += MatchData.myPrice;
-		num4 += MatchData.myPrice;
-		num3 = MatchData.myPrice;
-		myOpponents[anIndex]["LatestWinnings"] = num3;
-		myOpponents[anIndex]["TotalWinnings"] = num4;
-		myOpponents[anIndex]["PlayerCoins"] = num2;
-		myOpponents[anIndex]["NrOfTournamentsWon"] = num;
+		int tournamentsWon = Convert.ToInt32(myOpponents[anIndex]["NrOfTournamentsWon"]);
+		int coins = Convert.ToInt32(myOpponents[anIndex]["PlayerCoins"]);
+		int latestWinnings = Convert.ToInt32(myOpponents[anIndex]["LatestWinnings"]);
+		int totalWinnings = Convert.ToInt32(myOpponents[anIndex]["TotalWinnings"]);
+		tournamentsWon++;
+		coins += MatchData.myPrice;
+		totalWinnings += MatchData.myPrice;
+		latestWinnings = MatchData.myPrice;
+		myOpponents[anIndex]["LatestWinnings"] = latestWinnings;
+		myOpponents[anIndex]["TotalWinnings"] = totalWinnings;
+		myOpponents[anIndex]["PlayerCoins"] = coins;
+		myOpponents[anIndex]["NrOfTournamentsWon"] = tournamentsWon;
 		FacebookOrganizer.GetInstance().LoadUserData(myOpponents);
 	}
 
 	private void NextGame()
 	{
-		MatchInfo currentMatchInfo = RootSingleton.instance.CurrentMatchInfo;
-		bool myPlayerWonFlag = currentMatchInfo.myPlayerWonFlag;
+		bool playerWon = RootSingleton.instance.CurrentMatchInfo.myPlayerWonFlag;
 		myIsActive = true;
 		myTimer = 0f;
-		if (myPlayerWonFlag)
+		if (playerWon)
 		{
 			switch (myTournamentState)
 			{
 			case TournamentState.TIER_3:
 				CalcOpponentMatches();
 				myTournamentState = TournamentState.TIER_2;
-				myBaseSlots[0].SetOutcome(myPlayerWonFlag);
-				UpdatePlayerMatch(myPlayerWonFlag, myBaseSlots[1], myNormalSlots[0]);
+				myBaseSlots[0].SetOutcome(playerWon);
+				UpdatePlayerMatch(playerWon, myBaseSlots[1], myNormalSlots[0]);
 				myPlayerFound = true;
 				SetMatchStartingStatus();
 				break;
 			case TournamentState.TIER_2:
 				CalcOpponentMatches();
 				myTournamentState = TournamentState.TIER_1;
-				myNormalSlots[0].SetOutcome(myPlayerWonFlag);
-				UpdatePlayerMatch(myPlayerWonFlag, myNormalSlots[1], myNormalSlots[4]);
+				myNormalSlots[0].SetOutcome(playerWon);
+				UpdatePlayerMatch(playerWon, myNormalSlots[1], myNormalSlots[4]);
 				myPlayerFound = true;
 				RootSingleton.instance.CurrentMatchInfo.myIsInTournamentFinal = true;
 				SetMatchStartingStatus();
@@ -534,14 +530,14 @@ public class SearchTournament : MonoBehaviour
 		{
 		case TournamentState.TIER_3:
 		{
-			UpdatePlayerMatch(myPlayerWonFlag, myBaseSlots[1], myNormalSlots[0]);
+			UpdatePlayerMatch(playerWon, myBaseSlots[1], myNormalSlots[0]);
 			CalcTierMatch(myBaseSlots[2], myBaseSlots[3], myNormalSlots[1]);
 			CalcTierMatch(myBaseSlots[4], myBaseSlots[5], myNormalSlots[2]);
 			CalcTierMatch(myBaseSlots[6], myBaseSlots[7], myNormalSlots[3]);
-			for (int l = 0; l < 4; l++)
+			for (int i = 0; i < 4; i++)
 			{
-				myNormalSlots[l].myMatchStatus.text = myInProgressStatus;
-				myNormalSlots[l].myPicture.Toggle(true);
+				myNormalSlots[i].myMatchStatus.text = myInProgressStatus;
+				myNormalSlots[i].myPicture.Toggle(true);
 			}
 			myTournamentState = TournamentState.TIER_2;
 			mySimulationActive = true;
@@ -549,12 +545,12 @@ public class SearchTournament : MonoBehaviour
 		}
 		case TournamentState.TIER_2:
 		{
-			UpdatePlayerMatch(myPlayerWonFlag, myNormalSlots[1], myNormalSlots[4]);
+			UpdatePlayerMatch(playerWon, myNormalSlots[1], myNormalSlots[4]);
 			CalcTierMatch(myNormalSlots[2], myNormalSlots[3], myNormalSlots[5]);
-			for (int k = 4; k < 6; k++)
+			for (int i = 4; i < 6; i++)
 			{
-				myNormalSlots[k].myMatchStatus.text = myInProgressStatus;
-				myNormalSlots[k].myPicture.Toggle(true);
+				myNormalSlots[i].myMatchStatus.text = myInProgressStatus;
+				myNormalSlots[i].myPicture.Toggle(true);
 			}
 			myTournamentState = TournamentState.TIER_1;
 			mySimulationActive = true;
@@ -571,35 +567,35 @@ public class SearchTournament : MonoBehaviour
 
 	private void SetAsWinner(TierSlot aWinner, NormalTierSlot aTargetSlot = null)
 	{
-		bool flag = false;
+		bool isGameCenter = false;
 		if (myOpponents[aWinner.myOpponentIndex].ContainsKey("PlayerIsGameCenter"))
 		{
-			flag = Convert.ToInt32(myOpponents[aWinner.myOpponentIndex]["PlayerIsGameCenter"]) == 1;
+			isGameCenter = Convert.ToInt32(myOpponents[aWinner.myOpponentIndex]["PlayerIsGameCenter"]) == 1;
 		}
-		bool flag2 = false;
+		bool hasGCPicture = false;
 		if (myOpponents[aWinner.myOpponentIndex].ContainsKey("HasGCProfilePicture"))
 		{
-			flag2 = Convert.ToInt32(myOpponents[aWinner.myOpponentIndex]["HasGCProfilePicture"]) == 1;
+			hasGCPicture = Convert.ToInt32(myOpponents[aWinner.myOpponentIndex]["HasGCProfilePicture"]) == 1;
 		}
-		bool flag3 = Convert.ToInt32(myOpponents[aWinner.myOpponentIndex]["PlayerIsFacebook"]) == 1;
-		string text = myOpponents[aWinner.myOpponentIndex]["PlayerName"] as string;
-		string text2 = CustomUtility.SplitName(text);
-		if (flag3)
+		bool isFacebook = Convert.ToInt32(myOpponents[aWinner.myOpponentIndex]["PlayerIsFacebook"]) == 1;
+		string playerName = myOpponents[aWinner.myOpponentIndex]["PlayerName"] as string;
+		string firstName = CustomUtility.SplitName(playerName);
+		if (isFacebook)
 		{
 			if (aTargetSlot != null)
 			{
-				string text3 = myOpponents[aWinner.myOpponentIndex]["PlayerID"] as string;
-				aTargetSlot.myPicture.LoadPictureTask(text3, "https://graph.facebook.com/" + text3 + "/picture?type=large");
+				string playerID = myOpponents[aWinner.myOpponentIndex]["PlayerID"] as string;
+				aTargetSlot.myPicture.LoadPictureTask(playerID, "https://graph.facebook.com/" + playerID + "/picture?type=large");
 			}
-			aWinner.myMatchStatus.text = myWonStatus.Replace("_PLAYER_", text2);
+			aWinner.myMatchStatus.text = myWonStatus.Replace("_PLAYER_", firstName);
 		}
-		else if (flag && flag2 && RootSingleton.instance.myPlayCenterManager.myIsPlayCenter)
+		else if (isGameCenter && hasGCPicture && RootSingleton.instance.myPlayCenterManager.myIsPlayCenter)
 		{
 			if (aTargetSlot != null)
 			{
-				string text4 = myOpponents[aWinner.myOpponentIndex]["PlayerID"] as string;
-				aTargetSlot.myPicture.LoadGCPicture(text4);
-				aTargetSlot.myPicture.SetID(text4);
+				string playerID = myOpponents[aWinner.myOpponentIndex]["PlayerID"] as string;
+				aTargetSlot.myPicture.LoadGCPicture(playerID);
+				aTargetSlot.myPicture.SetID(playerID);
 			}
 		}
 		else
@@ -613,12 +609,12 @@ public class SearchTournament : MonoBehaviour
 					aTargetSlot.myPicture.LoadGuestPicture(myOpponents[aWinner.myOpponentIndex]["GuestProfilePicturePath"] as string);
 				}
 			}
-			aWinner.myMatchStatus.text = myWonStatus.Replace("_PLAYER_", text);
+			aWinner.myMatchStatus.text = myWonStatus.Replace("_PLAYER_", playerName);
 		}
 		if (aTargetSlot != null)
 		{
 			aTargetSlot.myOpponentIndex = aWinner.myOpponentIndex;
-			aTargetSlot.myName.text = text2;
+			aTargetSlot.myName.text = firstName;
 			aTargetSlot.myLevel.text = aWinner.myLevel.text;
 		}
 		aWinner.SetOutcome(true);
@@ -626,42 +622,42 @@ public class SearchTournament : MonoBehaviour
 
 	private void SetPlayerAsWinner(NormalTierSlot aWinner)
 	{
-		User myUser = RootSingleton.instance.CurrentPlayer.myUser;
-		if (myUser.myIsFacebookID)
+		User user = RootSingleton.instance.CurrentPlayer.myUser;
+		if (user.myIsFacebookID)
 		{
-			string text = CustomUtility.SplitName(myUser.UserName);
-			aWinner.myMatchStatus.text = myWonStatus.Replace("_PLAYER_", text);
+			string firstName = CustomUtility.SplitName(user.UserName);
+			aWinner.myMatchStatus.text = myWonStatus.Replace("_PLAYER_", firstName);
 		}
 		else
 		{
-			aWinner.myMatchStatus.text = myWonStatus.Replace("_PLAYER_", myUser.UserName);
+			aWinner.myMatchStatus.text = myWonStatus.Replace("_PLAYER_", user.UserName);
 		}
 		aWinner.SetOutcome(true);
 	}
 
 	private void CalcOpponentFinal(NormalTierSlot aFirst, NormalTierSlot aSecond)
 	{
-		TierSlot tierSlot = CalcOpponentWinner(aFirst, aSecond);
-		AddTournamentPlayedInOpponentData(tierSlot.myOpponentIndex);
-		SetAsWinner(tierSlot);
+		TierSlot winner = CalcOpponentWinner(aFirst, aSecond);
+		AddTournamentPlayedInOpponentData(winner.myOpponentIndex);
+		SetAsWinner(winner);
 	}
 
 	private void UpdatePlayerMatch(bool aPlayerWonFlag, TierSlot anOpponent, NormalTierSlot aTargetSlot)
 	{
 		if (aPlayerWonFlag)
 		{
-			User myUser = RootSingleton.instance.CurrentPlayer.myUser;
-			string text = CustomUtility.SplitName(myUser.UserName);
-			aTargetSlot.myName.text = text;
-			if (myUser.myIsFacebookID)
+			User user = RootSingleton.instance.CurrentPlayer.myUser;
+			string firstName = CustomUtility.SplitName(user.UserName);
+			aTargetSlot.myName.text = firstName;
+			if (user.myIsFacebookID)
 			{
-				aTargetSlot.myPicture.LoadPictureTask(myUser.myUserID, "https://graph.facebook.com/" + myUser.myUserID + "/picture?type=large");
-				anOpponent.myMatchStatus.text = myWonStatus.Replace("_PLAYER_", text);
+				aTargetSlot.myPicture.LoadPictureTask(user.myUserID, "https://graph.facebook.com/" + user.myUserID + "/picture?type=large");
+				anOpponent.myMatchStatus.text = myWonStatus.Replace("_PLAYER_", firstName);
 			}
 			else
 			{
-				anOpponent.myMatchStatus.text = myWonStatus.Replace("_PLAYER_", text);
-				aTargetSlot.myPicture.SetID(myUser.myUserID);
+				anOpponent.myMatchStatus.text = myWonStatus.Replace("_PLAYER_", firstName);
+				aTargetSlot.myPicture.SetID(user.myUserID);
 				aTargetSlot.myPicture.SetDefaultProfilePicture();
 				aTargetSlot.myPicture.LoadGuestPicture(NordeRen.UserPrefs.GetString("GuestProfilePicturePath"));
 			}
@@ -693,25 +689,25 @@ public class SearchTournament : MonoBehaviour
 	private TierSlot CalcOpponentWinner(TierSlot aFirst, TierSlot aSecond)
 	{
 		Debug.Log("HÄR BLIR DET NÅGOt FEL MED POÄNGEN");
-		int num = 0;
-		int num2 = 0;
+		int firstAverage = 0;
+		int secondAverage = 0;
 		if (myOpponents[aFirst.myOpponentIndex].ContainsKey("PlayerAverage"))
 		{
-			num = Convert.ToInt32(myOpponents[aFirst.myOpponentIndex]["PlayerAverage"]);
-			CustomUtility.Log(" PLAYER 1 SCORE:    " + num);
+			firstAverage = Convert.ToInt32(myOpponents[aFirst.myOpponentIndex]["PlayerAverage"]);
+			CustomUtility.Log(" PLAYER 1 SCORE:    " + firstAverage);
 		}
 		if (myOpponents[aSecond.myOpponentIndex].ContainsKey("PlayerAverage"))
 		{
-			num2 = Convert.ToInt32(myOpponents[aSecond.myOpponentIndex]["PlayerAverage"]);
-			CustomUtility.Log(" PLAYER 2 SCORE:    " + num2);
+			secondAverage = Convert.ToInt32(myOpponents[aSecond.myOpponentIndex]["PlayerAverage"]);
+			CustomUtility.Log(" PLAYER 2 SCORE:    " + secondAverage);
 		}
-		return (num <= num2) ? aSecond : aFirst;
+		return (firstAverage <= secondAverage) ? aSecond : aFirst;
 	}
 
 	private void CalcTierMatch(TierSlot aFirst, TierSlot aSecond, NormalTierSlot aTarget, bool aIsFacingPlayerFlag = false)
 	{
-		TierSlot tierSlot = CalcOpponentWinner(aFirst, aSecond);
-		SetAsWinner(tierSlot, aTarget);
+		TierSlot winner = CalcOpponentWinner(aFirst, aSecond);
+		SetAsWinner(winner, aTarget);
 		if (aIsFacingPlayerFlag)
 		{
 			RootSingleton.instance.CurrentMatchInfo.myOpponentData = myOpponents[aTarget.myOpponentIndex];

@@ -33,7 +33,7 @@ public class TimeoutCoroutine
 	float myTimeOutTimer;
 	int myTryCount;
 	
-	private void TaskFinnish(bool manual)
+	private void RaiseTaskFinished(bool manual)
 	{
 		if(onTaskFinished != null)
 		{
@@ -53,7 +53,7 @@ public class TimeoutCoroutine
 	{
 		myTimeOutActive = false;
 		myTimeOutTimer = 0.0f;
-		myTimeOutTime = myTimeOutTime = NordeRen.ServerPrefs.GetFloat(myTimeout1Key,0.0f);
+		myTimeOutTime = NordeRen.ServerPrefs.GetFloat(myTimeout1Key,0.0f);
 		myTryCount = 0;
 
 	}
@@ -77,7 +77,7 @@ public class TimeoutCoroutine
 			Reinit();
             StartTimeOutTimer();
             myTask = new Task(OnCurrentFunction(),true);	
-			myTask.Finished += new Task.FinishedHandler(TaskFinnish);			
+			myTask.Finished += RaiseTaskFinished;			
 		}
 		else
 		{
@@ -143,17 +143,17 @@ public class TimeoutCoroutine
 	{		
         StartTimeOutTimer();	
 		myTask.Stop();
-		bool use = false;
+		bool handled = false;
 
 		if (onTimeoutRetry != null)
-			use = onTimeoutRetry();
+			handled = onTimeoutRetry();
 		
-		if(!use)
+		if(!handled)
 		{
 			if (OnCurrentFunction != null)
 			{
 				myTask = new Task(OnCurrentFunction(),true);
-				myTask.Finished += new Task.FinishedHandler(TaskFinnish);
+				myTask.Finished += RaiseTaskFinished;
 			}
 			else
 			{

@@ -19,7 +19,7 @@ public class SelectFriendToChallengePopup : MonoBehaviour
 	private Transform myTransform;
 	private GameObject myGameObject;	
 	
-	private Dictionary<string, SelectFriendEntry> myDicList = new Dictionary<string, SelectFriendEntry>();
+	private Dictionary<string, SelectFriendEntry> myEntriesByID = new Dictionary<string, SelectFriendEntry>();
 	
 	private bool myOnce = true;
 
@@ -33,12 +33,12 @@ public class SelectFriendToChallengePopup : MonoBehaviour
 		myTimeoutCoroutine.OnCurrentFunction = SetupFriendList;
 		myTimeoutCoroutine.onTimeoutRetry += delegate() 
 		{
-			bool retry = false;
+			bool requestDone = false;
 			if(myRequest != null)
 			{
 				if(myRequest.isDone)
 				{
-					retry = true;
+					requestDone = true;
 					WWWDone();
 					myTimeoutCoroutine.StopTimeOutTimer();
 				}
@@ -46,16 +46,16 @@ public class SelectFriendToChallengePopup : MonoBehaviour
 				myRequest.Dispose();
 			}
 
-			return retry;
+			return requestDone;
 		};
 		myTimeoutCoroutine.onTimeoutFail += delegate() 
 		{
-			bool retry = false;
+			bool requestDone = false;
 			if(myRequest != null)
 			{
 				if(myRequest.isDone)
 				{
-					retry = true;
+					requestDone = true;
 					WWWDone();
 				}
 				
@@ -63,7 +63,7 @@ public class SelectFriendToChallengePopup : MonoBehaviour
 			}
 
 
-			if(!retry) Fail();
+			if(!requestDone) Fail();
 			return;
 		};  
 	}
@@ -106,7 +106,7 @@ public class SelectFriendToChallengePopup : MonoBehaviour
 	
 	private IEnumerator SetupFriendList()
 	{
-		myDicList.Clear();
+		myEntriesByID.Clear();
 		
 		WWWForm form = new WWWForm();
 		form.AddField( "senderID", RootSingleton.instance.CurrentPlayer.myUser.myUserID );	
@@ -125,13 +125,13 @@ public class SelectFriendToChallengePopup : MonoBehaviour
 			myLoading.SetActive(false);
 			if(myRequest.text.Contains("<JSON>"))
 			{
-				string[] main = myRequest.text.Split( new string[] {"<JSON>"}, System.StringSplitOptions.RemoveEmptyEntries);
-				List<object> InProgessIDs = main[1].listFromJson();
+				string[] parts = myRequest.text.Split( new string[] {"<JSON>"}, System.StringSplitOptions.RemoveEmptyEntries);
+				List<object> inProgressIDs = parts[1].listFromJson();
 				
-				Dictionary<string, int> progressCountPerPersonDic = new Dictionary<string, int>(InProgessIDs.Count);
-				for(int i = 0; i < InProgessIDs.Count; ++i)
+				Dictionary<string, int> progressCountPerPersonDic = new Dictionary<string, int>(inProgressIDs.Count);
+				for(int i = 0; i < inProgressIDs.Count; ++i)
 				{
-					string userID = (string)InProgessIDs[i];
+					string userID = (string)inProgressIDs[i];
 
 					CustomUtility.Log("UserID: " + userID.ToString());
 
@@ -150,44 +150,44 @@ public class SelectFriendToChallengePopup : MonoBehaviour
 				AddTitleEntry("Friends that are playing");
 				for(int i = 0; i < installedFriends.Count; ++i)
 				{
-					GameObject temp = myEntryPool.Get();
-					SelectFriendEntry entry = temp.GetComponent<SelectFriendEntry>();
-					User u = installedFriends[i];
-					entry.Setup(u.UserName, u.myUserID);
+					GameObject entryObject = myEntryPool.Get();
+					SelectFriendEntry entry = entryObject.GetComponent<SelectFriendEntry>();
+					User friend = installedFriends[i];
+					entry.Setup(friend.UserName, friend.myUserID);
 					entry.SetCamera(myCamera);
 
 					ChallengeButtonState state = ChallengeButtonState.CBS_CHALLENGE;
-					if(progressCountPerPersonDic.ContainsKey(u.myUserID))
+					if(progressCountPerPersonDic.ContainsKey(friend.myUserID))
 					{
-						if(progressCountPerPersonDic[u.myUserID] >= 3)
+						if(progressCountPerPersonDic[friend.myUserID] >= 3)
 						{
 							state = ChallengeButtonState.CBS_IN_PROGRESS;
 						}
 					}
 					entry.SetupButton(state);
 		
-					Transform t = temp.transform;
+					Transform t = entryObject.transform;
 					t.parent = myGridParent;
 					t.localPosition = Vector3.zero;
 					t.localScale = Vector3.one;
 					myEntries.Add(entry);
-					myDicList[u.myUserID] = entry;
+					myEntriesByID[friend.myUserID] = entry;
 				}
 
 				AddTitleEntry("Friend that are not playing");
 				installedFriends = FacebookOrganizer.GetInstance().GetFriendsList();			
 				for(int i = 0; i < installedFriends.Count; ++i)
 				{
-					User u = installedFriends[i];
-					if(u.myFBGameInstalled) continue;
-					GameObject temp = myEntryPool.Get();
-					SelectFriendEntry entry = temp.GetComponent<SelectFriendEntry>();
+					User friend = installedFriends[i];
+					if(friend.myFBGameInstalled) continue;
+					GameObject entryObject = myEntryPool.Get();
+					SelectFriendEntry entry = entryObject.GetComponent<SelectFriendEntry>();
 
-					entry.Setup(u.UserName, u.myUserID);
+					entry.Setup(friend.UserName, friend.myUserID);
 					entry.SetCamera(myCamera);
 					entry.SetupButton(ChallengeButtonState.CBS_INVITE);
 
-					Transform t = temp.transform;
+					Transform t = entryObject.transform;
 					t.parent = myGridParent;
 					t.localPosition = Vector3.zero;
 					t.localScale = Vector3.one;
@@ -213,12 +213,12 @@ public class SelectFriendToChallengePopup : MonoBehaviour
 
 	private void AddTitleEntry(string aTitleText)
 	{
-		GameObject temp = myEntryPool.Get();
-		SelectFriendEntry entry = temp.GetComponent<SelectFriendEntry>();
+		GameObject entryObject = myEntryPool.Get();
+		SelectFriendEntry entry = entryObject.GetComponent<SelectFriendEntry>();
 
 		entry.Setup(aTitleText);
 
-		Transform t = temp.transform;
+		Transform t = entryObject.transform;
 		t.parent = myGridParent;
 		t.localPosition = Vector3.zero;
 		t.localScale = Vector3.one;

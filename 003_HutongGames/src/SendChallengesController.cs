@@ -7,7 +7,7 @@ using SeldeVik;
 public class SendChallengesController : MonoBehaviour 
 {
 	private List<object> myChallenges;
-	private List<object> myRecivedChallenges;
+	private List<object> myReceivedChallenges;
 	private Task myTask;
 
 	private TimeoutCoroutine myTimeoutCoroutine;
@@ -15,7 +15,7 @@ public class SendChallengesController : MonoBehaviour
 	private bool myHidePopUp;
 	private bool myIsActive;
 	private int mySentChallenges;
-	private int mySentRecivedChallenges;
+	private int mySentReceivedChallenges;
 
 	private void Awake()
 	{
@@ -24,12 +24,12 @@ public class SendChallengesController : MonoBehaviour
 		myTimeoutCoroutine.OnCurrentFunction = SendChallengeData;
 		myTimeoutCoroutine.onTimeoutRetry += delegate() 
 		{
-			bool retry = false;
+			bool requestDone = false;
 			if(myRequest != null)
 			{
 				if(myRequest.isDone)
 				{
-					retry = true;
+					requestDone = true;
 					WWWDone();
 					myTimeoutCoroutine.StopTimeOutTimer();
 				}
@@ -37,16 +37,16 @@ public class SendChallengesController : MonoBehaviour
 				myRequest.Dispose();
 			}
 
-			return retry;
+			return requestDone;
 		};
 		myTimeoutCoroutine.onTimeoutFail += delegate() 
 		{
-			bool retry = false;
+			bool requestDone = false;
 			if(myRequest != null)
 			{
 				if(myRequest.isDone)
 				{
-					retry = true;
+					requestDone = true;
 					WWWDone();
 				}
 				
@@ -60,7 +60,7 @@ public class SendChallengesController : MonoBehaviour
 
 
 		myChallenges = PlayerPrefs.GetString("ChallegeFriends", "[]").listFromJson();
-		myRecivedChallenges = PlayerPrefs.GetString("RecivedChalleges", "[]").listFromJson();
+		myReceivedChallenges = PlayerPrefs.GetString("RecivedChalleges", "[]").listFromJson();
 
 		RootSingleton.instance.mySendChallengesController = this;
 		AdsController.onApplicationPauseEvent += ApplicationPause;
@@ -70,7 +70,7 @@ public class SendChallengesController : MonoBehaviour
 
 	public void Send()
 	{
-		if(myRecivedChallenges.Count > 0 || myChallenges.Count > 0)
+		if(myReceivedChallenges.Count > 0 || myChallenges.Count > 0)
 		{
 			myIsActive = true;
 			myTimeoutCoroutine.Start();
@@ -92,8 +92,8 @@ public class SendChallengesController : MonoBehaviour
 
 	public void AddRecivedChallenge(Dictionary<string,object> aChallenge)
 	{
-		myRecivedChallenges.Add(aChallenge);
-		PlayerPrefs.SetString("RecivedChalleges", myRecivedChallenges.toJson());
+		myReceivedChallenges.Add(aChallenge);
+		PlayerPrefs.SetString("RecivedChalleges", myReceivedChallenges.toJson());
 		PlayerPrefs.Save();
 	}
 
@@ -102,9 +102,9 @@ public class SendChallengesController : MonoBehaviour
 		
 		WWWForm form = new WWWForm();
 		mySentChallenges = myChallenges.Count;
-		mySentRecivedChallenges = myRecivedChallenges.Count;
+		mySentReceivedChallenges = myReceivedChallenges.Count;
 		form.AddField( "ChallengeData", myChallenges.toJson() );	
-		form.AddField( "RecivedData", myRecivedChallenges.toJson() );	
+		form.AddField( "RecivedData", myReceivedChallenges.toJson() );	
 		myRequest = new WWW( InitHandler.backendAdress + "Challenge/SendChallengeData.php", form);
 		yield return myRequest;
 		WWWDone();
@@ -119,9 +119,9 @@ public class SendChallengesController : MonoBehaviour
 			CustomUtility.Log(myRequest.text);
 			CustomUtility.Log("SendChallengeData IS DONE!!!" );
 			myChallenges.RemoveRange(0, mySentChallenges);
-			myRecivedChallenges.RemoveRange(0, mySentRecivedChallenges);
+			myReceivedChallenges.RemoveRange(0, mySentReceivedChallenges);
 			PlayerPrefs.SetString("ChallegeFriends", myChallenges.toJson());
-			PlayerPrefs.SetString("RecivedChalleges", myRecivedChallenges.toJson());
+			PlayerPrefs.SetString("RecivedChalleges", myReceivedChallenges.toJson());
 			PlayerPrefs.Save();
 			
 		}

@@ -40,24 +40,24 @@ public class PopUpManager : MonoBehaviour
 
 	void OnEnable()
    	{
-   		Postmaster.GetInstance().AddSubsriber(RecieveMessage, PMMessageType.PM_GUI_SHOW_POP_UP);
-   		Postmaster.GetInstance().AddSubsriber(RecieveMessage, PMMessageType.PM_GUI_HIDE_POP_UP);
-   		Postmaster.GetInstance().AddSubsriber(RecieveMessage, PMMessageType.PM_GUI_QUEUE_MAP_POP_UP);
-   		Postmaster.GetInstance().AddSubsriber(RecieveMessage, PMMessageType.PM_GUI_UNQUEUE_MAP_POP_UP);
-   		Postmaster.GetInstance().AddSubsriber(RecieveMessage, PMMessageType.PM_GUI_HIDE_ALL_POPUPS);
-   		Postmaster.GetInstance().AddSubsriber(RecieveMessage, PMMessageType.PM_GUI_POPUPMANAGER_TOGGLE);
-   		Postmaster.GetInstance().AddSubsriber(RecieveMessage, PMMessageType.PM_POPUPQUEUE);
+   		Postmaster.GetInstance().AddSubsriber(ReceiveMessage, PMMessageType.PM_GUI_SHOW_POP_UP);
+   		Postmaster.GetInstance().AddSubsriber(ReceiveMessage, PMMessageType.PM_GUI_HIDE_POP_UP);
+   		Postmaster.GetInstance().AddSubsriber(ReceiveMessage, PMMessageType.PM_GUI_QUEUE_MAP_POP_UP);
+   		Postmaster.GetInstance().AddSubsriber(ReceiveMessage, PMMessageType.PM_GUI_UNQUEUE_MAP_POP_UP);
+   		Postmaster.GetInstance().AddSubsriber(ReceiveMessage, PMMessageType.PM_GUI_HIDE_ALL_POPUPS);
+   		Postmaster.GetInstance().AddSubsriber(ReceiveMessage, PMMessageType.PM_GUI_POPUPMANAGER_TOGGLE);
+   		Postmaster.GetInstance().AddSubsriber(ReceiveMessage, PMMessageType.PM_POPUPQUEUE);
    	}
 
    	private void OnDisable()
    	{
-   		Postmaster.GetInstance().RemoveSubscriber(RecieveMessage, PMMessageType.PM_GUI_SHOW_POP_UP);
-   		Postmaster.GetInstance().RemoveSubscriber(RecieveMessage, PMMessageType.PM_GUI_HIDE_POP_UP);
-   		Postmaster.GetInstance().RemoveSubscriber(RecieveMessage, PMMessageType.PM_GUI_QUEUE_MAP_POP_UP);
-   		Postmaster.GetInstance().RemoveSubscriber(RecieveMessage, PMMessageType.PM_GUI_UNQUEUE_MAP_POP_UP);
-   		Postmaster.GetInstance().RemoveSubscriber(RecieveMessage, PMMessageType.PM_GUI_HIDE_ALL_POPUPS);
-   		Postmaster.GetInstance().RemoveSubscriber(RecieveMessage, PMMessageType.PM_GUI_POPUPMANAGER_TOGGLE);
-   		Postmaster.GetInstance().RemoveSubscriber(RecieveMessage, PMMessageType.PM_POPUPQUEUE);
+   		Postmaster.GetInstance().RemoveSubscriber(ReceiveMessage, PMMessageType.PM_GUI_SHOW_POP_UP);
+   		Postmaster.GetInstance().RemoveSubscriber(ReceiveMessage, PMMessageType.PM_GUI_HIDE_POP_UP);
+   		Postmaster.GetInstance().RemoveSubscriber(ReceiveMessage, PMMessageType.PM_GUI_QUEUE_MAP_POP_UP);
+   		Postmaster.GetInstance().RemoveSubscriber(ReceiveMessage, PMMessageType.PM_GUI_UNQUEUE_MAP_POP_UP);
+   		Postmaster.GetInstance().RemoveSubscriber(ReceiveMessage, PMMessageType.PM_GUI_HIDE_ALL_POPUPS);
+   		Postmaster.GetInstance().RemoveSubscriber(ReceiveMessage, PMMessageType.PM_GUI_POPUPMANAGER_TOGGLE);
+   		Postmaster.GetInstance().RemoveSubscriber(ReceiveMessage, PMMessageType.PM_POPUPQUEUE);
    	}
 
    	public void AddPopupToQueue(PopupQueueData someData)
@@ -120,7 +120,7 @@ public class PopUpManager : MonoBehaviour
 		}
 	}
 
-   	private void RecieveMessage(EventMessage aMessage)
+   	private void ReceiveMessage(EventMessage aMessage)
    	{
    		if(aMessage.PMMessageType == PMMessageType.PM_GUI_SHOW_POP_UP)
 		{

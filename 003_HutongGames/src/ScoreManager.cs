@@ -40,7 +40,7 @@ public class ScoreManager : MonoBehaviour
 	// Use this for initialization
 	void Start ()
 	{
-		Postmaster.GetInstance().AddSubsriber(RecieveMessage, PMMessageType.PM_GAME_ADD_TRICK);
+		Postmaster.GetInstance().AddSubsriber(ReceiveMessage, PMMessageType.PM_GAME_ADD_TRICK);
 		Load();
 		RootSingleton.instance.myScoreManager = this;
 		Reset();
@@ -48,13 +48,13 @@ public class ScoreManager : MonoBehaviour
 
 	private void Load()
 	{
-		List<object> racesaver = NordeRen.UserPrefs.GetList("MatchScoreList");
-		if (racesaver != null)
+		List<object> savedMatches = NordeRen.UserPrefs.GetList("MatchScoreList");
+		if (savedMatches != null)
 		{
 			myMatchScoreList.Clear();
-			for (int i = 0; i < racesaver.Count; i++)
+			for (int i = 0; i < savedMatches.Count; i++)
 			{
-				myMatchScoreList.Add((Dictionary<string, object>)racesaver[i]);
+				myMatchScoreList.Add((Dictionary<string, object>)savedMatches[i]);
 			}
 		}
 		else
@@ -96,7 +96,7 @@ public class ScoreManager : MonoBehaviour
 
 	void OnDestroy()
 	{
-		Postmaster.GetInstance().RemoveSubscriber(RecieveMessage, PMMessageType.PM_GAME_ADD_TRICK);
+		Postmaster.GetInstance().RemoveSubscriber(ReceiveMessage, PMMessageType.PM_GAME_ADD_TRICK);
 	}
 	
 	// Update is called once per frame
@@ -114,8 +114,8 @@ public class ScoreManager : MonoBehaviour
 
 			// Window example: with myMinTime 1 and myMaxTime 3, a combo counter of 5 gives 3 - 2 *
 			// 0.5 = 2 seconds. From 10 chained tricks on, the window stays at myMinTime.
-			float lowerlimit = myMaxTime - (myMaxTime - myMinTime) * Mathf.Min(0.1f * myComboCounter, 1f);
-			if (myTimeSinceLastTrick >= lowerlimit)
+			float comboWindow = myMaxTime - (myMaxTime - myMinTime) * Mathf.Min(0.1f * myComboCounter, 1f);
+			if (myTimeSinceLastTrick >= comboWindow)
 				CompleteCombo();
 		}
 	}
@@ -123,15 +123,15 @@ public class ScoreManager : MonoBehaviour
 	private void CreateTrickStringAndScore(List<TrickBase> someTricks)
 	{
 		int score = 0;
-		int fscore = 0;
+		int feverScore = 0;
 
 		for(int i = 0; i < someTricks.Count; i++)
 		{
 			score += someTricks[i].GetScore();
-			fscore += someTricks[i].myFeverScore;
+			feverScore += someTricks[i].myFeverScore;
 		}
 
-		myFever.AddScore(fscore);
+		myFever.AddScore(feverScore);
 		myComboScore += score;
 		
 		myTrickString = myComboScore.ToString();
@@ -175,7 +175,7 @@ public class ScoreManager : MonoBehaviour
 		myCurrentMatchScores = new Dictionary<string, object>();
 	}
 	
-	private void RecieveMessage(EventMessage aMessage)
+	private void ReceiveMessage(EventMessage aMessage)
 	{
 		//Added a Trick
 		if(aMessage.PMMessageType == PMMessageType.PM_GAME_ADD_TRICK)

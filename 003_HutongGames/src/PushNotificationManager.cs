@@ -58,8 +58,8 @@ public class PushNotificationManager : MonoBehaviour
 		
 		// Notifications count as allowed unless the AllowNotifications key holds a value other
 		// than 1.
-		int notStatus = PlayerPrefs.GetInt("AllowNotifications", 1);
-		if (notStatus == 1)
+		int allowNotifications = PlayerPrefs.GetInt("AllowNotifications", 1);
+		if (allowNotifications == 1)
 		{
 			if (CheckPlayerOfTheWeekDate() == true)
 			{
@@ -133,38 +133,38 @@ public class PushNotificationManager : MonoBehaviour
 		int spinnerNotificationID1 = PlayerPrefs.GetInt("Spinner1NotificationID", -1);
 		int spinnerNotificationID2 = PlayerPrefs.GetInt("Spinner3NotificationID", -1);
 		int spinnerNotificationID3 = PlayerPrefs.GetInt("Spinner7NotificationID", -1);
-		int nopotwNotificationId = PlayerPrefs.GetInt("PotwNotificationID", -1);
+		int potwNotificationID = PlayerPrefs.GetInt("PotwNotificationID", -1);
 		EtceteraAndroid.cancelNotification(spinnerNotificationID1);
 		EtceteraAndroid.cancelNotification(spinnerNotificationID2);
 		EtceteraAndroid.cancelNotification(spinnerNotificationID3);
-		EtceteraAndroid.cancelNotification(nopotwNotificationId);
+		EtceteraAndroid.cancelNotification(potwNotificationID);
 		
-		string m1 = SeldeVik.BratazoHelper.GetNotificationMessage ("PUSH_DAILYSPIN_1DAY_DELAY");
-		string m2 = SeldeVik.BratazoHelper.GetNotificationMessage ("PUSH_DAILYSPIN_3DAY_DELAY");
-		string m3 = SeldeVik.BratazoHelper.GetNotificationMessage ("PUSH_DAILYSPIN_7DAY_DELAY");
-		int t1, t2, t3;
+		string delayText1 = SeldeVik.BratazoHelper.GetNotificationMessage ("PUSH_DAILYSPIN_1DAY_DELAY");
+		string delayText2 = SeldeVik.BratazoHelper.GetNotificationMessage ("PUSH_DAILYSPIN_3DAY_DELAY");
+		string delayText3 = SeldeVik.BratazoHelper.GetNotificationMessage ("PUSH_DAILYSPIN_7DAY_DELAY");
+		int delay1, delay2, delay3;
 		// A numeric BratazoHelper string replaces the default delay, in the units of
 		// CustomUtility.GetTimeStamp. Example: createdTime 1000, text "86400" and curTime 5000
-		// give t1 = 1000 + 86400 - 5000 = 82400. Text that is not a number falls back to
+		// give delay1 = 1000 + 86400 - 5000 = 82400. Text that is not a number falls back to
 		// CustomUtility.DAY.
-		if (Int32.TryParse(m1, out t1))
-			t1 = createdTime + t1 - curTime;
+		if (Int32.TryParse(delayText1, out delay1))
+			delay1 = createdTime + delay1 - curTime;
 		else
-			t1 = createdTime + CustomUtility.DAY - curTime;
-		if (Int32.TryParse(m2, out t2))
-			t2 = createdTime + t2 - curTime;
+			delay1 = createdTime + CustomUtility.DAY - curTime;
+		if (Int32.TryParse(delayText2, out delay2))
+			delay2 = createdTime + delay2 - curTime;
 		else
-			t2 = createdTime + (CustomUtility.DAY * 3) - curTime;
-		if (Int32.TryParse(m3, out t3))
-			t3 = createdTime + t3 - curTime;
+			delay2 = createdTime + (CustomUtility.DAY * 3) - curTime;
+		if (Int32.TryParse(delayText3, out delay3))
+			delay3 = createdTime + delay3 - curTime;
 		else
-			t3 = createdTime + (CustomUtility.DAY * 7) - curTime;
+			delay3 = createdTime + (CustomUtility.DAY * 7) - curTime;
 
 
 		//Spinner notification 1 day
-		if (t1 > 0)
+		if (delay1 > 0)
 		{
-			// Reached only when t1 is positive; a delay of zero or less means the reminder time
+			// Reached only when delay1 is positive; a delay of zero or less means the reminder time
 			// has passed. A skipped reminder's old, already cancelled ID is stored again below.
 			string newMessage = SeldeVik.BratazoHelper.GetNotificationMessage ("PUSH_DAILYSPIN_1DAY");
 			string newHeader = SeldeVik.BratazoHelper.GetNotificationMessage ("PUSH_DAILYSPIN_1DAY_TITLE");
@@ -178,7 +178,7 @@ public class PushNotificationManager : MonoBehaviour
 
 
 			// The delay is passed as a long, and the message text fills both text arguments.
-			AndroidNotificationConfiguration config = new AndroidNotificationConfiguration((long)t1,
+			AndroidNotificationConfiguration config = new AndroidNotificationConfiguration((long)delay1,
 			                                                                               mySpinnerTitle,
 			                                                                               mySpinnerNotificationMsg,
 			                                                                               mySpinnerNotificationMsg);
@@ -195,7 +195,7 @@ public class PushNotificationManager : MonoBehaviour
 		}
 
 		//Spinner notification 3 day
-		if (t2 > 0)
+		if (delay2 > 0)
 		{
 			string newMessage = SeldeVik.BratazoHelper.GetNotificationMessage ("PUSH_DAILYSPIN_3DAY");
 			string newHeader = SeldeVik.BratazoHelper.GetNotificationMessage ("PUSH_DAILYSPIN_3DAY_TITLE");
@@ -205,9 +205,9 @@ public class PushNotificationManager : MonoBehaviour
 				mySpinnerTitle = newHeader;
 
 
-			// Same steps as the 1-day block, using t2, the 3-day keys and
+			// Same steps as the 1-day block, using delay2, the 3-day keys and
 			// mySpinnerNotificationMsg2.
-			AndroidNotificationConfiguration config = new AndroidNotificationConfiguration((long)t2,
+			AndroidNotificationConfiguration config = new AndroidNotificationConfiguration((long)delay2,
 			                                                                               mySpinnerTitle,
 			                                                                               mySpinnerNotificationMsg2,
 			                                                                               mySpinnerNotificationMsg2);
@@ -222,7 +222,7 @@ public class PushNotificationManager : MonoBehaviour
 		}
 
 		//Spinner notification 7 day
-		if (t3 > 0)
+		if (delay3 > 0)
 		{
 			string newMessage = SeldeVik.BratazoHelper.GetNotificationMessage ("PUSH_DAILYSPIN_7DAY");
 			string newHeader = SeldeVik.BratazoHelper.GetNotificationMessage ("PUSH_DAILYSPIN_7DAY_TITLE");
@@ -232,9 +232,9 @@ public class PushNotificationManager : MonoBehaviour
 				mySpinnerTitle = newHeader;
 
 
-			// Same steps as the 1-day block, using t3, the 7-day keys and
+			// Same steps as the 1-day block, using delay3, the 7-day keys and
 			// mySpinnerNotificationMsg3.
-			AndroidNotificationConfiguration config = new AndroidNotificationConfiguration((long)t3,
+			AndroidNotificationConfiguration config = new AndroidNotificationConfiguration((long)delay3,
 			                                                                               mySpinnerTitle,
 			                                                                               mySpinnerNotificationMsg3,
 			                                                                               mySpinnerNotificationMsg3);
@@ -299,8 +299,8 @@ public class PushNotificationManager : MonoBehaviour
 	
 	private void ReceiveMessage(EventMessage aMsg)
 	{
-		int notStatus = PlayerPrefs.GetInt("AllowNotifications", 1);
-		if (notStatus == 1)
+		int allowNotifications = PlayerPrefs.GetInt("AllowNotifications", 1);
+		if (allowNotifications == 1)
 		{
 			CheckPlayerOfTheWeekDate();
 			SetupNotifications();

@@ -36,7 +36,7 @@ public class PlayerResetRoot : MonoBehaviour
 
         string deviceID = SystemInfo.deviceUniqueIdentifier;
 
-        string jason = NordeRen.UserPrefs.GetJson ();
+        string json = NordeRen.UserPrefs.GetJson ();
 
         string deviceToken = PlayerPrefs.GetString ("DeviceToken", "notoken");
 
@@ -46,33 +46,33 @@ public class PlayerResetRoot : MonoBehaviour
 
         form.AddField ("FBID", user.myUserID);
 
-        form.AddField ("JSON", jason);
+        form.AddField ("JSON", json);
 
-        var dic = new System.Collections.Generic.Dictionary<string, object>();
+        var userData = new System.Collections.Generic.Dictionary<string, object>();
 
-        dic ["DEVICEID"] = deviceID;
+        userData ["DEVICEID"] = deviceID;
 
-        dic ["DEVICETOKEN"] = deviceToken;
+        userData ["DEVICETOKEN"] = deviceToken;
 
-        dic ["USERAVG"] = RootSingleton.instance.CurrentPlayer.myAverage.GetAverage();
+        userData ["USERAVG"] = RootSingleton.instance.CurrentPlayer.myAverage.GetAverage();
 
 
-        form.AddField ("userData", dic.toJson ());
+        form.AddField ("userData", userData.toJson ());
 
-        WWW myRequest = new WWW(InitHandler.backendAdress + "ResetPlayerOnBan.php?dummy=9", form);
+        WWW request = new WWW(InitHandler.backendAdress + "ResetPlayerOnBan.php?dummy=9", form);
 
-        yield return myRequest;
+        yield return request;
 
-        if (!string.IsNullOrEmpty(myRequest.error))
+        if (!string.IsNullOrEmpty(request.error))
         {
-            CustomUtility.Log("error:  " + myRequest.error);
+            CustomUtility.Log("error:  " + request.error);
             Reset();
             yield break;
         }
 
-        CustomUtility.Log(myRequest.text);
+        CustomUtility.Log(request.text);
 
-        RequestCheck(myRequest, ref jason);
+        RequestCheck(request, ref json);
     }
 
     void RequestCheck(WWW aRequest, ref string aJson)

@@ -29,8 +29,8 @@ public class Postmaster : ScriptableObject
         myDistributionList = new List<List<Action<EventMessage>>>((int)PMMessageType.NR_OF_MESSAGE_TYPES);
         for (int i = 0; i < (int)PMMessageType.NR_OF_MESSAGE_TYPES; i++)
         {
-            List<Action<EventMessage>> obs = new List<Action<EventMessage>>(5);
-            myDistributionList.Add(obs);
+            List<Action<EventMessage>> subscribers = new List<Action<EventMessage>>(5);
+            myDistributionList.Add(subscribers);
         }
     }
 
@@ -76,39 +76,39 @@ public class Postmaster : ScriptableObject
         // entry which slid into the current slot still runs. Example: with three subscribers, the
         // first removes itself at i=0, the count drops from 3 to 2, i returns to 0, and the old
         // second subscriber runs next. A later subscriber removed leaves i where it is.
-        int tempListValue = myDistributionList[idx].Count;
+        int knownCount = myDistributionList[idx].Count;
         for (int i = 0; i < myDistributionList[idx].Count; i++)
         {
             Action<EventMessage> current = myDistributionList[idx][i];
             current(aMessage);
 
-            if (tempListValue > myDistributionList[idx].Count)
+            if (knownCount > myDistributionList[idx].Count)
             {
                 if (i >= myDistributionList[idx].Count || myDistributionList[idx][i] != current)
                     i--;
 
-                tempListValue = myDistributionList[idx].Count;
+                knownCount = myDistributionList[idx].Count;
             }
-            else if (tempListValue < myDistributionList[idx].Count)
+            else if (knownCount < myDistributionList[idx].Count)
             {
-                tempListValue = myDistributionList[idx].Count;
+                knownCount = myDistributionList[idx].Count;
             }
         }
     }
 
     public void SendMessage(PMMessageType aMessageType)
     {
-        EventMessage evntMsg = new EventMessage();
-        evntMsg.PMMessageType = aMessageType;
-        evntMsg.Send();
+        EventMessage message = new EventMessage();
+        message.PMMessageType = aMessageType;
+        message.Send();
     }
 
     public void SendMessage(PMMessageType aMessageType, object someUserData)
     {
-        EventMessage evntMsg = new EventMessage();
-        evntMsg.PMMessageType = aMessageType;
-        evntMsg.UserData = someUserData;
-        evntMsg.Send();
+        EventMessage message = new EventMessage();
+        message.PMMessageType = aMessageType;
+        message.UserData = someUserData;
+        message.Send();
     }
 
     public void DistributeMessageOnLoad(EventMessage aMessage)

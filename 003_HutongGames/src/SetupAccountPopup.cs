@@ -112,9 +112,9 @@ public class SetupAccountPopup : MonoBehaviour
 		myGuestProfilePictureRoot.SetActive(!RootSingleton.instance.myPlayCenterManager.HasPicture());
 	}
 
-	public void SetFacebookLoggedIn(bool abool)
+	public void SetFacebookLoggedIn(bool aLoggedIn)
 	{
-		if(abool == true)
+		if(aLoggedIn == true)
 		{
 			myNameEntered = true;
 			
@@ -124,9 +124,9 @@ public class SetupAccountPopup : MonoBehaviour
 			myGooglePlayRoot.SetActive(false);
 			myGuestProfilePictureRoot.SetActive(false);
 			
-			User u = RootSingleton.instance.CurrentPlayer.myUser;
+			User user = RootSingleton.instance.CurrentPlayer.myUser;
 
-			myFacebookPicture.LoadPictureTask(u.myUserID, "https://graph.facebook.com/" + u.myUserID + "/picture?type=large");
+			myFacebookPicture.LoadPictureTask(user.myUserID, "https://graph.facebook.com/" + user.myUserID + "/picture?type=large");
 		}
 		else
 		{
@@ -181,9 +181,9 @@ public class SetupAccountPopup : MonoBehaviour
 				dict.Add("kind", "enableBratazoForMe");
 				SeldeVik.BratazoHelper.SendBratazoEvent(dict);
 			}
-			User u= RootSingleton.instance.CurrentPlayer.myUser;
-			u.UserName = anInputString;
-			u.Save();
+			User user= RootSingleton.instance.CurrentPlayer.myUser;
+			user.UserName = anInputString;
+			user.Save();
 			
 			myNameEntered = true;
 			myFirstTime = false;

@@ -21,13 +21,13 @@ namespace SeldeVik
 
 			string evtStr = Json.Serialize(evt);
 
-			BratazoEvent ke = new BratazoEvent();
+			BratazoEvent bratazoEvent = new BratazoEvent();
 
-			ke.dict=evt;
+			bratazoEvent.dict=evt;
 
 			if(BratazoEngine.instance.bratazoMode != "disabled")
 			{
-				BratazoEngine.instance.sendEvent(ke);
+				BratazoEngine.instance.sendEvent(bratazoEvent);
 			}
 
 		}
@@ -342,20 +342,20 @@ namespace SeldeVik
 		public static void GameEnded(MatchInfo info){
 
 			string status = info.myPlayerWonFlag ? "won" : "lost";
-			string ts;
+			string gameTypeName;
 
 			switch(MatchData.myCurrentLevelType){
 				case LevelType.LT_1_ON_1:
-					ts = "1 on 1";
+					gameTypeName = "1 on 1";
 					break;
 				case LevelType.LT_CHALLENGE_FRIEND:
-					ts = "friendChallenge";
+					gameTypeName = "friendChallenge";
 					break;
 				case LevelType.LT_TOURNAMENT:
-					ts = "tournament";
+					gameTypeName = "tournament";
 					break;
 				default:
-					ts = "new gametype!";
+					gameTypeName = "new gametype!";
 					break;
 			}
 

@@ -17,14 +17,14 @@ public class SharedGUIController : MonoBehaviour {
 	void ReceiveMessage (EventMessage aMessage) {
 
 		if (aMessage.PMMessageType == PMMessageType.PM_GUI_SHARED_ACTIVATE) {
-			int tmp = (int)aMessage.UserData;
-			if (!myGameObjects[tmp].myIsActive) {
-				myGameObjects[tmp].Activate();
+			int index = (int)aMessage.UserData;
+			if (!myGameObjects[index].myIsActive) {
+				myGameObjects[index].Activate();
 			}
 		} else {
 			if (aMessage.PMMessageType == PMMessageType.PM_GUI_SHARED_DEACTIVATE) {
-				int tmp2 = (int)aMessage.UserData;
-				if (myGameObjects[tmp2].myIsActive) {
+				int index = (int)aMessage.UserData;
+				if (myGameObjects[index].myIsActive) {
 					myGameObjects[(int)aMessage.UserData].Deactivate();
 				}
 				return;

@@ -11,11 +11,11 @@ public class ShopNotification : MonoBehaviour {
 	void Check () {
 		int aShowItem = PlayerPrefs.GetInt("BallShopNotification", 0);
 		int aLotterySpinsLeft = RootSingleton.instance.myLotteryManager.NrSpinsLeft();
-		int aLotteryCoinsLeft = RootSingleton.instance.myLotteryManager.NrScratchersLeft();
+		int aScratchersLeft = RootSingleton.instance.myLotteryManager.NrScratchersLeft();
 		bool aShowBalls = aShowItem == 1;
 		bool aShowLottery = RootSingleton.instance.myLotteryManager.NrSpinsLeft() >= 1;
 		bool aShowScratch = RootSingleton.instance.myLotteryManager.NrScratchersLeft() >= 1;
-		int aTotalNotifications = ((aShowItem+aLotterySpinsLeft)+aLotteryCoinsLeft);
+		int aTotalNotifications = ((aShowItem+aLotterySpinsLeft)+aScratchersLeft);
 		myLabel.text = aTotalNotifications.ToString();
 
 		if (aShowBalls || aShowLottery || aShowScratch) {

@@ -40,15 +40,15 @@ public class SimpleCameraController : MonoBehaviour
 		}
 		if (zoomOut && base.transform.position.y < maxOut)
 		{
-			Vector3 position2 = new Vector3(base.transform.position.x, base.transform.position.y, base.transform.position.z);
-			position2.y += 10f * Time.deltaTime;
-			if (position2.y > maxOut)
+			Vector3 position = new Vector3(base.transform.position.x, base.transform.position.y, base.transform.position.z);
+			position.y += 10f * Time.deltaTime;
+			if (position.y > maxOut)
 			{
-				position2.y = maxOut;
+				position.y = maxOut;
 				zoomIn = false;
 				zoomOut = false;
 			}
-			base.transform.position = position2;
+			base.transform.position = position;
 		}
 	}
 

@@ -10,13 +10,12 @@ public class Topbar_Stretch : MonoBehaviour {
 	void LateUpdate () {
 		if (runOnce) {
 			runOnce = false;
-			Vector3 pos = myLeftPos.localPosition;
-			Vector3 pos0 = myRightPos.localPosition;
-			pos.x += myLeft.localScale.x;
-			pos0.x -= myRight.localScale.x;
-			float xDiff = pos0.x - pos.x;
-			Vector3 aPosition = new Vector3(xDiff, transform.localScale.y, transform.localScale.z);
-			transform.localScale = aPosition;
+			Vector3 leftEdge = myLeftPos.localPosition;
+			Vector3 rightEdge = myRightPos.localPosition;
+			leftEdge.x += myLeft.localScale.x;
+			rightEdge.x -= myRight.localScale.x;
+			float xDiff = rightEdge.x - leftEdge.x;
+			transform.localScale = new Vector3(xDiff, transform.localScale.y, transform.localScale.z);
 		}
 	}
 }

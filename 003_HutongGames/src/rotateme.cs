@@ -58,10 +58,10 @@ public class rotateme : MonoBehaviour {
 			}
 		} else {
 			if (aEvent.type == EventType.MouseDown) {
-				Ray aRay0 = myGUICamera.ScreenPointToRay(Input.mousePosition);
-				RaycastHit aHit0;
-				int aLayerMask0 = 512;
-				if (Physics.Raycast(aRay0, out aHit0, Mathf.Infinity, aLayerMask0) && aHit0.collider.gameObject == gameObject) {
+				Ray aRay = myGUICamera.ScreenPointToRay(Input.mousePosition);
+				RaycastHit aHit;
+				int aLayerMask = 512;
+				if (Physics.Raycast(aRay, out aHit, Mathf.Infinity, aLayerMask) && aHit.collider.gameObject == gameObject) {
 					myAdditionalSpeed = 0f;
 					myDirection = 0f;
 				}

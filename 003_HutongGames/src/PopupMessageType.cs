@@ -1,5 +1,3 @@
-using System.Runtime.CompilerServices;
-
 internal enum PopupMessageType
 {
 	GYM_MESSAGE,

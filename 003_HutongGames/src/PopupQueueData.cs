@@ -1,5 +1,3 @@
-using System.Runtime.CompilerServices;
-
 public struct PopupQueueData
 {
 	public object myObject;

@@ -1,5 +1,3 @@
-using System.Runtime.CompilerServices;
-
 public struct PotwPopupData
 {
 	public string myID;

@@ -139,21 +139,21 @@ public class Scratcher_Painter : MonoBehaviour
 		if (currentDir.x >= dragLength || currentDir.x <= -dragLength) 
 		{
 			savedLastSoundPoint = aPoint1;
-			float s = currentDir.x / Mathf.Abs(currentDir.x);
-			if (savedDirection.x != s)
+			float sign = currentDir.x / Mathf.Abs(currentDir.x);
+			if (savedDirection.x != sign)
 			{
 				soundCheck = true;
-				savedDirection.x = s;
+				savedDirection.x = sign;
 			}
 		}
 		if (currentDir.y >= dragLength || currentDir.y <= -dragLength) 
 		{
 			savedLastSoundPoint = aPoint1;
-			float s = currentDir.y / Mathf.Abs(currentDir.y);
-			if (savedDirection.y != s)
+			float sign = currentDir.y / Mathf.Abs(currentDir.y);
+			if (savedDirection.y != sign)
 			{
 				soundCheck = true;
-				savedDirection.y = s;
+				savedDirection.y = sign;
 			}
 		}
 
@@ -167,7 +167,7 @@ public class Scratcher_Painter : MonoBehaviour
 		myBaseTexture.Apply();
 	}
 	
-	void CopyPixelData()
+	void RestoreCover()
 	{
 		for (int i = 0; i < myPixelData.Length; i++)
 		{
@@ -208,7 +208,7 @@ public class Scratcher_Painter : MonoBehaviour
 		myNrAlphaPixels = 0;
 
 		if (myHasModified)
-			CopyPixelData();
+			RestoreCover();
 	}
 	
 	public void ResetNrAlphaPixels()

@@ -45,11 +45,11 @@ public class PlayerOfTheWeekScreen : MonoBehaviour
 		}
 
 		string[] startAndEnd = { "POTWIDSTART:", "POTWIDEND" };
-		string potwid = request.text.Split(startAndEnd, StringSplitOptions.None)[1];
+		string potwID = request.text.Split(startAndEnd, StringSplitOptions.None)[1];
 		User player = RootSingleton.instance.CurrentPlayer.myUser;
 
-		myIsPlayerOfTheWeek = potwid == player.myUserID;
-		myFriendIsPlayerOfTheWeek = !myIsPlayerOfTheWeek && FacebookOrganizer.GetInstance().CheckIfFriend(potwid);
+		myIsPlayerOfTheWeek = potwID == player.myUserID;
+		myFriendIsPlayerOfTheWeek = !myIsPlayerOfTheWeek && FacebookOrganizer.GetInstance().CheckIfFriend(potwID);
 		myNameLabel.text = string.Empty;
 		if (myIsPlayerOfTheWeek)
 		{
@@ -57,8 +57,8 @@ public class PlayerOfTheWeekScreen : MonoBehaviour
 		}
 		else if (myFriendIsPlayerOfTheWeek)
 		{
-			myNameLabel.text = FacebookOrganizer.GetInstance().GetUser(potwid).UserName;
-			myPicture.LoadPictureTask(potwid, "https://graph.facebook.com/" + potwid + "/picture?type=large");
+			myNameLabel.text = FacebookOrganizer.GetInstance().GetUser(potwID).UserName;
+			myPicture.LoadPictureTask(potwID, "https://graph.facebook.com/" + potwID + "/picture?type=large");
 		}
 		ShowRoots(myIsPlayerOfTheWeek, myFriendIsPlayerOfTheWeek, !myIsPlayerOfTheWeek && !myFriendIsPlayerOfTheWeek);
 	}

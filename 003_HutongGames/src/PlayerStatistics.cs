@@ -74,14 +74,14 @@ public class PlayerStatistics
 	public void Start()
 	{
 		DateTime currentTime = DateTime.Now;
-		string prevTimstamp = NordeRen.UserPrefs.GetString("prevDate", null);
+		string prevTimestamp = NordeRen.UserPrefs.GetString("prevDate", null);
 
-		if (prevTimstamp != null)
+		if (prevTimestamp != null)
 		{
 			DateTime prevTime;
 			// If parsing fails, prevTime stays at DateTime.MinValue, so the next-day test is false
 			// and the stamp is overwritten with the current time.
-			DateTime.TryParseExact(prevTimstamp, myPattern, null, DateTimeStyles.None, out prevTime);
+			DateTime.TryParseExact(prevTimestamp, myPattern, null, DateTimeStyles.None, out prevTime);
 
 			// prevDate is left unchanged only when the next-day test matches; on the same day, or
 			// after a gap of two days or more, it is reset to now.
@@ -93,15 +93,15 @@ public class PlayerStatistics
 			}
 			else
 			{
-				prevTimstamp = currentTime.ToString(myPattern);
-				NordeRen.UserPrefs.SetString("prevDate", prevTimstamp);
+				prevTimestamp = currentTime.ToString(myPattern);
+				NordeRen.UserPrefs.SetString("prevDate", prevTimestamp);
 				NordeRen.UserPrefs.Save();
 			}
 		}
 		else
 		{
-			prevTimstamp = currentTime.ToString(myPattern);
-			NordeRen.UserPrefs.SetString("prevDate", prevTimstamp);
+			prevTimestamp = currentTime.ToString(myPattern);
+			NordeRen.UserPrefs.SetString("prevDate", prevTimestamp);
 			NordeRen.UserPrefs.Save();
 		}
 	}

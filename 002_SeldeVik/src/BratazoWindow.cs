@@ -228,17 +228,17 @@ namespace SeldeVik
 	        bool hadContent = false;
 	        m_fields.contentMarker = null;
 	        if (km.content != null) {
-	            foreach (DocElement val in km.content) {
+	            foreach (DocElement element in km.content) {
 	                if (!hadContent) {
 	                    StartCascadeContent();
 	                    hadContent = true;
 	                }
-	                if (val is TextElement) {
-	                    TextElement te = (TextElement)val;
+	                if (element is TextElement) {
+	                    TextElement te = (TextElement)element;
 	                    CascadeText(te.text, te.fontSize, te.alignment);
-	                } else if (val is ImageList) {
+	                } else if (element is ImageList) {
 	                    Logger.debug("GOT IMAGE");
-	                    ImageList il = (ImageList)val;
+	                    ImageList il = (ImageList)element;
 	                    var imgs = new List<BratazoImage>();
 	                    if (il.imageElements != null) {
 	                        foreach (ImageElement elem in il.imageElements) {
@@ -249,14 +249,14 @@ namespace SeldeVik
 	                        }
 	                        CascadeImages(imgs.ToArray());
 	                    }
-	                } else if (val is BeginScroll) {
+	                } else if (element is BeginScroll) {
 	                     StartCascadeScroll();
-	                } else if (val is EndScroll) {
+	                } else if (element is EndScroll) {
 	                    FinishCascadeScroll();
-	                } else if (val is ItemList) {
+	                } else if (element is ItemList) {
 	                    var items = new List<BratazoListElement>();
 	                    
-	                    ItemList list = (ItemList)val;
+	                    ItemList list = (ItemList)element;
 	                    if (list.populateFrom == "causes") {
 	                        foreach (Cause c in causes) {
 	                            string causeId = c.causeId;
@@ -339,8 +339,8 @@ namespace SeldeVik
 	                    
 	                    CascadeList(items.ToArray());
 	                    
-	                } else if (val is InputElement) {
-	                    InputElement inEl = (InputElement)val;
+	                } else if (element is InputElement) {
+	                    InputElement inEl = (InputElement)element;
 	                    BratazoTextInput textInput = new BratazoTextInput() { id = inEl.id, placeholder = inEl.placeholder, description = inEl.description, value = inEl.value, secure = inEl.secure, contentType = inEl.contentType, validation = InputField.CharacterValidation.None };
 	                    CascadeTextInput(textInput);
 	                }
@@ -578,9 +578,9 @@ namespace SeldeVik
 	        label.alignment = TextAnchor.MiddleRight;
             label.gameObject.AddComponent<LayoutElement>().preferredWidth = WindowContentWidth * 0.5f;
             
-	        var telement = new GameObject("Layout");
-            telement.gameObject.AddComponent<LayoutElement>().preferredWidth = WindowContentWidth * 0.5f;
-	        var layout = telement.AddComponent<GridLayoutGroup>();
+	        var layoutObject = new GameObject("Layout");
+            layoutObject.gameObject.AddComponent<LayoutElement>().preferredWidth = WindowContentWidth * 0.5f;
+	        var layout = layoutObject.AddComponent<GridLayoutGroup>();
             layout.cellSize = new Vector2(buttonHeight, buttonHeight);
             layout.transform.SetParent(grp.transform);
             
@@ -592,9 +592,9 @@ namespace SeldeVik
 	    
 	    private void CascadeText(string text, int fontSize, string alignment) {
 	        var txt = AddText ("Text", text, m_fields.window.transform, fontSize);
-	        var c = txt.gameObject.AddComponent<UnityEngine.UI.ContentSizeFitter>();
+	        var fitter = txt.gameObject.AddComponent<UnityEngine.UI.ContentSizeFitter>();
 	        txt.color = m_fields.content && !m_fields.contentMarker ? popupResources.m_windowContentColor : popupResources.m_windowTitleColor;
-            c.verticalFit = ContentSizeFitter.FitMode.PreferredSize;
+            fitter.verticalFit = ContentSizeFitter.FitMode.PreferredSize;
             txt.rectTransform.sizeDelta = new Vector2(WindowContentWidth, 0);
             if (alignment != null) {
                 switch (alignment) {
@@ -713,9 +713,9 @@ namespace SeldeVik
             icon.gameObject.GetComponent<LayoutElement>().minHeight = listItemHeight - elementPadding;
             icon.gameObject.AddComponent<VerticalLayoutGroup>().padding = new RectOffset(6, 6, 6, 6);
             
-            var hmm = AddImage("Icon", popupResources.m_placeholderImage, icon.transform);
-            hmm.preserveAspect = true;
-            hmm.type = Image.Type.Simple;
+            var iconImage = AddImage("Icon", popupResources.m_placeholderImage, icon.transform);
+            iconImage.preserveAspect = true;
+            iconImage.type = Image.Type.Simple;
             
             var details = AddImage ("Details", popupResources.m_solidWhiteSprite, bg.transform);
             details.transform.SetParent(bg.transform);
@@ -746,7 +746,7 @@ namespace SeldeVik
             }
             
             var loader = bg.gameObject.AddComponent<ImageLoader>();
-            loader.uiImage = hmm;
+            loader.uiImage = iconImage;
             loader.imageURL = element.image;
             
             Button button = bg.gameObject.AddComponent<Button>();
@@ -766,15 +766,15 @@ namespace SeldeVik
 	        btnBg.type = Image.Type.Simple;
 	        btnBg.preserveAspect = true;
 	        this.AddLayout<VerticalLayoutGroup>(btnBg.gameObject);
-	        var ong = AddImage("Toggled", popupResources.m_toggleOn, btnBg.transform);
-	        ong.type = Image.Type.Simple;
-	        ong.preserveAspect = true;
+	        var onGraphic = AddImage("Toggled", popupResources.m_toggleOn, btnBg.transform);
+	        onGraphic.type = Image.Type.Simple;
+	        onGraphic.preserveAspect = true;
 	        
 	        var btn = btnBg.gameObject.AddComponent<UnityEngine.UI.Toggle>();
 	        btn.targetGraphic = btnBg;
 	        btn.transition = Selectable.Transition.SpriteSwap;
 	        btn.isOn = state;
-	        btn.graphic = ong;
+	        btn.graphic = onGraphic;
 	        
 	        return btn;
 	    }

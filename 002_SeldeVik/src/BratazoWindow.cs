@@ -427,9 +427,8 @@ namespace SeldeVik
 	            }
 	            
 	            float prefHeight = elem.GetComponent<Text>() != null ? LayoutUtility.GetPreferredHeight(elem) : elem.rect.height;
-	            float height = prefHeight;
 	            
-	            currentY += height + elementPadding;
+	            currentY += prefHeight + elementPadding;
 	        }
 	        
 	        if (scrollMarkerY - scrollY > listHeight) {
@@ -693,8 +692,7 @@ namespace SeldeVik
                 float prefHeight = elem.GetComponent<Text>() != null ? LayoutUtility.GetPreferredHeight(elem) : elem.rect.height;
                 var elHeight = prefHeight;
                 
-                var elRt = elem as RectTransform;
-                elRt.position = new Vector2(parent.position.x, parent.position.y + (height - elHeight)*0.5f - currentY);
+                elem.position = new Vector2(parent.position.x, parent.position.y + (height - elHeight)*0.5f - currentY);
                 currentY += elHeight + elementPadding;
             }
         }
@@ -839,7 +837,7 @@ namespace SeldeVik
             var placeholderLbl = AddInputFieldText ("Placeholder", placeholder, btn.textComponent.transform);
             btn.placeholder = placeholderLbl;
             placeholderLbl.color = popupResources.m_textFieldPlaceholderColor;
-            (placeholderLbl as Text).alignment = TextAnchor.MiddleLeft;
+            placeholderLbl.alignment = TextAnchor.MiddleLeft;
 	        
 	        return btn;
 	    }

@@ -267,7 +267,6 @@ namespace SeldeVik {
             // button; if several actions carry it, the last one wins.
             foreach(Dictionary<string,object> action in km.actions) {
                 Dictionary<string,object> __act = action;
-                BratazoButton theB = new BratazoButton();
                 string bLabel = (string)__act["label"]; 
                 // Each lambda holds its own action dictionary, so every button reports its own
                 // action.

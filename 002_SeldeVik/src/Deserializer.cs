@@ -92,16 +92,16 @@ namespace SeldeVik {
 					Logger.debug ("Trying to instantiate dictionary from non-dictionary (type " + data.GetType () + ")");
 				}
 				Type[] typeParams = type.GetGenericArguments ();
-				Type intype = typeParams [0];
-				Type outtype = typeParams [1];
-				IDictionary result1 = (IDictionary)Activator.CreateInstance (type);
+				Type keyType = typeParams [0];
+				Type valueType = typeParams [1];
+				IDictionary dict = (IDictionary)Activator.CreateInstance (type);
 				Dictionary<string, object> target = (Dictionary<string, object>)data;
 				foreach (string tKey in target.Keys) {
-					object mKey = instantiateFromData (intype, tKey);
-					object mValue = instantiateFromData (outtype, target [tKey]);
-					result1 [mKey] = mValue;
+					object mKey = instantiateFromData (keyType, tKey);
+					object mValue = instantiateFromData (valueType, target [tKey]);
+					dict [mKey] = mValue;
 				}
-				result = result1;
+				result = dict;
 			} 
 			else {
 				result = data;

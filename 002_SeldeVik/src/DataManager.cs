@@ -103,11 +103,11 @@ namespace SeldeVik
 					List<System.Object> jsonRows = (List<System.Object>)response ["data"];
 					foreach (System.Object row in jsonRows) {
 						Logger.debug("Object "+row+" "+row.GetType());
-						Dictionary<string, object> us = (Dictionary<string, System.Object>)row;
-						Logger.debug("DataManager.GetUserSettings: "+us["name"]+"="+us["value"]);
+						Dictionary<string, object> setting = (Dictionary<string, System.Object>)row;
+						Logger.debug("DataManager.GetUserSettings: "+setting["name"]+"="+setting["value"]);
 						// Dictionary.Add throws ArgumentException if two rows share a name, which
 						// aborts the lambda before cb runs.
-						settings.settings.Add ((string)us["name"], us["value"]);
+						settings.settings.Add ((string)setting["name"], setting["value"]);
 					}
 
 					if (cb != null) cb (new KarmaDataResult<UserSettings> ("success", null, settings));
@@ -129,9 +129,9 @@ namespace SeldeVik
 		public void SetUserSettings(string userId, string gameId, Dictionary<string,object> settings, Func<KarmaDataResult<UserSettings>, object> cb) {
 
 
-			List <Dictionary <string, System.Object>> sa = new List<Dictionary<string, object>> ();
+			List <Dictionary <string, System.Object>> rows = new List<Dictionary<string, object>> ();
 			foreach (var key in settings.Keys) {
-				sa.Add (new Dictionary <string, System.Object> {
+				rows.Add (new Dictionary <string, System.Object> {
 					{"gameId", gameId},
 					{"name" , key},
 					{"value" , settings[key]}
@@ -140,7 +140,7 @@ namespace SeldeVik
 			Dictionary<string, object> body =
 				new Dictionary<string, object> {
 					{
-						"settings", sa
+						"settings", rows
 					}
 				};
 			BratazoEngine.instance.server.Post("/user/user/" + userId + "/settings", body, (Dictionary<string, System.Object> response) => {

@@ -344,12 +344,12 @@ namespace SeldeVik
 			    List <string> scriptsList = new List <string> () ; 
 
 			    // load and add data manager schema
-			    string dataMan = (UnityEngine.Resources.Load ("database_js") as TextAsset).text;
-			    scriptsList.Add (dataMan); 
+			    string databaseJs = (UnityEngine.Resources.Load ("database_js") as TextAsset).text;
+			    scriptsList.Add (databaseJs); 
 
 			    for (int n = 0; n < data.Count; n++) {
-					Dictionary <string, System.Object> thatJson = (Dictionary <string, System.Object>)data [n] ;
-					addObject ( thatJson);
+					Dictionary <string, System.Object> row = (Dictionary <string, System.Object>)data [n] ;
+					addObject ( row);
 				}
 
 			    // setDatabase is called after every row is stored, then componentReady.

@@ -235,8 +235,7 @@ namespace SeldeVik
         public void joinAll(Dictionary<string, System.Object> obj, string resKeyName, string thisKeyName, string otherType, string otherKeyName)
         {
 
-            Dictionary<string, System.Object> d = obj;
-            d[resKeyName] = getAll(otherType, otherKeyName, d[thisKeyName]);
+            obj[resKeyName] = getAll(otherType, otherKeyName, obj[thisKeyName]);
         }
 
         /// <summary>
@@ -382,16 +381,13 @@ namespace SeldeVik
             string userId = BratazoEngine.instance.userManager.getUserStatus().userId;
             if (userId != null)
             {
-                Dictionary<string, System.Object> u = getUser(userId);
-                return database.copyRow(u);
+                return database.copyRow(getUser(userId));
             }
             return null;
         }
 
 		public Dictionary<string, System.Object> getCurrentUserStatus(){
-			Dictionary<string, System.Object> status = BratazoEngine.instance.userManager.getUserStatus().toDict();
-
-			return status;
+			return BratazoEngine.instance.userManager.getUserStatus().toDict();
 		}
 
         /// <summary>
@@ -405,9 +401,7 @@ namespace SeldeVik
             if (obj == null) return null;
             if (((string)obj["_type"]) != "User") return null;
 
-            Dictionary<string, System.Object> r = database.copyRow(obj);
-
-            return r;
+            return database.copyRow(obj);
         }
 
         /// <summary>
@@ -477,8 +471,7 @@ namespace SeldeVik
         public List<Dictionary<string, System.Object>> getUserCredentials(string userId)
         {
 
-            List<Dictionary<string, System.Object>> creds = database.getAll("UserSetting", "userId", userId);
-            return creds;
+            return database.getAll("UserSetting", "userId", userId);
 
         }
 
@@ -488,9 +481,7 @@ namespace SeldeVik
         /// </summary>
         public List<Dictionary<string, System.Object>> getSupports(Dictionary<string, System.Object> query)
         {
-            List<Dictionary<string, System.Object>> r = new List<Dictionary<string, System.Object>>();
-            r = database.getAllByQuery("UserSupport", query);
-            return r;
+            return database.getAllByQuery("UserSupport", query);
         }
 
         /// <summary>

@@ -57,7 +57,7 @@ namespace SeldeVik
 			:base ("Database")
 	    {
 
-            //init delegates
+            //init the row store
             objectsDict = new Dictionary<object,
                                      Dictionary<string,
                                      object>
@@ -428,7 +428,7 @@ namespace SeldeVik
             //collect all
             List <Dictionary< string, System.Object>> collObjects = database.getAll("UserAchievement", "userId", userId);
 
-            //create a copy to be served in API
+            //fill in the linked fields; the stored rows themselves are changed and served
             foreach (var obj in collObjects)
             {
                 database.followInsertFields(obj, "achtpId");
@@ -574,7 +574,7 @@ namespace SeldeVik
 			//collect all
 			List <Dictionary< string, System.Object>> collObjects = database.getAll("UserExpGroup", "userId", userId);
 
-			//create a copy to be served in API
+			//fill in the linked fields; the stored rows themselves are changed and served
 			foreach (var obj in collObjects)
 			{
 				database.followInsertFields(obj, "expId");
@@ -694,7 +694,7 @@ namespace SeldeVik
             Logger.debug("Database.getUserExpGroup: Got " + r.Count);
 
 
-            //create a copy to be served in API
+            //fill in the linked fields; the stored rows themselves are changed and served
             foreach (var obj in r)
             {
                 database.followInsertFields(obj, "expId");

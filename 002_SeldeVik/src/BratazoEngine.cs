@@ -937,8 +937,8 @@ namespace SeldeVik
 
             if (evt.dict.ContainsKey("originalRequestTime"))
             {
-                int t1 = (int)(long)evt.dict["originalRequestTime"];
-                int age = unixTimestampNow() - t1;
+                int requestTime = (int)(long)evt.dict["originalRequestTime"];
+                int age = unixTimestampNow() - requestTime;
                 Logger.debug("BratazoEngine.showMessage. Message age = " + age);
             }
 
@@ -1167,10 +1167,10 @@ namespace SeldeVik
                 case "Initial":
                     database = new Database();
                     userManager = new UserManager();
-                    string md = userManager.getExpGroupByName("bratazoMode");
-                    if (md != null)
+                    string storedMode = userManager.getExpGroupByName("bratazoMode");
+                    if (storedMode != null)
                     {
-                        bratazoMode = md;
+                        bratazoMode = storedMode;
                         Logger.debug("BratazoEngine.bootstrap: stored bratazoMode " + bratazoMode);
                     }
                     server = new Server();
@@ -1285,15 +1285,15 @@ namespace SeldeVik
                     }
                     if (packages.Count > 0) {
 
-                        Package p1 = packages[0];
+                        Package firstPackage = packages[0];
 
                         // Use the first package in schedule
 
-                        String url = "package://" + p1.packageId + "/assets/rules";
+                        String url = "package://" + firstPackage.packageId + "/assets/rules";
 
                         Logger.debug("After getting schedule: Getting " + url);
                         
-                        AssetCache.getAssetFromPackage(p1, "assets/rules", (KarmaDataResult<object> arg) =>
+                        AssetCache.getAssetFromPackage(firstPackage, "assets/rules", (KarmaDataResult<object> arg) =>
                         {
                             if (arg.status.Equals("success"))
                             {

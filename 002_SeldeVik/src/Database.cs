@@ -57,7 +57,7 @@ namespace SeldeVik
 			:base ("Database")
 	    {
 
-            //init delegates
+            //init the row store
             objectsDict = new Dictionary<object,
                                      Dictionary<string,
                                      object>
@@ -235,8 +235,7 @@ namespace SeldeVik
         public void joinAll(Dictionary<string, System.Object> obj, string resKeyName, string thisKeyName, string otherType, string otherKeyName)
         {
 
-            Dictionary<string, System.Object> d = obj;
-            d[resKeyName] = getAll(otherType, otherKeyName, d[thisKeyName]);
+            obj[resKeyName] = getAll(otherType, otherKeyName, obj[thisKeyName]);
         }
 
         /// <summary>
@@ -344,12 +343,12 @@ namespace SeldeVik
 			    List <string> scriptsList = new List <string> () ; 
 
 			    // load and add data manager schema
-			    string dataMan = (UnityEngine.Resources.Load ("database_js") as TextAsset).text;
-			    scriptsList.Add (dataMan); 
+			    string databaseJs = (UnityEngine.Resources.Load ("database_js") as TextAsset).text;
+			    scriptsList.Add (databaseJs); 
 
 			    for (int n = 0; n < data.Count; n++) {
-					Dictionary <string, System.Object> thatJson = (Dictionary <string, System.Object>)data [n] ;
-					addObject ( thatJson);
+					Dictionary <string, System.Object> row = (Dictionary <string, System.Object>)data [n] ;
+					addObject ( row);
 				}
 
 			    // setDatabase is called after every row is stored, then componentReady.
@@ -382,16 +381,13 @@ namespace SeldeVik
             string userId = BratazoEngine.instance.userManager.getUserStatus().userId;
             if (userId != null)
             {
-                Dictionary<string, System.Object> u = getUser(userId);
-                return database.copyRow(u);
+                return database.copyRow(getUser(userId));
             }
             return null;
         }
 
 		public Dictionary<string, System.Object> getCurrentUserStatus(){
-			Dictionary<string, System.Object> status = BratazoEngine.instance.userManager.getUserStatus().toDict();
-
-			return status;
+			return BratazoEngine.instance.userManager.getUserStatus().toDict();
 		}
 
         /// <summary>
@@ -405,9 +401,7 @@ namespace SeldeVik
             if (obj == null) return null;
             if (((string)obj["_type"]) != "User") return null;
 
-            Dictionary<string, System.Object> r = database.copyRow(obj);
-
-            return r;
+            return database.copyRow(obj);
         }
 
         /// <summary>
@@ -434,7 +428,7 @@ namespace SeldeVik
             //collect all
             List <Dictionary< string, System.Object>> collObjects = database.getAll("UserAchievement", "userId", userId);
 
-            //create a copy to be served in API
+            //fill in the linked fields; the stored rows themselves are changed and served
             foreach (var obj in collObjects)
             {
                 database.followInsertFields(obj, "achtpId");
@@ -477,8 +471,7 @@ namespace SeldeVik
         public List<Dictionary<string, System.Object>> getUserCredentials(string userId)
         {
 
-            List<Dictionary<string, System.Object>> creds = database.getAll("UserSetting", "userId", userId);
-            return creds;
+            return database.getAll("UserSetting", "userId", userId);
 
         }
 
@@ -488,9 +481,7 @@ namespace SeldeVik
         /// </summary>
         public List<Dictionary<string, System.Object>> getSupports(Dictionary<string, System.Object> query)
         {
-            List<Dictionary<string, System.Object>> r = new List<Dictionary<string, System.Object>>();
-            r = database.getAllByQuery("UserSupport", query);
-            return r;
+            return database.getAllByQuery("UserSupport", query);
         }
 
         /// <summary>
@@ -583,7 +574,7 @@ namespace SeldeVik
 			//collect all
 			List <Dictionary< string, System.Object>> collObjects = database.getAll("UserExpGroup", "userId", userId);
 
-			//create a copy to be served in API
+			//fill in the linked fields; the stored rows themselves are changed and served
 			foreach (var obj in collObjects)
 			{
 				database.followInsertFields(obj, "expId");
@@ -703,7 +694,7 @@ namespace SeldeVik
             Logger.debug("Database.getUserExpGroup: Got " + r.Count);
 
 
-            //create a copy to be served in API
+            //fill in the linked fields; the stored rows themselves are changed and served
             foreach (var obj in r)
             {
                 database.followInsertFields(obj, "expId");

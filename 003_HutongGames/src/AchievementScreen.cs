@@ -24,13 +24,13 @@ public class AchievementScreen : MonoBehaviour
 		int anAchievementCount = RootSingleton.instance.myAchievementManager.GetAchievementCount();
 		for(int i = 0; i < anAchievementCount; ++i)
 		{
-			GameObject aNewItem = GameObject.Instantiate(myPrefab) as GameObject;
+			GameObject aNewItem = GameObject.Instantiate(myPrefab);
 			aNewItem.transform.parent = myGridParent;
 			aNewItem.transform.localScale = myAchiScale;
 			aNewItem.transform.localPosition = Vector3.zero;
 
-			AchievementPrefab aRankingPrefab = aNewItem.GetComponent<AchievementPrefab>();
-			aRankingPrefab.SetCamera(myCamera);
+			AchievementPrefab anAchievementPrefab = aNewItem.GetComponent<AchievementPrefab>();
+			anAchievementPrefab.SetCamera(myCamera);
 			myAchis.Add(aNewItem.GetComponent<AchievementPrefab>());
 		}
 

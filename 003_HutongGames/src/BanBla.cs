@@ -31,7 +31,7 @@ public class BanBla : MonoBehaviour
 	}
 	IEnumerator ConnectToServer()
 	{
-		int offest = startOffset;
+		int offset = startOffset;
 		// With 425814 and 10000 this gives 43 batches, enough to cover every index up to maxCount.
 		loopCount = maxCount / batchCount + 1;
         int banCount = 0;
@@ -40,74 +40,74 @@ public class BanBla : MonoBehaviour
         // A nonzero startOffset skips the earlier batches; for example, startOffset 50000 starts
         // at batch 5.
         startCount = startOffset / batchCount;
-        var nullIden = new List<string>();
-        var startTimer = CustomUtility.GetTimeStamp();
+        var nullIds = new List<string>();
+        var startTime = CustomUtility.GetTimeStamp();
 
 		for (int i = startCount; i < loopCount; i++)
 		{
-            var timer = CustomUtility.GetTimeStamp();
+            var batchStartTime = CustomUtility.GetTimeStamp();
 
 			WWWForm form = new WWWForm();
-            form.AddField("offset", offest);
+            form.AddField("offset", offset);
             form.AddField("count", batchCount);
-            WWW myRequest = new WWW(InitHandler.backendAdress + "BanCheck.php", form);
-			yield return myRequest;
+            WWW request = new WWW(InitHandler.backendAdress + "BanCheck.php", form);
+			yield return request;
 
-			if(!string.IsNullOrEmpty(myRequest.error))
+			if(!string.IsNullOrEmpty(request.error))
 			{
-				Debug.Log ("Error: " + myRequest.error);
-				myRequest.Dispose();
+				Debug.Log ("Error: " + request.error);
+				request.Dispose();
 				yield break;
 			}
-            Debug.Log(myRequest.text);
-			if (myRequest.text.Contains ("<COUNT>"))
+            Debug.Log(request.text);
+			if (request.text.Contains ("<COUNT>"))
 			{
 				// Each value is taken as the second non-empty piece of the reply split on its tag;
 				// int.Parse throws if that piece is not a plain integer.
-				string[] textSplited = myRequest.text.Split(new string[]{"<COUNT>"}, System.StringSplitOptions.RemoveEmptyEntries);
-                banCount += int.Parse(textSplited[1]);
-                Debug.Log("Banned: " + textSplited[1] + " BanCount: " + banCount);
+				string[] parts = request.text.Split(new string[]{"<COUNT>"}, System.StringSplitOptions.RemoveEmptyEntries);
+                banCount += int.Parse(parts[1]);
+                Debug.Log("Banned: " + parts[1] + " BanCount: " + banCount);
 			}
-			if (myRequest.text.Contains ("<UNBAN>"))
+			if (request.text.Contains ("<UNBAN>"))
 			{
-				string[] textSplited = myRequest.text.Split(new string[]{"<UNBAN>"}, System.StringSplitOptions.RemoveEmptyEntries);
-                unBanCount += int.Parse(textSplited[1]);
-                Debug.Log("UnBanned: " + textSplited[1] + " UnBanCount: " + unBanCount);
+				string[] parts = request.text.Split(new string[]{"<UNBAN>"}, System.StringSplitOptions.RemoveEmptyEntries);
+                unBanCount += int.Parse(parts[1]);
+                Debug.Log("UnBanned: " + parts[1] + " UnBanCount: " + unBanCount);
             }
-			if (myRequest.text.Contains ("<OFFSET>"))
+			if (request.text.Contains ("<OFFSET>"))
 			{
-				string[] textSplited = myRequest.text.Split(new string[]{"<OFFSET>"}, System.StringSplitOptions.RemoveEmptyEntries);
+				string[] parts = request.text.Split(new string[]{"<OFFSET>"}, System.StringSplitOptions.RemoveEmptyEntries);
 				// The next request continues from the offset the server returns rather than adding
 				// batchCount.
-				offest = int.Parse(textSplited[1]);
+				offset = int.Parse(parts[1]);
 			}
-            if (myRequest.text.Contains("<NULLCOUNT>"))
+            if (request.text.Contains("<NULLCOUNT>"))
             {
-                string[] textSplited = myRequest.text.Split(new string[] { "<NULLCOUNT>" }, System.StringSplitOptions.RemoveEmptyEntries);
-                nullCount += int.Parse(textSplited[1]);
-                Debug.Log("Null: " + textSplited[1] + " NullCount: " + nullCount);
+                string[] parts = request.text.Split(new string[] { "<NULLCOUNT>" }, System.StringSplitOptions.RemoveEmptyEntries);
+                nullCount += int.Parse(parts[1]);
+                Debug.Log("Null: " + parts[1] + " NullCount: " + nullCount);
 
             }
-            if (myRequest.text.Contains("<IDS>"))
+            if (request.text.Contains("<IDS>"))
             {
-                string[] textSplited = myRequest.text.Split(new string[] { "<IDS>" }, System.StringSplitOptions.RemoveEmptyEntries);
+                string[] parts = request.text.Split(new string[] { "<IDS>" }, System.StringSplitOptions.RemoveEmptyEntries);
                 // <IDS> holds a JSON array; each element is cast to string and kept for the final
                 // log.
-                var tempList = PelvoViaNewExtensions.listFromJson(textSplited[1]);
-                for (int q = 0; q < tempList.Count; q++)
+                var ids = PelvoViaNewExtensions.listFromJson(parts[1]);
+                for (int q = 0; q < ids.Count; q++)
                 {
-                    nullIden.Add((string)tempList[q]);
+                    nullIds.Add((string)ids[q]);
                 }
             }
-            Debug.Log("Offset:" + offest + "Time: " + (CustomUtility.GetTimeStamp() - timer));
+            Debug.Log("Offset:" + offset + "Time: " + (CustomUtility.GetTimeStamp() - batchStartTime));
 
-            myRequest.Dispose();
-            if (offest >= maxCount)
+            request.Dispose();
+            if (offset >= maxCount)
                 break;
             
 		}
 
-        Debug.Log("NullJsons: " + PelvoViaNewExtensions.toJson(nullIden));
-        Debug.Log("EndTime: " + (CustomUtility.GetTimeStamp() - startTimer));
+        Debug.Log("NullJsons: " + PelvoViaNewExtensions.toJson(nullIds));
+        Debug.Log("EndTime: " + (CustomUtility.GetTimeStamp() - startTime));
     }
 }

@@ -38,7 +38,7 @@ public class BallController : MonoBehaviour
 
 	protected virtual void Start()
 	{
-		myBallPool = new GameObjectPool(myBallPrefab, 5, new System.Action<GameObject>(BallInitCallback), null, true);
+		myBallPool = new GameObjectPool(myBallPrefab, 5, BallInitCallback, null, true);
 		myBallArea = GameObject.Find("NormalBallArea");
 		mySmoothFollow = Camera.main.GetComponent<SmoothFollow>();
 	}

@@ -10,7 +10,7 @@ class BenchmarkBallController : BallController {
   float myDelay = 3f;
 
   protected override void Start() {
-    myBallPool = new GameObjectPool(myBallPrefab, 15, new System.Action<GameObject>(BallInitCallback), null, true);
+    myBallPool = new GameObjectPool(myBallPrefab, 15, BallInitCallback, null, true);
     myStartPosition = myTutorialPosition;
     myLastChancePosition = new Vector3(0, 2, -20);
     myBallArea = GameObject.Find("NormalBallArea");

@@ -24,10 +24,10 @@ public class AD_Popup_Playmaker : AD_Base
         }
         else if(aMessage != null && aMessage.ItemType == typeof(BallPopupMessage))
         {
-            BallPopupMessage aBall = (BallPopupMessage)aMessage.ValueUntyped;
-            myPlayMakerPath = aBall.myPlayMakerPath;
-            myItem.text = aBall.myItem;
-            myLocation.text = aBall.myLocation;
+            BallPopupMessage aBallPopupMessage = (BallPopupMessage)aMessage.ValueUntyped;
+            myPlayMakerPath = aBallPopupMessage.myPlayMakerPath;
+            myItem.text = aBallPopupMessage.myItem;
+            myLocation.text = aBallPopupMessage.myLocation;
             myPopupMessage = aMessage;
         }
 	}

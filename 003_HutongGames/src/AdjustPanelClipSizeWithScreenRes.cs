@@ -13,17 +13,17 @@ public class AdjustPanelClipSizeWithScreenRes : MonoBehaviour
 		newScale.x = Screen.width;
 		newScale.z = Screen.height;
 
-		float tmpHeight = Screen.height;
-		float min = 640.0f;
-		float max = 768.0f; 
+		float screenHeight = Screen.height;
+		float minHeight = 640.0f;
+		float maxHeight = 768.0f; 
 
-		if(tmpHeight < min)
+		if(screenHeight < minHeight)
 		{
-			newScale *= min / tmpHeight; 
+			newScale *= minHeight / screenHeight; 
 		}
-		if(tmpHeight > max)
+		if(screenHeight > maxHeight)
 		{
-			newScale *= max / tmpHeight; 
+			newScale *= maxHeight / screenHeight; 
 		}
 
 		myPanel.clipRange = new Vector4(myPanel.clipRange.x, myPanel.clipRange.y, 1400, newScale.z + myOffset.y);

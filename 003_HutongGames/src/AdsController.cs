@@ -198,8 +198,8 @@ public class AdsController : MonoBehaviour {
                 // Needs the flag restored by a finish handler or ResetClicked, and no in-game
                 // request to skip resume handling.
                 if (FacebookStateMachine.myCheckOnApplicationPause && !RootSingleton.instance.myIsIngameStopOnApplicationPause) {
-                    FB_ServerSyncState ser = new FB_ServerSyncState();
-                    RootSingleton.instance.myFacebookStateMachine.AddState(ser, false);
+                    FB_ServerSyncState syncState = new FB_ServerSyncState();
+                    RootSingleton.instance.myFacebookStateMachine.AddState(syncState, false);
                     CustomUtility.Log("FacebookStateMachine FB_ServerSyncState in  OnApplicationPause");
 
                     // ShowAd still applies its rank and cache checks here.

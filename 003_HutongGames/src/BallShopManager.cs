@@ -97,7 +97,7 @@ public class BallShopManager : MonoBehaviour
 		Player currentPlayer = RootSingleton.instance.CurrentPlayer;
 		myCurrentEquippedBallMaterial = currentPlayer.myCurrentBallMaterial;
 		myActiveBallBrand = BallBrands.CLASSICA;
-		LoadballLevels();
+		LoadBallLevels();
 
 		Postmaster.GetInstance().AddSubsriber(ReceiveMessage, PMMessageType.PM_GUI_GYM);
 		Postmaster.GetInstance().AddSubsriber(ReceiveMessage, PMMessageType.PM_BALLSHOP_ACTIVEBALL);
@@ -186,7 +186,7 @@ public class BallShopManager : MonoBehaviour
 	
 	void OnEnable()
 	{ 
-		LoadballLevels();
+		LoadBallLevels();
 		UpdateBallUnlockLevels();
 		Player currentPlayer = RootSingleton.instance.CurrentPlayer;
 		myCurrentEquippedBallMaterial = currentPlayer.myCurrentBallMaterial;
@@ -224,7 +224,7 @@ public class BallShopManager : MonoBehaviour
 		}	
 	}
 
-	private void LoadballLevels()
+	private void LoadBallLevels()
 	{
 		myBallStates = NordeRen.UserPrefs.GetDictionary("PlayerBallStates");
 
@@ -253,8 +253,8 @@ public class BallShopManager : MonoBehaviour
     public void UpdateVideoLabel()
     {
         BallLevel ball = myLevels[(int)myActiveBallBrand].myLevels[myCurrentActiveBallIndex];
-        int myVideosWatched = NordeRen.UserPrefs.GetInt(ball.myName+"VideosWatched", 0);
-        myNrVideodLabel.text = "Watch " + (ball.myNrOfVideos - myVideosWatched);
+        int videosWatched = NordeRen.UserPrefs.GetInt(ball.myName+"VideosWatched", 0);
+        myNrVideodLabel.text = "Watch " + (ball.myNrOfVideos - videosWatched);
     }
 	
 	private void UpdateBars()
@@ -664,12 +664,12 @@ public class BallShopManager : MonoBehaviour
 	private void ReceiveMessage(EventMessage aMessage)
 	{
 		if (aMessage.PMMessageType == PMMessageType.PM_GUI_GYM) {
-			PopupMessage popupMesage = (SerializableData.PopupMessage)aMessage.UserData;
-			if (popupMesage.ItemType == typeof(BallPopupMessage)) {
-				BallPopupMessage message = (BallPopupMessage)(popupMesage.ValueUntyped);
-				myActiveBallBrand = message.myBallBrand;
+			PopupMessage popupMessage = (SerializableData.PopupMessage)aMessage.UserData;
+			if (popupMessage.ItemType == typeof(BallPopupMessage)) {
+				BallPopupMessage ballMessage = (BallPopupMessage)(popupMessage.ValueUntyped);
+				myActiveBallBrand = ballMessage.myBallBrand;
 				myGymButtons[(int)myActiveBallBrand].Select();
-				myActiveBalls.CenterOnSpecificObject(message.myBallIndex);
+				myActiveBalls.CenterOnSpecificObject(ballMessage.myBallIndex);
 			}
 		}
 		else if (aMessage.PMMessageType == PMMessageType.PM_BALLSHOP_ACTIVEBALL) {
@@ -716,9 +716,9 @@ public class BallShopManager : MonoBehaviour
 	
 	private void SetupBalls()
 	{
-		int currentNumberUsed = myLevels[(int)myActiveBallBrand].myLevels.Count;
-		int currentNumberInUse = myActiveBalls.myObjects.Count;
-		int difference = currentNumberUsed - currentNumberInUse;
+		int brandBallCount = myLevels[(int)myActiveBallBrand].myLevels.Count;
+		int shownBallCount = myActiveBalls.myObjects.Count;
+		int difference = brandBallCount - shownBallCount;
 		if (difference > 0) {
 			AddBalls(difference);
 		}
@@ -744,11 +744,11 @@ public class BallShopManager : MonoBehaviour
 	{
 		for(int i = 0; i < aCount; ++i) {
 			GameObject ballGo = myBallPool.Get();
-			CenterOnObject myCenterObject = ballGo.GetComponent<CenterOnObject>();
+			CenterOnObject centerObject = ballGo.GetComponent<CenterOnObject>();
 			ballGo.transform.parent = myGridParent;
 			ballGo.transform.localScale = myScrollableBallScale;
 			ballGo.transform.localPosition = Vector3.zero;
-			myActiveBalls.AddObject(myCenterObject);
+			myActiveBalls.AddObject(centerObject);
 		}
 	}
 	
@@ -765,9 +765,9 @@ public class BallShopManager : MonoBehaviour
 	
 	
 	private void BallInitCallback(GameObject aGameObject) {
-		CenterOnObject myCenterObject = aGameObject.GetComponent<CenterOnObject>();
-		myCenterObject.myClosestObjManager = myActiveBalls;
-		myCenterObject.dragPanel = myDraggablePanel;
+		CenterOnObject centerObject = aGameObject.GetComponent<CenterOnObject>();
+		centerObject.myClosestObjManager = myActiveBalls;
+		centerObject.dragPanel = myDraggablePanel;
 		aGameObject.transform.parent = transform;
 	}
 

@@ -30,10 +30,10 @@ public class BratazoManagerScript : MonoBehaviour, SeldeVikDelegate {
 
             FacebookOrganizer.GetInstance().PreShareToFacebook("Test1", "Test2", "Test3", "Test4", ((Dictionary<string, object>)parameters["shareMsg"]), true);
 
-            PopUpStruct tempPopupStruct = new PopUpStruct();
-            tempPopupStruct.myScreen = PopUpScreen.PUS_NEED_FACEBOOK;
+            PopUpStruct popUpStruct = new PopUpStruct();
+            popUpStruct.myScreen = PopUpScreen.PUS_NEED_FACEBOOK;
 
-            Postmaster.GetInstance().SendMessage(PMMessageType.PM_GUI_SHOW_POP_UP, tempPopupStruct);
+            Postmaster.GetInstance().SendMessage(PMMessageType.PM_GUI_SHOW_POP_UP, popUpStruct);
         }
     };
 
@@ -59,8 +59,8 @@ public class BratazoManagerScript : MonoBehaviour, SeldeVikDelegate {
             String accountKey = PlayerPrefs.GetString("CurrentAccountID", "0");
             string jsonStr = PlayerPrefs.GetString(accountKey);
 
-            Dictionary<string, object> tempDictionary = (Dictionary<string, object>)PelvoViaNew.jsonDecode(jsonStr);
-            tempDictionary.Remove("MatchScoreList");
+            Dictionary<string, object> accountData = (Dictionary<string, object>)PelvoViaNew.jsonDecode(jsonStr);
+            accountData.Remove("MatchScoreList");
 
             int totalSessions = NordeRen.UserPrefs.GetInt("Total_Sessions", 0);
             string installDate = NordeRen.UserPrefs.GetString("InstallDateFull", "unknown");
@@ -112,9 +112,9 @@ public class BratazoManagerScript : MonoBehaviour, SeldeVikDelegate {
 
         camCache = FindObjectsOfType<UICamera>();
 
-        foreach (UICamera v in camCache)
+        foreach (UICamera uiCamera in camCache)
         {
-            v.enabled = false;
+            uiCamera.enabled = false;
         }
 
         FindObjectOfType<UICamera>().enabled = false;
@@ -124,9 +124,9 @@ public class BratazoManagerScript : MonoBehaviour, SeldeVikDelegate {
     {
         bratazoCamera.enabled = false;
 
-        foreach (UICamera v in camCache)
+        foreach (UICamera uiCamera in camCache)
         {
-            v.enabled = true;
+            uiCamera.enabled = true;
         }
     }
 
@@ -134,7 +134,7 @@ public class BratazoManagerScript : MonoBehaviour, SeldeVikDelegate {
     {
         if (ke.kind == "setNotificationMessage")
         {
-            BratazoHelper.CacheNotificationMessages((Dictionary<string, object>)((Dictionary<string, object>)ke.dict)["notifyMsg"]);
+            BratazoHelper.CacheNotificationMessages((Dictionary<string, object>)ke.dict["notifyMsg"]);
             Postmaster.GetInstance().SendMessage(PMMessageType.PM_UPDATE_NOTIFICATIONS);
         }
     }

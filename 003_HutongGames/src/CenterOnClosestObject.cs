@@ -28,24 +28,24 @@ public class CenterOnClosestObject : MonoBehaviour
 	
 	public void CenterClosestObj()
 	{
-		int myIndex = 0;
+		int closestIndex = 0;
 		// The search starts at 10000, so index 0 stays chosen unless an item is closer. Example:
 		// distances 3.2, 0.4 and 1.1 give index 1.
-		float myDist = 10000.0f;
+		float closestDist = 10000.0f;
 		for (int i = 0; i < myObjects.Count; ++i)
 		{
-			float tempDist = myObjects[i].GetDist();
-			if (tempDist < myDist)
+			float dist = myObjects[i].GetDist();
+			if (dist < closestDist)
 			{
-				myDist = tempDist;
-				myIndex = i;
+				closestDist = dist;
+				closestIndex = i;
 			}	
 		}
 		
 		// The index is kept so a later drag can stop this item's spring through
 		// DisableCurrentSpring.
-		myCurrentIndex = myIndex;
-		myObjects[myIndex].Center();
+		myCurrentIndex = closestIndex;
+		myObjects[closestIndex].Center();
 	}
 	
 	private void Update()

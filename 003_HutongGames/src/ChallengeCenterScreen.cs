@@ -49,35 +49,35 @@ public class ChallengeCenterScreen : MonoBehaviour
 		myTimeoutCoroutine.ChangeToSendTimeout();
 		myTimeoutCoroutine.OnCurrentFunction = SetupFriendList;
 		myTimeoutCoroutine.onTimeoutRetry += delegate() {
-			bool rv = false;
+			bool isDone = false;
 			if (myRequest != null)
 			{
 				if (myRequest.isDone)
 				{
-					rv = true;
+					isDone = true;
 					WWWDone();
 					myTimeoutCoroutine.StopTimeOutTimer();
 				}
 				myRequest.Dispose();
 			}
 
-			return rv;
+			return isDone;
 		};
 
 		myTimeoutCoroutine.onTimeoutFail += delegate() {
-			bool rv = false;
+			bool isDone = false;
 
 			if (myRequest != null)
 			{
 				if (myRequest.isDone)
 				{
-					rv = true;
+					isDone = true;
 					WWWDone();
 				}
 				myRequest.Dispose();
 			}
 
-			if (!rv)
+			if (!isDone)
 			{
 				this.Fail();
 			}
@@ -234,9 +234,9 @@ public class ChallengeCenterScreen : MonoBehaviour
 
 		if(this.myRequest.text.Contains("<JSON>"))
 		{
-			string[] root = this.myRequest.text.Split(new string[]{"<JSON>"}, StringSplitOptions.RemoveEmptyEntries);
-			string md5 = CustomUtility.Md5Sum(root[1]);
-			Dictionary<string, object> deserializedData = PelvoViaNewExtensions.dictionaryFromJson(root[1]);
+			string[] jsonParts = this.myRequest.text.Split(new string[]{"<JSON>"}, StringSplitOptions.RemoveEmptyEntries);
+			string md5 = CustomUtility.Md5Sum(jsonParts[1]);
+			Dictionary<string, object> deserializedData = PelvoViaNewExtensions.dictionaryFromJson(jsonParts[1]);
 
 			List<object> activeChallenges = (List<object>)deserializedData["currentChallenges"];
 			List<object> completedChallenges = (List<object>)deserializedData["completedChallenges"];
@@ -273,8 +273,8 @@ public class ChallengeCenterScreen : MonoBehaviour
 
 				if(this.myRequest.text.Contains("<TIMESTAMP>"))
 				{
-					string[] root2 = this.myRequest.text.Split(new string[]{"<TIMESTAMP>"}, StringSplitOptions.RemoveEmptyEntries);
-					this.myTimestamp = int.Parse(root2[1]);
+					string[] timestampParts = this.myRequest.text.Split(new string[]{"<TIMESTAMP>"}, StringSplitOptions.RemoveEmptyEntries);
+					this.myTimestamp = int.Parse(timestampParts[1]);
 				}
 
 				this.myHaveChallenges.SetActive(true);
@@ -320,13 +320,13 @@ public class ChallengeCenterScreen : MonoBehaviour
 		data.myReciverData = (Dictionary<string, object>)aDict["reciverData"];
 		string completedState = (string)aDict["CompletedState"];
 
-		bool isGUP = false;
+		bool isGivenUp = false;
 
 		if (winnerID.Contains("gup:"))
 		{
-			isGUP = true;
-			string[] rootID = winnerID.Split(new string[]{"gup:"}, StringSplitOptions.RemoveEmptyEntries);
-			winnerID = rootID[0];
+			isGivenUp = true;
+			string[] winnerParts = winnerID.Split(new string[]{"gup:"}, StringSplitOptions.RemoveEmptyEntries);
+			winnerID = winnerParts[0];
 		}
 
 		if (winnerID == myUserId)
@@ -334,7 +334,7 @@ public class ChallengeCenterScreen : MonoBehaviour
 			isWinner = true;
 		}
 
-		if (isGUP && !isWinner)
+		if (isGivenUp && !isWinner)
 		{
 			state = ChallengeButtonState.CBS_CHALLENGE;
 		}
@@ -342,13 +342,13 @@ public class ChallengeCenterScreen : MonoBehaviour
 		{
 			state = ChallengeButtonState.CBS_COLLECT;
 			
-			// Check score
+			// Compare the bets
 			if (!isWinner)
 			{
-				int aScore1 = (int)(double)data.mySenderData["BetAmount"];
-				int aScore2 = (int)(double)data.myReciverData["BetAmount"];
+				int senderBet = (int)(double)data.mySenderData["BetAmount"];
+				int reciverBet = (int)(double)data.myReciverData["BetAmount"];
 				
-				if (aScore1 <= aScore2)
+				if (senderBet <= reciverBet)
 				{
 					state = ChallengeButtonState.CBS_CHALLENGE;
 				}
@@ -360,7 +360,7 @@ public class ChallengeCenterScreen : MonoBehaviour
 		GameObject pooledEntry = myEntryPool.Get();
 		ChallengeCenterEntry challengeCenterEntry = pooledEntry.GetComponent<ChallengeCenterEntry>();
 
-		if (isGUP)
+		if (isGivenUp)
 		{
 			challengeCenterEntry.GivUp();
 		}
@@ -412,14 +412,14 @@ public class ChallengeCenterScreen : MonoBehaviour
 	{
 		for (int i = 0; i < checkList.Count; i++) 
 		{
-			Dictionary<string, object> rowIDs = (Dictionary<string, object>)checkList[i];
-			if((string)rowIDs["challengeState"] == "0")
+			Dictionary<string, object> row = (Dictionary<string, object>)checkList[i];
+			if((string)row["challengeState"] == "0")
 			{
-				activeChallenges.Add(rowIDs);
+				activeChallenges.Add(row);
 			}
 			else
 			{
-				completedChallenges.Add(rowIDs);
+				completedChallenges.Add(row);
 			}
 		}
 	}
@@ -463,10 +463,10 @@ public class ChallengeCenterScreen : MonoBehaviour
 
 		for(int i=0; i < someActiveChallenges.Count; i++)
 		{
-			Dictionary<string, object> rowIDs = (Dictionary<string, object>)someActiveChallenges[i];
+			Dictionary<string, object> row = (Dictionary<string, object>)someActiveChallenges[i];
 			ChallengeButtonState state = ChallengeButtonState.CBS_RECIVED;
-			string senderID = (string)rowIDs["senderID"];
-			string reciverID = (string)rowIDs["reciverID"];
+			string senderID = (string)row["senderID"];
+			string reciverID = (string)row["reciverID"];
 			bool isSender = true;
 			User userInfo = null;
 
@@ -486,12 +486,12 @@ public class ChallengeCenterScreen : MonoBehaviour
 			data.mySenderID = senderID;
 			data.myReciverID = reciverID;
 			data.myIsSender = isSender;
-			data.myID = (string)rowIDs["id"];
+			data.myID = (string)row["id"];
 			data.myIsWinner = false;
-			data.mySenderData = (Dictionary<string, object>)rowIDs["senderData"];
-			data.myReciverData = (Dictionary<string, object>)rowIDs["reciverData"];
+			data.mySenderData = (Dictionary<string, object>)row["senderData"];
+			data.myReciverData = (Dictionary<string, object>)row["reciverData"];
 
-			data.myTimestamp = int.Parse((string)rowIDs["serverTimeStamp"]);
+			data.myTimestamp = int.Parse((string)row["serverTimeStamp"]);
 	
 			GameObject pooledEntry = myEntryPool.Get();
 			ChallengeCenterEntry challengeCenterEntry = pooledEntry.GetComponent<ChallengeCenterEntry>();
@@ -513,9 +513,9 @@ public class ChallengeCenterScreen : MonoBehaviour
 	{
 		for(int i=0; i < someCompletedChallenges.Count; i++)
 		{
-			Dictionary<string, object> rowIDs = (Dictionary<string, object>)someCompletedChallenges[i];
+			Dictionary<string, object> row = (Dictionary<string, object>)someCompletedChallenges[i];
 
-			this.AddCompletedEntry(ref rowIDs);
+			this.AddCompletedEntry(ref row);
 		}
 	}
 
@@ -546,13 +546,13 @@ public class ChallengeCenterScreen : MonoBehaviour
 
 	public string RemoveAllEntries()
 	{
-		List<string> rv = new List<string>();
+		List<string> removedRowIDs = new List<string>();
 
 		for (int i = 0; i < myCompletedEntries.Count; i++)
 		{
 			if (myCompletedEntries[i].CurretnState() != ChallengeButtonState.CBS_COLLECT)
 			{
-				rv.Add(myCompletedEntries[i].GetCompletedRowID());	
+				removedRowIDs.Add(myCompletedEntries[i].GetCompletedRowID());	
 			}
 		}
 
@@ -579,7 +579,7 @@ public class ChallengeCenterScreen : MonoBehaviour
 
 		this.myGrid.Reposition();
 
-		return rv.toJson();
+		return removedRowIDs.toJson();
 	}
 
 	private void AddTitleEntry(bool isActiveChallenge)

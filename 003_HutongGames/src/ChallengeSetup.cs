@@ -77,10 +77,10 @@ public class ChallengeSetup : MonoBehaviour
 		myHasFriendData = false;
 		myHasStartedChallenge = false;
 
-		string[] playerName = myPlayer.GetName().Split(new string[] {" "}, System.StringSplitOptions.RemoveEmptyEntries);
-		if(playerName.Length > 0)
+		string[] nameParts = myPlayer.GetName().Split(new string[] {" "}, System.StringSplitOptions.RemoveEmptyEntries);
+		if(nameParts.Length > 0)
 		{
-			myPlayerName.text = playerName[0];	
+			myPlayerName.text = nameParts[0];	
 		}
 
 		myOpponentName.text = MatchData.myOpponentChallengeData.myName;
@@ -132,7 +132,7 @@ public class ChallengeSetup : MonoBehaviour
 			mySetupAmount[0].gameObject.SetActive(false);
 			mySetupAmount[1].gameObject.SetActive(true);
 
-			CheckBetAmmount();
+			CheckBetAmount();
 			Invoke("ActiveFirstButton", 0.1f);
 		}
 	}
@@ -165,21 +165,21 @@ public class ChallengeSetup : MonoBehaviour
 		}
 	}
 
-	private void CheckBetAmmount()
+	private void CheckBetAmount()
 	{
 		int levelNumber = myCourtNum * 3;
 
-		List<int> myBets = new List<int>(3);
-		myBets.Add(NordeRen.ServerPrefs.GetInt("COURT_"   + myCourtNum + "_" + levelNumber + "_entryfee", 0));
+		List<int> bets = new List<int>(3);
+		bets.Add(NordeRen.ServerPrefs.GetInt("COURT_"   + myCourtNum + "_" + levelNumber + "_entryfee", 0));
 		--levelNumber;
-		myBets.Add(NordeRen.ServerPrefs.GetInt("COURT_"  + myCourtNum + "_" + levelNumber + "_entryfee", 0));
+		bets.Add(NordeRen.ServerPrefs.GetInt("COURT_"  + myCourtNum + "_" + levelNumber + "_entryfee", 0));
 		--levelNumber;
-		myBets.Add(NordeRen.ServerPrefs.GetInt("COURT_"  + myCourtNum + "_" + levelNumber + "_entryfee", 0));
-		myBets.Sort();
+		bets.Add(NordeRen.ServerPrefs.GetInt("COURT_"  + myCourtNum + "_" + levelNumber + "_entryfee", 0));
+		bets.Sort();
 
-		myBetButtons[0].SetAmount(myBets[0]);
-		myBetButtons[1].SetAmount(myBets[1]);
-		myBetButtons[2].SetAmount(myBets[2]);
+		myBetButtons[0].SetAmount(bets[0]);
+		myBetButtons[1].SetAmount(bets[1]);
+		myBetButtons[2].SetAmount(bets[2]);
 		myBetButtons[3].SetAmount(RootSingleton.instance.CurrentPlayer.GetCurrentCoinAmount());
 	}
 
@@ -202,7 +202,7 @@ public class ChallengeSetup : MonoBehaviour
 		}
 	}
 
-	//Called from the custom bet button, speial case
+	//Called from the custom bet button, special case
 	public void ResetButtons()
 	{
 		for(int i = 0; i < myBetButtons.Count; ++i)
@@ -232,7 +232,7 @@ public class ChallengeSetup : MonoBehaviour
 		data.myScreen = PopUpScreen.PUS_NO_COINS;
 		SerializableData.PopupMessage message = SerializableData.PopupMessage.Create(MatchData.myOpponentChallengeData.myBetAmount);
 		data.myMessage = message;
-		//Other palyers entry fee
+		//Other player's entry fee
 		myEntryAmount = MatchData.myOpponentChallengeData.myBetAmount;
 		Postmaster.GetInstance().SendMessage(PMMessageType.PM_GUI_SHOW_POP_UP, data);
 	}
@@ -356,16 +356,16 @@ public class ChallengeSetup : MonoBehaviour
 				CustomUtility.Log(request.text);
 				if(request.text.Contains("<FOUND_PLAYER>"))
 				{
-					string[] main = request.text.Split( new string[] {"<FOUND_PLAYER>"}, System.StringSplitOptions.None );
-					string jsonString = main[1];
-					Dictionary<string,object> data = (Dictionary<string, object>) PelvoViaNew.jsonDecode( jsonString ); 
-					if(data != null) 
+					string[] parts = request.text.Split( new string[] {"<FOUND_PLAYER>"}, System.StringSplitOptions.None );
+					string jsonString = parts[1];
+					Dictionary<string,object> opponentData = (Dictionary<string, object>) PelvoViaNew.jsonDecode( jsonString ); 
+					if(opponentData != null) 
 					{	
 						myHasFriendData = true;
 
 						MatchInfo info = RootSingleton.instance.CurrentMatchInfo;
-						info.myOpponentData = data;
-						FacebookOrganizer.GetInstance().LoadUserData(data);
+						info.myOpponentData = opponentData;
+						FacebookOrganizer.GetInstance().LoadUserData(opponentData);
 					}
 					CustomUtility.Log("USER_FOUND");
 					CustomUtility.Log(jsonString);

@@ -90,16 +90,16 @@ public class ChallengeFriendButton : GUI_BaseItem
         if (request.text.Contains("<FOUND_PLAYER>"))
         {
             string jsonString = request.text.Split(new string[] { "<FOUND_PLAYER>" }, StringSplitOptions.None)[1];
-            Dictionary<string, object> myOpponentData = (Dictionary<string, object>)PelvoViaNew.jsonDecode(jsonString);
-            if (myOpponentData != null)
+            Dictionary<string, object> opponentData = (Dictionary<string, object>)PelvoViaNew.jsonDecode(jsonString);
+            if (opponentData != null)
             {
                 MatchInfo info = RootSingleton.instance.CurrentMatchInfo;
-                info.myOpponentData = myOpponentData;
+                info.myOpponentData = opponentData;
                 MatchData.myChallengeFee = 500;
                 info.myPot = 2 * MatchData.myChallengeFee;
                 RootSingleton.instance.CurrentPlayer.RequestCoinTransaction(MatchData.myChallengeFee);
 
-                FacebookOrganizer.GetInstance().LoadUserData(myOpponentData);
+                FacebookOrganizer.GetInstance().LoadUserData(opponentData);
             }
             else
             {

@@ -24,14 +24,14 @@ public class CustomBetButton : MonoBehaviour
 	        		{
 						int currentCoins = RootSingleton.instance.CurrentPlayer.GetCurrentCoinAmount();
 						currentCoins = currentCoins <= 0 ? 25 : currentCoins;
-						int minpossibleBet = 25;
+						int minPossibleBet = 25;
 						if(newBet > currentCoins)
 						{
 							newBet = currentCoins;
 						}
-						else if(newBet < minpossibleBet)
+						else if(newBet < minPossibleBet)
 						{
-							newBet = minpossibleBet;
+							newBet = minPossibleBet;
 						}
 						myChallengeSetup.ResetButtons();
 						myChallengeSetup.SetAmount(newBet);

@@ -167,11 +167,11 @@ public static class CustomUtility
 		int length = Math.Max(store.Length, current.Length);
 		for (int i = 0; i < length; i++)
 		{
-			int a = i < store.Length ? store[i] : 0;
-			int b = i < current.Length ? current[i] : 0;
-			if (a != b)
+			int storePart = i < store.Length ? store[i] : 0;
+			int currentPart = i < current.Length ? current[i] : 0;
+			if (storePart != currentPart)
 			{
-				return a > b;
+				return storePart > currentPart;
 			}
 		}
 		return false;

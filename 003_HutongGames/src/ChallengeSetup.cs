@@ -230,8 +230,7 @@ public class ChallengeSetup : MonoBehaviour
 	{
 		PopUpStruct data = new PopUpStruct();
 		data.myScreen = PopUpScreen.PUS_NO_COINS;
-		SerializableData.PopupMessage message = SerializableData.PopupMessage.Create(MatchData.myOpponentChallengeData.myBetAmount);
-		data.myMessage = message;
+		data.myMessage = SerializableData.PopupMessage.Create(MatchData.myOpponentChallengeData.myBetAmount);
 		//Other player's entry fee
 		myEntryAmount = MatchData.myOpponentChallengeData.myBetAmount;
 		Postmaster.GetInstance().SendMessage(PMMessageType.PM_GUI_SHOW_POP_UP, data);
@@ -248,8 +247,7 @@ public class ChallengeSetup : MonoBehaviour
 		{
 			PopUpStruct data = new PopUpStruct();
 			data.myScreen = PopUpScreen.PUS_NO_COINS;
-			SerializableData.PopupMessage message = SerializableData.PopupMessage.Create(myMinAmount);
-			data.myMessage = message;
+			data.myMessage = SerializableData.PopupMessage.Create(myMinAmount);
 			myEntryAmount = myMinAmount;
 			Postmaster.GetInstance().SendMessage(PMMessageType.PM_GUI_SHOW_POP_UP, data);
 		}
@@ -280,8 +278,7 @@ public class ChallengeSetup : MonoBehaviour
 		{
 			PopUpStruct data = new PopUpStruct();
 			data.myScreen = PopUpScreen.PUS_NO_COINS;
-			SerializableData.PopupMessage message = SerializableData.PopupMessage.Create(MatchData.myChallengeFee);
-			data.myMessage = message;
+			data.myMessage = SerializableData.PopupMessage.Create(MatchData.myChallengeFee);
 			myEntryAmount = MatchData.myChallengeFee;
 			Postmaster.GetInstance().SendMessage(PMMessageType.PM_GUI_SHOW_POP_UP, data);
 		}
@@ -322,8 +319,7 @@ public class ChallengeSetup : MonoBehaviour
 			{
 				PopUpStruct data = new PopUpStruct();
 				data.myScreen = PopUpScreen.PUS_NO_COINS;
-				SerializableData.PopupMessage message = SerializableData.PopupMessage.Create(MatchData.myChallengeFee);
-				data.myMessage = message;
+				data.myMessage = SerializableData.PopupMessage.Create(MatchData.myChallengeFee);
 				Postmaster.GetInstance().SendMessage(PMMessageType.PM_GUI_SHOW_POP_UP, data);
 			}
 			else if(MatchData.myCurrentLevelType == LevelType.LT_RECIVED_CHALLENGE)

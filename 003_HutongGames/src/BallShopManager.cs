@@ -345,8 +345,7 @@ public class BallShopManager : MonoBehaviour
 	public BallLevel GetCurrentBallLevel()
 	{
 		List<BallLevel> ballList = myLevels[(int)myActiveBallBrand].myLevels;
-		BallLevel currentBall = ballList[myCurrentActiveBallIndex];
-		return currentBall;
+		return ballList[myCurrentActiveBallIndex];
 	}
 
 	public void UpgradeInstant(bool isVideoReward = false)

@@ -384,7 +384,7 @@ public class ChallengeCenterScreen : MonoBehaviour
 
 	public bool HasAChallengeActive(string aSenderID, string aReciverID)
 	{
-		int challengeCounter = 0; //this cap us now to 3
+		int challengeCounter = 0; //this caps us at 3 for now
 
 		for (int i = 0; i < this.myActiveEntries.Count; i++)
 		{

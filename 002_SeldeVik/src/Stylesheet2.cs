@@ -42,13 +42,13 @@ namespace SeldeVik
 			for (int i = 0; i < fields.Length; i++) {
 				string fieldName = fields [i].Name;
 				System.Type fieldType = fields [i].FieldType;
-				object val = fields [i].GetValue (de);
+				object value = fields [i].GetValue (de);
 				object protoVal = fields [i].GetValue (prototype);
 				bool unset = false;
-				if ((fieldType == typeof (int)) || (fieldType == typeof (int)) || (fieldType == typeof (long))) {
-					unset = System.Convert.ToInt64 (val) == 0;
+				if ((fieldType == typeof (int)) || (fieldType == typeof (long))) {
+					unset = System.Convert.ToInt64 (value) == 0;
 				} else {
-					unset = (val == null);
+					unset = (value == null);
 				}
 				if (unset && (protoVal != null)) {
 					fields [i].SetValue (de, protoVal);

@@ -227,8 +227,8 @@ namespace SeldeVik
         public LocalServer1() : base("LocalServer")
         {
             System.Random random = new System.Random();
-            bool flag = false;
-            while (!flag)
+            bool started = false;
+            while (!started)
             {
                 this.port = random.Next(8100, 8400);
                 try
@@ -236,7 +236,7 @@ namespace SeldeVik
                     this.httpServer.Start(this.port);
                     Logger.debug("LocalServer: Listening on port " + this.port, Logger.Priority.INFO);
                     this.componentReady();
-                    flag = true;
+                    started = true;
                 }
                 catch (Exception exception)
                 {
@@ -258,7 +258,7 @@ namespace SeldeVik
 
     public class LocalServer : EngineComponent
     {
-        private Thread _serverThread1;
+        private Thread _serverThread;
         private HttpListener _listener;
         private object theLock = new object();
         public int port;
@@ -287,14 +287,14 @@ namespace SeldeVik
             this.readyCallback = cb;
             this.embeddingScript = es;
             this.random = new System.Random();
-            bool flag = false;
-            while (!flag)
+            bool started = false;
+            while (!started)
             {
                 int candidatePort = this.random.Next(8100, 8400);
                 try
                 {
                     this.Initialize(candidatePort);
-                    flag = true;
+                    started = true;
                 }
                 catch (Exception exception)
                 {
@@ -307,9 +307,9 @@ namespace SeldeVik
             this.port = port;
             Logger.debug("LocalServer.Listen: Creating new listener.", Logger.Priority.INFO);
             this.setupListener(port);
-            this._serverThread1 = new Thread(new ThreadStart(this.Listen));
-            this._serverThread1.IsBackground = true;
-            this._serverThread1.Start();
+            this._serverThread = new Thread(new ThreadStart(this.Listen));
+            this._serverThread.IsBackground = true;
+            this._serverThread.Start();
             this.isInitialised = true;
         }
 
@@ -339,26 +339,26 @@ namespace SeldeVik
                 Logger.debug("LocalServer.restart: Closing running thread (you may see an exception) Existing listener " + this._listener.GetHashCode(), Logger.Priority.INFO);
                 this._listener.Close();
                 Logger.debug("LocalServer.restart: Closed listener. Waiting for join.", Logger.Priority.INFO);
-                this._serverThread1.Join();
+                this._serverThread.Join();
                 Logger.debug("LocalServer.restart: Creating new thread", Logger.Priority.INFO);
                 this.random = new System.Random();
-                bool flag = false;
-                while (!flag)
+                bool started = false;
+                while (!started)
                 {
                     this.port = this.random.Next(8100, 8400);
                     try
                     {
                         this.setupListener(this.port);
-                        flag = true;
+                        started = true;
                     }
                     catch (Exception exception)
                     {
                     }
                 }
 
-                this._serverThread1 = new Thread(new ThreadStart(this.Listen));
-                this._serverThread1.IsBackground = true;
-                this._serverThread1.Start();
+                this._serverThread = new Thread(new ThreadStart(this.Listen));
+                this._serverThread.IsBackground = true;
+                this._serverThread.Start();
                 Logger.debug("LocalServer.restart: Now listening on port " + this.port);
                 string localPortHack = "var localPort = " + this.port + ";";
                 BratazoEngine.instance.jsRunner.executeJs(localPortHack);
@@ -368,7 +368,7 @@ namespace SeldeVik
 
         public void Stop()
         {
-            this._serverThread1.Abort();
+            this._serverThread.Abort();
             this._listener.Stop();
         }
 
@@ -403,13 +403,13 @@ namespace SeldeVik
         private void Process(HttpListenerContext context)
         {
 
-              string str = "LocalServer.Process: URL " + context.Request.Url + "\n";
-              str = str + "LocalServer.Process: Method " + context.Request.HttpMethod + "\n";
-              foreach (string str2 in context.Request.Headers.AllKeys)
+              string info = "LocalServer.Process: URL " + context.Request.Url + "\n";
+              info = info + "LocalServer.Process: Method " + context.Request.HttpMethod + "\n";
+              foreach (string key in context.Request.Headers.AllKeys)
               {
-                  str = str + "LocalServer.Process " + str2 + " -> " + context.Request.Headers.Get(str2) + "\n";
+                  info = info + "LocalServer.Process " + key + " -> " + context.Request.Headers.Get(key) + "\n";
               }
-              Logger.debug(str, Logger.Priority.INFO);
+              Logger.debug(info, Logger.Priority.INFO);
 
               string crh = context.Request.Headers.Get("Access-Control-Request-Headers");
               string ownOrigin;
@@ -507,18 +507,18 @@ namespace SeldeVik
       public string status()
       {
           string result = string.Empty;
-          if (this._serverThread1 == null)
+          if (this._serverThread == null)
           {
               result = result + "Server thread 1 not initialised. ";
           }
           else
           {
-              result = result + "Server thread 1 initialised: " + this._serverThread1.GetHashCode();
-              if (this._serverThread1.IsAlive)
+              result = result + "Server thread 1 initialised: " + this._serverThread.GetHashCode();
+              if (this._serverThread.IsAlive)
               {
                   result = result + " Alive ";
               }
-              result = result + " State " + this._serverThread1.ThreadState + " ";
+              result = result + " State " + this._serverThread.ThreadState + " ";
           }
           if (this._listener != null)
           {

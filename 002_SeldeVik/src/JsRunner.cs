@@ -327,7 +327,7 @@ namespace SeldeVik {
                     r = this.Engine.Object.Construct() ;
                     var keyCollection = (obj as Dictionary<string, object>).Keys;
                     foreach (var key in keyCollection)
-                        (r as ObjectInstance)[(string) key] = csToJurassic((obj as Dictionary<string, object>)[(string) key]) ;
+                        (r as ObjectInstance)[key] = csToJurassic((obj as Dictionary<string, object>)[key]) ;
                     }
                 else if (obj.GetType().IsGenericType &&
                          obj.GetType().GetGenericTypeDefinition() == typeof(List<>)) {
@@ -379,9 +379,9 @@ namespace SeldeVik {
                     end = rulesText.Length ;
                     }
                 Debug.Log("JsRunner.loadRules: Fragment " + start + " - " + end );
-                string f = rulesText.Substring(start, end - start) ;
+                string fragment = rulesText.Substring(start, end - start) ;
                 string script =
-                    "try {" + f + "} catch (exc) {" +
+                    "try {" + fragment + "} catch (exc) {" +
                     "    sendMessage({kind: 'jsException', where: 'loadRules', errorMessage: exc.message });" + 
                     "    log('Exception when loading rules: ' + exc.message);" +
                     "}" ;
@@ -390,7 +390,7 @@ namespace SeldeVik {
                 start = end ;
                 }
 
-            string blerg = "log('Calling initFuncs');" +
+            string initFuncsScript = "log('Calling initFuncs');" +
                 "try {" +
                 "    initFuncs();" +
                 "} catch (exc) {" +
@@ -398,7 +398,7 @@ namespace SeldeVik {
                 "    log('Exception when loading rules: ' + exc.message);" +
                 "}" ;
 
-            executeJs(blerg) ;
+            executeJs(initFuncsScript) ;
 
             componentReady();
             }
@@ -463,7 +463,7 @@ namespace SeldeVik {
                                 string userId = (string) inputDict ["userId"];
                                 string gameId = (string) inputDict ["gameId"];
                                 string name = (string) inputDict ["name"];
-                                object value = (object) inputDict ["value"];
+                                object value = inputDict ["value"];
                                 object res = BratazoEngine.instance.database.userEng.setUserSetting(userId, gameId, name, value) ;
                                 outputDict ["status"] = "success";
                                 outputDict ["data"] = res;
@@ -533,22 +533,22 @@ namespace SeldeVik {
                                 outputDict ["reason"] = "Method not found: " + fname;
                             }
                         } else if (cname.Equals("database")) {
-                            object key = (object) inputDict ["key"];
+                            object key = inputDict ["key"];
                             object res = BratazoEngine.instance.database.getObject(key) ;
                             outputDict ["status"] = "success";
                             outputDict ["data"] = res;
                         } else if (cname.Equals("system_eng")) {
                             if (fname.Equals("log")) {
-                                object s = (object) inputDict ["data"];
-                                Debug.Log("JsRunner.callNativeFunction: log " + SeldeVik.MiniJSON.Json.Serialize(s as object));
-                                Logger.debug(s, Logger.Priority.INFO | Logger.Priority.PAIRING1);
+                                object data = inputDict ["data"];
+                                Debug.Log("JsRunner.callNativeFunction: log " + SeldeVik.MiniJSON.Json.Serialize(data));
+                                Logger.debug(data, Logger.Priority.INFO | Logger.Priority.PAIRING1);
                                 outputDict ["status"] = "success";
                                 outputDict ["data"] = null;
                             } else if (fname.Equals("sendEvent")) {
                                 Debug.Log("JsRunner.sendEvent");
-                                object x = (object) inputDict ["evt"];
+                                object evtData = inputDict ["evt"];
                                 try {
-                                    Dictionary<string, object> evtDict = (Dictionary<string, object>) x;
+                                    Dictionary<string, object> evtDict = (Dictionary<string, object>) evtData;
                                     Debug.Log("JsRunner.sendEvent");
                                     BratazoEvent evt = (BratazoEvent) Deserializer.instantiateFromData(typeof(BratazoEvent), evtDict);
                                     evt.dict = evtDict;

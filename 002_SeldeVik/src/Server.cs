@@ -62,8 +62,7 @@ namespace SeldeVik
 				string authToken = identity + ":" + creds.secret;
 				Logger.debug ("getAuth: " + identity);
 				string encodedAuth = Convert.ToBase64String(Encoding.UTF8.GetBytes(authToken));
-				string retVal = "Basic " + encodedAuth;
-				return(retVal);
+				return("Basic " + encodedAuth);
 			}
 			else
 			{
@@ -216,34 +215,34 @@ namespace SeldeVik
 				}
 			} // retries
 			
-			Dictionary<string, object> retjo;
+			Dictionary<string, object> response;
 			if (status != 200)
 			{
-				retjo = new Dictionary<string, object>();
-				retjo.Add ("status", "fail");
-				retjo.Add ("reason", "networkError");
+				response = new Dictionary<string, object>();
+				response.Add ("status", "fail");
+				response.Add ("reason", "networkError");
 			}
 			else
 			{
-				retjo = (Dictionary<string, object>) MiniJSON.Json.Deserialize (responseText);
+				response = (Dictionary<string, object>) MiniJSON.Json.Deserialize (responseText);
 			}
 
 			// Handle any database deltas
-			if (retjo.ContainsKey("dbdiff"))
+			if (response.ContainsKey("dbdiff"))
 			{
-				List<object> dbdiff = (List<object>)(retjo["dbdiff"]);
+				List<object> dbdiff = (List<object>)(response["dbdiff"]);
 
 				foreach (object o in dbdiff)
 				{
-					Dictionary<string, object> od = (Dictionary<string, object>)o;
-					BratazoEngine.instance.database.updateOp(od);
+					Dictionary<string, object> op = (Dictionary<string, object>)o;
+					BratazoEngine.instance.database.updateOp(op);
 				}
 			}
 
 
 			if (cb!=null)
 			{
-				cb(retjo);
+				cb(response);
 			}
 		}
 

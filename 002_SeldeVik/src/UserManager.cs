@@ -24,17 +24,16 @@ namespace SeldeVik {
 
 		void readStored()
 		{
-			string text = BratazoPlayerPrefs.GetString("bratazo_dict");
-			if(text != null && text != string.Empty) {
-				Logger.debug("UserManager.readStored: Read " + text.Length + " characters");
-				object jsonObject = Json.Deserialize(text);
-				Dictionary<string, object> obj = (Dictionary<string, object>)jsonObject;
+			string storedJson = BratazoPlayerPrefs.GetString("bratazo_dict");
+			if(storedJson != null && storedJson != string.Empty) {
+				Logger.debug("UserManager.readStored: Read " + storedJson.Length + " characters");
+				Dictionary<string, object> stored = (Dictionary<string, object>)Json.Deserialize(storedJson);
 
-				storedUser.userId = (string)obj["userId"];
-				storedUser.userType = (string)obj["userType"];
-				if(obj.ContainsKey("userCredentials")) {
+				storedUser.userId = (string)stored["userId"];
+				storedUser.userType = (string)stored["userType"];
+				if(stored.ContainsKey("userCredentials")) {
 					storedUser.userCredentials = new Credentials();
-					Dictionary<string, object> credentials = (Dictionary<string, object>)obj["userCredentials"];
+					Dictionary<string, object> credentials = (Dictionary<string, object>)stored["userCredentials"];
 					if(credentials.ContainsKey("type")) storedUser.userCredentials.type = (string)credentials["type"];
 					if(storedUser.userCredentials.type == "emailPwd") {
 						if(credentials.ContainsKey("email")) storedUser.userCredentials.identity = (string)credentials["email"];
@@ -47,28 +46,28 @@ namespace SeldeVik {
 				} else {
 					storedUser.userCredentials = null;
 				}
-				storedUser.status = (string)obj["status"];
-				if(obj.ContainsKey("expGroups")) {
-					storedUser.expGroups = (Dictionary<string, object>)obj["expGroups"];
+				storedUser.status = (string)stored["status"];
+				if(stored.ContainsKey("expGroups")) {
+					storedUser.expGroups = (Dictionary<string, object>)stored["expGroups"];
 				} else {
 					storedUser.expGroups = new Dictionary<string, object>();
 				}
-				if(obj.ContainsKey("supportedCauses"))
-					storedUser.supportedCauses = (List<Dictionary<string, object>>)obj["supportedCauses"];
+				if(stored.ContainsKey("supportedCauses"))
+					storedUser.supportedCauses = (List<Dictionary<string, object>>)stored["supportedCauses"];
 				else
 					storedUser.supportedCauses = new List<Dictionary<string, object>>();
-				if(obj.ContainsKey("settings"))
-					storedUser.settings = (Dictionary<string, object>)obj["settings"];
+				if(stored.ContainsKey("settings"))
+					storedUser.settings = (Dictionary<string, object>)stored["settings"];
 				else
 					storedUser.settings = new Dictionary<string, object>();
-				if(obj.ContainsKey("successfulCredentials")) {
+				if(stored.ContainsKey("successfulCredentials")) {
 					storedUser.successfulCredentials = new List<Dictionary<string, object>>();
-					Debug.Log("readStored: Converting " + obj["successfulCredentials"] + " to " + storedUser.successfulCredentials);
-					IList storedCredentials = obj["successfulCredentials"] as IList;
+					Debug.Log("readStored: Converting " + stored["successfulCredentials"] + " to " + storedUser.successfulCredentials);
+					IList storedCredentials = stored["successfulCredentials"] as IList;
 					if(storedCredentials != null) {
-						foreach(object cobj in storedCredentials) {
-							Debug.Log("readStored. cobj " + cobj);
-							Dictionary<string, object> cred = (Dictionary<string, object>)cobj;
+						foreach(object storedCredential in storedCredentials) {
+							Debug.Log("readStored. cobj " + storedCredential);
+							Dictionary<string, object> cred = (Dictionary<string, object>)storedCredential;
 							storedUser.successfulCredentials.Add(cred);
 						}
 					}
@@ -81,18 +80,18 @@ namespace SeldeVik {
 
 		void writeStored()
 		{
-			Dictionary<string, object> obj = new Dictionary<string, object>();
-			obj["userId"] = storedUser.userId;
-			obj["userType"] = storedUser.userType;
+			Dictionary<string, object> stored = new Dictionary<string, object>();
+			stored["userId"] = storedUser.userId;
+			stored["userType"] = storedUser.userType;
 			if(storedUser.userCredentials != null)
-				obj["userCredentials"] = storedUser.userCredentials.toDict();
-			obj["status"] = storedUser.status;
-			obj["expGroups"] = storedUser.expGroups;
-			obj["settings"] = storedUser.settings;
-			obj["successfulCredentials"] = storedUser.successfulCredentials;
-			obj["version"] = currentVersion;
+				stored["userCredentials"] = storedUser.userCredentials.toDict();
+			stored["status"] = storedUser.status;
+			stored["expGroups"] = storedUser.expGroups;
+			stored["settings"] = storedUser.settings;
+			stored["successfulCredentials"] = storedUser.successfulCredentials;
+			stored["version"] = currentVersion;
 
-			string jsonString = Json.Serialize(obj);
+			string jsonString = Json.Serialize(stored);
 			Debug.Log("UserManager.writeStored: Writing " + jsonString.Length + " characters");
 			BratazoPlayerPrefs.SetString("bratazo_dict", jsonString);
 			BratazoPlayerPrefs.SetString("bratazo_version", currentVersion);
@@ -164,23 +163,23 @@ namespace SeldeVik {
 				storedUser.status = "authenticated";
 				storedUser.userCredentials = successfulCreds;
 			}
-			Dictionary<string, object> newSucCred = null;
+			Dictionary<string, object> storedCred = null;
 			foreach(Dictionary<string, object> cred in storedUser.successfulCredentials) {
 				if(object.Equals(cred["type"], successfulCreds.type) && object.Equals(cred["authority"], successfulCreds.authority) && object.Equals(cred["identity"], successfulCreds.identity)) {
-					newSucCred = cred;
+					storedCred = cred;
 					break;
 				}
 			}
-			if(newSucCred != null) {
-				newSucCred["secret"] = successfulCreds.secret;
+			if(storedCred != null) {
+				storedCred["secret"] = successfulCreds.secret;
 			} else {
-				newSucCred = (new Dictionary<string, object>() {
+				storedCred = (new Dictionary<string, object>() {
 					{"type", successfulCreds.type},
 					{"authority", successfulCreds.authority},
 					{"identity", successfulCreds.identity},
 					{"secret", successfulCreds.secret}
 				});
-				storedUser.successfulCredentials.Add(newSucCred);
+				storedUser.successfulCredentials.Add(storedCred);
 			}
 			writeStored();
 			BratazoEngine.instance.currentUserChanged();
@@ -247,8 +246,7 @@ namespace SeldeVik {
 
 		void loginStored()
 		{
-			Credentials tryCreds = new Credentials ();
-			tryCreds = storedUser.userCredentials;
+			Credentials tryCreds = storedUser.userCredentials;
 			BratazoEngine.instance.server.Get (tryCreds, "/user/user/me", (Dictionary<string, object> response) => {
 				KarmaDataResult<User> result = new KarmaDataResult<User>(response);
 				if(result.status == "success") {
@@ -331,14 +329,14 @@ namespace SeldeVik {
 
 		public void addEmailAndPassword(string email, string password, bool requireExisting, string requestId, Func<KarmaDataResult<User>, object> cb)
 		{
-			Dictionary<string, object> obj = new Dictionary<string, object>();
-			obj["type"] = "emailPwd";
-			obj["email"] = email;
-			obj["password"] = password;
+			Dictionary<string, object> body = new Dictionary<string, object>();
+			body["type"] = "emailPwd";
+			body["email"] = email;
+			body["password"] = password;
 			if(requireExisting) {
-				obj["existing"] = 1;
+				body["existing"] = 1;
 			}
-			BratazoEngine.instance.server.Post("/user/user/me/identity", obj, (Dictionary<string, object> response) => {
+			BratazoEngine.instance.server.Post("/user/user/me/identity", body, (Dictionary<string, object> response) => {
 				KarmaDataResult<User> result = new KarmaDataResult<User>(response);
 				if(result.status == "success") {
 					string userId = result.data.userId;
@@ -384,18 +382,18 @@ namespace SeldeVik {
 
 		public void addOauthIdentity(string identity, string authority, string oauthApp, string secret, string requestId, Func<KarmaDataResult<User>, object> cb)
 		{
-			Dictionary<string, object> obj = new Dictionary<string, object>();
-			obj["type"] = "external";
-			obj["authority"] = authority;
-			obj["secret"] = secret;
+			Dictionary<string, object> body = new Dictionary<string, object>();
+			body["type"] = "external";
+			body["authority"] = authority;
+			body["secret"] = secret;
 			string oauthIdentity;
 			if (oauthApp != null && identity != null) {
 				oauthIdentity = oauthApp + "/" + identity;
 			} else {
 				oauthIdentity = string.Empty;
 			}
-			obj["identity"] = oauthIdentity;
-			BratazoEngine.instance.server.Post("/user/user/me/identity", obj, (Dictionary<string, object> response) => {
+			body["identity"] = oauthIdentity;
+			BratazoEngine.instance.server.Post("/user/user/me/identity", body, (Dictionary<string, object> response) => {
 				KarmaDataResult<User> result = new KarmaDataResult<User>(response);
 				if(result.status == "success") {
 					string userId = result.data.userId;
@@ -443,11 +441,11 @@ namespace SeldeVik {
 		{
 			if (storedUser.status == "authenticated") {
 				Logger.debug ("UserManager.registerUser: Authenticated user.");
-				Dictionary<string, object> obj = new Dictionary<string, object> ();
-				obj ["type"] = "emailPwd";
-				obj ["email"] = email;
-				obj ["password"] = password;
-				BratazoEngine.instance.server.Post ("/user/user/me/identity", obj, (Dictionary<string, object> response) => {
+				Dictionary<string, object> body = new Dictionary<string, object> ();
+				body ["type"] = "emailPwd";
+				body ["email"] = email;
+				body ["password"] = password;
+				BratazoEngine.instance.server.Post ("/user/user/me/identity", body, (Dictionary<string, object> response) => {
 					KarmaDataResult<User> result = new KarmaDataResult<User> (response);
 					if (result.status == "success") {
 						string userId = result.data.userId;
@@ -508,23 +506,23 @@ namespace SeldeVik {
 
 		public void postAnonymousUser(Dictionary<string, object> moreInfo, Func<KarmaDataResult<string>, object> cb=null)
 		{
-			Dictionary<string, object> obj = new Dictionary<string, object>();
+			Dictionary<string, object> body = new Dictionary<string, object>();
 			Credentials newCreds = new Credentials();
 			string userName = Guid.NewGuid().ToString("N");
 			newCreds.secret = Guid.NewGuid().ToString("N");
 			newCreds.type = "external";
 			newCreds.authority = "bratazo";
 			newCreds.identity = userName;
-			obj["userName"] = userName;
-			obj["credentials"] = newCreds.toDict();
-			obj["gameId"] = BratazoEngine.instance.BratazoAppId;
+			body["userName"] = userName;
+			body["credentials"] = newCreds.toDict();
+			body["gameId"] = BratazoEngine.instance.BratazoAppId;
 			if(moreInfo != null)
-				obj["settings"] = moreInfo;
+				body["settings"] = moreInfo;
 			string prefLang = BratazoNative.getPreferredLanguage ();
 			if (prefLang != null) {
-				obj ["preferredLanguage"] = prefLang;
+				body ["preferredLanguage"] = prefLang;
 			}
-			BratazoEngine.instance.server.Post("/user/user", obj, (Dictionary<string, object> response) => {
+			BratazoEngine.instance.server.Post("/user/user", body, (Dictionary<string, object> response) => {
 				KarmaDataResult<string> result = new KarmaDataResult<string>(response);
 				if(result.status == "success") {
 					storedUser.userId = result.data;
@@ -555,15 +553,15 @@ namespace SeldeVik {
 			newCreds.type = "emailPwd";
 			newCreds.identity = email;
 			newCreds.secret = password;
-			Dictionary<string, object> obj = new Dictionary<string, object>();
-			obj["userName"] = userName;
-			obj["credentials"] = newCreds.toDict();
-			obj["gameId"] = BratazoEngine.instance.BratazoAppId;
+			Dictionary<string, object> body = new Dictionary<string, object>();
+			body["userName"] = userName;
+			body["credentials"] = newCreds.toDict();
+			body["gameId"] = BratazoEngine.instance.BratazoAppId;
 			string prefLang = BratazoNative.getPreferredLanguage ();
 			if (prefLang != null) {
-				obj ["preferredLanguage"] = prefLang;
+				body ["preferredLanguage"] = prefLang;
 			}
-			BratazoEngine.instance.server.Post("/user/user", obj, (Dictionary<string, object> response) => {
+			BratazoEngine.instance.server.Post("/user/user", body, (Dictionary<string, object> response) => {
 				KarmaDataResult<string> result = new KarmaDataResult<string>(response);
 				if(result.status == "success") {
 					storedUser.userType = "identified";
@@ -603,9 +601,9 @@ namespace SeldeVik {
 
 		public void setUserName(string userName, Func<System.Object, System.Object> cb)
 		{
-			Dictionary<string, object> obj = new Dictionary<string, object>();
-			obj["userName"] = userName;
-			BratazoEngine.instance.server.Put("/user/user/me", obj, (Dictionary<string, object> response) => {
+			Dictionary<string, object> body = new Dictionary<string, object>();
+			body["userName"] = userName;
+			BratazoEngine.instance.server.Put("/user/user/me", body, (Dictionary<string, object> response) => {
 				KarmaDataResult<User> result = new KarmaDataResult<User>(response);
 				if(result.status == "success") {
 					storedUser.userName = userName;
@@ -702,13 +700,13 @@ namespace SeldeVik {
 				Logger.debug("UserManager.updateUserSupport: UserSupport userId=" + storedUser.userId);
 				if(res.status == "success") {
 					storedUser.supportedCauses.Clear();
-					foreach(UserSupport us in res.data) {
-						Logger.debug("UserID " + us.userId + " GameID " + us.gameId + " CauseId " + us.causeId);
-						if(us.causeId != null) {
-							BratazoEngine.instance.dm.GetCause(us.causeId, (KarmaDataResult<Cause> cr) => {
-								if(cr.status == "success") {
-									Logger.debug("Cause " + cr.data.name + " KP " + us.kp);
-									storedUser.supportedCauses.Add(new Dictionary<string, object>() { { "causeId", cr.data.causeId }, { "name", cr.data.name }, { "image", cr.data.image } });
+					foreach(UserSupport support in res.data) {
+						Logger.debug("UserID " + support.userId + " GameID " + support.gameId + " CauseId " + support.causeId);
+						if(support.causeId != null) {
+							BratazoEngine.instance.dm.GetCause(support.causeId, (KarmaDataResult<Cause> causeResult) => {
+								if(causeResult.status == "success") {
+									Logger.debug("Cause " + causeResult.data.name + " KP " + support.kp);
+									storedUser.supportedCauses.Add(new Dictionary<string, object>() { { "causeId", causeResult.data.causeId }, { "name", causeResult.data.name }, { "image", causeResult.data.image } });
 								} else {
 									Logger.debug("updateUserSupport: GetCause() failed");
 								}
@@ -732,8 +730,8 @@ namespace SeldeVik {
 				Logger.debug("UserManager.updateKpInGame: userId=" + storedUser.userId);
 				if(res.status == "success") {
 					storedUser.kpsInGame = 0;
-					foreach(UserSupport us in res.data) {
-						storedUser.kpsInGame += us.kp;
+					foreach(UserSupport support in res.data) {
+						storedUser.kpsInGame += support.kp;
 					}
 				}
 				if(cb != null) {
@@ -770,8 +768,7 @@ namespace SeldeVik {
 		public Dictionary<string, System.Object> getExpGroupData(string expId)
 		{
 			if (storedUser.expGroups.ContainsKey (expId)) {
-				Dictionary<string, System.Object> expData = (Dictionary<string, object>)storedUser.expGroups [expId];
-				return expData;
+				return (Dictionary<string, object>)storedUser.expGroups [expId];
 			}
 			return null;
 		}
@@ -825,8 +822,8 @@ namespace SeldeVik {
 					}
 					foreach(string expId in eraseList) {
 						Dictionary<string,System.Object> exp = (Dictionary<string, object>)storedUser.expGroups[expId];
-						Dictionary<string, System.Object> obj = new Dictionary<string, System.Object>() { {"userId", storedUser.userId}, { "expId", expId }, { "egId", exp["egId"] }, { "override", 1 } };
-						BratazoEngine.instance.server.Post("/exp/user", obj, (Dictionary<string, System.Object> EventResult) => {
+						Dictionary<string, System.Object> body = new Dictionary<string, System.Object>() { {"userId", storedUser.userId}, { "expId", expId }, { "egId", exp["egId"] }, { "override", 1 } };
+						BratazoEngine.instance.server.Post("/exp/user", body, (Dictionary<string, System.Object> postResponse) => {
 							Logger.debug("UserManager.syncExpGroups: Posted " + expId + " -> " + exp["egId"]);
 							return null;
 						});

@@ -19,13 +19,11 @@ namespace SeldeVik {
         }
         
         public static VisualObject create(TextElement te) {
-            VisualText visText = new VisualText(te);
-            return visText;
+            return new VisualText(te);
         }
 
         public static VisualObject create(ImageElement ie) {
-            VisualImage visImage = new VisualImage(ie);
-            return visImage;
+            return new VisualImage(ie);
         }
 
         public static VisualObject create(ImageList il) {
@@ -40,15 +38,12 @@ namespace SeldeVik {
          /// name and the id arguments.
          /// </summary>
          public static VisualObject create(InputElement ie) {
-            VisualLabelledTextInput vlti = new VisualLabelledTextInput(ie.id,
+            return new VisualLabelledTextInput(ie.id,
             ie.id, ie.placeholder, ie.description, ie.value, ie.contentType);
-            
-            return vlti;
         }
 
          public static VisualObject create(TextInputElement tie) {
-             VisualTextInput vti = new VisualTextInput(tie);
-             return vti;
+             return new VisualTextInput(tie);
         }
          /// <summary>
          /// The checkbox always gets the fixed 30-pixel size from its constructor; only the
@@ -67,31 +62,25 @@ namespace SeldeVik {
                 height = new Dimension(cbe.height);
             else
                 height = new Dimension(48, Unit.PX);
-            VisualCheckbox vcb =  new VisualCheckbox(cbe.id, cbe.id, cbe.value);
-            return vcb;
+            return new VisualCheckbox(cbe.id, cbe.id, cbe.value);
         }
          public static VisualObject create(VboxElement ve) {
-             Vbox vbox = new SeldeVik.Vbox(ve);
-            return vbox;
+             return new SeldeVik.Vbox(ve);
         }
          public static VisualObject create(HboxElement he) {
-             Hbox hbox = new SeldeVik.Hbox(he);
-            return hbox;
+             return new SeldeVik.Hbox(he);
         }
 
          public static VisualObject create(ScrollboxElement sbe) {
-             Scrollbox sbox = new SeldeVik.Scrollbox(sbe);
-            return sbox;
+             return new SeldeVik.Scrollbox(sbe);
         }
 
-         public static VisualObject create(FillElement he) {
-             VisualFill vf = new SeldeVik.VisualFill();
-            return vf;
+         public static VisualObject create(FillElement fe) {
+             return new SeldeVik.VisualFill();
         }
 
          public static VisualObject create(ButtonElement be) {
-            VisualButton vb = new SeldeVik.VisualButton(be);
-            return vb;
+            return new SeldeVik.VisualButton(be);
         }
 
         /// <summary>

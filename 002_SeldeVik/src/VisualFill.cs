@@ -7,9 +7,9 @@ namespace SeldeVik
   {
     public Image image;
 
-    public VisualFill (FillElement vfe) : this()
+    public VisualFill (FillElement fe) : this()
     {
-      init(vfe);
+      init(fe);
     }
 
     public VisualFill ()
@@ -18,8 +18,8 @@ namespace SeldeVik
       targetWidth = new Dimension(0, Unit.PX);
       targetHeight = new Dimension(0, Unit.PX);
     }
-    public VisualFill init(FillElement sbe) {
-      base.init(sbe);
+    public VisualFill init(FillElement fe) {
+      base.init(fe);
       targetWidth = new Dimension(0, Unit.PX);
       targetHeight = new Dimension(0, Unit.PX);
       return this;

@@ -35,7 +35,7 @@ namespace SeldeVik
                          Font font,
                          int fontSize,
 		                     UnityAction cb) {
-      int paddingRight = 48;
+      int layoutHeight = 48;
       targetWidth = width;
       targetHeight = height;
       uiImage = new GameObject(id,typeof(CanvasRenderer)).AddComponent<Image>();
@@ -48,15 +48,15 @@ namespace SeldeVik
       uiButton.transition = Selectable.Transition.SpriteSwap;
       if (cb != null) uiButton.onClick.AddListener(cb);
       layout = uiImage.gameObject.AddComponent<VerticalLayoutGroup>();
-      (layout.transform as RectTransform).sizeDelta = new Vector2(200,paddingRight);
+      (layout.transform as RectTransform).sizeDelta = new Vector2(200,layoutHeight);
       layout.childForceExpandHeight = false;
       layout.childAlignment = TextAnchor.MiddleCenter;
-      Text txt = new GameObject(id + "_label").AddComponent<Text>();
-      txt.text = label;
-      txt.font = font;
-      txt.fontSize = fontSize;
-      txt.alignment = TextAnchor.MiddleCenter;
-      txt.rectTransform.SetParent(uiImage.transform);
+      Text labelText = new GameObject(id + "_label").AddComponent<Text>();
+      labelText.text = label;
+      labelText.font = font;
+      labelText.fontSize = fontSize;
+      labelText.alignment = TextAnchor.MiddleCenter;
+      labelText.rectTransform.SetParent(uiImage.transform);
     }
 
     public VisualButton init(ButtonElement be) {
@@ -74,7 +74,6 @@ namespace SeldeVik
         label = string.Empty;
       }
 
-      int paddingRight = 0;
       if (be.imageNormal != null) {
         imageNormal = null;
       }
@@ -114,7 +113,7 @@ namespace SeldeVik
 
     private void realise() 
     {
-      int paddingRight = 48;
+      int layoutHeight = 48;
       uiImage = new GameObject(id,typeof(CanvasRenderer)).AddComponent<Image>();
       uiImage.sprite = imageNormal;
       uiImage.type = Image.Type.Sliced;
@@ -124,16 +123,16 @@ namespace SeldeVik
       uiButton.targetGraphic = uiImage;
       uiButton.transition = Selectable.Transition.SpriteSwap;
       layout = uiImage.gameObject.AddComponent<VerticalLayoutGroup>();
-      (layout.transform as RectTransform).sizeDelta = new Vector2(200,paddingRight);
+      (layout.transform as RectTransform).sizeDelta = new Vector2(200,layoutHeight);
       layout.childForceExpandHeight = false;
       layout.childAlignment = TextAnchor.MiddleCenter;
-      Text tmp = new GameObject(id + "_label").AddComponent<Text>();
-      tmp.text = label;
-      tmp.font = font;
-      tmp.fontSize = fontSize;
-      tmp.color = color;
-      tmp.alignment = TextAnchor.MiddleCenter;
-      tmp.rectTransform.SetParent(uiImage.transform);
+      Text labelText = new GameObject(id + "_label").AddComponent<Text>();
+      labelText.text = label;
+      labelText.font = font;
+      labelText.fontSize = fontSize;
+      labelText.color = color;
+      labelText.alignment = TextAnchor.MiddleCenter;
+      labelText.rectTransform.SetParent(uiImage.transform);
       if (onClickDict != null) {
         addOnClick(onClickDict);
       }
@@ -149,14 +148,12 @@ namespace SeldeVik
 
     public override void addOnClick (Dictionary<string,object> ocd) {
       onClickDict = ocd;
-      UnityAction tmp = null;
-
-      tmp = () => 
+      UnityAction clickAction = () => 
       {
         performClickAction();
       };
 
-      uiButton.onClick.AddListener(tmp);
+      uiButton.onClick.AddListener(clickAction);
     }
   }
 

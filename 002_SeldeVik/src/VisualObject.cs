@@ -98,8 +98,8 @@ namespace SeldeVik
 		}
 
 		public void setInputValue (string inputId, string value) {
-			List<VisualInput> list = (popupContext as PopupContext2).getInputs ();
-			foreach (VisualInput vi in list) {
+			List<VisualInput> inputs = (popupContext as PopupContext2).getInputs ();
+			foreach (VisualInput vi in inputs) {
 				if (vi.id == inputId) {
 					vi.setValue (value);
 				}	
@@ -127,15 +127,14 @@ namespace SeldeVik
 				img = go.GetComponent<Border> ();
 			}
 			onClickDict = ocd;
-			UnityAction cb = null;
-			cb = delegate() {
+			UnityAction cb = delegate() {
 				this.performClickAction();
 			};
 
 			if (img != null) {
-				Button b = go.AddComponent<Button> ();
-				b.targetGraphic = img; // allows the highlight effects when the object is highlighted.
-				b.onClick.AddListener (cb);
+				Button button = go.AddComponent<Button> ();
+				button.targetGraphic = img; // allows the highlight effects when the object is highlighted.
+				button.onClick.AddListener (cb);
 			} else {
 				Logger.debug ("VisualObject.addOnClick: No targetImage found");
 			}

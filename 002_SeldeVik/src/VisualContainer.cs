@@ -76,23 +76,23 @@ namespace SeldeVik
 		public void addCloseButton (UnityAction cb) {
 			float offsetX = System.Convert.ToSingle (rootElement.closeButtonOffsetX);
 			float offsetY = System.Convert.ToSingle (rootElement.closeButtonOffsetY);
-			float cw = System.Convert.ToSingle (rootElement.closeButtonWidth);
-			float ch = System.Convert.ToSingle (rootElement.closeButtonHeight);
-			if ((cw == 0) && (ch == 0)) {
-				cw = 50;
-				ch = 50;
+			float closeWidth = System.Convert.ToSingle (rootElement.closeButtonWidth);
+			float closeHeight = System.Convert.ToSingle (rootElement.closeButtonHeight);
+			if ((closeWidth == 0) && (closeHeight == 0)) {
+				closeWidth = 50;
+				closeHeight = 50;
 			}
 			Image closeButton = (new GameObject ("CloseButton", typeof (CanvasRenderer))).AddComponent<Image> ();
 			closeButton.rectTransform.SetParent (root.transform);
 			closeButton.sprite = VisualObject.popupResources.m_closeButtonNormal;
 			closeButton.type = Image.Type.Sliced;
-			Button b = closeButton.gameObject.AddComponent<Button> ();
-			b.spriteState = new SpriteState () { pressedSprite = VisualObject.popupResources.m_closeButtonPressed};
-			b.targetGraphic = closeButton;
-			b.onClick.AddListener (cb);
-			b.transition = Selectable.Transition.SpriteSwap;
-			b.transform.localPosition = new Vector2 ((targetWidth.value * 0.5f) + offsetX, (targetHeight.value * 0.5f) + offsetY);
-			closeButton.rectTransform.sizeDelta = new Vector2 (cw, ch);
+			Button button = closeButton.gameObject.AddComponent<Button> ();
+			button.spriteState = new SpriteState () { pressedSprite = VisualObject.popupResources.m_closeButtonPressed};
+			button.targetGraphic = closeButton;
+			button.onClick.AddListener (cb);
+			button.transition = Selectable.Transition.SpriteSwap;
+			button.transform.localPosition = new Vector2 ((targetWidth.value * 0.5f) + offsetX, (targetHeight.value * 0.5f) + offsetY);
+			closeButton.rectTransform.sizeDelta = new Vector2 (closeWidth, closeHeight);
 		}
 	}
 }

@@ -23,14 +23,14 @@ namespace SeldeVik
       targetWidth = new Dimension(width,Unit.PX);
       targetHeight = new Dimension(height,Unit.PX);
       uiImage = new GameObject(name,typeof(CanvasRenderer)).AddComponent<Image>();
-      (uiImage.rectTransform as RectTransform).sizeDelta = new Vector2(width, height);
+      uiImage.rectTransform.sizeDelta = new Vector2(width, height);
       uiImage.preserveAspect = true;
-      ImageLoader il = uiImage.gameObject.AddComponent<ImageLoader>();
-      il.uiImage = uiImage;
-      il.imageURL = url;
-      il.targetHeight = height;
-      il.square = false;
-      il.popupResources = popupResources;
+      ImageLoader loader = uiImage.gameObject.AddComponent<ImageLoader>();
+      loader.uiImage = uiImage;
+      loader.imageURL = url;
+      loader.targetHeight = height;
+      loader.square = false;
+      loader.popupResources = popupResources;
       uiImage.gameObject.AddComponent<BoxCollider>();
     }
 
@@ -43,17 +43,17 @@ namespace SeldeVik
     }
 
     void realise () {
-      float x = 100.0f;
-      float y = 100.0f;
+      float width = 100.0f;
+      float height = 100.0f;
       uiImage = new GameObject(id,typeof(CanvasRenderer)).AddComponent<Image>();
-      (uiImage.rectTransform as RectTransform).sizeDelta = new Vector2(x, y);
+      uiImage.rectTransform.sizeDelta = new Vector2(width, height);
       uiImage.preserveAspect = true;
-      ImageLoader il = uiImage.gameObject.AddComponent<ImageLoader>();
-      il.uiImage = uiImage;
-      il.imageURL = url;
-      il.targetHeight = y;
-      il.square = false;
-      il.popupResources = popupResources;
+      ImageLoader loader = uiImage.gameObject.AddComponent<ImageLoader>();
+      loader.uiImage = uiImage;
+      loader.imageURL = url;
+      loader.targetHeight = height;
+      loader.square = false;
+      loader.popupResources = popupResources;
       uiImage.gameObject.AddComponent<BoxCollider>();
     }
 

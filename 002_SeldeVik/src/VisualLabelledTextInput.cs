@@ -11,33 +11,33 @@ namespace SeldeVik
   {
 
     private Image holder;
-    private Text txt;
+    private Text descriptionText;
     private InputField inputField;
 
     public VisualLabelledTextInput(string name, string id, string placeholder, string description, string value, string contentType)  {
       this.id = id;
       int textFieldFontSize = 20;
       int textFieldLabelFontSize = 18;
-      int textFieldPaddingHeight = 48;
+      int textFieldHeight = 48;
       int textFieldWidth = 500;
       int maxWidth = 700;
       targetWidth = new Dimension(textFieldWidth,Unit.PX);
-      targetHeight = new Dimension(textFieldPaddingHeight,Unit.PX);
+      targetHeight = new Dimension(textFieldHeight,Unit.PX);
       holder = new GameObject(name,typeof(CanvasRenderer)).AddComponent<Image>();
       HorizontalLayoutGroup hlg = holder.gameObject.AddComponent<HorizontalLayoutGroup>();
 
       holder.color = Color.clear;
-      holder.rectTransform.sizeDelta = new Vector2(textFieldWidth,textFieldPaddingHeight);
-      txt = new GameObject(name).AddComponent<Text>();
-      txt.text = description;
-      txt.rectTransform.SetParent(holder.transform);
-      txt.fontSize = textFieldLabelFontSize;
-      txt.font = popupResources.m_font;
-      txt.color = popupResources.m_windowContentColor;
-      txt.alignment = TextAnchor.MiddleRight;
+      holder.rectTransform.sizeDelta = new Vector2(textFieldWidth,textFieldHeight);
+      descriptionText = new GameObject(name).AddComponent<Text>();
+      descriptionText.text = description;
+      descriptionText.rectTransform.SetParent(holder.transform);
+      descriptionText.fontSize = textFieldLabelFontSize;
+      descriptionText.font = popupResources.m_font;
+      descriptionText.color = popupResources.m_windowContentColor;
+      descriptionText.alignment = TextAnchor.MiddleRight;
 
-      LayoutElement les = txt.gameObject.AddComponent<LayoutElement>();
-      les.preferredWidth = textFieldWidth * 0.3f;
+      LayoutElement labelLayout = descriptionText.gameObject.AddComponent<LayoutElement>();
+      labelLayout.preferredWidth = textFieldWidth * 0.3f;
 
       Image imgField = new GameObject(name,typeof(CanvasRenderer)).AddComponent<Image>();
       imgField.sprite = popupResources.m_textFieldNormal;
@@ -93,11 +93,10 @@ namespace SeldeVik
           inputField.inputType = InputField.InputType.Standard;
       }
 
-      LayoutElement le = inputField.gameObject.AddComponent<LayoutElement>();
-      le.preferredWidth = textFieldWidth * 0.7f;
+      LayoutElement fieldLayout = inputField.gameObject.AddComponent<LayoutElement>();
+      fieldLayout.preferredWidth = textFieldWidth * 0.7f;
 
-      PopupContext2 pc = (PopupContext2)popupContext;
-      pc.addInput(this);
+      ((PopupContext2)popupContext).addInput(this);
 
     }
 

@@ -122,15 +122,15 @@ namespace SeldeVik {
         /// the input.
         /// </summary>
         void realise() {
-            int topBorder = 48;
+            int fieldHeight = 48;
             int portraitWidth = 500;
             int landscapeWidth = 700;
             int windowWidth = portraitWidth;
             holder = new GameObject(id, typeof(CanvasRenderer)).AddComponent<Image>();
-            HorizontalLayoutGroup hlg = holder.gameObject.AddComponent<HorizontalLayoutGroup>();
+            HorizontalLayoutGroup holderLayout = holder.gameObject.AddComponent<HorizontalLayoutGroup>();
             holder.color = Color.clear;
             // Starting size of 500 by 48 before any parent layout resizes the holder.
-            holder.rectTransform.sizeDelta = new Vector2(windowWidth, topBorder);
+            holder.rectTransform.sizeDelta = new Vector2(windowWidth, fieldHeight);
 
             Image mainPanel = new GameObject(id, typeof(CanvasRenderer)).AddComponent<Image>();
             mainPanel.sprite = popupResources.m_textFieldNormal;
@@ -145,10 +145,10 @@ namespace SeldeVik {
             inputField.spriteState = new SpriteState() {pressedSprite = popupResources.m_textFieldFocused, highlightedSprite =  popupResources.m_textFieldFocused };
             inputField.targetGraphic = mainPanel;
             inputField.transition = Selectable.Transition.SpriteSwap;
-            HorizontalLayoutGroup hlg5 = mainPanel.gameObject.AddComponent<HorizontalLayoutGroup>();
+            HorizontalLayoutGroup panelLayout = mainPanel.gameObject.AddComponent<HorizontalLayoutGroup>();
             
             // The casts truncate, so a margin of 5.7 pads by 5 pixels.
-            hlg5.padding = new RectOffset((int)this.marginLeft, (int)this.marginRight, (int)this.marginTop, (int)this.marginBottom);
+            panelLayout.padding = new RectOffset((int)this.marginLeft, (int)this.marginRight, (int)this.marginTop, (int)this.marginBottom);
 
             inputField.textComponent = new GameObject("Label").AddComponent<Text>();
             inputField.textComponent.font = VisualObject.popupResources.m_font;
@@ -162,22 +162,22 @@ namespace SeldeVik {
              inputField.textComponent.supportRichText = false;
             inputField.textComponent.color = VisualObject.popupResources.m_textFieldTextColor;
             inputField.textComponent.alignment = TextAnchor.MiddleLeft;
-            HorizontalLayoutGroup hlg3 = inputField.textComponent.gameObject.AddComponent<HorizontalLayoutGroup>();
-            Text ph = new GameObject("Placeholder").AddComponent<Text>();
+            HorizontalLayoutGroup labelLayout = inputField.textComponent.gameObject.AddComponent<HorizontalLayoutGroup>();
+            Text placeholderText = new GameObject("Placeholder").AddComponent<Text>();
             
-            inputField.placeholder = ph;
+            inputField.placeholder = placeholderText;
 
-            ph.text = placeholder;
-            ph.font = VisualObject.popupResources.m_font;
-            ph.fontSize = textFontSize;
-            ph.alignment = TextAnchor.MiddleCenter;
+            placeholderText.text = placeholder;
+            placeholderText.font = VisualObject.popupResources.m_font;
+            placeholderText.fontSize = textFontSize;
+            placeholderText.alignment = TextAnchor.MiddleCenter;
             // The placeholder is a child of the label Text, so the label's horizontal layout group
             // positions it.
-            ph.rectTransform.SetParent(inputField.textComponent.transform);
-            ph.alignment = TextAnchor.UpperLeft;
-            ph.supportRichText = false;
-            ph.color = placeholderColor;
-            ph.alignment = TextAnchor.MiddleLeft;
+            placeholderText.rectTransform.SetParent(inputField.textComponent.transform);
+            placeholderText.alignment = TextAnchor.UpperLeft;
+            placeholderText.supportRichText = false;
+            placeholderText.color = placeholderColor;
+            placeholderText.alignment = TextAnchor.MiddleLeft;
             inputField.characterValidation = InputField.CharacterValidation.None;
             
             // Only "password" and "email" change the field; any other non-null content type leaves

@@ -13,7 +13,7 @@ namespace SeldeVik {
     public class VisualCheckbox : VisualInput {
         Image holder;
         Toggle checkbox;
-        GridLayoutGroup glg;
+        GridLayoutGroup gridLayout;
         string imageOn;
         string imageOff;
         public VisualCheckbox(CheckboxElement cbe) : this(cbe.id, cbe.id, cbe.value) {
@@ -32,15 +32,15 @@ namespace SeldeVik {
             holder.gameObject.AddComponent<HorizontalLayoutGroup>();
             GameObject layoutContainer = new GameObject("Layout");
             layoutContainer.gameObject.AddComponent<LayoutElement>();
-            glg = layoutContainer.AddComponent<GridLayoutGroup>();
-            glg.transform.SetParent(holder.transform);
+            gridLayout = layoutContainer.AddComponent<GridLayoutGroup>();
+            gridLayout.transform.SetParent(holder.transform);
             
  
             
 
             Image backPanel = new GameObject(id).AddComponent<Image>();
             backPanel.sprite = popupResources.m_toggleOff;
-            backPanel.rectTransform.SetParent(glg.transform);
+            backPanel.rectTransform.SetParent(gridLayout.transform);
             backPanel.type = Image.Type.Simple;
             
             backPanel.preserveAspect = true;
@@ -89,7 +89,7 @@ namespace SeldeVik {
             base.setGeometry(x, y,width, height);
 		    // The cell takes the raw target values whatever their unit, so the default 30 px
 		    // targets give a 30 by 30 cell.
-		    glg.cellSize = new Vector2(this.targetWidth.value, this.targetHeight.value);
+		    gridLayout.cellSize = new Vector2(this.targetWidth.value, this.targetHeight.value);
         }
         public override string getValue() {
             if(checkbox.isOn) return "on";

@@ -9,7 +9,7 @@ namespace SeldeVik
 
     int fontSize  = 22;
     string text = string.Empty;
-    string l;
+    string shownText;
 
     Font font = popupResources.m_font;
     Color color = Color.black;
@@ -35,7 +35,7 @@ namespace SeldeVik
       targetHeight = h;
       uiText = new GameObject(name).AddComponent<Text>();
       uiText.text = label;
-      l = label;
+      shownText = label;
       uiText.font = font;
       uiText.fontSize = fontSize;
       uiText.color = color;
@@ -127,7 +127,7 @@ namespace SeldeVik
       uiText = new GameObject(id).AddComponent<Text>();
 
       uiText.text = text;
-      l = text;
+      shownText = text;
       uiText.font = font;
       uiText.fontSize = fontSize;
       uiText.color = color;

@@ -65,10 +65,10 @@ namespace SeldeVik
       }
 
       if (sbe.padding != null)  { 
-        padding = (float) Double.Parse((string) sbe.padding); 
+        padding = (float) Double.Parse(sbe.padding); 
       }
       if (sbe.margin != null) { 
-        margin = (float) Double.Parse((string) sbe.margin); 
+        margin = (float) Double.Parse(sbe.margin); 
       }
 
       borderSpec = sbe.border;
@@ -107,9 +107,9 @@ namespace SeldeVik
 
     override public void computeSize (Dimension parentWidth, Dimension parentHeight) {
       base.computeSize(parentWidth, parentHeight);
-      Dimension ww = new Dimension(targetWidth.value - 2 * margin,Unit.PX);
+      Dimension childWidth = new Dimension(targetWidth.value - 2 * margin,Unit.PX);
       foreach (VisualObject child in children) {
-        child.computeSize(ww, targetHeight);
+        child.computeSize(childWidth, targetHeight);
       }
       (scroll.transform as RectTransform).sizeDelta = new Vector2(targetWidth.value,targetHeight.value);
       (border.transform as RectTransform).sizeDelta = new Vector2(targetWidth.value,targetHeight.value);
@@ -126,15 +126,15 @@ namespace SeldeVik
       Image img = go.AddComponent<Image>();
       Mask mask = go.AddComponent<Mask>();
       mask.showMaskGraphic = true;
-      GameObject vbg = new GameObject("sbh");
-      Image bg = vbg.AddComponent<Image>();
+      GameObject barObject = new GameObject("sbh");
+      Image bg = barObject.AddComponent<Image>();
       bg.rectTransform.SetParent(scroll.transform);
       bg.color = Color.gray;
       bg.transform.position = scroll.transform.position + new Vector3((scroll.transform as RectTransform).sizeDelta.x * 0.5f - 5,0,0);
       bg.rectTransform.sizeDelta = new Vector2(10,(scroll.transform as RectTransform).sizeDelta.y);
 
-      GameObject vfg = new GameObject("sbh");
-      Image fg = vfg.AddComponent<Image>();
+      GameObject handleObject = new GameObject("sbh");
+      Image fg = handleObject.AddComponent<Image>();
       fg.rectTransform.SetParent(bg.transform);
       fg.transform.position = bg.transform.position;
       fg.color = new Color(0.75f,0.75f,0.75f);

@@ -71,11 +71,11 @@ namespace SeldeVik
 			if (he.margins != null) { // then we have multi-margins.
 				marginSpec = he.margins;
 				if (marginSpec.all != null) {
-					float ma = (float)(double.Parse (marginSpec.all));
-					marginTop = ma;
-					marginBottom = ma;
-					marginLeft = ma;
-					marginRight = ma;
+					float allMargin = (float)(double.Parse (marginSpec.all));
+					marginTop = allMargin;
+					marginBottom = allMargin;
+					marginLeft = allMargin;
+					marginRight = allMargin;
 				}
 				if (marginSpec.top != null) {
 					marginTop = (float)(double.Parse (marginSpec.top));

@@ -73,11 +73,11 @@ namespace SeldeVik
 			if (ve.margins != null) { // then we have multi-margins.
 				marginSpec = ve.margins;
 				if (marginSpec.all != null) {
-					float ma = (float)(double.Parse (marginSpec.all));
-					marginTop = ma;
-					marginBottom = ma;
-					marginLeft = ma;
-					marginRight = ma;
+					float allMargin = (float)(double.Parse (marginSpec.all));
+					marginTop = allMargin;
+					marginBottom = allMargin;
+					marginLeft = allMargin;
+					marginRight = allMargin;
 				}
 				if (marginSpec.top != null) {
 					this.marginTop = (float)(double.Parse (marginSpec.top));
@@ -175,11 +175,11 @@ namespace SeldeVik
 		}
 
 		public override void setGeometry (float x, float y, float width, float height) {
-			float ps = targetHeight.value / 2; // starting posY
+			float posY = targetHeight.value / 2; // starting posY
 
 			setXY (x, y);
 
-			ps -= marginTop;
+			posY -= marginTop;
 
 			// positions are done relative to the center of the Vbox; as such,
 			// the first element in the list starts at half the height, and goes downwards..
@@ -193,9 +193,9 @@ namespace SeldeVik
 				// The posX is centred in the middle interior of the object..
 				float posX = -targetWidth.value / 2 + marginLeft + alignmentPoint * (targetWidth.value - marginLeft - marginRight - deltaWidth);
 
-				o.setGeometry (posX, ps, deltaWidth, deltaHeight);
-				ps -= deltaHeight;
-				ps -= padding;
+				o.setGeometry (posX, posY, deltaWidth, deltaHeight);
+				posY -= deltaHeight;
+				posY -= padding;
 			}
 		}
 	}

@@ -14,8 +14,7 @@ namespace SeldeVik
 
     public static void handleLog(string logString, string stackTrace, LogType type) {
       if (type==LogType.Exception) {
-        string s = "Uncaught exception: " + logString + " " + stackTrace;
-        debug(s, Priority.INFO | Priority.REMOTE);
+        debug("Uncaught exception: " + logString + " " + stackTrace, Priority.INFO | Priority.REMOTE);
       }
     }
 
@@ -37,9 +36,9 @@ namespace SeldeVik
           // track this
            if (Thread.CurrentThread.ManagedThreadId == BratazoEngine.instance.mainThreadId) {
               try {
-                  UserStatus us = BratazoEngine.instance.userManager.getUserStatus();
-                  if ((us != null) && (us.settings != null) && us.settings.ContainsKey("debug")
-                      && us.settings["debug"].Equals("1") ) {
+                  UserStatus userStatus = BratazoEngine.instance.userManager.getUserStatus();
+                  if ((userStatus != null) && (userStatus.settings != null) && userStatus.settings.ContainsKey("debug")
+                      && userStatus.settings["debug"].Equals("1") ) {
                       BratazoEngine.instance.dm.sendLogMessage(str);
                   }
               } catch (Exception ex) {
@@ -60,9 +59,9 @@ namespace SeldeVik
       if ((prio & Priority.REMOTE) != 0) {
         // track this
           try {
-              UserStatus us = BratazoEngine.instance.userManager.getUserStatus();
-              if ((us != null) && (us.settings != null) && us.settings.ContainsKey("debug") 
-                  && us.settings["debug"].Equals("1") ) {
+              UserStatus userStatus = BratazoEngine.instance.userManager.getUserStatus();
+              if ((userStatus != null) && (userStatus.settings != null) && userStatus.settings.ContainsKey("debug") 
+                  && userStatus.settings["debug"].Equals("1") ) {
                   BratazoEngine.instance.dm.sendLogMessage(data);
               }
           } catch (Exception ex) {

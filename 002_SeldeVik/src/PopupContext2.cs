@@ -26,8 +26,8 @@ namespace SeldeVik
 			Dictionary<string,object> dict = new Dictionary<string, object> ();
 			foreach (VisualInput vi in inputs) {
 				Logger.debug ("INPUT " + vi.id + " = " + vi.getValue ());
-				string val = vi.getValue ();
-				if ((vi.id != null) && (val != null)) {
+				string value = vi.getValue ();
+				if ((vi.id != null) && (value != null)) {
 					dict [vi.id] = vi.getValue ();
 				}
 			}

@@ -79,8 +79,7 @@ namespace SeldeVik
 		public string toJson()
 		{
 		    Dictionary<String, object> d = toDict();
-		    String json = MiniJSON.Json.Serialize(d);
-		    return(json);
+		    return(MiniJSON.Json.Serialize(d));
 		}
 	}
 }

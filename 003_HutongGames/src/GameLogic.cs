@@ -22,18 +22,18 @@ public class GameLogic : MonoBehaviour
 
  	void Start ()
 	{
-		Postmaster.GetInstance().AddSubsriber(RecieveMessage, PMMessageType.PM_GAME_START);
-		Postmaster.GetInstance().AddSubsriber(RecieveMessage, PMMessageType.PM_GAME_INIT);
-		Postmaster.GetInstance().AddSubsriber(RecieveMessage, PMMessageType.PM_GAME_LAST_CHANCE);
-		Postmaster.GetInstance().AddSubsriber(RecieveMessage, PMMessageType.PM_LAST_CHANCE_CAM);
+		Postmaster.GetInstance().AddSubsriber(ReceiveMessage, PMMessageType.PM_GAME_START);
+		Postmaster.GetInstance().AddSubsriber(ReceiveMessage, PMMessageType.PM_GAME_INIT);
+		Postmaster.GetInstance().AddSubsriber(ReceiveMessage, PMMessageType.PM_GAME_LAST_CHANCE);
+		Postmaster.GetInstance().AddSubsriber(ReceiveMessage, PMMessageType.PM_LAST_CHANCE_CAM);
 	}
 
 	void OnDestroy()
 	{
-		Postmaster.GetInstance().RemoveSubscriber(RecieveMessage, PMMessageType.PM_GAME_START);
-		Postmaster.GetInstance().RemoveSubscriber(RecieveMessage, PMMessageType.PM_GAME_INIT);
-		Postmaster.GetInstance().RemoveSubscriber(RecieveMessage, PMMessageType.PM_GAME_LAST_CHANCE);
-		Postmaster.GetInstance().RemoveSubscriber(RecieveMessage, PMMessageType.PM_LAST_CHANCE_CAM);
+		Postmaster.GetInstance().RemoveSubscriber(ReceiveMessage, PMMessageType.PM_GAME_START);
+		Postmaster.GetInstance().RemoveSubscriber(ReceiveMessage, PMMessageType.PM_GAME_INIT);
+		Postmaster.GetInstance().RemoveSubscriber(ReceiveMessage, PMMessageType.PM_GAME_LAST_CHANCE);
+		Postmaster.GetInstance().RemoveSubscriber(ReceiveMessage, PMMessageType.PM_LAST_CHANCE_CAM);
 	}
 
 	void Update ()
@@ -287,7 +287,7 @@ public class GameLogic : MonoBehaviour
 		return false;
 	}
 
-    private void RecieveMessage(EventMessage aMessage)
+    private void ReceiveMessage(EventMessage aMessage)
     {
         if (aMessage.PMMessageType == PMMessageType.PM_GAME_INIT)
         {

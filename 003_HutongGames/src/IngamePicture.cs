@@ -17,18 +17,18 @@ public class IngamePicture : MonoBehaviour
 	public GUI_Profile_Button myProfileButton;
 
 	public bool checkInUpdate;
-	private string userSaved;
+	private string savedUserID;
 	private string savedURL;
 
 	public IngamePicture()
 	{
 	}
 
-	public void Toggle(bool aBool)
+	public void Toggle(bool anActive)
 	{
 		if (myProfileButton != null)
 		{
-			myProfileButton.Toggle(aBool);
+			myProfileButton.Toggle(anActive);
 		}
 	}
 
@@ -56,7 +56,7 @@ public class IngamePicture : MonoBehaviour
 	public void LoadPicture(string aUserID, string anURL)
 	{
 		CustomUtility.Log("***** Attempting to load picture: "+ aUserID +" ( "+ anURL +" ) ******");
-		userSaved = aUserID;
+		savedUserID = aUserID;
 		savedURL = anURL;
 		UnloadPicture();
 		myLoadedPictureID = aUserID;
@@ -113,10 +113,10 @@ public class IngamePicture : MonoBehaviour
 		{
 			return;
 		}
-		userSaved = aUserID;
+		savedUserID = aUserID;
 		savedURL = anURL;
 		UnloadPicture();
-		myLoadedPictureID = aUserID.ToString();
+		myLoadedPictureID = aUserID;
 
 		if (FacebookOrganizer.GetInstance().myPictureManager.LowResPictureExists(aUserID))
 		{
@@ -216,7 +216,7 @@ public class IngamePicture : MonoBehaviour
 		CustomUtility.Log("***** Attempting to LoadPicture: "+ aUserID +" ( no URL ) ******");
 		if (FacebookOrganizer.GetInstance().CheckIfFriend(aUserID))
 		{
-			myLoadedPictureID = aUserID.ToString();
+			myLoadedPictureID = aUserID;
 			myFacebookPicture = FacebookOrganizer.GetInstance().myPictureManager.GetPicture(aUserID);
 			
 			if (myFacebookPicture.IsLoading())
@@ -278,7 +278,7 @@ public class IngamePicture : MonoBehaviour
 		{
 			if(myFacebookPicture == null || (myFacebookPicture.IsDone() && myFacebookPicture.myPicture == null))
 			{
-				LoadPictureTask(userSaved, savedURL);
+				LoadPictureTask(savedUserID, savedURL);
 			}
 		}
 	}

@@ -16,7 +16,7 @@ public class LeaderboardScreen : MonoBehaviour
 	public bool myShowScore= false;
 	private bool myIsActive = false;
 	
-	private List<LeaderboardEntry> myEntries = new List<LeaderboardEntry>();	private List<Dictionary<string,object>> myDicList = new List<Dictionary<string, object>>();		public Transform myGridParent;
+	private List<LeaderboardEntry> myEntries = new List<LeaderboardEntry>();	private List<Dictionary<string,object>> myEntryDataList = new List<Dictionary<string, object>>();		public Transform myGridParent;
 	public UIGrid myGrid;	    public UICheckbox myScoreCheckbox;	public UICheckbox myWinningsCheckbox;		public GameObject myButtonBlocker;	public Camera myCamera;		public GameObject myGlobalTitle;
 	public GameObject myFriendTitle;
 	
@@ -85,9 +85,9 @@ public class LeaderboardScreen : MonoBehaviour
 		SeldeVik.BratazoScreenTracker.SetLastScreen (SeldeVik.BratazoScreenTracker.TrackScreen.Leaderboard);
 	}
 	
-	private void ScoreActivate(bool abool)
+	private void ScoreActivate(bool anIsChecked)
 	{
-		if(abool && myIsActive && abool != myShowScore && !myLoading.activeSelf)
+		if(anIsChecked && myIsActive && anIsChecked != myShowScore && !myLoading.activeSelf)
 		{
 			myShowScore = true;
 			ReInit();
@@ -112,9 +112,9 @@ public class LeaderboardScreen : MonoBehaviour
 		}
 	}
 	
-	private void WinningsActivate(bool abool)
+	private void WinningsActivate(bool anIsChecked)
 	{
-		if(abool && myIsActive && abool == myShowScore && !myLoading.activeSelf)
+		if(anIsChecked && myIsActive && anIsChecked == myShowScore && !myLoading.activeSelf)
 		{
 			myShowScore = false;
 			ReInit();
@@ -169,7 +169,7 @@ public class LeaderboardScreen : MonoBehaviour
 		
 		CustomUtility.Log(request.text);
 		
-		myDicList.Clear();
+		myEntryDataList.Clear();
 		
 		
 		if(request.text.Contains("HIGHSCORE_FOUND:"))
@@ -188,33 +188,33 @@ public class LeaderboardScreen : MonoBehaviour
 			{			
 				int curPos = i + posIncr;
 				
-				Dictionary<string, object> dic = PelvoViaNew.jsonDecode(jsonList[i] as string)  as Dictionary<string, object>;
-				myDicList.Add(dic);
+				Dictionary<string, object> entryData = PelvoViaNew.jsonDecode(jsonList[i] as string)  as Dictionary<string, object>;
+				myEntryDataList.Add(entryData);
 				
-				string id = dic["PlayerID"] as string;
+				string id = entryData["PlayerID"] as string;
 				bool isPlayer = false;
 				if(id.Equals(RootSingleton.instance.CurrentPlayer.myUser.myUserID))
 				{
 					isPlayer = true;
 				}
 				
-				string name = CustomUtility.DecodeHtmlChars(dic["PlayerName"] as string);
-				string lvl = Convert.ToInt32(dic["PlayerRank"]).ToString();
-				int rankIndex = Convert.ToInt32(dic["PlayerRankNameIndex"]);
+				string name = CustomUtility.DecodeHtmlChars(entryData["PlayerName"] as string);
+				string lvl = Convert.ToInt32(entryData["PlayerRank"]).ToString();
+				int rankIndex = Convert.ToInt32(entryData["PlayerRankNameIndex"]);
 				string rank = RootSingleton.instance.CurrentPlayer.GetRankName(rankIndex);
 				int score = 0;
 				if(myShowScore)
 				{
-					if(dic.ContainsKey("PlayerHighscore"))
+					if(entryData.ContainsKey("PlayerHighscore"))
 					{
-						score = Convert.ToInt32(dic["PlayerHighscore"]);
+						score = Convert.ToInt32(entryData["PlayerHighscore"]);
 					}
 				}
 				else
 				{
-					if(dic.ContainsKey("TotalWinnings"))
+					if(entryData.ContainsKey("TotalWinnings"))
 					{
-						score = Convert.ToInt32(dic["TotalWinnings"]);
+						score = Convert.ToInt32(entryData["TotalWinnings"]);
 					}
 				}
 				
@@ -239,15 +239,15 @@ public class LeaderboardScreen : MonoBehaviour
 						curPos = i + posIncr;
 				}
 				
-				GameObject obj = myEntryPool.Get();
+				GameObject entryObject = myEntryPool.Get();
 				
-				LeaderboardEntry entry = obj.GetComponent<LeaderboardEntry>();
+				LeaderboardEntry entry = entryObject.GetComponent<LeaderboardEntry>();
 				entry.Setup(name, rank, lvl, curPos.ToString(), score, string.Empty, id, isPlayer);
 				entry.SetCamera(myCamera);
 				entry.SetInfoButton(true);
-				obj.transform.parent = myGridParent;
-				obj.transform.localScale = myEntryScale;
-				obj.transform.localPosition = Vector3.zero;
+				entryObject.transform.parent = myGridParent;
+				entryObject.transform.localScale = myEntryScale;
+				entryObject.transform.localPosition = Vector3.zero;
 				
 				myEntries.Add(entry);
 				
@@ -276,7 +276,7 @@ public class LeaderboardScreen : MonoBehaviour
 						myUIDraggablePanel.UpdateScrollbars(true);
 					}
 
-			FacebookOrganizer.GetInstance().LoadUserData(myDicList);
+			FacebookOrganizer.GetInstance().LoadUserData(myEntryDataList);
 			myLoading.SetActive(false);
 			myButtonBlocker.SetActive(false);
 			myFailRoot.SetActive(false);
@@ -307,13 +307,13 @@ public class LeaderboardScreen : MonoBehaviour
         
         myLeaderboardRoot.SetActive(true);
         myUIDraggablePanel.ResetPosition();
-        var first = PelvoViaNewExtensions.listFromJson(request.text);
+        var rows = PelvoViaNewExtensions.listFromJson(request.text);
         bool isPlayer = false;
         bool playerAdded = false;
 
-        for (int i = 0; i < first.Count; i++)
+        for (int i = 0; i < rows.Count; i++)
         {
-            var dbEntry = (Dictionary<string, object>)first[i];
+            var dbEntry = (Dictionary<string, object>)rows[i];
             var name = dbEntry["name"].ToString();
             var score = dbEntry["score"].ToString();
             var userID = dbEntry["databaseID"].ToString();
@@ -328,18 +328,18 @@ public class LeaderboardScreen : MonoBehaviour
             var rank = (i+1).ToString();
             var level = dbEntry["level"].ToString();
 
-            GameObject obj = myEntryPool.Get();
+            GameObject entryObject = myEntryPool.Get();
 
-            LeaderboardEntry entry = obj.GetComponent<LeaderboardEntry>();
+            LeaderboardEntry entry = entryObject.GetComponent<LeaderboardEntry>();
             entry.Setup(name, rank,  level, rank, int.Parse(score), string.Empty, fbid, isPlayer);
             entry.gameObject.SetActive(true);
             entry.SetCamera(myCamera);
 
 			entry.SetInfoButton(false);
 			
-            obj.transform.parent = myGridParent;
-            obj.transform.localScale = myEntryScale;
-            obj.transform.localPosition = Vector3.zero;
+            entryObject.transform.parent = myGridParent;
+            entryObject.transform.localScale = myEntryScale;
+            entryObject.transform.localPosition = Vector3.zero;
             Debug.Log("Adding " + name);
             myEntries.Add(entry);
             myGrid.Reposition();
@@ -359,10 +359,10 @@ public class LeaderboardScreen : MonoBehaviour
                 ActivateFailRoot();
                 yield break;
             }
-            first = PelvoViaNewExtensions.listFromJson(request.text);
-            for (int i = 0; i < first.Count; i++)
+            rows = PelvoViaNewExtensions.listFromJson(request.text);
+            for (int i = 0; i < rows.Count; i++)
             {
-                var dbEntry = (Dictionary<string, object>)first[i];
+                var dbEntry = (Dictionary<string, object>)rows[i];
 
                 var name = dbEntry["name"].ToString();
                 var score = dbEntry["score"].ToString();
@@ -371,15 +371,15 @@ public class LeaderboardScreen : MonoBehaviour
                 var level = dbEntry["level"].ToString();
 
 
-                GameObject obj = myEntryPool.Get();
+                GameObject entryObject = myEntryPool.Get();
 
-                LeaderboardEntry entry = obj.GetComponent<LeaderboardEntry>();
+                LeaderboardEntry entry = entryObject.GetComponent<LeaderboardEntry>();
                 entry.Setup(name, rank, level, rank, int.Parse(score), string.Empty, userID, true);
                 entry.SetCamera(myCamera);
 				entry.SetInfoButton(false);
-                obj.transform.parent = myGridParent;
-                obj.transform.localScale = myEntryScale;
-                obj.transform.localPosition = Vector3.zero;
+                entryObject.transform.parent = myGridParent;
+                entryObject.transform.localScale = myEntryScale;
+                entryObject.transform.localPosition = Vector3.zero;
                 Debug.Log("Adding (player?)  " + name);
                 myEntries.Add(entry);
                 
@@ -404,11 +404,11 @@ public class LeaderboardScreen : MonoBehaviour
 	
 	private void AddEntry()
 	{
-		GameObject obj = myEntryPool.Get();
-		obj.transform.parent = myGridParent;
-		obj.transform.localScale = myEntryScale;
-		obj.transform.localPosition = Vector3.zero;
-		LeaderboardEntry entry = obj.GetComponent<LeaderboardEntry>();
+		GameObject entryObject = myEntryPool.Get();
+		entryObject.transform.parent = myGridParent;
+		entryObject.transform.localScale = myEntryScale;
+		entryObject.transform.localPosition = Vector3.zero;
+		LeaderboardEntry entry = entryObject.GetComponent<LeaderboardEntry>();
 		entry.SetCamera(myCamera);
 		myEntries.Add(entry);
 		myGrid.Reposition();

@@ -16,7 +16,7 @@ public class LotteryManager : MonoBehaviour
     private InAppData mySpinnerInAppData;
     private InAppData myScratcherInAppData;
     private WWW myRequestSpin;
-    private WWW myRequestSchratcher;
+    private WWW myRequestScratcher;
     private int myPendingSpins;
     private int myPendingScratchers;
 
@@ -38,18 +38,18 @@ public class LotteryManager : MonoBehaviour
         mySpins = new List<int>(5);
         myScratchers = new List<int>(5);
 
-        string testSpins = NordeRen.UserPrefs.GetString("Lottery_Spins", string.Empty);
+        string savedSpins = NordeRen.UserPrefs.GetString("Lottery_Spins", string.Empty);
 
-        if (!string.IsNullOrEmpty(testSpins))
+        if (!string.IsNullOrEmpty(savedSpins))
         {
-            ConvertToList(testSpins, ref mySpins);
+            ConvertToList(savedSpins, ref mySpins);
         }
 
-        string testScratchers = NordeRen.UserPrefs.GetString("Lottery_Scratchers", string.Empty);
+        string savedScratchers = NordeRen.UserPrefs.GetString("Lottery_Scratchers", string.Empty);
 
-        if (!string.IsNullOrEmpty(testScratchers))
+        if (!string.IsNullOrEmpty(savedScratchers))
         {
-            ConvertToList(testScratchers, ref myScratchers);
+            ConvertToList(savedScratchers, ref myScratchers);
         }
 
         Postmaster.GetInstance().AddSubsriber(ReceiveMessage, PMMessageType.PM_IN_APP_PURCHASE_SUCCESS);
@@ -62,18 +62,18 @@ public class LotteryManager : MonoBehaviour
         mySpins.Clear();
         myScratchers.Clear();
 
-        string testSpins = NordeRen.UserPrefs.GetString("Lottery_Spins", string.Empty);
+        string savedSpins = NordeRen.UserPrefs.GetString("Lottery_Spins", string.Empty);
 
-        if (!string.IsNullOrEmpty(testSpins))
+        if (!string.IsNullOrEmpty(savedSpins))
         {
-            ConvertToList(testSpins, ref mySpins);
+            ConvertToList(savedSpins, ref mySpins);
         }
 
-        string testScratchers = NordeRen.UserPrefs.GetString("Lottery_Scratchers", string.Empty);
+        string savedScratchers = NordeRen.UserPrefs.GetString("Lottery_Scratchers", string.Empty);
 
-        if (!string.IsNullOrEmpty(testScratchers))
+        if (!string.IsNullOrEmpty(savedScratchers))
         {
-            ConvertToList(testScratchers, ref myScratchers);
+            ConvertToList(savedScratchers, ref myScratchers);
         }
 
         if (myScratcherGame != null)
@@ -96,11 +96,11 @@ public class LotteryManager : MonoBehaviour
     private void ConvertToList(string aBase64String, ref List<int> aTicketList)
     {
         string jsonString = CustomUtility.Base64Decode(aBase64String);
-        List<System.Object> operators = PelvoViaNewExtensions.listFromJson(jsonString);
+        List<System.Object> tiers = PelvoViaNewExtensions.listFromJson(jsonString);
 
-        for (int i = 0; i < operators.Count; i++)
+        for (int i = 0; i < tiers.Count; i++)
         {
-            aTicketList.Add((int)((double)operators[i]));
+            aTicketList.Add((int)((double)tiers[i]));
         }
     }
 
@@ -220,9 +220,9 @@ public class LotteryManager : MonoBehaviour
 
         StopCoroutine("GetScratchersFromServer");
 
-        if (myRequestSchratcher != null)
+        if (myRequestScratcher != null)
         {
-            myRequestSchratcher.Dispose();
+            myRequestScratcher.Dispose();
         }
 
         base.StartCoroutine("GetScratchersFromServer", aNrOfScratchers);
@@ -235,14 +235,14 @@ public class LotteryManager : MonoBehaviour
         form.AddField("NrTickets", aNrOfScratchers);
         form.AddField("LotteryType", 1);
         
-        myRequestSchratcher = new WWW(InitHandler.backendAdress + "GetLotteryTickets.php?dummy=9", form);
+        myRequestScratcher = new WWW(InitHandler.backendAdress + "GetLotteryTickets.php?dummy=9", form);
         myPendingScratchers = aNrOfScratchers;
-        yield return myRequestSchratcher;
+        yield return myRequestScratcher;
         myPendingScratchers = 0;
 
-        if (myRequestSchratcher.error != null)
+        if (myRequestScratcher.error != null)
         {
-            CustomUtility.ErrorLog("Scratcher Lottery ERROR: " + myRequestSchratcher.error);
+            CustomUtility.ErrorLog("Scratcher Lottery ERROR: " + myRequestScratcher.error);
 
             RootSingleton.instance.GetPlayMakerFsm(GUI_FlowFsm.FSM_INAPP_MANAGER).SendEvent("MiniGame");
 
@@ -259,9 +259,9 @@ public class LotteryManager : MonoBehaviour
         }
         else
         {
-            string base64EncodedSpins = myRequestSchratcher.text;
+            string base64EncodedScratchers = myRequestScratcher.text;
 
-            ConvertToList(base64EncodedSpins, ref myScratchers);
+            ConvertToList(base64EncodedScratchers, ref myScratchers);
 
             myScratcherGame.Reset();
 
@@ -330,16 +330,12 @@ public class LotteryManager : MonoBehaviour
 
     public int GetNextSpin()
     {
-        int tempTier = mySpins[mySpins.Count - 1];
-
-        return tempTier;
+        return mySpins[mySpins.Count - 1];
     }
 
     public int GetNextScratcher()
     {
-        int tempTier = myScratchers[myScratchers.Count - 1];
-
-        return tempTier;
+        return myScratchers[myScratchers.Count - 1];
     }
 
     public void RemoveUsedSpin(int aSpin)
@@ -441,9 +437,9 @@ public class LotteryManager : MonoBehaviour
         set { myCheckCollectedDailySpin = value; }
     }
 
-    void OnApplicationPause(bool aState)
+    void OnApplicationPause(bool aPaused)
     {
-        if (!aState)
+        if (!aPaused)
         {
             CheckServerFails();
         }

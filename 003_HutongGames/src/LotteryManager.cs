@@ -149,7 +149,7 @@ public class LotteryManager : MonoBehaviour
         WWWForm form = new WWWForm();
 
         form.AddField("NrTickets", aNrOfSpins);
-        form.AddField("LotteryType", 0);
+        form.AddField("LotteryType", (int)LOTTERY_TYPE.WHEEL);
  
         myRequestSpin = new WWW(InitHandler.backendAdress + "GetLotteryTickets.php?dummy=9", form);
         myPendingSpins = aNrOfSpins;
@@ -233,7 +233,7 @@ public class LotteryManager : MonoBehaviour
         WWWForm form = new WWWForm();
 
         form.AddField("NrTickets", aNrOfScratchers);
-        form.AddField("LotteryType", 1);
+        form.AddField("LotteryType", (int)LOTTERY_TYPE.SCRATCHER);
         
         myRequestScratcher = new WWW(InitHandler.backendAdress + "GetLotteryTickets.php?dummy=9", form);
         myPendingScratchers = aNrOfScratchers;

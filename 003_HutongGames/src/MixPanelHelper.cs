@@ -212,19 +212,19 @@ public static class MixPanelHelper
     /// </summary>
     public static void LogCollectedDailySpin()
     {
-		string myEvent = "CollectedDailySpin";
+		string eventKey = "CollectedDailySpin";
 
 		int totalDailySpins = NordeRen.UserPrefs.GetInt ("NrCollectedDailySpins", 0);
 		totalDailySpins ++;
 		NordeRen.UserPrefs.SetInt ("NrCollectedDailySpins", totalDailySpins);
 		NordeRen.UserPrefs.Save ();
 
-		CountlyEvent c = new CountlyEvent ();
-		c.Count = 1;
-		c.Key = myEvent;
-		c.Segmentation = mySegmentation;
+		CountlyEvent countlyEvent = new CountlyEvent ();
+		countlyEvent.Count = 1;
+		countlyEvent.Key = eventKey;
+		countlyEvent.Segmentation = mySegmentation;
 		UpdateSegmentation ();
-		Countly.Instance.PostEvent (c);
+		Countly.Instance.PostEvent (countlyEvent);
     }
 
     public static void LogLotteryPrize(LotteryPrize aPrize)
@@ -242,14 +242,14 @@ public static class MixPanelHelper
 		NordeRen.UserPrefs.SetInt ("Nr1on1Played", totalMatches);
 		NordeRen.UserPrefs.Save ();
 
-		CountlyEvent c = new CountlyEvent ();
-		c.Count = 1;
-		c.Key = "1on1";
+		CountlyEvent countlyEvent = new CountlyEvent ();
+		countlyEvent.Count = 1;
+		countlyEvent.Key = "1on1";
 		mySegmentation.Add("Won", won.ToString ());
 		mySegmentation.Add("Level", matchName);
-		c.Segmentation = mySegmentation;
+		countlyEvent.Segmentation = mySegmentation;
 		UpdateSegmentation ();
-		Countly.Instance.PostEvent (c);
+		Countly.Instance.PostEvent (countlyEvent);
 
 		mySegmentation.Remove ("Won");
 		mySegmentation.Remove("Level");
@@ -266,14 +266,14 @@ public static class MixPanelHelper
 		NordeRen.UserPrefs.SetInt ("NrTournamentsPlayed", totalMatches);
 		NordeRen.UserPrefs.Save ();
 
-		CountlyEvent c = new CountlyEvent ();
-		c.Count = 1;
-		c.Key = "Tournament";
+		CountlyEvent countlyEvent = new CountlyEvent ();
+		countlyEvent.Count = 1;
+		countlyEvent.Key = "Tournament";
 		mySegmentation.Add("Won", won.ToString ());
 		mySegmentation.Add("Level", matchName);
-		c.Segmentation = mySegmentation;
+		countlyEvent.Segmentation = mySegmentation;
 		UpdateSegmentation ();
-		Countly.Instance.PostEvent (c);
+		Countly.Instance.PostEvent (countlyEvent);
 
 		mySegmentation.Remove ("Won");
 		mySegmentation.Remove("Level");
@@ -281,12 +281,12 @@ public static class MixPanelHelper
 
     public static void LogClearedTutorial()
     {
-		CountlyEvent c = new CountlyEvent ();
-		c.Count = 1;
-		c.Key = "ClearedTutorial";
-		c.Segmentation = mySegmentation;
+		CountlyEvent countlyEvent = new CountlyEvent ();
+		countlyEvent.Count = 1;
+		countlyEvent.Key = "ClearedTutorial";
+		countlyEvent.Segmentation = mySegmentation;
 		UpdateSegmentation ();
-		Countly.Instance.PostEvent (c);
+		Countly.Instance.PostEvent (countlyEvent);
     }
 
 	public static void LogNotEnoughConinsPopup(int amountSuggested)
@@ -311,30 +311,30 @@ public static class MixPanelHelper
     /// </summary>
     public static void LogChallengeFriend()
     {
-		int totalchallenges = NordeRen.UserPrefs.GetInt ("NrFriendChallenges", 0);
-		totalchallenges ++;
-		NordeRen.UserPrefs.SetInt ("NrFriendChallenges", totalchallenges);
+		int totalChallenges = NordeRen.UserPrefs.GetInt ("NrFriendChallenges", 0);
+		totalChallenges ++;
+		NordeRen.UserPrefs.SetInt ("NrFriendChallenges", totalChallenges);
 		NordeRen.UserPrefs.Save ();
-		CountlyEvent c = new CountlyEvent ();
-		c.Count = 1;
-		c.Key = "SendFriendChallenge";
-		c.Segmentation = mySegmentation;
+		CountlyEvent countlyEvent = new CountlyEvent ();
+		countlyEvent.Count = 1;
+		countlyEvent.Key = "SendFriendChallenge";
+		countlyEvent.Segmentation = mySegmentation;
 		UpdateSegmentation ();
-		Countly.Instance.PostEvent (c);
+		Countly.Instance.PostEvent (countlyEvent);
     }
 
     public static void LogChallengeReceived()
     {
-		int totalchallenges = NordeRen.UserPrefs.GetInt ("NrFriendChallengesAccepted", 0);
-		totalchallenges ++;
-		NordeRen.UserPrefs.SetInt ("NrFriendChallengesAccepted", totalchallenges);
+		int totalChallenges = NordeRen.UserPrefs.GetInt ("NrFriendChallengesAccepted", 0);
+		totalChallenges ++;
+		NordeRen.UserPrefs.SetInt ("NrFriendChallengesAccepted", totalChallenges);
 		NordeRen.UserPrefs.Save ();
-		CountlyEvent c = new CountlyEvent ();
-		c.Count = 1;
-		c.Key = "AcceptedFriendChallenge";
-		c.Segmentation = mySegmentation;
+		CountlyEvent countlyEvent = new CountlyEvent ();
+		countlyEvent.Count = 1;
+		countlyEvent.Key = "AcceptedFriendChallenge";
+		countlyEvent.Segmentation = mySegmentation;
 		UpdateSegmentation ();
-		Countly.Instance.PostEvent (c);
+		Countly.Instance.PostEvent (countlyEvent);
     }
 
     public static void LogGumblerMatchPlayed(string aPot, long aMaxNrPlayers, bool publicGame)

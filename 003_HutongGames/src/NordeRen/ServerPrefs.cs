@@ -19,9 +19,9 @@ namespace NordeRen
 			return myData.ContainsKey(key);
 		}
 
-		public static void SetInt(string key, int val)
+		public static void SetInt(string key, int value)
 		{
-			myData[key] = val;
+			myData[key] = value;
 		}
 
 		public static int GetInt(string key, int defaultValue = 0)
@@ -33,11 +33,11 @@ namespace NordeRen
 			return defaultValue;
 		}
 
-		public static void SetBool(string key, bool val)
+		public static void SetBool(string key, bool value)
 		{
 			// Bools are stored as the ints 1 or 0, so GetInt can read them too; any stored value
 			// other than 1 reads back as false in GetBool.
-			myData[key] = ((!val) ? 0 : 1);
+			myData[key] = ((!value) ? 0 : 1);
 		}
 
 		public static bool GetBool(string key, bool defaultValue = false)
@@ -49,11 +49,11 @@ namespace NordeRen
 			return defaultValue;
 		}
 
-		public static void SetFloat(string key, float val)
+		public static void SetFloat(string key, float value)
 		{
 			// Floats are boxed as double, and GetFloat unboxes them as double before narrowing,
 			// because an unboxing cast must name the exact boxed type.
-			myData[key] = (double)val;
+			myData[key] = (double)value;
 		}
 
 		public static float GetFloat(string key, float defaultValue = 0f)
@@ -65,9 +65,9 @@ namespace NordeRen
 			return defaultValue;
 		}
 
-		public static void SetString(string key, string val)
+		public static void SetString(string key, string value)
 		{
-			myData[key] = val;
+			myData[key] = value;
 		}
 
 		public static string GetString(string key, string defaultValue = "")
@@ -79,9 +79,9 @@ namespace NordeRen
 			return defaultValue;
 		}
 
-		public static void SetDictionary(string key, Dictionary<string, object> val)
+		public static void SetDictionary(string key, Dictionary<string, object> value)
 		{
-			myData[key] = val;
+			myData[key] = value;
 		}
 
 		public static Dictionary<string, object> GetDictionary(string key)
@@ -113,15 +113,13 @@ namespace NordeRen
 
 		public static void Save()
 		{
-			string value = myData.toJson();
-			PlayerPrefs.SetString("ServerPrefs", value);
+			PlayerPrefs.SetString("ServerPrefs", myData.toJson());
 			PlayerPrefs.Save();
 		}
 
 		public static void Load()
 		{
-			string @string = PlayerPrefs.GetString("ServerPrefs");
-			Dictionary<string, object> dictionary = (Dictionary<string, object>)PelvoViaNew.jsonDecode(@string);
+			Dictionary<string, object> dictionary = (Dictionary<string, object>)PelvoViaNew.jsonDecode(PlayerPrefs.GetString("ServerPrefs"));
 			// When decoding yields null, the current in-memory data is kept instead of being
 			// wiped.
 			if (dictionary != null)

@@ -50,9 +50,9 @@ namespace NordeRen
 			return Data.ContainsKey(key);
 		}
 
-		public static void SetInt(string key, int val)
+		public static void SetInt(string key, int value)
 		{
-			Data[key] = val;
+			Data[key] = value;
 		}
 
 		public static int GetInt(string key, int defaultValue = 0)
@@ -64,11 +64,11 @@ namespace NordeRen
 			return defaultValue;
 		}
 
-		public static void SetBool(string key, bool val)
+		public static void SetBool(string key, bool value)
 		{
 			// Bools are stored as the ints 1 or 0, so GetInt can read them too; any stored value
 			// other than 1 reads back as false in GetBool.
-			Data[key] = ((!val) ? 0 : 1);
+			Data[key] = ((!value) ? 0 : 1);
 		}
 
 		public static bool GetBool(string key, bool defaultValue = false)
@@ -80,9 +80,9 @@ namespace NordeRen
 			return defaultValue;
 		}
 
-		public static void SetString(string key, string val)
+		public static void SetString(string key, string value)
 		{
-			Data[key] = val;
+			Data[key] = value;
 		}
 
 		public static string GetString(string key, string defaultValue = "")
@@ -99,9 +99,9 @@ namespace NordeRen
 			return defaultValue;
 		}
 
-		public static void SetDictionary(string key, Dictionary<string, object> val)
+		public static void SetDictionary(string key, Dictionary<string, object> value)
 		{
-			Data[key] = val;
+			Data[key] = value;
 		}
 
 		/// <summary>
@@ -117,11 +117,11 @@ namespace NordeRen
 			return null;
 		}
 
-		public static void SetListDictionary(string key, List<Dictionary<string, object>> val)
+		public static void SetListDictionary(string key, List<Dictionary<string, object>> value)
 		{
 			// Kept as a list of objects, the shape a loaded save has, so GetList reads both alike.
 			// The list is copied; its dictionaries are shared with the caller.
-			Data[key] = (val == null) ? null : new List<object>(val);
+			Data[key] = (value == null) ? null : new List<object>(value);
 		}
 
 		/// <summary>
@@ -182,8 +182,7 @@ namespace NordeRen
 
 		public static void Save()
 		{
-			string value = PelvoViaNew.jsonEncode(Data);
-			PlayerPrefs.SetString(AccountKey, value);
+			PlayerPrefs.SetString(AccountKey, PelvoViaNew.jsonEncode(Data));
 			PlayerPrefs.Save();
 		}
 
@@ -194,8 +193,7 @@ namespace NordeRen
 		/// </summary>
 		public static void Load()
 		{
-			string @string = PlayerPrefs.GetString(AccountKey, string.Empty);
-			Dictionary<string, object> dictionary = PelvoViaNew.jsonDecode(@string) as Dictionary<string, object>;
+			Dictionary<string, object> dictionary = PelvoViaNew.jsonDecode(PlayerPrefs.GetString(AccountKey, string.Empty)) as Dictionary<string, object>;
 			if (dictionary != null)
 			{
 				myData = dictionary;

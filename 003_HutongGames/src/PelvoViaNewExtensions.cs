@@ -8,14 +8,14 @@ using System.Collections.Generic;
 
 public static class PelvoViaNewExtensions
 {
-	public static string toJson(this IList obj)
+	public static string toJson(this IList list)
 	{
-		return PelvoViaNew.jsonEncode(obj);
+		return PelvoViaNew.jsonEncode(list);
 	}
 
-	public static string toJson(this IDictionary obj)
+	public static string toJson(this IDictionary dictionary)
 	{
-		return PelvoViaNew.jsonEncode(obj);
+		return PelvoViaNew.jsonEncode(dictionary);
 	}
 
 	public static List<object> listFromJson(this string json)

@@ -53,15 +53,14 @@ namespace HutongGames.PlayMaker.Actions
 		
 		protected void OnEnteriTween(GameObject anOwner)
 		{
-			var go = anOwner;
-			if (go == null)
+			if (anOwner == null)
 			{
 				return;
 			}
 			
 			// iTween sends its named callbacks to the tweened object, so the component has to sit
 			// on that same object. It also keeps a reference back to this action.
-			this.itweenEvents = go.AddComponent<iTweenFSMEvents>();
+			this.itweenEvents = anOwner.AddComponent<iTweenFSMEvents>();
 			this.itweenEvents.vd_itweenFSMAction = this;
 			// The shared counter is increased before it is read, so the first ID is 1. For
 			// example, a counter at 4 gives ID 5 to both the action and the component.
@@ -84,8 +83,7 @@ namespace HutongGames.PlayMaker.Actions
 
 		protected void OnExitiTween(GameObject anOwner)
 		{
-			var go = anOwner;
-			if (go == null)
+			if (anOwner == null)
 			{
 				return;
 			}
@@ -99,13 +97,13 @@ namespace HutongGames.PlayMaker.Actions
 			// running after the state exits.
 			if (stopOnExit.IsNone)
 			{
-				iTween.Stop(go, this.itweenType);	
+				iTween.Stop(anOwner, this.itweenType);	
 			}
 			else 
 			{
 				if (stopOnExit.Value)
 				{
-					iTween.Stop(go, this.itweenType);
+					iTween.Stop(anOwner, this.itweenType);
 				}
 			}
 		}	

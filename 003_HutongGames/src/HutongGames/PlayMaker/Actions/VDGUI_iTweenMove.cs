@@ -82,8 +82,8 @@ namespace HutongGames.PlayMaker.Actions
                 }
                 else if (previousState.ActiveAction.GetType() == typeof(GUI_TransitionToMain))
                 {
-                    var interFaceReference = (GUI_TransitionToMain)previousState.ActiveAction;
-                    gameObject = interFaceReference.myObject;
+                    var transition = (GUI_TransitionToMain)previousState.ActiveAction;
+                    gameObject = transition.myObject;
                 }
                 else
                 {
@@ -131,7 +131,7 @@ namespace HutongGames.PlayMaker.Actions
 		    // A None position moves the object to the origin of the chosen space.
 		    Vector3 position = vectorPosition.IsNone ? Vector3.zero : vectorPosition.Value;
 				
-			// build a the hash
+			// build the hash
 			Hashtable hash = new Hashtable();
 				
 			hash.Add("position",position);

@@ -36,7 +36,7 @@ public class GameObjectPool
 
 	private GameObject Create()
 	{
-		GameObject copy = (GameObject)UnityEngine.Object.Instantiate(myPrefab);
+		GameObject copy = UnityEngine.Object.Instantiate(myPrefab);
 		copy.SetActive(false);
 		if (myParent != null)
 		{

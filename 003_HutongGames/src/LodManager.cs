@@ -14,8 +14,8 @@ public class LodManager
 	
 	public static bool Init()
 	{
-		bool isFirst = PlayerPrefs.HasKey("LodLevel");
-		if (isFirst)
+		bool hasSavedLevel = PlayerPrefs.HasKey("LodLevel");
+		if (hasSavedLevel)
 		{
 			myLodLevel = (LodLevel)PlayerPrefs.GetInt("LodLevel", 0);
 			UpdateLod();

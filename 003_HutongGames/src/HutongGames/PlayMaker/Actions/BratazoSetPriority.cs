@@ -28,23 +28,23 @@ namespace HutongGames.PlayMaker.Actions
         public int priority;
         public float delay;
 
-        private float pDelay;
+        private float timeLeft;
 
         private bool running = false;
 
         public override void OnEnter()
         {
             running = true;
-            pDelay = delay;
+            timeLeft = delay;
 
             UnityEngine.Debug.Log("Waiting for " + delay + " seconds");
         }
 
         public override void OnUpdate()
         {
-            pDelay -= Time.deltaTime;
+            timeLeft -= Time.deltaTime;
 
-            if (pDelay < 0.0f)
+            if (timeLeft < 0.0f)
             {
                 UnityEngine.Debug.Log("Priority set: " + priority);
 
@@ -64,13 +64,13 @@ namespace HutongGames.PlayMaker.Actions
         public int priority_out;
         public float delay;
 
-        private float pDelay;
+        private float timeLeft;
         private bool running = false;
 
         public override void OnEnter()
         {
             running = true;
-            pDelay = delay;
+            timeLeft = delay;
 
             UnityEngine.Debug.Log("Waiting for " + delay + " seconds");
 
@@ -80,9 +80,9 @@ namespace HutongGames.PlayMaker.Actions
         {
             if (running)
             {
-                pDelay -= Time.deltaTime;
+                timeLeft -= Time.deltaTime;
 
-                if (pDelay < 0.0f)
+                if (timeLeft < 0.0f)
                 {
                     running = false;
 

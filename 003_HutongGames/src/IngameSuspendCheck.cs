@@ -30,10 +30,10 @@ public class IngameSuspendCheck : MonoBehaviour
 		}
 	}
 	
-	public void Check(bool aBool)
+	public void Check(bool anIsIngame)
 	{
-		myIsIngame = aBool;
-		if(aBool == true)
+		myIsIngame = anIsIngame;
+		if(anIsIngame == true)
 		{
 			myTimeStamp = CustomUtility.GetTimeStamp();
 		}

@@ -23,7 +23,7 @@ public class InspectorButtonAttribute : PropertyAttribute {
 		set { _buttonWidth = value; }
 	}
 
-	public InspectorButtonAttribute(string MethodName) {
-		this.MethodName = MethodName;
+	public InspectorButtonAttribute(string methodName) {
+		this.MethodName = methodName;
 	}
 }

@@ -34,8 +34,8 @@ public class LeaderboardEntry : MonoBehaviour
 		myRightUIAnchor.uiCamera = aCamera;
 	}
 
-	public void SetInfoButton(bool aBool)
+	public void SetInfoButton(bool aShow)
 	{
-		myPicture.Toggle(aBool);
+		myPicture.Toggle(aShow);
 	}
 }

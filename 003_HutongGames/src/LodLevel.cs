@@ -1,5 +1,3 @@
-using System.Runtime.CompilerServices;
-
 public enum LodLevel
 {
 	Lod_0,

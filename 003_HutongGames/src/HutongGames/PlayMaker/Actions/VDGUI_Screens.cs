@@ -1,5 +1,3 @@
-using System.Runtime.CompilerServices;
-
 namespace HutongGames.PlayMaker.Actions
 {
 	internal enum VDGUI_Screens
